@@ -1,0 +1,8 @@
+using UnityEngine;
+
+public class EditorNoteInfo : MonoBehaviour {
+
+	public int keyId;
+	public bool isMouseHovering;
+
+}

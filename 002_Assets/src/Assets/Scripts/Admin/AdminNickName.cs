@@ -1,0 +1,17 @@
+using UnityEngine;
+using UnityEngine.UI;
+
+public class AdminNickName : MonoBehaviour
+{
+    public AdminNickName()
+    {
+    }
+
+    void Start()
+    {
+    }
+    
+    void Update()
+    {
+    }
+}

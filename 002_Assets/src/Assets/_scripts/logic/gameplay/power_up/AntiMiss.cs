@@ -1,0 +1,8 @@
+public class AntiMiss : AutoTriggerPowerUp
+{
+	public override int TriggerPriority {
+		get {
+			return 1;
+		}
+	}
+}

@@ -1,0 +1,8 @@
+public class AutoMarvelous : AutoTriggerPowerUp
+{
+	public override int TriggerPriority {
+		get {
+			return 0;
+		}
+	}
+}

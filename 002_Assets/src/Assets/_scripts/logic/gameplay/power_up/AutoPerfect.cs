@@ -1,0 +1,8 @@
+public class AutoPerfect : AutoTriggerPowerUp
+{
+	public override int TriggerPriority {
+		get {
+			return 0;
+		}
+	}
+}

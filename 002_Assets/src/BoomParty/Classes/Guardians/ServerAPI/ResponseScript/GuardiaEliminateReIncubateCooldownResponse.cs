@@ -1,0 +1,8 @@
+using Server;
+
+public class GuardiaEliminateReIncubateCooldownResponse : ResponseBase
+{
+	public GuardiaEliminateReIncubateCooldownResponse()
+	{
+	}
+}

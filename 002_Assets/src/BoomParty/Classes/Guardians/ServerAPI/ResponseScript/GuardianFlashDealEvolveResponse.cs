@@ -1,0 +1,8 @@
+using Server;
+
+public class GuardianFlashDealEvolveResponse : ResponseBase
+{
+	public GuardianFlashDealEvolveResponse()
+	{
+	}
+}

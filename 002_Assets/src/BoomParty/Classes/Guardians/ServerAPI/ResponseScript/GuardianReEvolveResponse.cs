@@ -1,0 +1,8 @@
+using Server;
+
+public class GuardianReEvolveResponse : ResponseBase
+{
+	public GuardianReEvolveResponse()
+	{
+	}
+}

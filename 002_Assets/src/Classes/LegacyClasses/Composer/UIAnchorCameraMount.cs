@@ -1,0 +1,11 @@
+using UnityEngine;
+
+public class UIAnchorCameraMount : MonoBehaviour {
+    public string cameraName;
+
+    void Awake () {
+        UIAnchor anchor = GetComponent<UIAnchor>();
+        anchor.uiCamera = GameObject.Find("Camera1").GetComponent<Camera>();
+        GameObject.Destroy (this);
+    }
+}

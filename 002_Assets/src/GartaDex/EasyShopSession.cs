@@ -1,0 +1,8 @@
+using UnityEngine;
+
+public class EasyShopSession
+{
+    public int successfulPurchaseCount;
+    public int successUpgradePurchaseCount;
+    public int successItemPurchaseCount;
+}

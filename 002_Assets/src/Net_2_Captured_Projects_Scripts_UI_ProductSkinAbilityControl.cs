@@ -1,0 +1,9 @@
+using UnityEngine;
+
+public class ProductSkinAbilityControl : MonoBehaviour
+{
+    public UISprite icon;
+    public UILabel amount;
+
+
+}
