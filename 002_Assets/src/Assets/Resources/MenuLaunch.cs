@@ -1,4 +1,3 @@
-using P31RestKit;
 using Meldania.Engine;
 using System.Xml.Serialization;
 using UnityEngine;

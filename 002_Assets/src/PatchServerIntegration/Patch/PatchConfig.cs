@@ -1,6 +1,5 @@
 using Meldania.Engine;
 using UnityEngine;
-using UnityEngine.Assertions;
 using UnityEngine.Events;
 
 [ConfigAttribute]

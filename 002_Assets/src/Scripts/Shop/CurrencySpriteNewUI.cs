@@ -1,5 +1,4 @@
 using UnityEngine;
-using eLang;
 using UI = UnityEngine.UI;
 
 public class CurrencySpriteNewUI : MonoBehaviour

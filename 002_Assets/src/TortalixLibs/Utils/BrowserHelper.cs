@@ -1,6 +1,5 @@
 using UnityEngine;
 
-using ThapsterHub;
 
 public static class BrowserHelper {
 

@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using UnityEngine;
-using P31RestKit;
 using UnityEngine.UI;
 using UnityEngine.SceneManagement;
 

@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
-using P31RestKit;
 using UnityEngine.UI;
 
 

@@ -1,6 +1,4 @@
 using UnityEngine;
-using P31RestKit;
-using ThapsterWSAPI;
 using Thapster;
 using System.Xml.Serialization;
 using UnityEngine.SceneManagement;

@@ -1,7 +1,5 @@
 using UnityEngine;
-using UnityEngine.SocialPlatforms;
 using System;
-using SimpleJSON;
 using UnityEngine.UI;
 
 public class Profiler : MonoBehaviour

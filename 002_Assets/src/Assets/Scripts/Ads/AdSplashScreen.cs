@@ -1,6 +1,5 @@
 using UnityEngine;
 
-using SGS;
 
 using SceneManager = UnityEngine.SceneManagement.SceneManager;
 

@@ -1,7 +1,5 @@
 using UnityEngine;
 using System;
-using SynergyLib.Ad;
-using SynergyLib.Unity2D;
 
 public class TestCenterDialog : MonoBehaviour
 {

@@ -1,5 +1,4 @@
 using System;
-using NorrelixLib.Scripts.Utility;
 
 public static class ScoreSubmit
 {

@@ -1,6 +1,5 @@
 using UnityEngine;
 using System;
-using NorrelixLib.Scripts.Utility;
 
 public class SerialSubmit
 {

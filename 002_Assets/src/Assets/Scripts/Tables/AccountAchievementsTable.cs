@@ -1,5 +1,4 @@
 using UnityEngine;
-using NorrelixLib.Scripts.Utility;
 
 public class AccountAchievementsTable : TableBase
 {

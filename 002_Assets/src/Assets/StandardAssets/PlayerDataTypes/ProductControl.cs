@@ -1,5 +1,4 @@
 using Newtonsoft.Json;
-using P31RestKit;
 using System;
 using UnityEngine;
 using UnityEngine.EventSystems;

@@ -2,7 +2,6 @@ using UnityEngine;
 using System;
 using System.Collections.Generic;
 using Newtonsoft.Json;
-using P31RestKit;
 
 public class ShoppingScreen : MonoBehaviour
 {

@@ -1,5 +1,4 @@
 using System;
-using Facebook.MiniJSON;
 using UnityEngine;
 
 public class DoubleRewardResponse : ResponseBase

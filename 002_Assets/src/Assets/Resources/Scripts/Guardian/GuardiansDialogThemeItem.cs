@@ -1,5 +1,4 @@
 using UnityEngine;
-using CylaTec.DataUnit.Ddb.Util;
 using Newtonsoft.Json.Linq;
 
 public class GuardiansDialogThemeItem : MonoBehaviour

@@ -1,5 +1,4 @@
 using UnityEngine;
-using ThapsterHub;
 
 public class GuardiansDialogThemeScreenshot : MonoBehaviour
 {

@@ -1,7 +1,6 @@
 using UnityEngine;
 using System;
 using System.Collections.Generic;
-using Raccoon.Serialization;
 using System.Linq;
 
 public class GuardiansDialog : MonoBehaviour

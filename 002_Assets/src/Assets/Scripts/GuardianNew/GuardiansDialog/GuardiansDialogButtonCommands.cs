@@ -1,6 +1,5 @@
 using UnityEngine;
 using System;
-using Raccoon.Serialization;
 using Newtonsoft.Json.Linq;
 
 [ExecuteInEditMode]

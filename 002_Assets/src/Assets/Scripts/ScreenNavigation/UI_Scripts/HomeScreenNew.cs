@@ -1,4 +1,3 @@
-using Highscore;
 using System;
 using GooglePlayGames.BasicApi;
 using UnityEngine;

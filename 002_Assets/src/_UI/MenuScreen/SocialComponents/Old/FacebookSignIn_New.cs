@@ -3,7 +3,6 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using UnityEngine.UI;
-using p31.rest;
 
 //201601
 public class FacebookSignIn_New : MonoBehaviour

@@ -1,6 +1,4 @@
 using UnityEngine;
-using DarkTonic.MasterAudio;
-using MiniJSON;
 using Debug=UnityEngine.Debug;
 using UnityEngine.SceneManagement;
 

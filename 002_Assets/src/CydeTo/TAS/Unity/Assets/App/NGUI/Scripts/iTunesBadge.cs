@@ -1,5 +1,4 @@
 using UnityEngine;
-using Facebook.MiniJSON;
 using System;
 
 public class iTunesBadge : MonoBehaviour {

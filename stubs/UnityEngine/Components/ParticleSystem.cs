@@ -1,0 +1,5 @@
+// Stand-in for Unity's ParticleSystem: nothing is emitted.
+namespace UnityEngine
+{
+	public sealed class ParticleSystem : Component { }
+}

@@ -1,0 +1,221 @@
+// Stand-in for the Unity engine's Component, Behaviour and MonoBehaviour: lookup, enabling, coroutines and Invoke.
+using System;
+using System.Collections;
+using UnityEngine.StandIn;
+
+namespace UnityEngine
+{
+	public class Component : Object
+	{
+		internal GameObject owner;
+
+		public GameObject gameObject { get { return owner; } internal set { owner = value; } }
+		public Transform transform { get { return owner.transform; } }
+		public override string name { get { return owner.name; } set { owner.name = value; } }
+		public string tag { get { return owner.tag; } set { owner.tag = value; } }
+
+		public bool CompareTag(string tag)
+		{
+			return owner.CompareTag(tag);
+		}
+
+		public T GetComponent<T>()
+		{
+			return owner.GetComponent<T>();
+		}
+
+		public Component GetComponent(Type type)
+		{
+			return owner.GetComponent(type);
+		}
+
+		public Component GetComponent(string type)
+		{
+			return owner.GetComponent(type);
+		}
+
+		public T GetComponentInChildren<T>()
+		{
+			return owner.GetComponentInChildren<T>();
+		}
+
+		public T GetComponentInChildren<T>(bool includeInactive)
+		{
+			return owner.GetComponentInChildren<T>(includeInactive);
+		}
+
+		public Component GetComponentInChildren(Type type)
+		{
+			return owner.GetComponentInChildren(type);
+		}
+
+		public T GetComponentInParent<T>()
+		{
+			return owner.GetComponentInParent<T>();
+		}
+
+		public T[] GetComponents<T>()
+		{
+			return owner.GetComponents<T>();
+		}
+
+		public Component[] GetComponents(Type type)
+		{
+			return owner.GetComponents(type);
+		}
+
+		public T[] GetComponentsInChildren<T>()
+		{
+			return owner.GetComponentsInChildren<T>();
+		}
+
+		public T[] GetComponentsInChildren<T>(bool includeInactive)
+		{
+			return owner.GetComponentsInChildren<T>(includeInactive);
+		}
+
+		public void SendMessage(string methodName)
+		{
+			owner.SendMessage(methodName);
+		}
+
+		public void SendMessage(string methodName, object value)
+		{
+			owner.SendMessage(methodName, value);
+		}
+
+		public void SendMessage(string methodName, object value, SendMessageOptions options)
+		{
+			owner.SendMessage(methodName, value, options);
+		}
+
+		public void BroadcastMessage(string methodName)
+		{
+			owner.BroadcastMessage(methodName);
+		}
+
+		public void BroadcastMessage(string methodName, object parameter)
+		{
+			owner.BroadcastMessage(methodName, parameter);
+		}
+
+		public void BroadcastMessage(string methodName, object parameter, SendMessageOptions options)
+		{
+			owner.BroadcastMessage(methodName, parameter, options);
+		}
+
+		internal override void DestroyNow()
+		{
+			if (isDestroyed)
+				return;
+			if (this is Transform)
+			{
+				owner.DestroyNow();
+				return;
+			}
+			Lifecycle.OnDestroyed(this, owner.activeInHierarchy);
+			owner.components.Remove(this);
+			base.DestroyNow();
+		}
+	}
+
+	public class Behaviour : Component
+	{
+		bool enabledValue = true;
+
+		public bool enabled
+		{
+			get { return enabledValue; }
+			set
+			{
+				if (enabledValue == value)
+					return;
+				enabledValue = value;
+				Lifecycle.OnEnabledChanged(this);
+			}
+		}
+
+		public bool isActiveAndEnabled { get { return enabledValue && !isDestroyed && owner.activeInHierarchy; } }
+	}
+
+	public class MonoBehaviour : Behaviour
+	{
+		public bool useGUILayout { get; set; } = true;
+
+		public static void print(object message)
+		{
+			Debug.Log(message);
+		}
+
+		public Coroutine StartCoroutine(IEnumerator routine)
+		{
+			return Coroutines.Start(this, routine, null);
+		}
+
+		public Coroutine StartCoroutine(string methodName)
+		{
+			return StartCoroutine(methodName, null);
+		}
+
+		public Coroutine StartCoroutine(string methodName, object value)
+		{
+			IEnumerator routine = Messages.Call(this, methodName, value) as IEnumerator;
+			if (routine == null)
+			{
+				Debug.LogError("Coroutine '" + methodName + "' couldn't be started!");
+				return null;
+			}
+			return Coroutines.Start(this, routine, methodName);
+		}
+
+		public void StopCoroutine(Coroutine routine)
+		{
+			Coroutines.Stop(this, c => c == routine);
+		}
+
+		public void StopCoroutine(IEnumerator routine)
+		{
+			Coroutines.Stop(this, c => c.root == routine);
+		}
+
+		public void StopCoroutine(string methodName)
+		{
+			Coroutines.Stop(this, c => c.methodName == methodName);
+		}
+
+		public void StopAllCoroutines()
+		{
+			Coroutines.Stop(this, c => true);
+		}
+
+		public void Invoke(string methodName, float time)
+		{
+			Invokes.Add(this, methodName, time, -1f);
+		}
+
+		public void InvokeRepeating(string methodName, float time, float repeatRate)
+		{
+			Invokes.Add(this, methodName, time, repeatRate);
+		}
+
+		public void CancelInvoke()
+		{
+			Invokes.Cancel(this, null);
+		}
+
+		public void CancelInvoke(string methodName)
+		{
+			Invokes.Cancel(this, methodName);
+		}
+
+		public bool IsInvoking(string methodName)
+		{
+			return Invokes.IsInvoking(this, methodName);
+		}
+
+		public bool IsInvoking()
+		{
+			return Invokes.IsInvoking(this, null);
+		}
+	}
+}
