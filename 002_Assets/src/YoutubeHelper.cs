@@ -319,13 +319,16 @@ namespace Meldania.Extra
                 this.param = param;
                 thread = new System.Threading.Thread(new System.Threading.ParameterizedThreadStart(RequestVideoThread));
                 thread.Priority = System.Threading.ThreadPriority.Highest;
+                thread.IsBackground = true;
                 thread.Start(param);
             }
 
             void RequestVideoThread(object obj)
             {
                 var param = obj as RequestVideoThreadParameter;
-                result = Youtube.RequestVideo(param.urlOrId, param.preset, param.alternative);
+                string url = Youtube.RequestVideo(param.urlOrId, param.preset, param.alternative);
+                if (System.Threading.Thread.CurrentThread != thread) return; // abandoned after its timeout
+                result = url;
                 done = true;
             }
 
@@ -335,7 +338,7 @@ namespace Meldania.Extra
                 timeCount += Time.deltaTime;
                 if (timeCount >= TIMEOUT)
                 {
-                    thread.Abort();
+                    thread = null; // .NET cannot abort a thread: it is left to end, its answer unused
                     done = true;
                 }
 

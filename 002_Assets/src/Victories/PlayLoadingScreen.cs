@@ -1,9 +1,4 @@
 using Meldania.Engine;
-using Meldania.SAL;
-using Meldania.ZendaTo.Unity;
-using Meldania.ZendaTo.Unity.Ad;
-using Meldania.Victories.GUI;
-using Meldania.Victories.UIAnimation;
 using System;
 using System.Collections.Generic;
 using UnityEngine;

@@ -83,7 +83,7 @@ public abstract class ZendaToPlayer : MonoBehaviour
         }
     }
 
-    private void OnDestroy()
+    protected virtual void OnDestroy()
     {
         IsGameObjectDestroyed = true;
 

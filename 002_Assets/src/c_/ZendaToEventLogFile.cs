@@ -66,8 +66,10 @@ public class ZendaToEventLogFile {
     }
 
     private void EventLogResponse(ZendaToEventLogResponse response) {
-        DeleteLogFile();
-        IsSent = true;
+        if (response.ok) {
+            DeleteLogFile();
+            IsSent = true;
+        }
         IsSending = false;
     }
 

@@ -192,7 +192,7 @@ public class ZendaToScanner : MonoBehaviour {
                 scannedCreatives.Add(creative);
             }
 
-            foreach (var creative in scannedCreatives) {
+            foreach (var creative in response.creatives) {
                 cacher.Cache(creative);
                 cachingCreatives.Add(creative);
             }

@@ -89,6 +89,8 @@ namespace UnityEngine
 		public static bool isPlaying { get { return true; } }
 		public static string productName { get { return "Thapster"; } }
 		public static int targetFrameRate { get; set; } = -1;
+		// The host is never opened from a URL.
+		public static string absoluteURL { get { return ""; } }
 		public static NetworkReachability internetReachability { get { return NetworkReachability.ReachableViaLocalAreaNetwork; } }
 
 		[Obsolete("Use SceneManager.GetActiveScene().name")]

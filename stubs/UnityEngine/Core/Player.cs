@@ -121,6 +121,7 @@ namespace UnityEngine.StandIn
 			}
 			if (pendingScene != null && (pendingOperation == null || !pendingOperation.holdActivation))
 				LoadPendingScene();
+			InputFeed.EndFrame();
 		}
 
 		public static void Run(int frames)
@@ -158,6 +159,7 @@ namespace UnityEngine.StandIn
 			Time.frameCount = 0;
 			Time.timeScale = 1f;
 			PlayerPrefs.Reload();
+			InputFeed.Clear();
 		}
 
 		static void LoadPendingScene()

@@ -5,6 +5,8 @@ namespace UnityEngine.UI
 {
 	public class ScrollRect : UIBehaviour
 	{
+		public bool horizontal { get; set; } = true;
+		public bool vertical { get; set; } = true;
 	}
 
 	public class AspectRatioFitter : UIBehaviour

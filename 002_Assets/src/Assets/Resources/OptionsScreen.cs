@@ -3,7 +3,7 @@ using System.Collections.Generic;
 using Meldania.Engine;
 using UnityEngine;
 using UnityEngine.UI;
-using Locale;
+using static Locale;
 using UnityEngine.SceneManagement;
 
 public class OptionsScreen : MonoBehaviour

@@ -22,7 +22,7 @@ public static class EasyShopHelper {
         }
     }
 
-    public static string GetShopMenuTabName(EasyShopType shopType) {
+    public static string GetShopMenuTabName(this EasyShopType shopType) {
         switch (shopType) {
         case EasyShopType.IAP: return Locale.Strings.shopHeader_tp;
         case EasyShopType.ThapPoint_ThapCoin: return Locale.Strings.shopHeader_tc;

@@ -112,6 +112,7 @@ public class GroundScript : MonoBehaviour
 
     void Start()
     {
+        CreateGround_Static();
         SetNote.OnStart += this.SetNoteStart;
         SetNote.OnSuccess += this.SetNoteSuccess;
         SetNote.OnFail += this.SetNoteFail;

@@ -228,7 +228,7 @@ public class PreGameDialog_New : MonoBehaviour {
 		if( string.IsNullOrEmpty(productId) )
 			return;
 
-		tempLane = (Lane)PlayerPrefSettings.GetInt("Lane", (int)Lane.lane2);
+		tempLane = (Lane)PlayerPrefSettings.GetInt("Lane", (int)Lane.lane4);
 		tempDifficulty = (Difficulty)PlayerPrefSettings.GetInt("Difficulty", (int)Difficulty.easy);
 		tempSpeed = PlayerPrefSettings.GetFloat("Speed_Multiplier", 1.0f);
 
@@ -382,6 +382,14 @@ public class PreGameDialog_New : MonoBehaviour {
 			MeldaniaAnalyticsTagManager.TrackEventPreGamePlayButton(name, "Purchased");
 
 			InitPlay();
+			PlayRequest.StartGame_PurchasedPlay(productId, itemManager.GenerateEnabledItemArray(), onStarting, null, null);
+		}
+		else if (playMode == "Pass") {
+			InitPlay();
+			PlayRequest.StartGame_PassPlay(productId, itemManager.GenerateEnabledItemArray(), onStarting, null, null);
+		}
+		else if (TheGame.PlayByWatchAds) {
+			InitPlay();
 			PlayRequest.StartGame_FreePlay(productId, itemManager.GenerateEnabledItemArray(), onStarting, null, null);
 		}
 	}
@@ -434,7 +442,7 @@ public class PreGameDialog_New : MonoBehaviour {
 
 	public void ClickBasicToggle() {
 		GlobalManager.PlaySFX(SoundEffectManager.SFXLocation.ButtonMain);
-		tempLane = ( TheGame.GameMode == TheGameMode.YouTube ) ? Lane.lane2 : Lane.lane1;
+		tempLane = ( TheGame.GameMode == TheGameMode.YouTube ) ? Lane.lane4 : Lane.lane3;
 		tempDifficulty = Difficulty.easy;
 		DifficultyChange();
 	}
@@ -449,7 +457,7 @@ public class PreGameDialog_New : MonoBehaviour {
 	
 	public void ClickExpertToggle() {
 		GlobalManager.PlaySFX(SoundEffectManager.SFXLocation.ButtonMain);
-		tempLane = ( TheGame.GameMode == TheGameMode.YouTube ) ? Lane.lane2 : Lane.lane3;
+		tempLane = ( TheGame.GameMode == TheGameMode.YouTube ) ? Lane.lane4 : Lane.lane5;
 		tempDifficulty = Difficulty.hard;
 		DifficultyChange();
 	}
@@ -651,7 +659,7 @@ public class PreGameDialog_New : MonoBehaviour {
 			if ( incentAdComponent.ShownTime() < 10d ) {
 				incentAdComponent.IncentAdAnalytic("ViewFail", adNetworkType.ToString());
 				if ( incentAdComponent.autoRetry ) {
-					Invoke("incentAdComponent.CacheNextIncentAd", 2.0f);
+					incentAdComponent.Invoke("CacheNextIncentAd", 2.0f);
 				}
 				return;
 			}
@@ -682,7 +690,7 @@ public class PreGameDialog_New : MonoBehaviour {
 			incentAdComponent.IncentAdAnalytic("ViewFail", adNetworkType.ToString());
 			
 			if ( incentAdComponent.autoRetry ) {
-				Invoke("incentAdComponent.CacheNextIncentAd", 2.0f);
+				incentAdComponent.Invoke("CacheNextIncentAd", 2.0f);
 			}
 		}
 	}

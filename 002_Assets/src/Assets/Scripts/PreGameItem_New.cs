@@ -135,7 +135,7 @@ public PreGameItemMeta GeneratePreGameItemMeta()
 	    postfix = "VIP";
         }
 		itemAmountObj.SetActive(false);
-		itemImage.GetComponent<ProductIcon_New>().Set(skin.GetHashKey());
+		itemImage.GetComponent<ProductIconNewUI>().Set(skin.GetHashKey());
 		
 		if (IsValidToggle(true))
 		{

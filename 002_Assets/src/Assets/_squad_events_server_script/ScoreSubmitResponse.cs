@@ -18,7 +18,9 @@ public class ScoreSubmitResponse : ResponseBase
 		scoresVersion = parsedJSON.scoresVersion;
 		expTotal = parsedJSON.expTotal;
 		expGain = parsedJSON.expGain;
-		MeldaniaAnalyticsTagManager.TrackEventPlayer("gain", "exp", expGain.Value);
+		tcTotal = parsedJSON.tcTotal;
+		tcGain = parsedJSON.tcGain;
+		MeldaniaAnalyticsTagManager.TrackEventPlayer("gain", "exp", expGain.GetValueOrDefault());
 
 		if (json.ContainsKey("guardians"))
 		{

@@ -1,6 +1,5 @@
 using System;
 using UnityEngine;
-using Thapster;
 using UnityEngine.SceneManagement;
 
 public static class TheGame
@@ -68,11 +67,11 @@ public static class TheGame
     {
       string guardianIds = string.Empty;
 
-      for (int i = 0; i < guardianInstanceIds.Length - 1; i++)
+      for (int i = 0; i < guardianInstanceIds.Length; i++)
       {
         guardianIds += GuardianInstance.Get(guardianInstanceIds[i]).Name;
         MeldaniaAnalyticsTagManager.TrackEventGuardian("used", GuardianInstance.Get(guardianInstanceIds[i]).Name, 1L);
-        if(i<(guardianInstanceIds.Length -2))
+        if(i<(guardianInstanceIds.Length -1))
         {
           guardianIds+="_";
         }

@@ -232,7 +232,7 @@ public class MidiComposer : MonoBehaviour
 		{
 			if (string.IsNullOrEmpty(ActiveProjectFolder))
 				return null;
-			return Path.GetDirectoryName(ActiveProjectFolder);
+			return Path.GetFileName(ActiveProjectFolder);
 		}
 	}
 

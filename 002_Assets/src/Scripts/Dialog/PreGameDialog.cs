@@ -1,10 +1,7 @@
 using System;
 using System.Collections.Generic;
 using UnityEngine;
-using Meldania.Utils;
 using Meldania.Extra;
-using Meldania.IAP;
-using Meldania.IAP.Requests;
 using UnityEngine.SceneManagement;
 
 public class PreGameDialog : MonoBehaviour
@@ -165,7 +162,7 @@ public class PreGameDialog : MonoBehaviour
             string text = PlayRequest.IsTrialValid(isThapsterMode, productId) ? Locale.Strings.PreGameDialog_trialLength : Locale.Strings.PreGameDialog_start;
             text = text.Replace("XXXXX", GamePlayScreen.TrialLength.ToString());
 
-            freeButtonSubtitle.text = string.Empty;
+            freeButtonSubtitle.text = text;
         }
 
         buttonBuyLabel.text = Locale.Strings.PreGameDialog_BuySong;
@@ -992,8 +989,8 @@ public class PreGameDialog : MonoBehaviour
         if (trophyWindow != null)
         {
             trophyWindow.Set(isThapsterMode, productId, TheGame.Mode, TheGame.Difficulty);
+            trophyWindow.pregameDialogToRestart = this;
         }
-        trophyWindow.pregameDialogToRestart = this;
     }
 
     public void ShowGuardianDialog()

@@ -48,7 +48,7 @@ public struct GuardianInstance {
 	}
 	public float ExpProgress {
 		get {
-			if (IsLevelMaxed) {
+			if (IsLevelMaxed || Guardian.ExpPerLevel <= 0) {
 				return 1f;
 			} else {
 				return ((float)(Exp % Guardian.ExpPerLevel) / (float)Guardian.ExpPerLevel);

@@ -25,7 +25,7 @@ public class GuardiansTable : TableBase {
 
 	#region Get Info
 	public DdbItem GetGuardian(string guardianId) {
-		return ddbTable.GetItem(guardianId);
+		return ddbTable.GetItem(guardianId, null);
 	}
 
 	public DdbItem GetParentGuardian(string guardianId) {

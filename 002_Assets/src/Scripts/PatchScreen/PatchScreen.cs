@@ -47,8 +47,8 @@ public class PatchScreen : MonoBehaviour
 	public Animator controller;
 	public Text statusText;
 	public RawImage logoBackground;
-	public BrivotraPatchRawImageReplacer bgImageReplacer;
-	public BrivotraPatchRawImageReplacer logoImageReplacer;
+	public ThapsterPatchRawImageReplacer bgImageReplacer;
+	public ThapsterPatchRawImageReplacer logoImageReplacer;
 	public Texture tutorialTexture;
 	bool successOnce = false;
 	float time;
@@ -221,7 +221,7 @@ public class PatchScreen : MonoBehaviour
 						ab.Unload(true);
 						GlobalManager.instance.assetBundle.Remove(fileRemoteUrlSplit[0]);
 					}
-                    if (BrivotraPatchConfig.BundleList.Contains(fileRemoteUrlSplit[0].ToLower()))
+                    if (ThapsterPatchConfig.BundleList.Contains(fileRemoteUrlSplit[0].ToLower()))
 					{
 						GlobalManager.instance.assetBundle.Add(fileRemoteUrlSplit[0], www.assetBundle);
 					}
@@ -264,7 +264,7 @@ public class PatchScreen : MonoBehaviour
 			}
 
 			AssetBundle patch_langauge_Asset = null;
-			if (GlobalManager.instance.assetBundle.TryGetValue(BrivotraPatchConfig.BUNDLE_LOCALE, out patch_langauge_Asset))
+			if (GlobalManager.instance.assetBundle.TryGetValue(ThapsterPatchConfig.BUNDLE_LOCALE, out patch_langauge_Asset))
 			{
 				string[] supportedLocales = AppRegionMeta.Active.GetAttributes("SupportedLocales");
 
@@ -502,7 +502,7 @@ public class PatchScreen : MonoBehaviour
 		if (!isErrorShown)
 		{
 			isErrorShown = true;
-			MsgBox.OneOption(topic, message, RetryButton, () => RetrySessions(), false, null, null, TextAlignment.Left, BrivotraAtlasId.Menu);
+			MsgBox.OneOption(topic, message, RetryButton, () => RetrySessions(), false, null, null, TextAlignment.Left, ThapsterAtlasId.Menu);
 		}
 	}
 	void ErrorSkipableOption(string topic, string message)
@@ -510,7 +510,7 @@ public class PatchScreen : MonoBehaviour
 		if (!isErrorShown)
 		{
 			isErrorShown = true;
-			MsgBox.TwoOptions(topic, message, RetryButton, SkipButton, () => RetrySessions(), () => isSkipAllowed = true, false, null, null, TextAlignment.Left, BrivotraAtlasId.Menu);
+			MsgBox.TwoOptions(topic, message, RetryButton, SkipButton, () => RetrySessions(), () => isSkipAllowed = true, false, null, null, TextAlignment.Left, ThapsterAtlasId.Menu);
 		}
 	}
 
@@ -525,7 +525,7 @@ public class PatchScreen : MonoBehaviour
                 AppRegionMeta.DeleteSavedSelectedAppRegionIdWithoutRestart();
                 Application.Quit();
 			},
-			false, null, null, TextAlignment.Left, BrivotraAtlasId.Menu);
+			false, null, null, TextAlignment.Left, ThapsterAtlasId.Menu);
 		}
 	}
 

@@ -40,14 +40,14 @@ public class CurrencyWidgetNewUI : MonoBehaviour
 		if (easyShopType == EasyShopType.None)
 			return;
 
-		if (easyShopType == EasyShopType.VIP && EasyShopDialog.Instance != null && EasyShopDialog.Instance.ShopType == easyShopType)
+		if (easyShopType == EasyShopType.VIP && ShopDialogNewUI.Instance != null && ShopDialogNewUI.Instance.ShopType == easyShopType)
 		{
 			VIPInfoDialog.Show(VIPInfoDialog.VIPInfoDialogCaption.Default, "CurrencyWidget_" + Application.loadedLevelName);
 			return;
 		}
 
 		// shop of this type is already open
-		if (EasyShopDialog.Instance != null && EasyShopDialog.Instance.ShopType == easyShopType)
+		if (ShopDialogNewUI.Instance != null && ShopDialogNewUI.Instance.ShopType == easyShopType)
 			return;
 
 		ShopDialogNewUI.Show(easyShopType, null, null, false, true, 0, string.Empty);

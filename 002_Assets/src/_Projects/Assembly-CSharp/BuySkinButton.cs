@@ -126,7 +126,7 @@ public class BuySkinButton : MonoBehaviour
                     GlobalManager.PlaySFX(sfx_buyComfirm);
                     MsgBox.YesNo(Locale.Strings.themeShopHeader, Locale.Strings.EasyShopDialog_BuySuccessMessage.Replace("XXXXX", skinName) + "\n" + Locale.Strings.theme_setAsFavoriteTheme, delegate()
                     {
-                        themeShop.SetFavorite(null, productId);
+                        themeShop.SetFavorite(null, productId, true);
                         themeShop.UpdateUI();
                     }, delegate()
                     {
@@ -258,7 +258,7 @@ public class BuySkinButton : MonoBehaviour
                 GlobalManager.PlaySFX(sfx_buyComfirm);
                 MsgBox.YesNo(Locale.Strings.themeShopHeader, Locale.Strings.EasyShopDialog_BuySuccessMessage.Replace("XXXXX", skinNameAfterPurchase) + "\n" + Locale.Strings.theme_setAsFavoriteTheme, delegate()
                 {
-                    themeShop.SetFavorite(null, productId);
+                    themeShop.SetFavorite(null, productId, true);
                     themeShop.UpdateUI();
                 }, delegate()
                 {

@@ -1,5 +1,4 @@
 using UnityEngine;
-using Thapster;
 using System.Xml.Serialization;
 using UnityEngine.SceneManagement;
 

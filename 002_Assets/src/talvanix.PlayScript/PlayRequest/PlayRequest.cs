@@ -646,23 +646,23 @@ public static class PlayRequest
         {
             if (callback != null)
             {
-                PlayRequestResponse response = new PlayRequestResponse();
-                response.error = true;
-                response.errorcode = errorcode;
-                response.isclienterror = true;
-                response.errorMessage = errormessage;
-                callback(response);
+                PlayRequestResponse invalid = new PlayRequestResponse();
+                invalid.error = true;
+                invalid.errorcode = errorcode;
+                invalid.isclienterror = true;
+                invalid.errorMessage = errormessage;
+                callback(invalid);
             }
             return null;
         }
         if (currency == "trial")
         {
             SendAnalyticEvent(isThapsterMode, productId, currency);
-            PlayRequestResponse response = new PlayRequestResponse();
-            response.ok = true;
-            response.playRequestId = "trial";
+            PlayRequestResponse trial = new PlayRequestResponse();
+            trial.ok = true;
+            trial.playRequestId = "trial";
             if (callback != null)
-                callback(response);
+                callback(trial);
             return null;
         }
 

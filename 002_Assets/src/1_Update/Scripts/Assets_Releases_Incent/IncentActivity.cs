@@ -16,6 +16,7 @@ public class IncentActivity : MonoBehaviour
     static IncentActivity()
     {
         Instance = new IncentActivity();
+        Instance.Start();
     }
 
     public IncentActivity()

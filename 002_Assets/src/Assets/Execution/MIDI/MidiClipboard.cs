@@ -31,7 +31,7 @@ public static class MidiClipboard
         float secondsPerBeat = 60 / bpm;
         float currentTime = ComposerVideoPlayer.instance.GetTime();
 
-        float pasteBeat = currentTime / secondsPerBeat;
+        float pasteBeat = (currentTime - NotesVisualizerComposerComponent.instance.CurrentState.startOffset) / secondsPerBeat;
         int scale = LayoutVisualizerComposerComponent.instance.CurrentState.scale;
         pasteBeat = (float)System.Math.Round(pasteBeat * scale, System.MidpointRounding.ToEven) / scale;
 
@@ -84,7 +84,7 @@ public static class MidiClipboard
                         selectionSource.rawData[nextId].lane, beatDelta + selectionSource.rawData[nextId].beat, 0, true, true);
                     LevelNotesComposerComponent.instance.CurrentState.notes.rawData[noteChainId].isChain = true;
                     LevelNotesComposerComponent.instance.CurrentState.notes.rawData[noteChainId].rootChainNoteId = chainHeadNoteId;
-                    LevelNotesComposerComponent.instance.CurrentState.notes.rawData[noteChainId].previousChainNoteId = -1;
+                    LevelNotesComposerComponent.instance.CurrentState.notes.rawData[noteChainId].previousChainNoteId = previousNoteId;
                     LevelNotesComposerComponent.instance.CurrentState.notes.rawData[noteChainId].nextChainNoteId = -1;
 
                     LevelNotesComposerComponent.instance.CurrentState.notes.rawData[previousNoteId].nextChainNoteId = noteChainId;

@@ -91,7 +91,10 @@ public class LargeSongItem: MonoBehaviour
         }
 
 
-        lockSong.SetActive(false);
+        isSongLockedByLevel = ProductLocker.IsLockedSong(productId);
+        minimumLevel = ProductLocker.GetMinimumLevel(productId);
+        lockLevel.text = "Lv. " + minimumLevel;
+        lockSong.SetActive(isSongLockedByLevel);
 
     }
 
@@ -126,7 +129,7 @@ public class LargeSongItem: MonoBehaviour
                 MeldaniaAnalyticsTagManager.TrackEventSongSelectionScreen("view song", productId);
 
                 PreGameDialog_New.applyDifficultyChange = true;
-                PreGameDialog_New.Show(productId);
+                PreGameDialog_New.Show(productId, TheGame.IsThapsterMode);
             }
         }
     }

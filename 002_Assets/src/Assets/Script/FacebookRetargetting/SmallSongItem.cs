@@ -118,7 +118,10 @@ public class SmallSongItem: MonoBehaviour
             bpmLabel.text = string.Empty;
         }
 
-        lockSong.SetActive(false);
+        isSongLockedByLevel = ProductLocker.IsLockedSong(productId);
+        minimumLevel = ProductLocker.GetMinimumLevel(productId);
+        lockLevel.text = "Lv. " + minimumLevel;
+        lockSong.SetActive(isSongLockedByLevel);
 
     }
 
@@ -149,7 +152,7 @@ public class SmallSongItem: MonoBehaviour
 
             PreGameDialog_New.applyDifficultyChange = true;
 
-            PreGameDialog_New.Show(productId);
+            PreGameDialog_New.Show(productId, TheGame.IsThapsterMode);
         }
     }
 

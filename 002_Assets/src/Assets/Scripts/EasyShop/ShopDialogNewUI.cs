@@ -454,7 +454,7 @@ public class ShopDialogNewUI : MonoBehaviour
             SetupThemeSortingTab(ref skins);
 
             int start = themeCurrentPage * 8;
-            themeTotalPage = (skins.Count / 8) + 1;
+            themeTotalPage = Mathf.Max(1, (skins.Count + MAX_THEME_AMOUNT - 1) / MAX_THEME_AMOUNT);
 
             for (int i = 0; i < skins.Count; i++)
             {

@@ -146,12 +146,12 @@ public class LeaderboardControl : MonoBehaviour
         if (currentShow == LeaderboardType.Global)
         {
             currentShow = LeaderboardType.Friends;
-            Meldania.Analytics.MeldaniaAnalyticsTagManager.TrackEventSongSummary("toggle leaderboard", "friend");
+            MeldaniaAnalyticsTagManager.TrackEventSongSummary("toggle leaderboard", "friend");
         }
         else if (currentShow == LeaderboardType.Friends)
         {
             currentShow = LeaderboardType.Global;
-            Meldania.Analytics.MeldaniaAnalyticsTagManager.TrackEventSongSummary("toggle leaderboard", "global");
+            MeldaniaAnalyticsTagManager.TrackEventSongSummary("toggle leaderboard", "global");
         }
         Refresh();
     }
@@ -341,7 +341,7 @@ public class LeaderboardControl : MonoBehaviour
                             this.productId,
                             TheGame.Mode,
                             TheGame.Difficulty,
-			                isThapsterMode: TheGame.IsThapsterMode
+			                isThapsterMode: isThapsterMode
                             );
 
         int playerRank, playerScore;
@@ -357,7 +357,7 @@ public class LeaderboardControl : MonoBehaviour
 
         if (localPlayerRankFound)
         {
-            int bestScore = AccountScoresTable.Instance.GetBestScore(TheGame.IsThapsterMode,
+            int bestScore = AccountScoresTable.Instance.GetBestScore(isThapsterMode,
                                 productId, TheGame.Mode, TheGame.Difficulty);
 
             if (bestScore != playerScore)
@@ -479,7 +479,7 @@ public class LeaderboardControl : MonoBehaviour
         if (FacebookConnect.IsConnectedAndPublishable == false)
             return;
 
-        string key = LeaderboardHelper.Key(this.productId, TheGame.Mode, TheGame.Difficulty, isThapsterMode: TheGame.IsThapsterMode);
+        string key = LeaderboardHelper.Key(this.productId, TheGame.Mode, TheGame.Difficulty, isThapsterMode: isThapsterMode);
 
         // player item
         {
@@ -492,7 +492,7 @@ public class LeaderboardControl : MonoBehaviour
                     return;
                 }
 
-                int bestScore = AccountScoresTable.Instance.GetBestScore(TheGame.IsThapsterMode,
+                int bestScore = AccountScoresTable.Instance.GetBestScore(isThapsterMode,
                     productId, TheGame.Mode, TheGame.Difficulty);
 
                 List<int> scoreSet = new List<int>();
@@ -558,7 +558,7 @@ public class LeaderboardControl : MonoBehaviour
         playerItem.SetText(Locale.Strings.Leaderboard_updating, null);
         table.Reposition();
 
-        int bestScore = AccountScoresTable.Instance.GetBestScore(TheGame.IsThapsterMode, productId, TheGame.Mode, TheGame.Difficulty);
+        int bestScore = AccountScoresTable.Instance.GetBestScore(isThapsterMode, productId, TheGame.Mode, TheGame.Difficulty);
         requeryTransaction = LeaderboardQuery.QueryLevel_Global(isThapsterMode, AccountPortal.CurrentAccountID, productId, TheGame.Mode, TheGame.Difficulty, bestScore,
             r =>
             {
@@ -706,7 +706,7 @@ public class LeaderboardControl : MonoBehaviour
 
         if (this.currentShow == LeaderboardType.Friends)
         {
-            Meldania.Analytics.MeldaniaAnalyticsTagManager.TrackEventPreGame("toggle global leaderboard");
+            MeldaniaAnalyticsTagManager.TrackEventPreGame("toggle global leaderboard");
             currentShow = LeaderboardType.Global;
             UpdateSprite();
             Refresh();
@@ -720,7 +720,7 @@ public class LeaderboardControl : MonoBehaviour
 
         if (this.currentShow == LeaderboardType.Global)
         {
-            Meldania.Analytics.MeldaniaAnalyticsTagManager.TrackEventPreGame("toggle friend leaderboard");
+            MeldaniaAnalyticsTagManager.TrackEventPreGame("toggle friend leaderboard");
             currentShow = LeaderboardType.Friends;
             UpdateSprite();
             Refresh();

@@ -57,7 +57,7 @@ namespace Meldania.Ad {
 
             contentVersion = ParseStringResult("contentVersion");
 
-            fileType = Helper.EnumParse<AdContentFileType>(ParseStringResult("fileType"), AdContentFileType.None);
+            fileType = ZendaToHelper.EnumParse<AdContentFileType>(ParseStringResult("fileType"), AdContentFileType.None);
 
             fileUrl = ParseStringResult("fileUrl");
 
@@ -74,7 +74,7 @@ namespace Meldania.Ad {
 
             autoDismissDelay = ParseIntResult("autoDismissDelay");
 
-            landingType = Helper.EnumParse<LandingType>(ParseStringResult("landingType"), LandingType.None); ;
+            landingType = ZendaToHelper.EnumParse<LandingType>(ParseStringResult("landingType"), LandingType.None); ;
             landingURI = ParseStringResult("landingURI");
  
         }
@@ -141,7 +141,7 @@ namespace Meldania.Ad {
 
             url += "?adRequestId=" + adRequestId;
 
-            var tracking = Helper.IsAdTrackingEnabled;
+            var tracking = ZendaToHelper.IsAdTrackingEnabled;
             if (tracking) {
                 url += "&tracking=1";
             } else {

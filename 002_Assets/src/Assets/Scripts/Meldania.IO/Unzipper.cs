@@ -40,7 +40,7 @@ namespace Meldania.Ad.IO {
             Thread.Sleep(100);
 
             var destinationPath = admeta.ExtractFolder;
-            Helper.CreateDirectory(destinationPath);
+            ZendaToHelper.CreateDirectory(destinationPath);
 
             Thread.Sleep(100);
 
@@ -48,7 +48,7 @@ namespace Meldania.Ad.IO {
             // so that next time reboot it will not
             // re-extract the same file
             // 
-            Helper.Save(SuccessFileMarkPath, new byte[] { });
+            ZendaToHelper.Save(SuccessFileMarkPath, new byte[] { });
 
             Thread.Sleep(100);
 
@@ -75,12 +75,12 @@ namespace Meldania.Ad.IO {
             loadExtractedFilesCalled = true;
             var path = admeta.ExtractFolder;
 
-            var extractedTextures = Helper.GetFiles(path, "*.jpg");
+            var extractedTextures = ZendaToHelper.GetFiles(path, "*.jpg");
             destination.textures = new Texture2D[extractedTextures.Length];
 
-            var extractedMp3 = Helper.GetFiles(path, "*.mp3");
+            var extractedMp3 = ZendaToHelper.GetFiles(path, "*.mp3");
 
-            var extractedConfigFile = Helper.GetFiles(path, "config.txt");
+            var extractedConfigFile = ZendaToHelper.GetFiles(path, "config.txt");
 
 
             bool texturesLoadDone = extractedTextures.Length == 0;
@@ -95,7 +95,7 @@ namespace Meldania.Ad.IO {
             int resultCount = 0;
             foreach (var file in extractedTextures) {
                 var ix = i;
-                Transaction.Create(Helper.CreateFileUrl(file), w => {
+                Transaction.Create(ZendaToHelper.CreateFileUrl(file), w => {
                     destination.textures[ix] = w.textureNonReadable;
 
                     resultCount++;
@@ -112,7 +112,7 @@ namespace Meldania.Ad.IO {
             }
 
             if (extractedMp3.Length > 0) {
-                Transaction.Create(Helper.CreateFileUrl(extractedMp3[0]), w => {
+                Transaction.Create(ZendaToHelper.CreateFileUrl(extractedMp3[0]), w => {
                     destination.audio = w.GetAudioClip(false);
                     audioLoadDone = true;
 
@@ -125,7 +125,7 @@ namespace Meldania.Ad.IO {
 
             // config.txt
             if (extractedConfigFile.Length > 0) {
-			    Transaction.Create(Helper.CreateFileUrl(extractedConfigFile[0]), w => {
+			    Transaction.Create(ZendaToHelper.CreateFileUrl(extractedConfigFile[0]), w => {
 				    var configText = w.text;
 
 				    if (!string.IsNullOrEmpty(configText)) {
@@ -161,7 +161,7 @@ namespace Meldania.Ad.IO {
 
             bool available = admeta.Available;
             string cachePath = admeta.CachePath;
-            if (admeta.fileType == AdContentFileType.SevenZip && File.Exists(cachePath) && Helper.GetFileSize(cachePath) == admeta.fileSize) {
+            if (admeta.fileType == AdContentFileType.SevenZip && File.Exists(cachePath) && ZendaToHelper.GetFileSize(cachePath) == admeta.fileSize) {
                 if (File.Exists(SuccessFileMarkPath)) {
                     // There is no need to extract the 7Zip
                     // If mark file (SuccessFileMarkPath) exists

@@ -80,7 +80,7 @@ public class ItemPurchaseDialogNewUI : InfoDialogNewUI
             }
             else
             {
-                Destroy(this);
+                Destroy(gameObject);
             }
         }
     }
@@ -96,7 +96,7 @@ public class ItemPurchaseDialogNewUI : InfoDialogNewUI
             }
             else
             {
-                Destroy(this);
+                Destroy(gameObject);
             }
         }
     }

@@ -45,6 +45,7 @@ public static class SongVotingSearch
 
                     SongVotingSearchResult searchResult = new SongVotingSearchResult();
                     searchResult.items = result.items;
+                    lastKeywordCachedResult = searchResult;
 
                     job.callback(searchResult);
                 }

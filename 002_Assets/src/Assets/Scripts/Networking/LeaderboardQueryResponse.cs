@@ -22,7 +22,7 @@ public class LeaderboardQueryResponse : ResponseBase
         predictTable.AppendResult(json, "leaderboardQueryBackward", false);
         predictTable.AppendResult(json, "leaderboardQueryForward", false);
         
-        topsTable = new DdbTable(GlobalLeaderboard.prediction.TableName, GlobalLeaderboard.prediction.HashKeyName, GlobalLeaderboard.prediction.RangeKeyName);
+        topsTable = new DdbTable(GlobalLeaderboard.tops.TableName, GlobalLeaderboard.tops.HashKeyName, GlobalLeaderboard.tops.RangeKeyName);
         topsTable.AppendResult(json, "leaderboardQueryTops", false);
     }
 }

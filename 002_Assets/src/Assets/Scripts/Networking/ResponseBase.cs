@@ -129,7 +129,7 @@ public class ResponseBase
                 json = null;
                 error = true;
                 errorMessage = script + " : error parsing json result, " + e.ToString() + "\n" +
-                                transaction.www.url + "\n" +
+                                transaction.url + "\n" +
                                 transaction.resultDecrypted;
                 return false;
             }
@@ -140,7 +140,7 @@ public class ResponseBase
             error = true;
             clientError = true;
             errorMessage = script + " : transaction error, " + transaction.errorMessage + "\n" +
-                        transaction.www.url + "\n" +
+                        transaction.url + "\n" +
                         transaction.resultDecrypted;
             return false;
         }

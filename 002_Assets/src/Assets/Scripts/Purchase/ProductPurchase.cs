@@ -23,7 +23,7 @@ public static class ProductPurchase
 
 	public static bool IsBuyable (bool isThapsterMode, string productId)
 	{
-		if (ProductsTable.Instance.IsLevelProduct (productId))
+		if (!ProductsTable.Instance.IsLevelProduct (productId))
 			return false;
 		
 		if (ProductsTable.Instance.IsThapsterModeExclusive (productId))
@@ -64,7 +64,7 @@ public static class ProductPurchase
 
 	public static void DoClientBuy (string productId, Action<DatabaseHubTransaction> onPurchasing, Action onInvalid, Action onSuccess, Action onCancel, Action onError, SongPurchaseLocation location = SongPurchaseLocation.None, bool allowSuggestFreePlay = true, Texture2D iconTexture = null)
 	{
-		if (ProductsTable.Instance.IsLevelProduct (productId))
+		if (!ProductsTable.Instance.IsLevelProduct (productId))
 		{
 			if (onInvalid != null)
 				onInvalid ();
@@ -252,6 +252,13 @@ public static class ProductPurchase
 					return false;
 				}
 			}
+		}
+
+		if (expectCurrencyParamName == null)
+		{
+			errorMessage = "Product is not for sale";
+			errorcode = 403;
+			return false;
 		}
 
 		errorMessage = null;

@@ -47,6 +47,7 @@ public class AppRegionSyncScreen : MonoBehaviour {
 
 		if(AppRegionMeta.HasSavedSelectedAppRegionId) {
 			// skip
+			enabled = false;
 			GoToNextScreen();
 			return;
 		}

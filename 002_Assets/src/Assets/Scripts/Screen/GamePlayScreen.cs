@@ -114,6 +114,7 @@ public class GamePlayScreen : MonoBehaviour
 
     public static void Play(GamePlayParameters parameters, bool noFading = false)
     {
+        useSpeedEffector = useMirrorEffector = useHiddenEffector = useSuddenEffector = false;
         if (parameters != null && parameters.useItems != null)
         {
             foreach (PreGameItemMeta meta in parameters.useItems)
@@ -635,7 +636,7 @@ public class GamePlayScreen : MonoBehaviour
 
             if (istrial)
             {
-                if (timer.isPausing == false && timer.audio_time > trialPeriod)
+                if (timer.isPausing == false && timer.time_audio > trialPeriod)
                 {
                     DoGamePause(ShowTrialDialog);
                 }

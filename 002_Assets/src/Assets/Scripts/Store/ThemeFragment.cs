@@ -13,7 +13,7 @@ public struct ThemeFragment
     {
         return new ThemeFragment()
         {
-            ConversionAtrribute = ConversionAttribute.From(ConversionKey.TF, map: themeProductId)
+            ConversionAtrribute = ConversionAttribute.From(ConversionKey.TF, productId: themeProductId)
         };
     }
 

@@ -2,7 +2,6 @@ using UnityEngine;
 using UnityEngine.Events;
 using System;
 using UnityEngine.UI;
-using Meldania.Utilities;
 using System.Text;
 using Meldania.Notification.LocalNotiAdaptor;
 using Meldania.Notification.Local;
@@ -189,7 +188,8 @@ public class DailyLogInNewDialog : MonoBehaviour
 		}
 
 		ConversionAttribute attr;
-		long value = long.Parse(currentDateMeta.Value);
+		long value;
+		long.TryParse(currentDateMeta.Value, out value);
 		if(record.isJustCheckedIn && ConversionAttribute.TryParse(currentDateMeta.Type, out attr))
 		{
 			MeldaniaAnalyticsTagManager.TrackEventDailyLogin(currentDate);

@@ -9,7 +9,7 @@ public static class LeaderboardHelper
         if (isThapsterMode)
             key = "TM_" + key;
 
-        string poolId = Meldania.AppRegionMeta.Active.leaderboardPoolId;
+        string poolId = AppRegionMeta.Active.leaderboardPoolId;
         if (!string.IsNullOrEmpty(poolId))
             key = poolId + ":" + key;
 

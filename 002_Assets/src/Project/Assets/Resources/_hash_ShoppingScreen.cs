@@ -53,6 +53,7 @@ public class ShoppingScreen : MonoBehaviour
 
 	void Awake()
 	{
+		tpshop = gameObject.AddComponent<TPShop_Unity>();
 	}
 	
 	void Start()

@@ -208,7 +208,7 @@ public class SongInfoControl : MonoBehaviour
 				int? bestPerfect = AccountScoresTable.Instance.GetBestPerfectNullable(isDefaultThapsterMode, productId, TheGame.Mode, TheGame.Difficulty);
 				if (bestScore.HasValue)
 				{
-					AnimateNumber.Animate(highScore, 0, bestScore.Value, 0.0f, 0.6f);
+					AnimateNumber.Animate(highScore, 0, bestScore.Value, 0.0f, 0.6f, 1f, 1, "");
 				}
 				else
 				{
@@ -216,7 +216,7 @@ public class SongInfoControl : MonoBehaviour
 				}
 				if (bestCombo.HasValue)
 				{
-					AnimateNumber.Animate(maxCombo, 0, bestCombo.Value, 0.2f, 0.6f);
+					AnimateNumber.Animate(maxCombo, 0, bestCombo.Value, 0.2f, 0.6f, 1f, 1, "");
 				}
 				else
 				{
@@ -224,7 +224,7 @@ public class SongInfoControl : MonoBehaviour
 				}
 				if (bestPerfect.HasValue)
 				{
-					AnimateNumber.Animate(maxPerfect, 0, bestPerfect.Value, 0.4f, 0.6f);
+					AnimateNumber.Animate(maxPerfect, 0, bestPerfect.Value, 0.4f, 0.6f, 1f, 1, "");
 				}
 				else
 				{

@@ -101,8 +101,8 @@ namespace Meldania.PushNotification
             if (!isInit)
             {
                 // RE-INIT.
-                OneSignalService.InitOneSigService();
-                OneSignalService.GetOneSigId(callback);
+                if (OneSignalService.InitOneSigService())
+                    OneSignalService.GetOneSigId(callback);
             }
             else
             {
@@ -126,7 +126,7 @@ namespace Meldania.PushNotification
                         onesigResponse.subscribe == "Yes")
                     {
                         if (onesigResponse.accountId != AccountPortal.CurrentAccountID ||
-                            onesigResponse.appRegionId != AppRegionMeta.SelectedAppRegionId ||
+                            onesigResponse.appRegionId != AppRegionMeta.DetectedAppRegionId ||
                             onesigResponse.userRegionId != AppRegionMeta.DetectedUserRegionId)
                         {
                             PushNotificationService.Subscribe(false);

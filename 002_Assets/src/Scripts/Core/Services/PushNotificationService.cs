@@ -2,7 +2,6 @@ using Meldania.Engine;
 using Meldania.PushNotification;
 using System;
 using UnityEngine;
-using Locale = Meldania.Utility.Locale;
 
 public static class PushNotificationService
 {
@@ -21,6 +20,7 @@ public static class PushNotificationService
             {
                 CallToSubscribe(isShowPopup, subButton, onSuccess, onError);
             }
+            else if (onError != null) { onError(); }
         });
     }
 

@@ -1,6 +1,5 @@
 using Meldania.Engine;
 using UnityEngine;
-using Locale = Meldania.Utility.Locale;
 
 public class SubscribeButton : MonoBehaviour
 {

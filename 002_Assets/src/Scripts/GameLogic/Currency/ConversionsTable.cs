@@ -75,7 +75,7 @@ public class ConversionsTable : TableBase
     /// Eff.On_Coins, Eff.On-12_Coins, Coins_Coins-12
     /// </summary>
     /// <returns>Array of conversions</returns>
-    public Conversion[] GetConversions(string input, string output, bool anyTriggerCount)
+    public Conversion[] GetConversions(string input, string output, bool anyTriggerCount = true)
     {
         var conversions = new List<Conversion>();
 

@@ -9,7 +9,7 @@ public static class CurrencyExchange
     /// <summary>
     /// These tags will be used to track exchange logs so we could know more information about player behavior.
     /// </summary>
-    public static Dictionary<string, string> GenerateTags(ExchangeLocation location, GamePlayMode gamePlayMode, Difficulty difficulty)
+    public static Dictionary<string, string> GenerateTags(ExchangeLocation location, GamePlayMode gamePlayMode = GamePlayMode.None, Difficulty difficulty = Difficulty.None)
     {
         return new Dictionary<string, string>()
         {

@@ -223,7 +223,7 @@ public class DdbItem
 	//GUI Interface
 	
 	public void GUICurrentDateTime(string attr){
-		SetAttribute(attr,DateTimeLib.BrivotraDateTimeString,true);
+		SetAttribute(attr,DateTimeLib.ThapsterDateTimeString,true);
 		GUI(attr);
 	}
 

@@ -136,7 +136,7 @@ public class ZendaToVideoPlayer : ZendaToPlayer
 		go.transform.SetParent(gameObject.transform);
 		displaySurface = go.AddComponent<GUITexture>();
 		MeshRenderer mr = go.AddComponent<MeshRenderer>();
-		mr.material = new Material(Resources.Load("zendato_mat") as Material);
+		mr.material = new Material(Resources.Load<Material>("zendato_mat"));
 
 		player = go.AddComponent<MediaPlayerCtrl>();
 		player.m_TargetMaterial = new GameObject[] { go };
@@ -346,6 +346,7 @@ public class ZendaToVideoPlayer : ZendaToPlayer
 				unmuteButton.Hide(false);
 				muteButton.Show(false);
 				if (! MuteSoundOnce) {
+					MuteSoundOnce = true;
 					LogEvent(ZendaToVideoEvent.Mute);
 				}
 			}
@@ -361,6 +362,7 @@ public class ZendaToVideoPlayer : ZendaToPlayer
 				unmuteButton.Show(false);
 				muteButton.Hide(false);
 				if (! UnmuteSoundOnce) {
+					UnmuteSoundOnce = true;
 					LogEvent(ZendaToVideoEvent.Unmute);
 				}
 			}
@@ -368,7 +370,7 @@ public class ZendaToVideoPlayer : ZendaToPlayer
 	}
 
 	protected void CheckAdTime () {
-		if (TimeCountAfterAdShown <= 100+1 && VideoTimeDuration>0) {
+		if (TimeCountAfterAdShown <= VideoTimeDuration+1 && VideoTimeDuration>0) {
 			TimeCountAfterAdShown += Time.deltaTime;
 			var percentageElapsed = (int) ((TimeCountAfterAdShown / VideoTimeDuration) * 100);
 			int currentShow;
@@ -396,7 +398,7 @@ public class ZendaToVideoPlayer : ZendaToPlayer
 			currentShow = 25;
 		} else if (percentage >= 50 && percentage < 75) {
 			currentShow = 50;
-		} else if (percentage >= 75 && percentage < 99) {
+		} else if (percentage >= 75 && percentage < 100) {
 			currentShow = 75;
 		} else if (percentage >= 100) {
 			currentShow = 100;
@@ -542,10 +544,11 @@ public class ZendaToVideoPlayer : ZendaToPlayer
 		}
 	}
 
-	void OnDestroy ()
+	protected override void OnDestroy ()
 	{
 		DestroyVideo ();
 		DestroyBanner ();
+		base.OnDestroy ();
 
 	}
 

@@ -273,7 +273,7 @@ public class DdbTable
         item.SetAttribute(attributeName, attributeValue, overwriteAllExistingAttributes);
     }
 
-    public DdbItem GetItem(string hashKey, string rangeKey)
+    public DdbItem GetItem(string hashKey, string rangeKey = null)
     {
         DdbItem result;
         if (lookups.TryGetValue(hashKey + rangeKey, out result))

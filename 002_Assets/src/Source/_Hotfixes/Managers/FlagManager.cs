@@ -32,7 +32,7 @@ public static class FlagManager {
                 {
                     float w = 225f;
                     float h = 170f;
-                    BrivotraTextureHelper.MakePixelPerfect(sprite.gameObject, ref w, ref h);
+                    ThapsterTextureHelper.MakePixelPerfect(sprite.gameObject, ref w, ref h);
                 }
             }
             else
@@ -44,7 +44,7 @@ public static class FlagManager {
             }
         };
 
-		if ((type == FlagType.Languages && faliedFlagLanguageList.Contains (code)) || (type == FlagType.Region && faliedFlagRegionList.Contains (code))) {
+		if ((type == FlagType.Languages && faliedFlagLanguageList.Contains (code)) || (type == FlagType.Regions && faliedFlagRegionList.Contains (code))) {
 			return;
 		}
 
@@ -53,7 +53,7 @@ public static class FlagManager {
 
 	public static void LoadFlag(string code, FlagType type, int index, Action<string, int, Sprite> callBack){
 		string ext;
-        if (type == FlagType.Region)
+        if (type == FlagType.Regions)
             ext = "texture_region_" + code.ToLower();
         else
             ext = "texture_language_" + code.ToLower();

@@ -1,4 +1,3 @@
-using Meldania.SAL;
 using UnityEngine;
 
 public class DisplayName : MonoBehaviour

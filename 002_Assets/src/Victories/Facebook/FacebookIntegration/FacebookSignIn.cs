@@ -1,6 +1,3 @@
-using Meldania.ZendaTo.Unity;
-using Meldania.SAL;
-using Meldania.Victories;
 using System;
 using System.Collections;
 using System.Collections.Generic;

@@ -141,9 +141,10 @@ public class ZendaToImagePlayer : ZendaToPlayer
 
 	}
 
-	private void OnDestroy()
+	protected override void OnDestroy()
 	{
 		DestroyImage();
+		base.OnDestroy();
 	}
 
 	void OnApplicationPause(bool pauseStatus) {

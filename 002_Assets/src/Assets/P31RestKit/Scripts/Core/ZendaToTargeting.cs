@@ -162,7 +162,7 @@ public class ZendaToTargeting
 		j.Add(ZendaToTargetingKey.Gender, (long)Gender);
 		j.Add(ZendaToTargetingKey.MinAge, (long)MinAge);
 		j.Add(ZendaToTargetingKey.MaxAge, (long)MaxAge);
-		j.Add(ZendaToTargetingKey.ScreenSize, (long)ScreenSize);
+		j.Add(ZendaToTargetingKey.ScreenSize, (double)ScreenSize);
 		j.Add(ZendaToTargetingKey.ScreenDpi, (double)ScreenDpi);
 		j.Add(ZendaToTargetingKey.ScreenWidth, (long)ScreenWidth);
 		j.Add(ZendaToTargetingKey.ScreenHeight, (long)ScreenHeight);

@@ -58,7 +58,7 @@ public class SongSelectGridView : MonoBehaviour {
         List<string> speached = new List<string>();
         SongFilterer.Filter(SongFilter.CustomTags, meta, speached);
 
-        SongSorter.Sort(SongSorting.DateAndLock, speached, withScore: false);
+        SongSorter.Sort(SongSorting.DateAndLock, speached, false);
 
         GameObject row_obj = GameObject.Instantiate(row_ori) as GameObject;
         SongSelectRow row = row_obj.GetComponent<SongSelectRow>();
@@ -79,7 +79,7 @@ public class SongSelectGridView : MonoBehaviour {
         List<string> speached = new List<string>();
         SongFilterer.Filter(filter, null, speached);
 
-        SongSorter.Sort(sort, speached, withScore: false);
+        SongSorter.Sort(sort, speached, false);
 
         GameObject row_obj = GameObject.Instantiate(row_ori) as GameObject;
 

@@ -111,7 +111,7 @@ public class SongSelectListView : MonoBehaviour
 
         SongFilterer.Filter(SongFilter.All, null, speached);
 
-        SongSorter.Sort(SongSorting.Date, speached, withScore: false);
+        SongSorter.Sort(SongSorting.Date, speached, false);
 
         foreach (string pid in speached)
         {

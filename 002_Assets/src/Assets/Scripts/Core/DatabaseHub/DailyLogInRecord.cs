@@ -9,6 +9,7 @@ public class DailyLogInRecord
 	public static void ClearCache()
 	{
 		DailyLogInRecord.Cache = null;
+		DailyLogInNewRecord.Cache = null;
 	}
 #endregion
 

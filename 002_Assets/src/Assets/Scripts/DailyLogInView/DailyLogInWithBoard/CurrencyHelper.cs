@@ -3,7 +3,7 @@ using System.Collections.Generic;
 
 public static class CurrencyHelper
 {
-    public static string GetSpriteName(ConversionAttribute conversionAttribute, 
+    public static string GetSpriteName(this ConversionAttribute conversionAttribute, 
         int? packageIndex = null,
         bool alternative = false)
     {
@@ -13,7 +13,7 @@ public static class CurrencyHelper
             (int?)conversionAttribute.triggers);
     }
 
-    public static string GetSpriteName(ConversionKey conversionKey, 
+    public static string GetSpriteName(this ConversionKey conversionKey, 
         int? packageIndex = null, 
         bool alternative = false, 
         int? triggers = null, 
@@ -69,7 +69,7 @@ public static class CurrencyHelper
     }
 
     //shortVersion is used for speedx
-    public static string GetDisplayName(ConversionAttribute conversionAttribute, 
+    public static string GetDisplayName(this ConversionAttribute conversionAttribute, 
         bool shortVersion = false, bool plural = false)
     {
         var conversionKey = conversionAttribute.conversionKey;
@@ -114,7 +114,7 @@ public static class CurrencyHelper
         }
     }
 
-    public static string GetDescription(ConversionAttribute conversionAttribute)
+    public static string GetDescription(this ConversionAttribute conversionAttribute)
     {
         var conversionKey = conversionAttribute.conversionKey;
         var triggers = conversionAttribute.triggers;
@@ -156,7 +156,7 @@ public static class CurrencyHelper
             || conversionKey == ConversionKey.AutoPerfect;
     }
 
-    public static bool IsEffector(ConversionKey conversionKey)
+    public static bool IsEffector(this ConversionKey conversionKey)
     {
         if(conversionKey == ConversionKey.Mirror
             || conversionKey == ConversionKey.Sudden
@@ -176,7 +176,7 @@ public static class CurrencyHelper
         return conversionKey.ToString().StartsWith("SpeedX");
     }
 
-    public static bool IsThapsterModeOnly(ConversionKey conversionKey)
+    public static bool IsThapsterModeOnly(this ConversionKey conversionKey)
     {
         return conversionKey == ConversionKey.TmTicket
             || conversionKey == ConversionKey.AutoMarvelous
@@ -295,7 +295,7 @@ public static class CurrencyHelper
         return false;
     }
 
-    public static int GetCurrentAmount(ConversionKey conversionKey, int? triggerCount, int? triggerCount2 = null)
+    public static int GetCurrentAmount(ConversionKey conversionKey, int? triggerCount = null, int? triggerCount2 = null)
     {
         return ConversionAttribute.From(conversionKey, triggerCount, null, triggerCount2).CurrentAmount;
     }

@@ -132,7 +132,8 @@ public class DailyLoginDialogNewUI : MonoBehaviour
             MarkThisDay(dailyItemList[currentDate - 1]);
 
         ConversionAttribute attribute;
-        long temp_value = long.Parse(data.Value);
+        long temp_value;
+        long.TryParse(data.Value, out temp_value);
 
         if (record.isJustCheckedIn)
         {

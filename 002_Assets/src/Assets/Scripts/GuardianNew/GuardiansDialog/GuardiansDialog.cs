@@ -10,11 +10,10 @@ public class GuardiansDialog : MonoBehaviour
 
     public static GuardiansDialog Show(bool closeOnUse = false, Action closeCallback = null)
     {
-        if (closeCallback != null)
-        {
-            closeCallback();
-        }
-        return null;
+        Instance = GlobalManager.instance.CreateGuardiansDialog();
+        Instance.closeOnUse = closeOnUse;
+        Instance.closeCallback = closeCallback;
+        return Instance;
     }
 
 	// Singlton Access

@@ -171,7 +171,7 @@ public class GuardiansDialogButtonCommands : MonoBehaviour
         var slotState = guardiansDialog.selectedSlot.State;
         var slotIndex = guardiansDialog.selectedSlot.SlotIndex;
 
-        if (slotState == GuardiansDialogGuardianItemState.AvailbleSlot)
+        if (slotState != GuardiansDialogGuardianItemState.DisabledSlot)
         {
             var currentOrder = GuardianOrderCache.Get(guardiansDialog.SelectedTheme, true);
             if (Array.Exists(currentOrder, s => s == guardianInstanceId))

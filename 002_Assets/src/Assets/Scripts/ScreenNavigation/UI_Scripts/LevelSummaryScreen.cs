@@ -225,21 +225,21 @@ public class LevelSummaryScreen : MonoBehaviour
 			return;
 		}
 
-		AnimateNumber.Animate(totalScore, 0, (int)cross_record.score, 1.0f, 1.0f, 0f, 5);
+		AnimateNumber.Animate(totalScore, 0, (int)cross_record.score, 1.0f, 1.0f, 0f, 5, "");
 
-		AnimateNumber.Animate(thapster, 0, (int)cross_record.marvelous, 0.8f, 0.5f, 0f);
+		AnimateNumber.Animate(thapster, 0, (int)cross_record.marvelous, 0.8f, 0.5f, 0f, 1, "");
 
-		AnimateNumber.Animate(perfect, 0, (int)cross_record.perfect, 1.0f, 0.5f, 0f);
+		AnimateNumber.Animate(perfect, 0, (int)cross_record.perfect, 1.0f, 0.5f, 0f, 1, "");
 
-		AnimateNumber.Animate(great, 0, (int)cross_record.great, 1.2f, 0.5f, 0f);
+		AnimateNumber.Animate(great, 0, (int)cross_record.great, 1.2f, 0.5f, 0f, 1, "");
 
-		AnimateNumber.Animate(cool, 0, (int)cross_record.cool, 1.4f, 0.5f, 0f);
+		AnimateNumber.Animate(cool, 0, (int)cross_record.cool, 1.4f, 0.5f, 0f, 1, "");
 
-		AnimateNumber.Animate(bad, 0, (int)cross_record.bad, 1.6f, 0.5f, 0f);
+		AnimateNumber.Animate(bad, 0, (int)cross_record.bad, 1.6f, 0.5f, 0f, 1, "");
 
-		AnimateNumber.Animate(miss, 0, (int)cross_record.miss, 1.8f, 0.5f, 0f);
+		AnimateNumber.Animate(miss, 0, (int)cross_record.miss, 1.8f, 0.5f, 0f, 1, "");
 
-		AnimateNumber.Animate(maxcombo, 0, (int)cross_record.maxcombo, 2.0f, 0.5f, 0f);
+		AnimateNumber.Animate(maxcombo, 0, (int)cross_record.maxcombo, 2.0f, 0.5f, 0f, 1, "");
 
 		string levelDisplayName = ProductsTable.Instance.GetDisplayName(TheGame.LevelId);
 		if (!String.IsNullOrEmpty(levelDisplayName))

@@ -296,12 +296,12 @@ public class HomeScreen : MonoBehaviour
 
     bool TryAutoSelectModeAndDifficulty()
     {
-        if (homeVisitCount == 1 && !autoSelectModeDiffDisable && TheGame.UserPreferredDifficulty != TheDifficulty.Undefined)
+        if (homeVisitCount == 1 && !autoSelectModeDiffDisable && TheGame.UserPreferredDifficulty != Difficulty.None)
         {
             TheGame.Reset();
             if (homeVisitCount == 1)
             {
-                TheGame.GameMode = TheGame.UserPreferredGameMode != TheGameMode.Undefined ? TheGame.UserPreferredGameMode : TheGameMode.YouTube;
+                TheGame.GameMode = TheGame.UserPreferredGameMode != TheGameMode.None ? TheGame.UserPreferredGameMode : TheGameMode.YouTube;
             }
             else
             {

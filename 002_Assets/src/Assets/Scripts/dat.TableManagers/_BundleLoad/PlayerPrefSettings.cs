@@ -41,7 +41,7 @@ public static class PlayerPrefSettings
 		}
 	}
 
-	public static string GetString(string key, string defaultValue)
+	public static string GetString(string key, string defaultValue = null)
 	{
 		string val = PlayerPrefs.GetString(key, defaultValue);
 		bool isVerified = PlayerSettingsTable.Instance.Verify(key, val);
@@ -55,7 +55,7 @@ public static class PlayerPrefSettings
 		return (isVerified) ? (val) : (defaultValue);
 	}
 
-	public static float GetFloat(string key, float defaultValue)
+	public static float GetFloat(string key, float defaultValue = 0f)
 	{
 		float val = PlayerPrefs.GetFloat(key, defaultValue);
 		bool isVerified = PlayerSettingsTable.Instance.Verify(key, val.ToString("0.0000"));
@@ -84,7 +84,7 @@ public static class PlayerPrefSettings
 		PlayerSettingsTable.Instance.Record(key, value.ToString("0.0000"), true);
 	}
 
-	public static bool WrapGetBool(string key, bool defaultValue)
+	public static bool WrapGetBool(string key, bool defaultValue = false)
 	{
 		int intValue = (defaultValue) ? (1) : (0);
 		return (GetInt(key, intValue) == 1) ? (true) : (false);

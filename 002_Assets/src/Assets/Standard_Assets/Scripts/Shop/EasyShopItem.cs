@@ -100,11 +100,11 @@ public class EasyShopItem : MonoBehaviour
 
 			if (iap.isThapPoint)
 			{
-				currencySprite.Set(ConversionKey.ThapPoint, triggerString:iapIndex);
+				currencySprite.Set(ConversionKey.ThapPoint, null, iapIndex);
 			}
 			else if (iap.isVIP)
 			{
-				currencySprite.Set(ConversionKey.VIP, triggerString:iapIndex);
+				currencySprite.Set(ConversionKey.VIP, null, iapIndex);
 			}
 
 			if (iap.isThapPoint) 
@@ -187,7 +187,7 @@ public class EasyShopItem : MonoBehaviour
 		{
 			amount.gameObject.SetActive(false);
 			infoButton.SetActive(false);
-			this.currencySprite.Set(conversion.Output.conversionKey, triggerNumber: conversion.Output.triggers, triggerString: conversion.Index, triggerNumber2: conversion.Output.triggers2);
+			this.currencySprite.Set(conversion.Output.conversionKey, (int?)conversion.Output.triggers, conversion.Index, (int?)conversion.Output.triggers2);
 
 			SetBonusText(ConversionsTable.Instance.GetPromoPercentBonusText(ref conversion));
 
@@ -355,7 +355,7 @@ public class EasyShopItem : MonoBehaviour
 	{
 		if (shopType == EasyShopType.Items)
 		{
-			MsgBox.OK(conversion.Output.GetDisplayName(), conversion.Output.GetDescription(), null, true, conversion.Output.GetSpriteName(conversion.Index, foreground:true), null, TextAlignment.Center, ThapsterAtlasId.Menu);
+			MsgBox.OK(conversion.Output.GetDisplayName(), conversion.Output.GetDescription(), null, true, conversion.Output.GetSpriteName(conversion.Index, alternative:true), null, TextAlignment.Center, ThapsterAtlasId.Menu);
 		}
 		else if (shopType == EasyShopType.Egg) 
 		{

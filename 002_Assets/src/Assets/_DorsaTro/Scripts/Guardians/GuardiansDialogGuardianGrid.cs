@@ -129,7 +129,7 @@ public class GuardiansDialogGuardianGrid : MonoBehaviour
     {
         if (guardianDialog.selectedSlot != null)
         {
-            MeldaniaAnalyticsTagManager.TrackEventGuardian("remove", guardianDialog.name);
+            MeldaniaAnalyticsTagManager.TrackEventGuardian("remove", guardianDialog.selectedSlot.GuardianInstance.Name);
             guardianDialog.selectedSlot.RemoveFromSlot();
         }
 

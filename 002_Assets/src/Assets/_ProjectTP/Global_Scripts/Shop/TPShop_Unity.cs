@@ -2,7 +2,6 @@ using UnityEngine;
 using System;
 using System.Collections.Generic;
 using UnityEngine.Purchasing;
-using Meldania.Util;
 
 public class TPShop_Unity : TPShopBase
 {
@@ -124,6 +123,7 @@ public class TPShop_Unity : TPShopBase
 
     public override void Purchase(string productId, Action<DatabaseHubTransaction> purchaseStarted, Action<RedeemResponse> purchaseCallback, Action<string> purchaseCanceled, Action<string> purchaseFailed)
     {
+        SetPurchasingCallbacks((t, id) => purchaseStarted(t), purchaseCallback, (s, id) => purchaseCanceled(s), (s, id) => purchaseFailed(s));
         listener.BuyProductID(productId);
     }
 
@@ -287,6 +287,7 @@ public class TPShop_Unity_StoreListener : IStoreListener
                 else
                 {
                     // ... report the product look-up failure situation  
+                    shop._purchaseFailed.Invoke("Product not available", productId);
                 }
             }
             // Otherwise ...
@@ -294,11 +295,12 @@ public class TPShop_Unity_StoreListener : IStoreListener
             {
                 // ... report the fact Purchasing has not succeeded initializing yet. Consider waiting longer or 
                 // retrying initiailization.
+                shop._purchaseFailed.Invoke("Purchasing is not initialized", productId);
             }
         }
-        catch (Exception)
+        catch (Exception e)
         {
-
+            shop._purchaseFailed.Invoke(e.Message, productId);
         }
     }
 

@@ -88,7 +88,8 @@ public class PostGameDialogEvoleAnimation : MonoBehaviour
                     totalTime = 0;
                     previousState = -1;
 
-                    break;                
+                    state = 0;
+                    return;
             }
             previousState = state;
         }

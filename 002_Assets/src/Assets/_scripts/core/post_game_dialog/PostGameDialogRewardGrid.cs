@@ -127,6 +127,7 @@ public class PostGameDialogRewardGrid : MonoBehaviour
             itemsGrid.Reposition();
         }
         else {
+            rewardingDone = false;
             recoverButton.SetActive(true);
         }
     }

@@ -16,6 +16,7 @@ public class PostGameDialogRewardGridSpinAnimator : MonoBehaviour
     {
         if (items == null || target == null || !items.Contains(target))
         {
+            rewardAnimationDone();
             return;
         }
 

@@ -1,7 +1,6 @@
 using UnityEngine;
 using System;
 using Newtonsoft.Json;
-using Server;
 
 public static class GuardianServerAPI
 {

@@ -756,7 +756,7 @@ public class LevelDownloadTransaction : ILevelAssets {
 			audioTransactions.Add(key, trans);
 			audioCount++;
 
-			HasFileToDownload = !trans.isLoadFromCache;
+			HasFileToDownload |= !trans.isLoadFromCache;
 		}
 	}
 
@@ -800,7 +800,7 @@ public class LevelDownloadTransaction : ILevelAssets {
 			graphicTransactions.Add(key, trans);
 			graphicCount++;
 
-			HasFileToDownload = !trans.isLoadFromCache;
+			HasFileToDownload |= !trans.isLoadFromCache;
 		}
 	}
 
@@ -839,7 +839,7 @@ public class LevelDownloadTransaction : ILevelAssets {
 			sequenceTransactions.Add(key, trans);
 			sequenceCount++;
 
-			HasFileToDownload = !trans.isLoadFromCache;
+			HasFileToDownload |= !trans.isLoadFromCache;
 		}
 	}
 
@@ -878,7 +878,7 @@ public class LevelDownloadTransaction : ILevelAssets {
 			levelbundleTransactions.Add(key, trans);
 			levelbundleCount++;
 
-			HasFileToDownload = !trans.isLoadFromCache;
+			HasFileToDownload |= !trans.isLoadFromCache;
 		}
 	}
     
@@ -920,7 +920,7 @@ public class LevelDownloadTransaction : ILevelAssets {
             skinbundleTransactions.Add(key, trans);
             skinbundleCount++;
 
-            HasFileToDownload = !trans.isLoadFromCache;
+            HasFileToDownload |= !trans.isLoadFromCache;
         }
     }
 

@@ -39,7 +39,7 @@ public class RandomRewardResponse : ResponseBase
                 if (randomReward.PreviousSpin != null)
                 {
                     var prevSpin = randomReward.PreviousSpin.Value;
-                    CurrencyHelper.SetCurrentAmount(prevSpin.balanceType, setValue: prevSpin.balanceValue);
+                    CurrencyHelper.SetCurrentAmount(prevSpin.balanceType, null, prevSpin.balanceValue);
                 }
             }
         }

@@ -1,6 +1,5 @@
 using Meldania.Engine;
 using UnityEngine;
-using Locale = Meldania.Utility.Locale;
 
 public class GamePlayScreenRandomReward
 {
@@ -78,7 +77,7 @@ public class GamePlayScreenRandomReward
         if (respinMeta != null)
         {
             currencyType = respinMeta.Value.currency;
-            currencyCurrentAmount = CurrencyHelper.GetCurrentAmount(respinMeta.Value.currency);
+            currencyCurrentAmount = CurrencyHelper.GetCurrentAmount(respinMeta.Value.currency, null);
 
             // 0-based.
             spinIndex = respinMeta.Value.spinIndex;

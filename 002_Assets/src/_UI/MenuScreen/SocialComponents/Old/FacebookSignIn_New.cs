@@ -78,7 +78,7 @@ public class FacebookSignIn_New : MonoBehaviour
 
 	public static void TryUpdateAllInstancesUI()
 	{
-		var instances = FindObjectsOfType<FacebookSignIn>();
+		var instances = FindObjectsOfType<FacebookSignIn_New>();
 		if(instances != null && instances.Length>0)
 			for(var i= 0;i<instances.Length; i++)
 				instances[i].UpdateUI();

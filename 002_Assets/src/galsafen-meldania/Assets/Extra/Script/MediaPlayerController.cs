@@ -165,7 +165,7 @@ public class MediaPlayerController : MonoBehaviour {
                 lastStreamingUrl = MeldaniaCache.GetAbsoluteCacheUri(cachePath);
                 mediaPlayer.Load(lastStreamingUrl);
                 requestingUrl = false;
-            });
+            }, null);
         }
     }
 

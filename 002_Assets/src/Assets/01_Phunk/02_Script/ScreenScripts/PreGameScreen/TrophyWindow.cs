@@ -113,7 +113,7 @@ public class TrophyWindow : MonoBehaviour
                                                        null,
                                                        delegate (bool isJustCompleted)
                                                        {
-                                                           if ((this.pregameDialogToRestart != null && isJustCompleted) || FacebookConnect2.IsConnected)
+                                                           if (this.pregameDialogToRestart != null && (isJustCompleted || FacebookConnect2.IsConnected))
                                                            {
                                                                this.pregameDialogToRestart.Restart();
                                                            }

@@ -29,7 +29,7 @@ public class TrialEndDialog : MonoBehaviour
 			this.buySongStandard.SetActive(false);
 			this.buySongThapster.SetActive(true);
 
-			this.currencyWidget.Set(ConversionKey.TmTicket);
+			this.currencyWidget.Set(ConversionKey.TmTicket, null);
 			this.priceWidget.Setup(ConversionKey.TmTicket, null, ProductsTable.Instance.GetThapsterModeTicket(TheGame.LevelId));
 		}
 		else
@@ -37,7 +37,7 @@ public class TrialEndDialog : MonoBehaviour
 			this.buySongStandard.SetActive(true);
 			this.buySongThapster.SetActive(false);
 
-			this.currencyWidget.Set(ConversionKey.ThapPoint);
+			this.currencyWidget.Set(ConversionKey.ThapPoint, null);
 			this.priceWidget.Setup(ConversionKey.ThapPoint, null, ProductsTable.Instance.GetDiscountedPurchaseThapPoint(TheGame.LevelId));
 		}
 
@@ -66,7 +66,7 @@ public class TrialEndDialog : MonoBehaviour
 		{
 			SendAnalytic("BuySuccess");
 			Close();
-			PlayRequest.StartGame_PurchasedPlay(TheGame.LevelId);
+			PlayRequest.StartGame_PurchasedPlay(TheGame.LevelId, null);
 		}, 
 		null, null, SongPurchaseLocation.TrialEndDialog);
 	

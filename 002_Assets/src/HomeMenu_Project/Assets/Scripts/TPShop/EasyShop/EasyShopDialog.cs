@@ -349,7 +349,7 @@ public class EasyShopDialog : MonoBehaviour
         }
         else if (shopType == EasyShopType.Skins)
         {
-            List<DdbItem> skins = ProductsTable.Instance.GetSkinProducts(purchasable_only: true);
+            List<DdbItem> skins = ProductsTable.Instance.GetSkinProducts(purchasableOnly: true);
             foreach (DdbItem skin in skins)
                 AddItem(skin);
             // adjust currency grid
@@ -633,7 +633,7 @@ public class EasyShopDialog : MonoBehaviour
             currencyWidget.transform.localScale = originalScale;
             CurrencyWidget widget = currencyWidget.GetComponent<CurrencyWidget>();
             widget.ignoreTempAddedValueReflection = true; // We don't need + val changes when added.
-            widget.Set(currency);
+            widget.Set(currency, null);
             currencyWidgets.Add(widget);
             addedCurrency.Add(currency);
         }

@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using UnityEngine;
-using Locale = Meldania.Utility.Locale;
 
 public class RandomRewardCarousel : MonoBehaviour
 {
@@ -61,7 +60,7 @@ public class RandomRewardCarousel : MonoBehaviour
             return;
         }
 
-        int currentVal = CurrencyHelper.GetCurrentAmount(currentRewardSet.NextSpin.Value.currency);
+        int currentVal = CurrencyHelper.GetCurrentAmount(currentRewardSet.NextSpin.Value.currency, null);
         if (currentVal < currentRewardSet.NextSpin.Value.value)
         {
             gameObject.SetActive(false);
@@ -140,7 +139,7 @@ public class RandomRewardCarousel : MonoBehaviour
         if (currentRewardSet.NextSpin != null)
         {
             respinPriceWidget.Setup(currentRewardSet.NextSpin.Value.currency, currentRewardSet.NextSpin.Value.value);
-            respinCurrencyWidget.Set(currentRewardSet.NextSpin.Value.currency);
+            respinCurrencyWidget.Set(currentRewardSet.NextSpin.Value.currency, null);
         }
         else
         {
@@ -225,7 +224,7 @@ public class RandomRewardCarousel : MonoBehaviour
     {
         get
         {
-            int currentAmount = CurrencyHelper.GetCurrentAmount(currentRewardSet.NextSpin.Value.currency);
+            int currentAmount = CurrencyHelper.GetCurrentAmount(currentRewardSet.NextSpin.Value.currency, null);
             return currentAmount >= currentRewardSet.NextSpin.Value.value;
         }
     }

@@ -117,21 +117,21 @@ public class SongSelectDiscoverTable : MonoBehaviour {
     private static List<string> CreateNewReleaseList() {
         List<string> productIds = new List<string>();
         SongFilterer.Filter(SongFilter.NewRelease, null, productIds);
-        SongSorter.Sort(SongSorting.DateAndTopOrder, productIds);
+        SongSorter.Sort(SongSorting.DateAndTopOrder, productIds, false);
 
         return productIds;
     }
     private static List<string> CreateComingSoonList() {
         List<string> productIds = new List<string>();
         SongFilterer.Filter(SongFilter.ComingSoon, null, productIds);
-        SongSorter.Sort(SongSorting.Name, productIds);
+        SongSorter.Sort(SongSorting.Name, productIds, false);
 
         return productIds;
     }
     private static List<string> CreateTopChartList() {
         List<string> productIds = new List<string>();
         SongFilterer.Filter(SongFilter.TopChart, null, productIds);
-        SongSorter.Sort(SongSorting.Rank, productIds);
+        SongSorter.Sort(SongSorting.Rank, productIds, false);
 
         return productIds;
     }
@@ -139,7 +139,7 @@ public class SongSelectDiscoverTable : MonoBehaviour {
         List<string> productIds = new List<string>();
         SongFilterer.Filter(SongFilter.CustomTags, meta, productIds);
 
-        SongSorter.Sort(SongSorting.DateAndLock, productIds);
+        SongSorter.Sort(SongSorting.DateAndLock, productIds, false);
 
         return productIds;
     }

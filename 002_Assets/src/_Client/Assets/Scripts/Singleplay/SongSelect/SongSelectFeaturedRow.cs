@@ -49,7 +49,7 @@ public class SongSelectFeaturedRow : MonoBehaviour {
         #region Test
         List<string> productIds = new List<string>();
         SongFilterer.Filter(SongFilter.Featured, null, productIds);
-        SongSorter.Sort(SongSorting.FeaturedTopOrder, productIds);        
+        SongSorter.Sort(SongSorting.FeaturedTopOrder, productIds, false);        
         AddItems(productIds);
         #endregion
     }

@@ -1,0 +1,4 @@
+// Marks the incentive activities IncentActivity finds and creates.
+public interface IIncentActivity
+{
+}

@@ -1,0 +1,91 @@
+// A ZendaTo ad for a location, at the placement id the region's ad settings give it.
+public class ZendaToPlacement : AdPlacementBase
+{
+	public ZendaToSession session;
+	public string placementId;
+
+	readonly ZendaToShowOption option;
+	bool ended;
+	bool failed;
+	bool incentSuccess;
+
+	public ZendaToPlacement(AdLocation location, bool incent)
+	{
+		AdNetworkType = AdNetworkType.ZendaTo;
+		placementId = AppRegionMeta.Active.GetAdId(AdNetworkType.ZendaTo, location);
+
+		option = new ZendaToShowOption();
+		if (incent)
+		{
+			option.ClientTargeting.CreativeFormat = ZendaToCreativeFormat.InterstitialVideo;
+			option.ClientTargeting.VideoBehaviour = ZendaToVideoBehaviour.NonSkippable;
+		}
+		option.OnEndedEvent = (success) =>
+		{
+			incentSuccess = success;
+			ended = true;
+		};
+		option.OnFailedEvent = () =>
+		{
+			failed = true;
+			ended = true;
+		};
+	}
+
+	public override bool IsCached
+	{
+		get { return !string.IsNullOrEmpty(placementId) && ZendaTo.IsReady(placementId, option); }
+	}
+
+	public override bool IsShowing
+	{
+		get { return session != null && !ended && (session.AdPlayer != null || (session.IsCreativeReady && !session.IsHidden)); }
+	}
+
+	public override bool IsEnded
+	{
+		get { return ended; }
+	}
+
+	public override bool IsFailed
+	{
+		get { return failed; }
+	}
+
+	public override bool IsIncentSuccess
+	{
+		get { return incentSuccess; }
+	}
+
+	public override void internalShow()
+	{
+		if (session != null || ended)
+			return;
+		if (string.IsNullOrEmpty(placementId))
+		{
+			failed = true;
+			ended = true;
+			return;
+		}
+		session = ZendaTo.Show(placementId, option);
+	}
+
+	public override void Hide()
+	{
+		if (session != null)
+			session.Hide();
+	}
+
+	public override void Unhide()
+	{
+		if (session != null)
+			session.Show();
+	}
+
+	public override void End()
+	{
+		if (session != null && !session.IsSessionEnded)
+			session.ForceEndSession();
+		ended = true;
+	}
+}

@@ -1,0 +1,7 @@
+// Where a song purchase was started from.
+public enum SongPurchaseLocation
+{
+	None,
+	SongInfoScreen,
+	TrialEndDialog
+}

@@ -1,0 +1,6 @@
+using UnityEngine;
+
+// The scene of that name.
+public class TutorialScreen : MonoBehaviour
+{
+}

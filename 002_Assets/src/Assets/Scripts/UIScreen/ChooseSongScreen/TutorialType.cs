@@ -1,0 +1,7 @@
+public enum TutorialType
+{
+	BasicGamePlayConfirm,
+	MainMenu,
+	PreGameDialog,
+	BuySong
+}

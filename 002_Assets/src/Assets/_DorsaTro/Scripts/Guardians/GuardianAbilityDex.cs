@@ -1,0 +1,32 @@
+using System;
+using System.Collections.Generic;
+
+/// <summary>
+/// A guardian's abilities by level, from GuardiansTable ("Ability_<level>_<type>").
+/// </summary>
+public class GuardianAbilityDex
+{
+    private string guardianId;
+
+    public static GuardianAbilityDex Generate(string guardianId)
+    {
+        return new GuardianAbilityDex() { guardianId = guardianId };
+    }
+
+    /// <summary>
+    /// The abilities the guardian has at the level (those with a value).
+    /// </summary>
+    public GuardianAbilityDexItem[] GetAbilities(int level)
+    {
+        var result = new List<GuardianAbilityDexItem>();
+        foreach (GuardianAbilityType type in Enum.GetValues(typeof(GuardianAbilityType)))
+        {
+            float value = GuardiansTable.Instance.GetGuardianAbilityValue(guardianId, level, type);
+            if (value != 0)
+            {
+                result.Add(new GuardianAbilityDexItem() { abilityType = type, abilityValue = value });
+            }
+        }
+        return result.ToArray();
+    }
+}

@@ -1,0 +1,6 @@
+using UnityEngine;
+
+// The icon of a play mode.
+public class ModeIcon : MonoBehaviour
+{
+}

@@ -1,0 +1,10 @@
+// The judgement of a tap, from the closest timing to a miss.
+public enum EvalJudge
+{
+	Marvelous,
+	Perfect,
+	Great,
+	Cool,
+	Bad,
+	Miss
+}

@@ -1,0 +1,8 @@
+// The band slot a GuardianRenderer stands in.
+public enum GuardianSlotState
+{
+	None,
+	A,
+	B,
+	C
+}

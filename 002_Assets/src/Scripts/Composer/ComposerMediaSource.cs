@@ -1,0 +1,6 @@
+using UnityEngine;
+
+// The composer scene's source of the song media; the input controller looks it up.
+public class ComposerMediaSource : MonoBehaviour
+{
+}

@@ -1,0 +1,4 @@
+// Marks the classes that MidiComposer adds to itself as its components.
+public interface IComposerComponent
+{
+}
