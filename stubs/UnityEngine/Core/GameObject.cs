@@ -108,7 +108,7 @@ namespace UnityEngine
 			c.gameObject = this;
 			components.Add(c);
 			if (isBlank || isPlaceholder)
-				Placeholders.FillSerializedFields(c, 0);
+				Placeholders.FillSerializedFields(c, Placeholders.nesting);
 			Lifecycle.OnAdded(c);
 			return c;
 		}

@@ -1,11 +1,14 @@
 // Stand-in for the Unity engine's serialized scene and prefab content, which does not ship: blank prefabs and
-// assets fill what a scene root or a blank prefab serializes, and Instantiate copies a tree as Unity does.
+// assets fill what a scene root or a blank prefab serializes (with the values of a prefab the game ships as data,
+// Prefabs/<Type>.json beside the program), and Instantiate copies a tree as Unity does.
 using System;
 using System.Collections;
 using System.Collections.Generic;
+using System.IO;
 using System.Linq;
 using System.Reflection;
 using System.Runtime.CompilerServices;
+using Newtonsoft.Json.Linq;
 
 namespace UnityEngine.StandIn
 {
@@ -28,6 +31,9 @@ namespace UnityEngine.StandIn
 			}
 		}
 
+		// How deep the placeholder being made sits below the scene root (a cycle of prefab fields stops at MaxDepth).
+		[ThreadStatic] internal static int nesting;
+
 		internal static void FillSerializedFields(object target, int depth)
 		{
 			foreach (FieldInfo f in SerializedFields(target.GetType()))
@@ -37,6 +43,41 @@ namespace UnityEngine.StandIn
 				object value = Create(f.FieldType, f.Name, depth + 1);
 				if (value != null)
 					f.SetValue(target, value);
+			}
+			if (target is Component)
+				ApplyPrefabData(target, LoadPrefabData(target.GetType()), depth);
+		}
+
+		// The serialized values of a prefab that the game ships as data: Prefabs/<Type>.json beside the program.
+		static JObject LoadPrefabData(Type type)
+		{
+			string path = Path.Combine(AppContext.BaseDirectory, "Prefabs", type.Name + ".json");
+			return File.Exists(path) ? JObject.Parse(File.ReadAllText(path)) : null;
+		}
+
+		static void ApplyPrefabData(object target, JObject data, int depth)
+		{
+			if (data == null)
+				return;
+			foreach (FieldInfo f in SerializedFields(target.GetType()))
+			{
+				JToken value = data[f.Name];
+				if (value == null)
+					continue;
+				Type element = f.FieldType.GetElementType();
+				if (element != null && typeof(Component).IsAssignableFrom(element))
+				{
+					Array items = Array.CreateInstance(element, value.Count());
+					for (int i = 0; i < items.Length; i++)
+					{
+						object item = Create(element, f.Name, depth + 1);
+						ApplyPrefabData(item, (JObject)value[i], depth + 1);
+						items.SetValue(item, i);
+					}
+					f.SetValue(target, items);
+				}
+				else
+					f.SetValue(target, value.ToObject(f.FieldType));
 			}
 		}
 
@@ -59,8 +100,16 @@ namespace UnityEngine.StandIn
 					return go;
 				if (depth > MaxDepth)
 					return null;
-				Component c = go.AddComponent(type);
-				return c;
+				int outer = nesting;
+				nesting = depth;
+				try
+				{
+					return go.AddComponent(type);
+				}
+				finally
+				{
+					nesting = outer;
+				}
 			}
 			if (typeof(ScriptableObject).IsAssignableFrom(type) || typeof(Object).IsAssignableFrom(type))
 			{

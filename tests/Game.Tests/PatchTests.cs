@@ -1,0 +1,169 @@
+using System.Collections.Generic;
+using System.IO;
+using System.Reflection;
+using GameServerStandIn;
+using Meldania.Engine.Cache;
+using UnityEngine;
+using UnityEngine.StandIn;
+using Xunit;
+
+namespace Game.Tests
+{
+	// PatchScreen at the start: the region's locale patch space is checked, downloaded into the cache and loaded.
+	public class PatchTests : EngineTest
+	{
+		readonly List<string> scenes = new List<string>();
+		readonly List<string> calls = new List<string>();
+		static readonly string bundle = "Patch/locale-global/textures/bundle";
+
+		public PatchTests()
+		{
+			GameServer.Start();
+			GameServer.Reset();
+			Player.SceneLoaded += scenes.Add;
+			GameServer.Handled += Record;
+		}
+
+		public override void Dispose()
+		{
+			Player.SceneLoaded -= scenes.Add;
+			GameServer.Handled -= Record;
+			PatchServerConfig.Instance.patchServerEndpoint = null;
+			base.Dispose();
+		}
+
+		void Record(string call)
+		{
+			lock (calls)
+				calls.Add(call);
+		}
+
+		// A player who has played before (no tutorial) picks the region at the first start of the app (a fresh
+		// process in Unity: the launch flag and the loaded tables are reset here). LocaleSetting needs at least one
+		// LocaleStrings, which the absent GlobalManager prefab would hold.
+		void FirstStart(string region)
+		{
+			typeof(AppLaunch).GetField("isLaunched", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, false);
+			TableBase.UnloadAll();
+			PlayerPrefSettings.WrapSetBool("Tutorial_FirstTime", false);
+			Player.LoadScene("AppLaunch");
+			Assert.True(Player.RunUntil(() => Object.FindObjectOfType<AppRegionSyncScreen>() != null && AppRegionMetaTable.Instance.GetAppRegionMeta(region) != null, 3000));
+			Player.Run(60);
+			LocaleStrings en = new GameObject("EN").AddComponent<LocaleStrings>();
+			en.languageCode = "EN";
+			GlobalManager.instance.supportedLocalString_prefabs = new[] { en };
+			typeof(AppRegionSyncScreen).GetMethod("OnSelectRegion", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(Object.FindObjectOfType<AppRegionSyncScreen>(), new object[] { region });
+			Object.FindObjectOfType<AppRegionSyncScreen>().Confirm();
+		}
+
+		bool Reaches(string scene)
+		{
+			return Player.RunUntil(() => scenes.Contains(scene), 6000);
+		}
+
+		bool Called(string call)
+		{
+			lock (calls)
+				return calls.Contains(call);
+		}
+
+		bool Downloaded()
+		{
+			return Called("files/" + bundle);
+		}
+
+		void Forget()
+		{
+			lock (calls)
+				calls.Clear();
+			scenes.Clear();
+		}
+
+		// PatchScreen's error box (its title ends in the error code): press one of its buttons.
+		void Press(string errorCode, string button)
+		{
+			Assert.True(Player.RunUntil(() => Object.FindObjectOfType<UIMsgBox>() != null, 3000));
+			Assert.EndsWith(errorCode, Object.FindObjectOfType<UIMsgBox>().title.text);
+			Assert.DoesNotContain("HomeScreen", scenes);
+			foreach (MsgBoxItem item in Object.FindObjectsOfType<MsgBoxItem>())
+				if (item.label.text == button)
+					item.GetComponentInChildren<UIButtonMessage>().SendMessage("OnClick");
+		}
+
+		[Fact]
+		public void StartDownloadsTheLocalePatchAndGoesHome()
+		{
+			FirstStart("GLOBAL");
+			Assert.True(Reaches("HomeScreen"));
+			Assert.Contains("PatchScreen", scenes);
+			Assert.True(Downloaded());
+			Assert.True(MeldaniaCache.Exists(bundle));
+			Assert.True(GlobalManager.instance.assetBundle.ContainsKey("textures"));
+		}
+
+		[Fact]
+		public void CachedPatchIsKeptUntilTheServerHasANewVersion()
+		{
+			FirstStart("GLOBAL");
+			Assert.True(Reaches("HomeScreen"));
+			Forget();
+			AppLaunch.Restart();
+			Assert.True(Reaches("HomeScreen"));
+			Assert.True(Called("patch/list"));
+			Assert.False(Downloaded());
+
+			lock (GameServer.Gate)
+				foreach (Item file in Tables.Get("PatchFiles").Items)
+					file.Set("PatchVersion", 2L);
+			Forget();
+			AppLaunch.Restart();
+			Assert.True(Reaches("HomeScreen"));
+			Assert.True(Downloaded());
+		}
+
+		[Fact]
+		public void CorruptCachedFileOffersRetryThatDownloadsItAgain()
+		{
+			FirstStart("GLOBAL");
+			Assert.True(Reaches("HomeScreen"));
+			File.WriteAllText(MeldaniaCache.GetFullCachePath(bundle), "broken");
+			Forget();
+			AppLaunch.Restart();
+			Press(" 953", "Retry");
+			Assert.True(Reaches("HomeScreen"));
+			Assert.True(Downloaded());
+			Assert.Equal(File.ReadAllBytes(Path.Combine(GameServer.DataPath, "files", bundle)), File.ReadAllBytes(MeldaniaCache.GetFullCachePath(bundle)));
+		}
+
+		[Fact]
+		public void UnreachablePatchServerOffersRetry()
+		{
+			PatchServerConfig.Instance.patchServerEndpoint = "http://127.0.0.1:1";
+			FirstStart("GLOBAL");
+			Assert.True(Player.RunUntil(() => Object.FindObjectOfType<UIMsgBox>() != null, 3000));
+			PatchServerConfig.Instance.patchServerEndpoint = null;
+			Press(" 951", "Retry");
+			Assert.True(Reaches("HomeScreen"));
+		}
+
+		[Fact]
+		public void RegionWithoutPatchSpaceGoesOnUnpatched()
+		{
+			FirstStart("TH");
+			Assert.True(Reaches("HomeScreen"));
+			Assert.True(Called("patch/list"));
+			Assert.False(GlobalManager.instance.assetBundle.ContainsKey("textures"));
+		}
+
+		[Fact]
+		public void PatchingOffGoesThroughGlobalSyncScreen()
+		{
+			lock (GameServer.Gate)
+				Tables.Get("GameVars").Get("PatchEnabled").Set("Value", "No");
+			FirstStart("GLOBAL");
+			Assert.True(Reaches("HomeScreen"));
+			Assert.Contains("GlobalSyncScreen", scenes);
+			Assert.False(Called("patch/list"));
+		}
+	}
+}
