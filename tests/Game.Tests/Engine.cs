@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using System.Reflection;
 using UnityEngine.StandIn;
 using Xunit;
 
@@ -7,7 +8,8 @@ using Xunit;
 
 namespace Game.Tests
 {
-	// Each test starts on a clean engine with its own saved-data folder.
+	// Each test starts on a clean engine with its own saved-data folder, and the game's statics as a new process
+	// has them (not launched, no tables loaded, locale texts read anew from the GlobalManager).
 	public abstract class EngineTest : IDisposable
 	{
 		static readonly string dataPath = Path.Combine(Path.GetTempPath(), "game-tests-" + Environment.ProcessId);
@@ -23,6 +25,9 @@ namespace Game.Tests
 			if (Directory.Exists(dataPath))
 				Directory.Delete(dataPath, true);
 			Directory.CreateDirectory(dataPath);
+			typeof(AppLaunch).GetField("isLaunched", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, false);
+			TableBase.UnloadAll();
+			LocaleSetting.SetLocaleStrings(null);
 		}
 
 		public virtual void Dispose()

@@ -29,6 +29,7 @@ namespace Game.Tests
 			Player.SceneLoaded -= scenes.Add;
 			GameServer.Handled -= Record;
 			PatchServerConfig.Instance.patchServerEndpoint = null;
+			GameServer.Reset();
 			base.Dispose();
 		}
 
@@ -39,8 +40,7 @@ namespace Game.Tests
 		}
 
 		// A player who has played before (no tutorial) picks the region at the first start of the app (a fresh
-		// process in Unity: the launch flag and the loaded tables are reset here). LocaleSetting needs at least one
-		// LocaleStrings, which the absent GlobalManager prefab would hold.
+		// process in Unity: the launch flag and the loaded tables are reset here).
 		void FirstStart(string region)
 		{
 			typeof(AppLaunch).GetField("isLaunched", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, false);
@@ -49,9 +49,6 @@ namespace Game.Tests
 			Player.LoadScene("AppLaunch");
 			Assert.True(Player.RunUntil(() => Object.FindObjectOfType<AppRegionSyncScreen>() != null && AppRegionMetaTable.Instance.GetAppRegionMeta(region) != null, 3000));
 			Player.Run(60);
-			LocaleStrings en = new GameObject("EN").AddComponent<LocaleStrings>();
-			en.languageCode = "EN";
-			GlobalManager.instance.supportedLocalString_prefabs = new[] { en };
 			typeof(AppRegionSyncScreen).GetMethod("OnSelectRegion", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(Object.FindObjectOfType<AppRegionSyncScreen>(), new object[] { region });
 			Object.FindObjectOfType<AppRegionSyncScreen>().Confirm();
 		}

@@ -108,7 +108,7 @@ namespace GameServerStandIn
 			long tcGain = isDead ? 0 : score / 100000 * 5;
 			account.Set("Exp", account.N("Exp") + expGain);
 			r["scoresVersion"] = scores.VersionOf(aid);
-			r["newScoreRecord"] = row.Ddb;
+			r["newScoreRecord"] = new Dictionary<string, object> { { "Item", row.Ddb } };
 			r["expGain"] = expGain;
 			r["expTotal"] = account.N("Exp");
 			r["tcGain"] = tcGain;

@@ -94,7 +94,7 @@ public class HitEval : MonoBehaviour
 	public HpEval hpEval = new HpEval();
 	public ComboDrawerScript comboDrawer;
 	public NumberDrawer scoreDrawer;
-	internal AutoTriggerPowerUpGroup autoTriggers;
+	public AutoTriggerPowerUpGroup autoTriggers;
 
 	MaxScoreInfo max;
 	int combo;

@@ -5,10 +5,10 @@ using System;
 public class ScoreSubmitResponse_Base
 {
 	public string scoresVersion;
-	public int? expTotal;
-	public int? expGain;
-	public int? tcTotal;
-	public int? tcGain;
+	public int expTotal;
+	public int expGain;
+	public int tcTotal;
+	public int tcGain;
 	public string accountGuardiansVersion;
 	public string inventoryVersion;
 	public bool isHatching;

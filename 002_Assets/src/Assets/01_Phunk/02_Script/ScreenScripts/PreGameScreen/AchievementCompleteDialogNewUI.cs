@@ -122,11 +122,11 @@ public class AchievementCompleteDialogNewUI : MonoBehaviour
 			PlayerPrefSettings.SetString(Key(AccountPortal.CurrentAccountID, accountAchievementId), Done);
 
 			var dialog = GlobalManager.instance.CreateAchievementCompleteDialogNewUI();
+			dialog.closed = () => justCompleted(true);
 			dialog.messageText.text = message;
 			dialog.iconImage.gameObject.SetActive(icon != null);
 			dialog.iconImage.texture = icon;
 			dialog.rewardsTable.Add(AchievementsTable.Instance.GetRewardsJSON(achievementId));
-			dialog.closed = () => justCompleted(true);
 		};
 		DatabaseHubWorker.Enqueue(transaction);
 	}

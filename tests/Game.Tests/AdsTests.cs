@@ -1,0 +1,320 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using GameServerStandIn;
+using UnityEngine;
+using UnityEngine.StandIn;
+using Xunit;
+
+namespace Game.Tests
+{
+	// Ads (ZendaTo through the ad-network layer), analytics, push, Facebook sign-in, leaderboards, song requests
+	// and ratings, and the song tiles' social gates, against the stand-in server.
+	public class AdsTests : EngineTest
+	{
+		const string NeedsAdServerHost = "the client names the ad server and search resolver by *.example hosts, which the WWW stand-in does not yet send to the stand-in server";
+		const string LocalFacebookId = "100000000000001";
+
+		readonly List<string> scenes = new List<string>();
+		readonly List<string> log = new List<string>();
+
+		public AdsTests()
+		{
+			if (!GameServer.IsRunning)
+				GameServer.Start();
+			GameServer.Reset();
+			Player.SceneLoaded += scenes.Add;
+			Player.LogWritten += log.Add;
+		}
+
+		public override void Dispose()
+		{
+			Player.SceneLoaded -= scenes.Add;
+			Player.LogWritten -= log.Add;
+			Environment.SetEnvironmentVariable("PLUGINS_SETTINGS", null);
+			Facebook.Unity.FB.LogOut();
+			base.Dispose();
+		}
+
+		// The region's ad settings: every location on ZendaTo, at placement zt-<location> (the ad server's seeds).
+		static void GiveRegionAds()
+		{
+			string[] locations = Enum.GetNames(typeof(AdLocation)).Skip(1).ToArray();
+			lock (GameServer.Gate)
+			{
+				Item region = Tables.Get("AppRegionMeta").Get("GLOBAL");
+				region.Set("AdNetworks", new[] { "ZendaTo" }).Set("ZendaTo_Locations", locations).Set("ZendaTo_Android_ApplicationId", "thapster");
+				foreach (string location in locations)
+					region.Set("ZendaTo_Android_" + location + "_Id", "zt-" + location.ToLower()).Set("ZendaTo_Android_" + location + "_Weight", "1");
+			}
+		}
+
+		// From the app's start (a fresh process) to the home menu in the default region.
+		void StartToHome()
+		{
+			typeof(AppLaunch).GetField("isLaunched", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, false);
+			TableBase.UnloadAll();
+			PlayerPrefSettings.WrapSetBool("Tutorial_FirstTime", false);
+			Player.LoadScene("AppLaunch");
+			Assert.True(Player.RunUntil(() => UnityEngine.Object.FindObjectOfType<AppRegionSyncScreen>() != null && AppRegionMetaTable.Instance.GetAppRegionMeta("GLOBAL") != null, 3000));
+			Player.Run(60);
+			AppRegionSyncScreen sync = UnityEngine.Object.FindObjectOfType<AppRegionSyncScreen>();
+			typeof(AppRegionSyncScreen).GetMethod("OnSelectRegion", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(sync, new object[] { "GLOBAL" });
+			sync.Confirm();
+			Assert.True(Reaches("HomeScreen"));
+			Player.RunUntil(() => !DatabaseHubWorker.HasTransaction, 600);
+		}
+
+		bool Reaches(string scene)
+		{
+			return Player.RunUntil(() => scenes.Contains(scene), 6000);
+		}
+
+		// A live copy of a prefab holding the component (the scenes' prefabs are not shipped).
+		static T Prefab<T>() where T : Component
+		{
+			return UnityEngine.Object.Instantiate(Resources.Load<T>(typeof(T).Name));
+		}
+
+		static void Wait(Func<bool> condition)
+		{
+			Assert.True(Player.RunUntil(condition, 1200));
+		}
+
+		static void ClickAdButton(string name)
+		{
+			Wait(() => UnityEngine.Object.FindObjectsOfType<ZendaToPlayerUIComponent>().Any(c => c.name.Contains(name) && c.callback != null));
+			UnityEngine.Object.FindObjectsOfType<ZendaToPlayerUIComponent>().First(c => c.name.Contains(name)).callback();
+		}
+
+		static void ClickMsgBox(int button)
+		{
+			Wait(() => UnityEngine.Object.FindObjectOfType<UIMsgBox>() != null);
+			UnityEngine.Object.FindObjectOfType<UIMsgBox>().GetComponentsInChildren<MsgBoxItem>()[button].gameObject.SendMessage("OnClick");
+		}
+
+		static Item Row(string table, string hash, string range = null)
+		{
+			lock (GameServer.Gate)
+				return Tables.Get(table) == null ? null : Tables.Get(table).Get(hash, range);
+		}
+
+		FacebookSignIn SignIn()
+		{
+			FacebookSignIn button = Prefab<FacebookSignIn>();
+			bool? signedIn = null;
+			button.SignInFacebook(ok => signedIn = ok);
+			Wait(() => signedIn == true);
+			return button;
+		}
+
+		[Fact(Skip = NeedsAdServerHost)]
+		public void TheSplashAndEndOfSongAdsShowAnImageAndAVideoThenGoOnToTheirNextScenes()
+		{
+			GiveRegionAds();
+			StartToHome();
+
+			Player.LoadScene(typeof(AdSplashScreen).Name);
+			Wait(() => UnityEngine.Object.FindObjectOfType<ZendaToImagePlayer>() != null);
+			ClickAdButton("close");
+			Assert.True(Player.RunUntil(() => scenes.Count(s => s == "HomeScreen") == 2, 1200));
+
+			Player.LoadScene(typeof(AdEndGameScreen).Name);
+			Wait(() => UnityEngine.Object.FindObjectOfType<ZendaToVideoPlayer>() != null);
+			Player.Run(330);   // it may be skipped after 5 s
+			ClickAdButton("Skip");
+			ClickAdButton("close");
+			Assert.True(Reaches(typeof(LevelSummaryScreen).Name));
+		}
+
+		[Fact(Skip = NeedsAdServerHost)]
+		public void AnAdsEventsAreLoggedAndUploadedWhenItEnds()
+		{
+			GiveRegionAds();
+			StartToHome();
+			bool done = false;
+			AdNetwork.ShowAd(AdLocation.Splash, false, () => done = true, 0f, true);
+			Wait(() => UnityEngine.Object.FindObjectOfType<ZendaToImagePlayer>() != null);
+			ClickAdButton("close");
+			Wait(() => done && Tables.Get("ZendaToEvents") != null && Tables.Get("ZendaToEvents").Items.Count == 2);
+
+			List<string> events;
+			lock (GameServer.Gate)
+				events = Tables.Get("ZendaToEvents").Items.Where(e => e.S("CreativeId") == "CR_IMAGE" && e.S("PlacementId") == "zt-splash").SelectMany(e => e.SS("Events")).ToList();
+			Assert.Equal(new[] { "Close", "Close_Image", "Show", "ShowImage" }, events.OrderBy(e => e));
+			Assert.Empty(Directory.GetFiles(Meldania.Engine.Cache.MeldaniaCache.GetFullCachePath(ZendaToEventLogFile.LOG_FOLDER_RELATIVE)));
+		}
+
+		[Fact]
+		public void TheTagManagersEventsAndScreensAreRecordedWithTheirLabelsValuesAndDimensions()
+		{
+			MeldaniaAnalyticsTagManager.TrackEventAchievementCoinPrize(25);
+			MeldaniaAnalyticsTagManager.TrackEventIncentAd("ViewSuccess", "ZendaTo", null, AdLocation.EasyShop);
+			MeldaniaAnalyticsTagManager.TrackScreenAdAfterEndGameQuit();
+
+			Assert.Contains(log, l => l.StartsWith("Analytics event") && l.EndsWith("Coin / Earned / Prizes = 25"));
+			Assert.Contains(log, l => l.StartsWith("Analytics event") && l.Contains("IncentAd / ViewSuccess") && l.EndsWith("[AdNetwork: ZendaTo] [AdLocation: EasyShop]"));
+			Assert.Contains(log, l => l.StartsWith("Analytics screen") && l.EndsWith("AdAfterEndGame Quit"));
+		}
+
+		[Fact]
+		public void SubscribingToPushRecordsTheDeviceOnTheServerAndThanksThePlayer()
+		{
+			StartToHome();
+			SubscribeButton button = Prefab<SubscribeButton>();
+			button.Subscribe();
+			Assert.False(PushNotiSettings.IsUserSubscribed);   // only a real phone subscribes from the button
+			Assert.Contains(log, l => l.Contains("Subscribe / Button clicked"));
+
+			PushNotificationService.Subscribe(true, button.gameObject);
+			Wait(() => PushNotiSettings.IsUserSubscribed);
+			Assert.Equal("00000000-0000-4000-8000-000000000001", PushNotiSettings.OneSignalId);
+			Assert.Equal("Yes", Row("NotiSubscriptions", AccountPortal.CurrentAccountID).S("Subscribe"));
+			Wait(() => UnityEngine.Object.FindObjectOfType<UIMsgBox>() != null);
+
+			oneSigSyncResponse status = null;
+			NotiTableTransaction.CheckStatus(r => status = r);
+			Wait(() => status != null);
+			Assert.True(status.isSub);
+		}
+
+		[Fact]
+		public void WithoutAPushIdSubscribingFailsAndGivesTheButtonBack()
+		{
+			string settings = Path.Combine(Application.persistentDataPath, "plugins.json");
+			File.WriteAllText(settings, "{ \"oneSignal\": { \"playerId\": \"\" } }");
+			Environment.SetEnvironmentVariable("PLUGINS_SETTINGS", settings);
+			StartToHome();
+			bool failed = false;
+			PushNotificationService.Subscribe(true, null, null, () => failed = true);
+			Assert.True(failed);
+			Assert.False(PushNotiSettings.IsUserSubscribed);
+		}
+
+		[Fact]
+		public void FacebookSignInLinksTheAccountAndSignOutUnlinksIt()
+		{
+			StartToHome();
+			string guest = AccountPortal.CurrentAccountID;
+			FacebookSignIn button = SignIn();
+
+			Assert.Equal(LocalFacebookId, AccountPortal.CurrentAccountConnectedFacebookID);
+			Assert.Equal(LocalFacebookId, Row("Accounts", AccountPortal.CurrentAccountID).S("FacebookId"));
+			Assert.Equal("Local Player", AccountPortal.CurrentAccountDisplayName);
+			Assert.Equal(LeaderboardControl.LeaderboardType.Friends, LeaderboardControl.PreferredLeaderboard);
+			Assert.False(button.signInFacebook.activeSelf);
+			Assert.True(button.signOut.activeSelf);
+
+			bool? signedOut = null;
+			button.SignOut(ok => signedOut = ok);
+			Wait(() => signedOut == true);
+			Assert.False(FacebookConnect2.IsConnected);
+			Assert.True(string.IsNullOrEmpty(AccountPortal.CurrentAccountConnectedFacebookID));
+			Assert.NotEqual(guest, AccountPortal.CurrentAccountID);
+			Assert.True(button.signInFacebook.activeSelf);
+			Assert.False(button.signOut.activeSelf);
+		}
+
+		[Fact]
+		public void TheLeaderboardShowsTheFriendsBestScoresThenTheGlobalRanking()
+		{
+			StartToHome();
+			SignIn();
+			Player.LoadScene("Leaderboard");
+			Player.Run(1);
+			TheGame.Mode = Lane.lane4;
+			TheGame.Difficulty = Difficulty.easy;
+			LeaderboardControl board = Prefab<LeaderboardControl>();
+			board.Setup(false, "L0001", Lane.lane4, Difficulty.easy);
+			board.Refresh();
+			Wait(() => UnityEngine.Object.FindObjectsOfType<LeaderboardItemControl>().Count(i => i.scoreLabel.text != "") == 2);
+			Assert.Equal(LeaderboardControl.LeaderboardType.Friends, board.currentShow);
+			Assert.Equal(new[] { "1 Alice 91000", "2 Bob 75000" }, Rows());
+
+			board.ToggleGlobal();
+			Wait(() => Rows().Length == 3);
+			Assert.Equal(new[] { "1 Alice 91000", "2 Bob 75000", "3 Chen 52000" }, Rows());
+		}
+
+		static string[] Rows()
+		{
+			return UnityEngine.Object.FindObjectsOfType<LeaderboardItemControl>().Where(i => i.scoreLabel.text != "")
+				.Select(i => i.rankLabel.text + " " + i.nameLabel.text + " " + i.scoreLabel.text).OrderBy(r => r).ToArray();
+		}
+
+		[Fact]
+		public void AThapsterModeLeaderboardRanksTheThapsterModeScores()
+		{
+			lock (GameServer.Gate)
+				Tables.Get("AccountScores").Put(new Item().Set("AccountId", "seedplayer000002").Set("ProductId_Mode_Difficulty", "global:TM_L0001_4key_easy").Set("BestScore", 33000L));
+			StartToHome();
+			Player.LoadScene("Leaderboard");
+			Player.Run(1);
+			TheGame.Mode = Lane.lane4;
+			TheGame.Difficulty = Difficulty.easy;
+			LeaderboardControl board = Prefab<LeaderboardControl>();
+			board.Setup(true, "L0001", Lane.lane4, Difficulty.easy);
+			board.Refresh();
+			Wait(() => Rows().Length == 1);
+			Assert.Equal(new[] { "1 Bob 33000" }, Rows());
+		}
+
+		[Fact]
+		public void ASongRequestVoteAndASongRatingCountOncePerPlayer()
+		{
+			StartToHome();
+			string aid = AccountPortal.CurrentAccountID;
+			SongVotingResult? vote = null;
+			SongVoting.VoteRequest(aid, "yt0000000001", r => vote = r);
+			Wait(() => vote.HasValue);
+			Assert.True(vote.Value.justVoted);
+			SongVoting.VoteRequest(aid, "yt0000000001", r => vote = r);
+			Assert.True(vote.Value.alreadyVoted);
+			Assert.NotNull(Row("SongVotes", "yt0000000001", aid));
+
+			SongRatingResult? rating = null;
+			SongRating.RateRequest(aid, "L0001", Lane.lane4, Difficulty.easy, SongRatingChoice.Great, r => rating = r);
+			Wait(() => rating.HasValue);
+			Assert.True(rating.Value.justRated);
+			Assert.Equal(4, Row("SongRatings", "L0001_lane4_easy", aid).N("Rating"));
+		}
+
+		[Fact(Skip = NeedsAdServerHost)]
+		public void TheSongRequestSearchFindsTheVideosOfTheKeyword()
+		{
+			StartToHome();
+			SongVotingSearchResult? found = null;
+			SongVotingSearch.Search("sunrise", r => found = r);
+			Wait(() => found.HasValue);
+			Assert.Equal(new[] { "yt0000000001", "yt0000000002" }, found.Value.items.Select(i => i.id.videoId));
+			Assert.Equal("Blue Lantern", found.Value.items[0].snippet.channelTitle);
+		}
+
+		[Fact]
+		public void ASongTileAsksForFacebookFirstAndABadgeCountsItsClick()
+		{
+			lock (GameServer.Gate)
+				Tables.Get("Products").Get("L0002").Set("RequireFacebook", "Yes").Set("iTunes", "https://music.example/neon-run");
+			StartToHome();
+			Locale.Strings.songSelectRequireFacebook = "Connect Facebook to play this song";
+			SmallSongItem tile = Prefab<SmallSongItem>();
+			TheGame.Mode = Lane.lane4;
+			TheGame.Difficulty = Difficulty.easy;
+			tile.Setup("L0002");
+			tile.Click();
+			Wait(() => UnityEngine.Object.FindObjectOfType<UIMsgBox>() != null);
+			Assert.Equal("Connect Facebook to play this song", UnityEngine.Object.FindObjectOfType<UIMsgBox>().message.text);
+			ClickMsgBox(1);
+			Player.Run(2);
+
+			iTunesBadge badge = Prefab<iTunesBadge>();
+			badge.Setup("L0002");
+			badge.Go();
+			ClickMsgBox(0);
+			Wait(() => Row("Counters", "iTunes_L0002") != null);
+			Assert.Equal(1, Row("Counters", "iTunes_L0002").N("Count"));
+		}
+	}
+}

@@ -1,0 +1,376 @@
+using System;
+using System.Linq;
+using GameServerStandIn;
+using UnityEngine;
+using UnityEngine.Purchasing.StandIn;
+using UnityEngine.StandIn;
+using Xunit;
+using Xunit.Abstractions;
+
+namespace Game.Tests
+{
+	// The scene the shop tests run in: it serializes a GlobalManager (as AppLaunch does) and a locale.
+	public class ShopTestScene : MonoBehaviour
+	{
+		public GlobalManager globalManager;
+		public LocaleStrings english;
+		public CurrencyWidget coinWidget;
+	}
+
+	// Shops, currencies, purchases, VIP, daily login and serial codes, against the stand-in server.
+	public class ShopTests : EngineTest
+	{
+		readonly ITestOutputHelper output;
+
+		public ShopTests(ITestOutputHelper output)
+		{
+			this.output = output;
+			Player.LogWritten += Log;
+			GameServer.Reset();
+			GameServer.Start();
+			// AppLaunch sets the client up once a process; each test then gets its own GlobalManager.
+			Player.LoadScene("AppLaunch");
+			Player.LoadScene(typeof(ShopTestScene).FullName);
+			new GameObject("uGUI camera") { tag = "uGUICamera" }.AddComponent<Camera>();
+			ShopTestScene scene = UnityEngine.Object.FindObjectOfType<ShopTestScene>();
+			if (GlobalManager.instance == null)
+				UnityEngine.Object.Instantiate(scene.globalManager);
+			// the region choice, as AppRegionSyncScreen makes it, then the account sync
+			bool resolved = false;
+			ServerResolve.Start(() => resolved = true, e => { });
+			Assert.True(Player.RunUntil(() => resolved, 600));
+			AppRegionMetaTable.Instance.Scan();
+			Assert.True(Player.RunUntil(() => !AppRegionMetaTable.Instance.IsTransacitoning, 600));
+			scene.english.languageCode = "EN";
+			scene.english.noTransactionToRecover = "No purchase to recover.";
+			LocaleSetting.SetLocaleStrings(new[] { scene.english });
+			AppRegionMeta.SelectedAppRegionId = "GLOBAL";
+			Sync();
+			NestPriceLabels();
+		}
+
+		// What the shop prefabs hold and the stand-in lacks: a price widget's label sits inside the widget.
+		static void NestPriceLabels()
+		{
+			EasyShopDialog easyShop = GlobalManager.instance.easyShop_prefab.GetComponent<EasyShopDialog>();
+			Nest(easyShop.easyShopItem_prefab.GetComponent<EasyShopItem>().priceWidget.valueLabel.transform);
+			Nest(GlobalManager.instance.themeInfoDialogNewUI_prefab.GetComponent<ThemeInfoDialogNewUI>().priceWidget.valueLabel.transform);
+		}
+
+		static void Nest(Transform label)
+		{
+			label.SetParent(new GameObject(label.name + " box").transform, false);
+		}
+
+		void Log(string line)
+		{
+			output.WriteLine(line);
+		}
+
+		public override void Dispose()
+		{
+			StoreStandIn.PayNextPurchases(false);
+			FacebookConnect2.LogOut();
+			// back to the locale the GlobalManager prefab ships
+			LocaleSetting.SetLocaleStrings(null);
+			LocaleSetting.Init("GLOBAL");
+			Player.LogWritten -= Log;
+			base.Dispose();
+		}
+
+		static void Sync()
+		{
+			bool done = false;
+			GlobalManager.instance.gameObject.AddComponent<GlobalSync>().Sync(() => done = true);
+			Assert.True(Player.RunUntil(() => done && !DatabaseHubWorker.HasTransaction, 3000));
+		}
+
+		static void Settle()
+		{
+			Assert.True(Player.RunUntil(() => !DatabaseHubWorker.HasTransaction, 3000));
+			Player.Run(2);
+		}
+
+		// The server's balance of the account, then synced to the client.
+		static void Grant(string type, long amount)
+		{
+			lock (GameServer.Gate)
+				Wallet.Add(AccountPortal.CurrentAccountID, type, amount);
+			Sync();
+		}
+
+		static UIMsgBox Box()
+		{
+			return UnityEngine.Object.FindObjectsOfType<UIMsgBox>().LastOrDefault(b => !b.isDestroyed);
+		}
+
+		static void Press(int button)
+		{
+			Assert.True(Player.RunUntil(() => Box() != null, 10));
+			Box().GetComponentsInChildren<MsgBoxItem>()[button].GetComponentInChildren<UIButtonMessage>().SendMessage("OnClick");
+			Player.Run(1);
+		}
+
+		static EasyShopItem[] EasyShopItems()
+		{
+			return EasyShopDialog.Instance.itemsGrid.GetComponentsInChildren<EasyShopItem>();
+		}
+
+		static EasyShopDialog OpenEasyShop(EasyShopType type)
+		{
+			EasyShopDialog.Show(type);
+			Player.Run(2);
+			Settle();
+			return EasyShopDialog.Instance;
+		}
+
+		static void CloseEasyShop()
+		{
+			EasyShopDialog.Instance.SendMessage("CloseCall");
+			Player.Run(1);
+		}
+
+		[Fact]
+		public void EachShopTabListsItsItemsFromTheTables()
+		{
+			var tabs = new (EasyShopType, string[])[]
+			{
+				(EasyShopType.IAP, new[] { "tp_pack_1", "tp_pack_2" }), (EasyShopType.VIP, new[] { "vip_30" }),
+				(EasyShopType.ThapPoint_ThapCoin, new[] { "ThapPoint_ThapCoin_0" }), (EasyShopType.Items, new[] { "09 02 03", "11 02 05" }),
+				(EasyShopType.Upgrades, new[] { "14" }), (EasyShopType.Skins, new[] { "S0002", "S0003" }), (EasyShopType.Egg, new[] { "ThapCoin_Egg-1_0" }),
+				(EasyShopType.GuardianGacha, new[] { "ThapPoint_Gacha-1o3_0" }), (EasyShopType.Stardust, new[] { "ThapCoin_Stardust_0" })
+			};
+			// a balance widget opens its currency's shop
+			CurrencyWidget coinWidget = UnityEngine.Object.Instantiate(UnityEngine.Object.FindObjectOfType<ShopTestScene>().coinWidget);
+			coinWidget.Set(ConversionKey.ThapCoin, null);
+			coinWidget.SendMessage("OnButtonClicked");
+			Player.Run(2);
+			Assert.Equal(EasyShopType.ThapPoint_ThapCoin, EasyShopDialog.Instance.ShopType);
+			CloseEasyShop();
+			foreach (var (type, names) in tabs)
+			{
+				OpenEasyShop(type);
+				Assert.Equal(type, EasyShopDialog.Instance.ShopType);
+				Assert.Superset(names.ToHashSet(), EasyShopItems().Select(i => i.name).ToHashSet());
+				CloseEasyShop();
+				Assert.Null(EasyShopDialog.Instance);
+
+				ShopDialogNewUI.Show(type);
+				Player.Run(2);
+				Settle();
+				Assert.Equal(type, ShopDialogNewUI.Instance.ShopType);
+				Assert.Superset(names.ToHashSet(), ShopDialogNewUI.Instance.itemRoot.GetComponentsInChildren<ShopItemNewUI>(true).Select(i => i.name).ToHashSet());
+				ShopDialogNewUI.Instance.SendMessage("Close");
+				Player.Run(1);
+			}
+		}
+
+		[Fact]
+		public void GemsBuyCoinsThenTheEmptyWalletOffersTheGemShop()
+		{
+			CurrencyWidget coinWidget = UnityEngine.Object.Instantiate(UnityEngine.Object.FindObjectOfType<ShopTestScene>().coinWidget);
+			coinWidget.Set(ConversionKey.ThapCoin, null);
+			OpenEasyShop(EasyShopType.ThapPoint_ThapCoin);
+			EasyShopItem coins = EasyShopItems().Single();
+			coins.SendMessage("Call");
+			Press(0);
+			Settle();
+			Assert.Equal(0, AccountPortal.CurrentAccountThapPoint);
+			Assert.Equal(1500, AccountPortal.CurrentAccountThapCoin);
+			Assert.Equal(1500, coinWidget.CurrentValue);
+			Press(0);
+
+			coins.SendMessage("Call");
+			Press(0);
+			Player.Run(2);
+			Assert.Equal(EasyShopType.IAP, EasyShopDialog.Instance.ShopType);
+			CloseEasyShop();
+
+			OpenEasyShop(EasyShopType.Egg);
+			EasyShopItem("ThapCoin_Egg-1_0").SendMessage("Call");
+			Press(0);
+			Settle();
+			Assert.Equal(1300, AccountPortal.CurrentAccountThapCoin);
+			Assert.Equal(1, CurrencyHelper.GetCurrentAmount("Egg-1"));
+		}
+	
+		static EasyShopItem EasyShopItem(string name)
+		{
+			return EasyShopItems().Single(i => i.name == name);
+		}
+
+		[Fact]
+		public void MoneyPurchasesAreRefusedUnpaidAndRedeemedWhenPaid()
+		{
+			OpenEasyShop(EasyShopType.IAP);
+			EasyShopItem("tp_pack_1").SendMessage("Call");
+			Assert.True(Player.RunUntil(() => Box() != null, 10));
+			Assert.StartsWith("[605]", Box().title.text);
+			Press(0);
+			Assert.False(EasyShopDialog.Instance.Processing);
+			Assert.Equal(10, AccountPortal.CurrentAccountThapPoint);
+
+			StoreStandIn.PayNextPurchases(true);
+			EasyShopItem("tp_pack_1").SendMessage("Call");
+			Settle();
+			Assert.Equal(110, AccountPortal.CurrentAccountThapPoint);
+			Assert.False(EasyShopDialog.Instance.Processing);
+			Press(0);
+			CloseEasyShop();
+
+			OpenEasyShop(EasyShopType.VIP);
+			EasyShopItem("vip_30").SendMessage("Call");
+			Settle();
+			Assert.True(VIPManagerInstance.Instance.IsActive());
+			Assert.InRange(VIPManagerInstance.Instance.TimeRemain(), 30 * 86400 - 60, 30 * 86400);
+		}
+
+		[Fact]
+		public void RestoreWithNothingPendingSaysSo()
+		{
+			OpenEasyShop(EasyShopType.IAP);
+			EasyShopDialog.Instance.SendMessage("Restore");
+			Assert.True(Player.RunUntil(() => Box() != null, 10));
+			Assert.Equal(Locale.Strings.noTransactionToRecover, Box().message.text);
+			Press(0);
+			Assert.False(EasyShopDialog.Instance.Processing);
+		}
+	
+		[Fact]
+		public void ThemeBoughtWithItsFragmentDiscountThenFavouritedAndSelected()
+		{
+			Grant("TF_S0002", 5);
+			ShopDialogNewUI.Show(EasyShopType.Skins);
+			Player.Run(2);
+			Settle();
+			ShopItemNewUI neon = ShopDialogNewUI.Instance.itemRoot.GetComponentsInChildren<ShopItemNewUI>(true).Single(i => i.name == "S0002");
+			neon.Call();
+			ThemeInfoDialogNewUI info = UnityEngine.Object.FindObjectOfType<ThemeInfoDialogNewUI>();
+			Assert.Equal("150", info.priceWidget.valueLabel.text.Trim());
+
+			info.Buy();
+			Press(0);
+			Settle();
+			Assert.Equal(350, AccountPortal.CurrentAccountThapCoin);
+			Assert.True(InventoryTable.Instance.HasProduct("S0002"));
+			Press(0);
+
+			info.SetFavourite();
+			Assert.True(ShopNewUIHelper.IsThemeFavorite("S0002"));
+			Assert.Equal("S0002", UserTheme.LastSelectedTheme);
+		}
+	
+		[Fact]
+		public void SongBoughtWithGemsLockedByLevelUnlessVipAndFreeOfTheDay()
+		{
+			Grant("ThapPoint", 20);
+			bool bought = false;
+			ProductPurchase.DoClientBuy("L0003", null, null, () => bought = true, null, null, SongPurchaseLocation.SongInfoScreen);
+			Press(1);
+			Settle();
+			Assert.True(bought);
+			Assert.Equal(10, AccountPortal.CurrentAccountThapPoint);
+			Assert.True(InventoryTable.Instance.HasProduct("L0003"));
+
+			Assert.True(ProductLocker.IsLockedSong("L0004", Lane.lane4, Difficulty.easy));
+			Assert.Equal(15, ProductLocker.GetMinimumLevel("L0004", Lane.lane4, Difficulty.easy));
+			Assert.False(ProductLocker.IsLockedSong("L0001", Lane.lane4, Difficulty.easy));
+			lock (GameServer.Gate)
+				AccountWith("VIPExpire", GameServer.UnixNow + 3600).Set("FSD", "L0002");
+			Sync();
+			Assert.False(ProductLocker.IsLockedSong("L0004", Lane.lane4, Difficulty.easy));
+			Assert.True(Promotions.IsFSD("L0002"));
+			Assert.False(Promotions.IsFSD("L0003"));
+		}
+
+		static Item AccountWith(string attr, object value)
+		{
+			return Accounts.Table.Get(AccountPortal.CurrentAccountID).Set(attr, value);
+		}
+
+		[Fact]
+		public void DailyLoginGrantsTheBoardRewardOncePerDay()
+		{
+			bool signedIn = false;
+			FacebookConnect2.LogIn(r => signedIn = r.success);
+			Assert.True(Player.RunUntil(() => signedIn, 600));
+			bool closed = false;
+			DailyLoginDialogNewUI.CheckIn(() => closed = true);
+			Settle();
+			Assert.Equal(540, AccountPortal.CurrentAccountThapCoin);
+			DailyLoginDialogNewUI board = UnityEngine.Object.FindObjectOfType<DailyLoginDialogNewUI>();
+			Assert.Equal(7, board.dailyItemList.Count);
+			board.SendMessage("OnClose");
+			Assert.True(Player.RunUntil(() => closed, 120));
+
+			closed = false;
+			DailyLoginDialogNewUI.CheckIn(() => closed = true);
+			Settle();
+			Assert.True(closed);
+			Assert.Null(UnityEngine.Object.FindObjectOfType<DailyLoginDialogNewUI>());
+			Assert.Equal(540, AccountPortal.CurrentAccountThapCoin);
+		}
+
+		[Fact]
+		public void SerialCodeGrantsItsRewardOnceAndAWrongOneIsRefused()
+		{
+			SerialSubmitResponse answer = null;
+			SerialSubmit.Submit("WELCOME500", r => answer = r);
+			Press(0);
+			Assert.True(Player.RunUntil(() => answer != null, 600));
+			Assert.True(answer.ok);
+			Assert.Equal(1000, AccountPortal.CurrentAccountThapCoin);
+
+			answer = null;
+			SerialSubmit.Submit("WELCOME500", r => answer = r);
+			Assert.True(Player.RunUntil(() => Box() != null, 600));
+			Assert.Equal("This serial code has already been used.", Box().message.text);
+			Press(0);
+			Assert.False(answer.ok);
+
+			answer = null;
+			SerialSubmit.Submit("NOSUCHCODE", r => answer = r);
+			Assert.True(Player.RunUntil(() => Box() != null, 600));
+			Assert.Equal("This serial code is not valid.", Box().message.text);
+			Press(0);
+			Assert.Equal(1000, AccountPortal.CurrentAccountThapCoin);
+		}
+	
+		[Fact]
+		public void ServerRefusesAnExchangeTheWalletCannotPay()
+		{
+			lock (GameServer.Gate)
+				Wallet.Add(AccountPortal.CurrentAccountID, "ThapPoint", -10);
+			OpenEasyShop(EasyShopType.ThapPoint_ThapCoin);
+			EasyShopItem("ThapPoint_ThapCoin_0").SendMessage("Call");
+			Press(0);
+			Settle();
+			Assert.Contains("not enough ThapPoint", Box().message.text);
+			Press(0);
+			Assert.Null(EasyShopDialog.Instance);
+			lock (GameServer.Gate)
+				Assert.Equal(500, Wallet.Balance(AccountPortal.CurrentAccountID, "ThapCoin"));
+		}
+
+		[Fact]
+		public void PermanentUpgradeIsBoughtOnce()
+		{
+			Grant("ThapPoint", 100);
+			OpenEasyShop(EasyShopType.Upgrades);
+			EasyShopItem("14").SendMessage("Call");
+			Press(0);
+			Settle();
+			Press(0);
+			Assert.True(EasyShopItem("14").IsUpgraded);
+			Assert.Equal(60, AccountPortal.CurrentAccountThapPoint);
+
+			CurrencyExchangeResponse again = null;
+			CurrencyExchange.Exchange("ThapPoint", "SpeedX5", 0, 1, r => again = r);
+			Settle();
+			Assert.False(again.ok);
+			Assert.Equal(403, again.errorcode);
+			lock (GameServer.Gate)
+				Assert.Equal(60, Wallet.Balance(AccountPortal.CurrentAccountID, "ThapPoint"));
+		}
+	}
+}
