@@ -107,6 +107,9 @@ namespace GameServerStandIn
 
 		public static void Start(int port)
 		{
+			// The outside hosts the game names (*.example: the ad server, the song search) are this server.
+			if (Environment.GetEnvironmentVariable("GAME_HOSTS") == null)
+				Environment.SetEnvironmentVariable("GAME_HOSTS", "*.example=127.0.0.1:" + port);
 			lock (Gate)
 			{
 				if (listener != null)

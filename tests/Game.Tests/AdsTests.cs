@@ -14,7 +14,6 @@ namespace Game.Tests
 	// and ratings, and the song tiles' social gates, against the stand-in server.
 	public class AdsTests : EngineTest
 	{
-		const string NeedsAdServerHost = "the client names the ad server and search resolver by *.example hosts, which the WWW stand-in does not yet send to the stand-in server";
 		const string LocalFacebookId = "100000000000001";
 
 		readonly List<string> scenes = new List<string>();
@@ -110,7 +109,7 @@ namespace Game.Tests
 			return button;
 		}
 
-		[Fact(Skip = NeedsAdServerHost)]
+		[Fact]
 		public void TheSplashAndEndOfSongAdsShowAnImageAndAVideoThenGoOnToTheirNextScenes()
 		{
 			GiveRegionAds();
@@ -129,7 +128,7 @@ namespace Game.Tests
 			Assert.True(Reaches(typeof(LevelSummaryScreen).Name));
 		}
 
-		[Fact(Skip = NeedsAdServerHost)]
+		[Fact]
 		public void AnAdsEventsAreLoggedAndUploadedWhenItEnds()
 		{
 			GiveRegionAds();
@@ -138,12 +137,13 @@ namespace Game.Tests
 			AdNetwork.ShowAd(AdLocation.Splash, false, () => done = true, 0f, true);
 			Wait(() => UnityEngine.Object.FindObjectOfType<ZendaToImagePlayer>() != null);
 			ClickAdButton("close");
-			Wait(() => done && Tables.Get("ZendaToEvents") != null && Tables.Get("ZendaToEvents").Items.Count == 2);
-
-			List<string> events;
-			lock (GameServer.Gate)
-				events = Tables.Get("ZendaToEvents").Items.Where(e => e.S("CreativeId") == "CR_IMAGE" && e.S("PlacementId") == "zt-splash").SelectMany(e => e.SS("Events")).ToList();
-			Assert.Equal(new[] { "Close", "Close_Image", "Show", "ShowImage" }, events.OrderBy(e => e));
+			Func<List<string>> uploaded = () =>
+			{
+				lock (GameServer.Gate)
+					return Tables.Open("ZendaToEvents", "EventId").Items.Where(e => e.S("CreativeId") == "CR_IMAGE" && e.S("PlacementId") == "zt-splash").SelectMany(e => e.SS("Events")).ToList();
+			};
+			Wait(() => done && uploaded().Count == 4);
+			Assert.Equal(new[] { "Close", "Close_Image", "Show", "ShowImage" }, uploaded().OrderBy(e => e));
 			Assert.Empty(Directory.GetFiles(Meldania.Engine.Cache.MeldaniaCache.GetFullCachePath(ZendaToEventLogFile.LOG_FOLDER_RELATIVE)));
 		}
 
@@ -172,7 +172,7 @@ namespace Game.Tests
 			Wait(() => PushNotiSettings.IsUserSubscribed);
 			Assert.Equal("00000000-0000-4000-8000-000000000001", PushNotiSettings.OneSignalId);
 			Assert.Equal("Yes", Row("NotiSubscriptions", AccountPortal.CurrentAccountID).S("Subscribe"));
-			Wait(() => UnityEngine.Object.FindObjectOfType<UIMsgBox>() != null);
+			ClickMsgBox(0);   // the thank-you box
 
 			oneSigSyncResponse status = null;
 			NotiTableTransaction.CheckStatus(r => status = r);
@@ -281,7 +281,7 @@ namespace Game.Tests
 			Assert.Equal(4, Row("SongRatings", "L0001_lane4_easy", aid).N("Rating"));
 		}
 
-		[Fact(Skip = NeedsAdServerHost)]
+		[Fact]
 		public void TheSongRequestSearchFindsTheVideosOfTheKeyword()
 		{
 			StartToHome();

@@ -211,6 +211,7 @@ namespace Game.Tests
 		[Fact]
 		public void ThemeTooDearOffersTheGemShop()
 		{
+			Grant("ThapPoint", 20 - ServerBalance("ThapPoint"));
 			OpenGuardiansDialog();
 			GuardiansDialog.Instance.Select("S0102");
 			GuardiansDialog.Instance.BuyTheme();
@@ -474,21 +475,27 @@ namespace Game.Tests
 			TheGame.Mode = Lane.lane4;
 			TheGame.Difficulty = Difficulty.easy;
 			TheGame.PlayRequestId = "play-post";
-			HitEval hitEval = Record(18, 2, 0);
-			var score = new ScoreSubmitResponse
+			string gi = GiveGuardians("S0001", ("G01", 40, 2))[0];
+			lock (GameServer.Gate) // the play ticket of the theme and its band, the theme's egg half way
 			{
-				expTotal = 120,
-				expGain = 20,
-				parsedJSON = new ScoreSubmitResponse_Base { expTotal = 120, expGain = 20, isHatching = true, themeProductId = "S0001" },
-				json = (Dictionary<string, object>)MiniJSON.Deserialize("{\"hatchingEggType\":1,\"eggExp\":200,\"eggExpGain\":50,"
-					+ "\"guardians\":[{\"ddbItem\":{\"GuardianInstanceId\":{\"S\":\"gi9\"},\"GuardianId\":{\"S\":\"G01\"},\"Exp\":{\"N\":\"60\"}},\"expGain\":20}]}")
-			};
+				Tables.Open("OpenPlays", "PlayRequestId").Put(new Item().Set("PlayRequestId", "play-post").Set("AccountId", AccountPortal.CurrentAccountID).Set("ProductId", "L9001")
+					.Set("ThemeId", "S0001").Set("GuardianInstanceIds", gi));
+				Tables.Open("Inventories", "AccountId", "ProductId").Put(new Item().Set("AccountId", AccountPortal.CurrentAccountID).Set("ProductId", "S0001")
+					.Set("IncubatingEgg", "Egg-1").Set("HatchExp", 100L));
+			}
+			HitEval hitEval = Record(18, 2, 0);
 			bool next = false;
-			PostGameDialog dialog = PostGameDialog.Show(score, hitEval, () => next = true);
+			PostGameDialog dialog = null;
+			new GamePlayScreenScoreSubmit().SubmitScore(hitEval, r => dialog = PostGameDialog.Show(r, hitEval, () => next = true), null);
+			Assert.True(Player.RunUntil(() => dialog != null, 600));
+			Assert.Equal(gi, dialog.ResultMeta.guardianInstances[0].guardianInstanceId);
 			Assert.Equal(40, dialog.ResultMeta.guardianInstances[0].guardianOldExp);
-			Assert.Equal(150, dialog.ResultMeta.egg.eggOldExp);
+			Assert.Equal(59, dialog.ResultMeta.guardianInstances[0].guardianNewExp);
+			Assert.Equal(100, dialog.ResultMeta.egg.eggOldExp);
+			Assert.Equal(150, dialog.ResultMeta.egg.eggNewExp);
 			Assert.Equal(350, dialog.ResultMeta.egg.hatchExp);
-			Assert.Equal(100, dialog.ResultMeta.player.playerOldExp);
+			Assert.Equal(AccountPortal.CurrentAccountExp - 19, dialog.ResultMeta.player.playerOldExp);
+			Assert.Equal(150, Theme.Get("S0001").IncubationExp);
 
 			Assert.True(Player.RunUntil(() => dialog.headerAnimation.enabled, 1200));
 			Assert.Equal(30, ServerBalance("Stardust"));

@@ -9,10 +9,9 @@ using Xunit.Abstractions;
 
 namespace Game.Tests
 {
-	// The scene the shop tests run in: it serializes a GlobalManager (as AppLaunch does) and a locale.
+	// The scene the shop tests run in: a locale with every text blank and a coin balance widget, as screens have.
 	public class ShopTestScene : MonoBehaviour
 	{
-		public GlobalManager globalManager;
 		public LocaleStrings english;
 		public CurrencyWidget coinWidget;
 	}
@@ -28,13 +27,11 @@ namespace Game.Tests
 			Player.LogWritten += Log;
 			GameServer.Reset();
 			GameServer.Start();
-			// AppLaunch sets the client up once a process; each test then gets its own GlobalManager.
+			// AppLaunch sets the client up and makes the GlobalManager, then the test's scene replaces it.
 			Player.LoadScene("AppLaunch");
 			Player.LoadScene(typeof(ShopTestScene).FullName);
 			new GameObject("uGUI camera") { tag = "uGUICamera" }.AddComponent<Camera>();
 			ShopTestScene scene = UnityEngine.Object.FindObjectOfType<ShopTestScene>();
-			if (GlobalManager.instance == null)
-				UnityEngine.Object.Instantiate(scene.globalManager);
 			// the region choice, as AppRegionSyncScreen makes it, then the account sync
 			bool resolved = false;
 			ServerResolve.Start(() => resolved = true, e => { });
@@ -71,9 +68,6 @@ namespace Game.Tests
 		{
 			StoreStandIn.PayNextPurchases(false);
 			FacebookConnect2.LogOut();
-			// back to the locale the GlobalManager prefab ships
-			LocaleSetting.SetLocaleStrings(null);
-			LocaleSetting.Init("GLOBAL");
 			Player.LogWritten -= Log;
 			base.Dispose();
 		}
@@ -111,6 +105,14 @@ namespace Game.Tests
 			Player.Run(1);
 		}
 
+		// A screen's coin balance widget.
+		static CurrencyWidget CoinWidget()
+		{
+			CurrencyWidget widget = UnityEngine.Object.Instantiate(UnityEngine.Object.FindObjectOfType<ShopTestScene>().coinWidget);
+			widget.Set(ConversionKey.ThapCoin, null);
+			return widget;
+		}
+
 		static EasyShopItem[] EasyShopItems()
 		{
 			return EasyShopDialog.Instance.itemsGrid.GetComponentsInChildren<EasyShopItem>();
@@ -141,8 +143,7 @@ namespace Game.Tests
 				(EasyShopType.GuardianGacha, new[] { "ThapPoint_Gacha-1o3_0" }), (EasyShopType.Stardust, new[] { "ThapCoin_Stardust_0" })
 			};
 			// a balance widget opens its currency's shop
-			CurrencyWidget coinWidget = UnityEngine.Object.Instantiate(UnityEngine.Object.FindObjectOfType<ShopTestScene>().coinWidget);
-			coinWidget.Set(ConversionKey.ThapCoin, null);
+			CurrencyWidget coinWidget = CoinWidget();
 			coinWidget.SendMessage("OnButtonClicked");
 			Player.Run(2);
 			Assert.Equal(EasyShopType.ThapPoint_ThapCoin, EasyShopDialog.Instance.ShopType);
@@ -168,8 +169,7 @@ namespace Game.Tests
 		[Fact]
 		public void GemsBuyCoinsThenTheEmptyWalletOffersTheGemShop()
 		{
-			CurrencyWidget coinWidget = UnityEngine.Object.Instantiate(UnityEngine.Object.FindObjectOfType<ShopTestScene>().coinWidget);
-			coinWidget.Set(ConversionKey.ThapCoin, null);
+			CurrencyWidget coinWidget = CoinWidget();
 			OpenEasyShop(EasyShopType.ThapPoint_ThapCoin);
 			EasyShopItem coins = EasyShopItems().Single();
 			coins.SendMessage("Call");
@@ -193,7 +193,7 @@ namespace Game.Tests
 			Assert.Equal(1300, AccountPortal.CurrentAccountThapCoin);
 			Assert.Equal(1, CurrencyHelper.GetCurrentAmount("Egg-1"));
 		}
-	
+
 		static EasyShopItem EasyShopItem(string name)
 		{
 			return EasyShopItems().Single(i => i.name == name);
@@ -235,7 +235,7 @@ namespace Game.Tests
 			Press(0);
 			Assert.False(EasyShopDialog.Instance.Processing);
 		}
-	
+
 		[Fact]
 		public void ThemeBoughtWithItsFragmentDiscountThenFavouritedAndSelected()
 		{
@@ -259,7 +259,7 @@ namespace Game.Tests
 			Assert.True(ShopNewUIHelper.IsThemeFavorite("S0002"));
 			Assert.Equal("S0002", UserTheme.LastSelectedTheme);
 		}
-	
+
 		[Fact]
 		public void SongBoughtWithGemsLockedByLevelUnlessVipAndFreeOfTheDay()
 		{
@@ -335,7 +335,7 @@ namespace Game.Tests
 			Press(0);
 			Assert.Equal(1000, AccountPortal.CurrentAccountThapCoin);
 		}
-	
+
 		[Fact]
 		public void ServerRefusesAnExchangeTheWalletCannotPay()
 		{

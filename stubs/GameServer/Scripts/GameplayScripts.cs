@@ -10,7 +10,7 @@ namespace GameServerStandIn
 	static class GameplayScripts
 	{
 		static Table Products { get { return Tables.Open("Products", "ProductId"); } }
-		// Plays asked for and not yet scored: PlayRequestId, AccountId, ProductId, Started (unix s).
+		// Plays asked for and not yet scored: PlayRequestId, AccountId, ProductId, Started (unix s), ThemeId, GuardianInstanceIds.
 		static Table OpenPlays { get { return Tables.Open("OpenPlays", "PlayRequestId"); } }
 
 		// A play ticket: free, owned or pass plays cost nothing; arcade plays spend the price in the chosen currency.
@@ -55,7 +55,8 @@ namespace GameServerStandIn
 			}
 			plays.Put(today.Set(kind, today.N(kind) + 1));
 			string playRequestId = Guid.NewGuid().ToString("N");
-			OpenPlays.Put(new Item().Set("PlayRequestId", playRequestId).Set("AccountId", aid).Set("ProductId", pid).Set("Started", GameServer.UnixNow));
+			OpenPlays.Put(new Item().Set("PlayRequestId", playRequestId).Set("AccountId", aid).Set("ProductId", pid).Set("Started", GameServer.UnixNow)
+				.Set("ThemeId", q["themeid"]).Set("GuardianInstanceIds", q["gdinstids"]));
 			r["productId"] = pid;
 			r["playRequestId"] = playRequestId;
 			r["playCode"] = EncodeHelper.SimpleHash(playRequestId);
@@ -113,8 +114,41 @@ namespace GameServerStandIn
 			r["expTotal"] = account.N("Exp");
 			r["tcGain"] = tcGain;
 			r["tcTotal"] = Wallet.Add(aid, "ThapCoin", tcGain);
-			r["isHatching"] = false;
+			// the band's guardians gain the song's exp; the theme's egg gains HatchExp and hatches at its IncubationExp
+			Table guardians = Tables.Open("AccountGuardians", "AccountId", "GuardianInstanceId");
+			List<Item> band = (play.S("GuardianInstanceIds") ?? "").Split(',').Select(id => guardians.Get(aid, id)).Where(g => g != null)
+				.Select(g => guardians.Put(g.Set("Exp", g.N("Exp") + expGain).Set("LastUpdated", GameServer.UnixNow))).ToList();
+			Table inventories = Tables.Open("Inventories", "AccountId", "ProductId");
+			Item theme = play.S("ThemeId") == null ? null : inventories.Get(aid, play.S("ThemeId"));
+			string egg = theme == null ? null : theme.S("IncubatingEgg");
+			r["isHatching"] = egg != null;
 			r["eggJustHatched"] = false;
+			if (egg != null)
+			{
+				int type = int.Parse(egg.Substring(4));
+				long gain = long.Parse(CoreScripts.GameVar("HatchExp")), need = long.Parse(CoreScripts.GameVar("IncubationExpEgg-" + type));
+				r["hatchingEggType"] = type;
+				r["eggExp"] = Math.Min(theme.N("HatchExp") + gain, need);
+				r["eggExpGain"] = gain;
+				r["themeProductId"] = theme.S("ProductId");
+				theme.Set("HatchExp", theme.N("HatchExp") + gain);
+				if (theme.N("HatchExp") >= need)
+				{
+					Item hatched = guardians.Put(new Item().Set("AccountId", aid).Set("GuardianInstanceId", Guid.NewGuid().ToString("N").Substring(0, 12))
+						.Set("GuardianId", GuardiansScripts.Draw(GuardiansScripts.Guardians.Where(g => string.IsNullOrEmpty(g.S("ParentId")) && g.N("InstrumentId") == type).ToList(), "Chance").S("GuardianId"))
+						.Set("Exp", 0L).Set("Level", 1L).Set("HostingThemeId", theme.S("ProductId")).Set("LastUpdated", GameServer.UnixNow));
+					band.Add(hatched);
+					theme.Set("IncubatingEgg", null).Set("HatchExp", null);
+					r["eggJustHatched"] = true;
+					r["hatchedGuardianInstanceId"] = hatched.S("GuardianInstanceId");
+				}
+				inventories.Put(theme);
+				r["themeDdbItem"] = new Dictionary<string, object> { { "Item", theme.Ddb } };
+				r["inventoryVersion"] = inventories.VersionOf(aid);
+			}
+			r["guardians"] = band.Select(g => new Dictionary<string, object> { { "ddbItem", new Dictionary<string, object> { { "Item", g.Ddb } } },
+				{ "expGain", g.S("GuardianInstanceId") == r["hatchedGuardianInstanceId"] as string ? 0 : expGain } }).ToList();
+			r["accountGuardiansVersion"] = guardians.VersionOf(aid);
 		}
 
 		// The product's MaxInfo_<m>_<d> ({"MaxCombo":n,"TM_MaxCombo":n}); 0 when unknown.

@@ -2,7 +2,7 @@
 // Seeds (data/Guardians.json): Guardians (GuardianId, Name, ParentId, Rarity, InstrumentId, EvolveExp, EvolveStardust,
 // ReleaseStardust, MaxLevel, Chance, ExclusiveTo, Ability_<level>_<type>), RandomRewards (RewardId, Type, Value,
 // Weight), RandomRewardSpins (SpinIndex, Type, Value: the price of each respin), IncentActivity (IncentActivityId,
-// IsActive, Reward, RewardValue, CooldownHours, CustomConfig1/2) and the GameVars IncubationExpEgg-<type>.
+// IsActive, Reward, RewardValue, CooldownHours, CustomConfig1/2) and the GameVars HatchExp (a song's egg exp) and IncubationExpEgg-<type>.
 // A theme's incubating egg is kept on its Inventories row (IncubatingEgg, HatchExp).
 using System;
 using System.Collections.Generic;
@@ -16,11 +16,11 @@ namespace GameServerStandIn
 		const int MaxGuardiansPerTheme = 8;
 		static readonly Random random = new Random();
 
-		static Table Guardians { get { return Tables.Open("Guardians", "GuardianId"); } }
+		internal static Table Guardians { get { return Tables.Open("Guardians", "GuardianId"); } }
 		static Table AccountGuardians { get { return Tables.Open("AccountGuardians", "AccountId", "GuardianInstanceId"); } }
 
 		// One of the rows, drawn by their Weight (or Chance) attribute; null when there are none.
-		static Item Draw(List<Item> rows, string weightAttribute)
+		internal static Item Draw(List<Item> rows, string weightAttribute)
 		{
 			double total = rows.Sum(i => Weight(i, weightAttribute));
 			double pick = random.NextDouble() * total;

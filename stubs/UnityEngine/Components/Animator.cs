@@ -22,9 +22,7 @@ namespace UnityEngine
 		}
 
 		public void SetBool(string name, bool value) => parameters[name] = value;
-		public bool GetBool(string name) => parameters.TryGetValue(name, out object v) && v is bool b && b;
 		public void SetFloat(string name, float value) => parameters[name] = value;
-		public float GetFloat(string name) => parameters.TryGetValue(name, out object v) && v is float f ? f : 0f;
 		public void Play(string stateName) { }
 	}
 }

@@ -28,7 +28,6 @@ namespace UnityEngine
 			if (isPlaying || (playing && Ended)) startTime = 0f;
 			playing = true; paused = false; startedAt = Time.unscaledTime;
 		}
-		public void PlayOneShot(AudioClip clip) { }
 		public void PlayOneShot(AudioClip clip, float volumeScale) { }
 		public void Stop() { playing = paused = false; startTime = 0f; }
 		public void Pause()

@@ -12,12 +12,6 @@ namespace UnityEngine
 		public GameObject gameObject { get { return owner; } internal set { owner = value; } }
 		public Transform transform { get { return owner.transform; } }
 		public override string name { get { return owner.name; } set { owner.name = value; } }
-		public string tag { get { return owner.tag; } set { owner.tag = value; } }
-
-		public bool CompareTag(string tag)
-		{
-			return owner.CompareTag(tag);
-		}
 
 		public T GetComponent<T>()
 		{
@@ -140,8 +134,6 @@ namespace UnityEngine
 
 	public class MonoBehaviour : Behaviour
 	{
-		public bool useGUILayout { get; set; } = true;
-
 		public static void print(object message)
 		{
 			Debug.Log(message);

@@ -66,18 +66,6 @@ namespace UnityEngine
 		{
 			Log(string.Format(format, args));
 		}
-
-		public static void Assert(bool condition)
-		{
-			if (!condition)
-				LogError("Assertion failed");
-		}
-
-		public static void Assert(bool condition, object message)
-		{
-			if (!condition)
-				LogError("Assertion failed: " + message);
-		}
 	}
 
 	public static class Application
@@ -85,7 +73,6 @@ namespace UnityEngine
 		static string dataPath;
 
 		public static RuntimePlatform platform { get { return RuntimePlatform.LinuxEditor; } }
-		public static bool isEditor { get { return true; } }
 		public static bool isPlaying { get { return true; } }
 		public static string productName { get { return "Thapster"; } }
 		public static int targetFrameRate { get; set; } = -1;
@@ -262,10 +249,6 @@ namespace UnityEngine
 	}
 
 	public sealed class WaitForEndOfFrame : YieldInstruction
-	{
-	}
-
-	public sealed class WaitForFixedUpdate : YieldInstruction
 	{
 	}
 

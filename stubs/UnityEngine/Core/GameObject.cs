@@ -56,7 +56,6 @@ namespace UnityEngine
 		public string tag { get; set; } = "Untagged";
 		public bool isStatic { get; set; }
 		public bool activeSelf { get { return activeSelfValue; } }
-		public Scene scene { get { return SceneManager.GetActiveScene(); } }
 
 		public bool activeInHierarchy
 		{

@@ -14,7 +14,6 @@ namespace UnityEngine
 		internal bool isDestroyed;
 
 		public virtual string name { get { return objectName; } set { objectName = value; } }
-		public HideFlags hideFlags { get; set; }
 
 		public int GetInstanceID()
 		{
@@ -90,12 +89,6 @@ namespace UnityEngine
 		public static void DestroyObject(Object obj)
 		{
 			Destroy(obj, 0f);
-		}
-
-		[Obsolete("use Object.Destroy instead.")]
-		public static void DestroyObject(Object obj, float t)
-		{
-			Destroy(obj, t);
 		}
 
 		internal virtual void DestroyNow()

@@ -75,27 +75,12 @@ namespace UnityEngine
 			return b == 0f ? a : a / b;
 		}
 
-		public int GetSiblingIndex()
-		{
-			return parentValue == null ? 0 : parentValue.children.IndexOf(this);
-		}
-
 		public void SetSiblingIndex(int index)
 		{
 			if (parentValue == null)
 				return;
 			parentValue.children.Remove(this);
 			parentValue.children.Insert(Mathf.Clamp(index, 0, parentValue.children.Count), this);
-		}
-
-		public void SetAsFirstSibling()
-		{
-			SetSiblingIndex(0);
-		}
-
-		public void SetAsLastSibling()
-		{
-			SetSiblingIndex(int.MaxValue);
 		}
 
 		public Transform Find(string n)
@@ -108,27 +93,6 @@ namespace UnityEngine
 					return null;
 			}
 			return t;
-		}
-
-		public Transform FindChild(string n)
-		{
-			return Find(n);
-		}
-
-		public bool IsChildOf(Transform p)
-		{
-			for (Transform t = this; t != null; t = t.parentValue)
-			{
-				if (t == p)
-					return true;
-			}
-			return false;
-		}
-
-		public void DetachChildren()
-		{
-			foreach (Transform c in children.ToArray())
-				c.SetParent(null);
 		}
 
 		public Vector3 lossyScale
@@ -167,8 +131,6 @@ namespace UnityEngine
 		}
 
 		public Vector3 forward { get { return rotation * Vector3.forward; } }
-		public Vector3 up { get { return rotation * Vector3.up; } }
-		public Vector3 right { get { return rotation * Vector3.right; } }
 
 		public Vector3 TransformPoint(Vector3 p)
 		{
@@ -182,11 +144,6 @@ namespace UnityEngine
 			return new Vector3(Div(local.x, s.x), Div(local.y, s.y), Div(local.z, s.z));
 		}
 
-		public void Translate(Vector3 translation)
-		{
-			Translate(translation, Space.Self);
-		}
-
 		public void Translate(float x, float y, float z)
 		{
 			Translate(new Vector3(x, y, z), Space.Self);
@@ -195,11 +152,6 @@ namespace UnityEngine
 		public void Translate(Vector3 translation, Space relativeTo)
 		{
 			position += relativeTo == Space.Self ? rotation * translation : translation;
-		}
-
-		public void Rotate(Vector3 eulers)
-		{
-			Rotate(eulers, Space.Self);
 		}
 
 		public void Rotate(float x, float y, float z)
@@ -247,12 +199,6 @@ namespace UnityEngine
 		public Vector2 anchorMax { get; set; } = new Vector2(0.5f, 0.5f);
 		public Vector2 pivot { get; set; } = new Vector2(0.5f, 0.5f);
 		public Vector2 sizeDelta { get; set; } = new Vector2(100f, 100f);
-
-		public Vector2 anchoredPosition
-		{
-			get { return new Vector2(localPosition.x, localPosition.y); }
-			set { localPosition = new Vector3(value.x, value.y, localPosition.z); }
-		}
 
 		public Rect rect { get { return new Rect(-pivot.x * sizeDelta.x, -pivot.y * sizeDelta.y, sizeDelta.x, sizeDelta.y); } }
 

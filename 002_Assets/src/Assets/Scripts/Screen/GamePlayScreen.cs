@@ -962,6 +962,7 @@ public class GamePlayScreen : MonoBehaviour
                 expTcUI.Set(r);
 
                 CheckUnlockSong();
+                PostGameDialog.Show(r, hitEval, () => { finishRandomRewardProcess = true; ExpNextButton(); }); // its reward row is the song's spin
 
                 if (hitEval.record.GetRank(TheGame.IsThapsterMode) == Rank.F)
                 {

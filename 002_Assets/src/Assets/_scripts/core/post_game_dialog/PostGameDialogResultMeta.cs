@@ -3,7 +3,7 @@ using System.Linq;
 
 // What a finished song brought, for the post-game dialog: player exp, the incubating egg, the band's exp.
 // Read from the score submit answer: expTotal/expGain, isHatching, eggJustHatched, hatchedGuardianInstanceId,
-// hatchingEggType, eggExp, eggExpGain, and "guardians": [{ "ddbItem": AccountGuardians item, "expGain": n }].
+// hatchingEggType, eggExp, eggExpGain, and "guardians": [{ "ddbItem": {"Item": AccountGuardians item}, "expGain": n }].
 public class PostGameDialogResultMeta
 {
 	public bool isFail;
@@ -33,7 +33,7 @@ public class PostGameDialogResultMeta
 		{
 			foreach (Dictionary<string, object> entry in list)
 			{
-				var item = entry["ddbItem"] as Dictionary<string, object>;
+				var item = ((Dictionary<string, object>)entry["ddbItem"])["Item"] as Dictionary<string, object>;
 				var guardian = new PostGameDialogResultMetaGuardianInstance();
 				guardian.guardianInstanceId = DdbValue(item, "GuardianInstanceId");
 				guardian.guardianId = DdbValue(item, "GuardianId");
