@@ -14,11 +14,6 @@ public static class NGUIMath
 		return WidgetBounds(root, root);
 	}
 
-	public static Bounds CalculateRelativeWidgetBounds(Transform root, Transform child)
-	{
-		return WidgetBounds(child, root);
-	}
-
 	// The box around the corners of the enabled widgets under trans, in world space or in relativeTo's space.
 	static Bounds WidgetBounds(Transform trans, Transform relativeTo)
 	{

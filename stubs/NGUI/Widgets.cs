@@ -39,11 +39,6 @@ public class UIWidget : MonoBehaviour
 		transform.localPosition = new Vector3(Mathf.Round(p.x), Mathf.Round(p.y), Mathf.Round(p.z));
 	}
 
-	public void SetNativeSize()
-	{
-		MakePixelPerfect();
-	}
-
 	protected void SetPixelScale(float w, float h)
 	{
 		Vector3 s = transform.localScale;
