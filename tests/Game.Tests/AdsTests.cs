@@ -53,8 +53,7 @@ namespace Game.Tests
 		// From the app's start (a fresh process) to the home menu in the default region.
 		void StartToHome()
 		{
-			typeof(AppLaunch).GetField("isLaunched", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, false);
-			TableBase.UnloadAll();
+			NewProcess();
 			PlayerPrefSettings.WrapSetBool("Tutorial_FirstTime", false);
 			Player.LoadScene("AppLaunch");
 			Assert.True(Player.RunUntil(() => UnityEngine.Object.FindObjectOfType<AppRegionSyncScreen>() != null && AppRegionMetaTable.Instance.GetAppRegionMeta("GLOBAL") != null, 3000));

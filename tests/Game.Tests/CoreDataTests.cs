@@ -20,9 +20,8 @@ namespace Game.Tests
 		public CoreDataTests()
 		{
 			// a fresh process: nothing launched, no table loaded, no server resolved, no locale
-			typeof(AppLaunch).GetField("isLaunched", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, false);
+			NewProcess();
 			typeof(Locale).GetProperty("Strings").SetValue(null, null);
-			TableBase.UnloadAll();
 			ServerSettings.ResolvedServerEndPoint[0] = ServerSettings.ResolvedServerEndPoint[1] = null;
 			if (!GameServer.IsRunning)
 				GameServer.Start();
@@ -164,8 +163,7 @@ namespace Game.Tests
 		// A new process on the same saved data.
 		void Relaunch()
 		{
-			typeof(AppLaunch).GetField("isLaunched", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, false);
-			TableBase.UnloadAll();
+			NewProcess();
 			Player.Reset();
 			Launch();
 		}

@@ -20,7 +20,7 @@ namespace Game.Tests
 			if (!GameServer.IsRunning)
 				GameServer.Start();
 			GameServer.Reset();
-			NewRun();
+			NewProcess();
 			Player.SceneLoaded += scenes.Add;
 			Player.LogWritten += OnLog;
 		}
@@ -36,13 +36,6 @@ namespace Game.Tests
 			Player.SceneLoaded -= scenes.Add;
 			Player.LogWritten -= OnLog;
 			base.Dispose();
-		}
-
-		// A new run of the app on the same saved data: nothing launched yet, no table in memory.
-		static void NewRun()
-		{
-			typeof(AppLaunch).GetField("isLaunched", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, false);
-			TableBase.UnloadAll();
 		}
 
 		static void SetGameVar(string name, string value)
@@ -113,7 +106,7 @@ namespace Game.Tests
 
 			PlayerPrefSettings.SetString("SelectedAppRegionId", "GLOBAL");
 			Player.Reset();
-			NewRun();
+			NewProcess();
 			scenes.Clear();
 			Player.LoadScene(typeof(AppLaunch).Name);
 			Assert.True(Player.RunUntil(() => scenes.Contains(typeof(SplashScreen2).Name), 300));

@@ -25,9 +25,15 @@ namespace Game.Tests
 			if (Directory.Exists(dataPath))
 				Directory.Delete(dataPath, true);
 			Directory.CreateDirectory(dataPath);
+			NewProcess();
+			LocaleSetting.SetLocaleStrings(null);
+		}
+
+		// What a new run of the app on the same saved data starts from: nothing launched, no table in memory.
+		protected static void NewProcess()
+		{
 			typeof(AppLaunch).GetField("isLaunched", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, false);
 			TableBase.UnloadAll();
-			LocaleSetting.SetLocaleStrings(null);
 		}
 
 		public virtual void Dispose()

@@ -225,8 +225,7 @@ namespace Game.Tests
 			GameServer.Start();
 			GameServer.Reset();
 			Player.SceneLoaded += scenes.Add;
-			typeof(AppLaunch).GetField("isLaunched", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, false);
-			TableBase.UnloadAll();
+			NewProcess();
 			PlayerPrefSettings.WrapSetBool("Tutorial_FirstTime", false);
 			Player.LoadScene("AppLaunch");
 			Assert.True(Player.RunUntil(() => UnityEngine.Object.FindObjectOfType<AppRegionSyncScreen>() != null && AppRegionMetaTable.Instance.GetAppRegionMeta("GLOBAL") != null, 3000));

@@ -43,8 +43,7 @@ namespace Game.Tests
 		// process in Unity: the launch flag and the loaded tables are reset here).
 		void FirstStart(string region)
 		{
-			typeof(AppLaunch).GetField("isLaunched", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, false);
-			TableBase.UnloadAll();
+			NewProcess();
 			PlayerPrefSettings.WrapSetBool("Tutorial_FirstTime", false);
 			Player.LoadScene("AppLaunch");
 			Assert.True(Player.RunUntil(() => Object.FindObjectOfType<AppRegionSyncScreen>() != null && AppRegionMetaTable.Instance.GetAppRegionMeta(region) != null, 3000));
