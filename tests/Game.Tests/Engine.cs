@@ -1,6 +1,8 @@
 using System;
 using System.IO;
 using System.Reflection;
+using GameServerStandIn;
+using UnityEngine;
 using UnityEngine.StandIn;
 using Xunit;
 
@@ -27,6 +29,28 @@ namespace Game.Tests
 			Directory.CreateDirectory(dataPath);
 			NewProcess();
 			LocaleSetting.SetLocaleStrings(null);
+		}
+
+		// Runs the game's own sync (account and tables) to its end.
+		protected static void Sync()
+		{
+			bool done = false;
+			GlobalManager.instance.gameObject.AddComponent<GlobalSync>().Sync(() => done = true);
+			Assert.True(Player.RunUntil(() => done && !DatabaseHubWorker.HasTransaction, 3000));
+		}
+
+		protected static void Settle()
+		{
+			Assert.True(Player.RunUntil(() => !DatabaseHubWorker.HasTransaction, 3000));
+			Player.Run(2);
+		}
+
+		// The server's wallet of the account, then synced to the client.
+		protected static void Grant(string type, long amount)
+		{
+			lock (GameServer.Gate)
+				Wallet.Add(AccountPortal.CurrentAccountID, type, amount);
+			Sync();
 		}
 
 		// What a new run of the app on the same saved data starts from: nothing launched, no table in memory.

@@ -72,27 +72,6 @@ namespace Game.Tests
 			base.Dispose();
 		}
 
-		static void Sync()
-		{
-			bool done = false;
-			GlobalManager.instance.gameObject.AddComponent<GlobalSync>().Sync(() => done = true);
-			Assert.True(Player.RunUntil(() => done && !DatabaseHubWorker.HasTransaction, 3000));
-		}
-
-		static void Settle()
-		{
-			Assert.True(Player.RunUntil(() => !DatabaseHubWorker.HasTransaction, 3000));
-			Player.Run(2);
-		}
-
-		// The server's balance of the account, then synced to the client.
-		static void Grant(string type, long amount)
-		{
-			lock (GameServer.Gate)
-				Wallet.Add(AccountPortal.CurrentAccountID, type, amount);
-			Sync();
-		}
-
 		static UIMsgBox Box()
 		{
 			return UnityEngine.Object.FindObjectsOfType<UIMsgBox>().LastOrDefault(b => !b.isDestroyed);
