@@ -37,19 +37,6 @@ namespace Game.Tests
 			base.Dispose();
 		}
 
-		// The region's ad settings: every location on ZendaTo, at placement zt-<location> (the ad server's seeds).
-		static void GiveRegionAds()
-		{
-			string[] locations = Enum.GetNames(typeof(AdLocation)).Skip(1).ToArray();
-			lock (GameServer.Gate)
-			{
-				Item region = Tables.Get("AppRegionMeta").Get("GLOBAL");
-				region.Set("AdNetworks", new[] { "ZendaTo" }).Set("ZendaTo_Locations", locations).Set("ZendaTo_Android_ApplicationId", "thapster");
-				foreach (string location in locations)
-					region.Set("ZendaTo_Android_" + location + "_Id", "zt-" + location.ToLower()).Set("ZendaTo_Android_" + location + "_Weight", "1");
-			}
-		}
-
 		// From the app's start (a fresh process) to the home menu in the default region.
 		void StartToHome()
 		{
@@ -111,7 +98,6 @@ namespace Game.Tests
 		[Fact]
 		public void TheSplashAndEndOfSongAdsShowAnImageAndAVideoThenGoOnToTheirNextScenes()
 		{
-			GiveRegionAds();
 			StartToHome();
 
 			Player.LoadScene(typeof(AdSplashScreen).Name);
@@ -130,7 +116,6 @@ namespace Game.Tests
 		[Fact]
 		public void AnAdsEventsAreLoggedAndUploadedWhenItEnds()
 		{
-			GiveRegionAds();
 			StartToHome();
 			bool done = false;
 			AdNetwork.ShowAd(AdLocation.Splash, false, () => done = true, 0f, true);
