@@ -31,6 +31,21 @@ namespace Game.Tests
 			LocaleSetting.SetLocaleStrings(null);
 		}
 
+		// The region choice as AppRegionSyncScreen makes it (the default region, in the given English texts), then the
+		// account sync.
+		protected static void ChooseDefaultRegion(LocaleStrings english)
+		{
+			bool resolved = false;
+			ServerResolve.Start(() => resolved = true, e => { });
+			Assert.True(Player.RunUntil(() => resolved, 600));
+			AppRegionMetaTable.Instance.Scan();
+			Assert.True(Player.RunUntil(() => !AppRegionMetaTable.Instance.IsTransacitoning, 600));
+			english.languageCode = "EN";
+			LocaleSetting.SetLocaleStrings(new[] { english });
+			AppRegionMeta.SelectedAppRegionId = "GLOBAL";
+			Sync();
+		}
+
 		// Runs the game's own sync (account and tables) to its end.
 		protected static void Sync()
 		{

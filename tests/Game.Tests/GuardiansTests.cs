@@ -33,16 +33,8 @@ namespace Game.Tests
 			GuardiansTestScene scene = UnityEngine.Object.FindObjectOfType<GuardiansTestScene>();
 			if (GlobalManager.instance == null)
 				UnityEngine.Object.Instantiate(scene.globalManager);
-			bool resolved = false;
-			ServerResolve.Start(() => resolved = true, e => { });
-			Assert.True(Player.RunUntil(() => resolved, 600));
-			AppRegionMetaTable.Instance.Scan();
-			Assert.True(Player.RunUntil(() => !AppRegionMetaTable.Instance.IsTransacitoning, 600));
-			scene.english.languageCode = "EN";
 			scene.english.GuardianDialog_releaseSuccess_message = "You received XXXXX.";
-			LocaleSetting.SetLocaleStrings(new[] { scene.english });
-			AppRegionMeta.SelectedAppRegionId = "GLOBAL";
-			Sync();
+			ChooseDefaultRegion(scene.english);
 		}
 
 		void Log(string line)

@@ -32,17 +32,8 @@ namespace Game.Tests
 			Player.LoadScene(typeof(ShopTestScene).FullName);
 			new GameObject("uGUI camera") { tag = "uGUICamera" }.AddComponent<Camera>();
 			ShopTestScene scene = UnityEngine.Object.FindObjectOfType<ShopTestScene>();
-			// the region choice, as AppRegionSyncScreen makes it, then the account sync
-			bool resolved = false;
-			ServerResolve.Start(() => resolved = true, e => { });
-			Assert.True(Player.RunUntil(() => resolved, 600));
-			AppRegionMetaTable.Instance.Scan();
-			Assert.True(Player.RunUntil(() => !AppRegionMetaTable.Instance.IsTransacitoning, 600));
-			scene.english.languageCode = "EN";
 			scene.english.noTransactionToRecover = "No purchase to recover.";
-			LocaleSetting.SetLocaleStrings(new[] { scene.english });
-			AppRegionMeta.SelectedAppRegionId = "GLOBAL";
-			Sync();
+			ChooseDefaultRegion(scene.english);
 			NestPriceLabels();
 		}
 
