@@ -83,7 +83,7 @@ public class NGUIToggleGroup : MonoBehaviour
             return;
         }
 
-        if (selectingToggle != null && selectingToggle.id == forceSelectId)
+        if (selectingToggle != null && selectingToggle.id == id)
         {
             forceSelectId = null;
             return;

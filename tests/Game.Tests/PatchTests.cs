@@ -5,16 +5,18 @@ using GameServerStandIn;
 using Meldania.Engine.Cache;
 using UnityEngine;
 using UnityEngine.StandIn;
+using UnityEngine.UI;
 using Xunit;
 
 namespace Game.Tests
 {
-	// PatchScreen at the start: the region's locale patch space is checked, downloaded into the cache and loaded.
+	// PatchScreen at the start: the region's skin and locale patch spaces are checked, downloaded into the cache and loaded;
+	// a song's files are downloaded into the cache once.
 	public class PatchTests : EngineTest
 	{
 		readonly List<string> scenes = new List<string>();
 		readonly List<string> calls = new List<string>();
-		static readonly string bundle = "Patch/locale-global/textures/bundle";
+		static readonly string bundle = "Patch/skin-global/textures/bundle";
 
 		public PatchTests()
 		{
@@ -95,6 +97,53 @@ namespace Game.Tests
 			Assert.True(Downloaded());
 			Assert.True(MeldaniaCache.Exists(bundle));
 			Assert.True(GlobalManager.instance.assetBundle.ContainsKey("textures"));
+			Assert.Contains("TH", LocaleSetting.SupportedLanguages); // the locale patch brings Thai
+		}
+
+		// The patched skin's art replaces the texture of the same name where a replacer sits (uGUI and NGUI).
+		[Fact]
+		public void PatchedArtReplacesTexturesOfTheSameName()
+		{
+			FirstStart("GLOBAL");
+			Assert.True(Reaches("HomeScreen"));
+			AssetBundle skin = GlobalManager.instance.assetBundle["textures"];
+			RawImage logo = new GameObject("logo").AddComponent<RawImage>();
+			logo.texture = new Texture2D(4, 4) { name = "logo" };
+			logo.gameObject.AddComponent<ThapsterPatchRawImageReplacer>();
+			RawImage icon = new GameObject("icon").AddComponent<RawImage>();
+			icon.texture = new Texture2D(4, 4) { name = "icon" };
+			icon.gameObject.AddComponent<ThapsterPatchRawImageReplacer>();
+			UITexture background = new GameObject("background").AddComponent<UITexture>();
+			background.mainTexture = new Texture2D(4, 4) { name = "background" };
+			background.gameObject.AddComponent<ThapsterPatchTextureReplacer>().relativePath = "Textures";
+			Player.Run(1);
+			Assert.Same(skin.LoadAsset("logo"), logo.texture);
+			Assert.Same(skin.LoadAsset("background"), background.mainTexture);
+			Assert.Equal(4, icon.texture.width); // not in the patch: kept
+		}
+
+		LevelDownloadTransaction DownloadSongAudio()
+		{
+			LevelDownloadTransaction done = null;
+			LevelDownloader.Download("L9001", t => done = t, GameModeKeys.GetAudioFileKey("full"));
+			Assert.True(Player.RunUntil(() => done != null, 600));
+			Assert.True(done.IsSuccess);
+			done.FinalizeDownload();
+			Assert.NotNull(done.GetDownloadedAudio("full"));
+			return done;
+		}
+
+		[Fact]
+		public void SongFileIsDownloadedOnceThenLoadedFromTheCache()
+		{
+			FirstStart("GLOBAL");
+			Assert.True(Reaches("HomeScreen"));
+			Forget();
+			Assert.True(DownloadSongAudio().HasFileToDownload);
+			Assert.True(Called("common/s3dlurl"));
+			Forget();
+			Assert.False(DownloadSongAudio().HasFileToDownload);
+			Assert.False(Called("common/s3dlurl"));
 		}
 
 		[Fact]

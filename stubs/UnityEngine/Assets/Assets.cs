@@ -92,7 +92,7 @@ namespace UnityEngine
 		public AnimationClip[] animationClips { get; internal set; } = new AnimationClip[0];
 	}
 
-	// Downloaded bundles cannot be read here: a bundle holds what its maker put in it (see Add), by asset name.
+	// A downloaded bundle holds, by asset name, the assets its file lists (see Placeholders.ReadBundle).
 	public sealed class AssetBundle : Object
 	{
 		readonly List<KeyValuePair<string, Object>> assets = new List<KeyValuePair<string, Object>>();

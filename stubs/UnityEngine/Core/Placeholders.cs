@@ -126,6 +126,30 @@ namespace UnityEngine.StandIn
 			return null;
 		}
 
+		// A downloaded asset bundle: after Unity's "UnityFS" header, a bundle file of the stand-in lists its assets as JSON,
+		// asset path -> {} for a texture, or for a prefab its components by type name with their serialized values.
+		internal static AssetBundle ReadBundle(byte[] data)
+		{
+			AssetBundle bundle = new AssetBundle();
+			int start = Array.IndexOf(data, (byte)'{');
+			if (start < 0)
+				return bundle;
+			foreach (JProperty asset in JObject.Parse(System.Text.Encoding.UTF8.GetString(data, start, data.Length - start)).Properties())
+			{
+				string name = Path.GetFileNameWithoutExtension(asset.Name);
+				if (!asset.Name.EndsWith(".prefab"))
+				{
+					bundle.Add(asset.Name, new Texture2D { name = name });
+					continue;
+				}
+				GameObject prefab = new GameObject(name, true);
+				foreach (JProperty component in ((JObject)asset.Value).Properties())
+					ApplyPrefabData(prefab.AddComponent(Player.FindSceneType(component.Name)), (JObject)component.Value, 1);
+				bundle.Add(asset.Name, prefab);
+			}
+			return bundle;
+		}
+
 		static object New(Type type)
 		{
 			try

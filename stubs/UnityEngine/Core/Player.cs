@@ -187,7 +187,7 @@ namespace UnityEngine.StandIn
 			SceneLoaded?.Invoke(name);
 		}
 
-		static Type FindSceneType(string name)
+		internal static Type FindSceneType(string name)
 		{
 			foreach (Assembly a in AppDomain.CurrentDomain.GetAssemblies())
 			{

@@ -120,6 +120,7 @@ public class CSVSelectorController : MonoBehaviour {
 	        	if(row[0] == "languageCode")
 	        	{
 	        		languageCode = row[1];
+	        		localeStringsRef = globalManager.supportedLocalString_prefabs[localeDictTemp[languageCode]];
 	        	}
 	        	else
 	        	{

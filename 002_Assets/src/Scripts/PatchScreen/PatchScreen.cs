@@ -144,6 +144,7 @@ public class PatchScreen : MonoBehaviour
 			return;
 		}
 
+		Patch(skinSpace, DownloadSkinCallback, (job) => DownloadFailCallback(job, skinSpace, true));
 		Patch(localeSpace, DownloadLocaleCallback, (job) => DownloadFailCallback(job, localeSpace, true));
 	}
 	void Patch(string spaceName, System.Action<IOJob> finishCallback, System.Action<IOJob> failCallback)
@@ -350,8 +351,6 @@ public class PatchScreen : MonoBehaviour
 		else
 		{
 			isPatchStart = true;
-			sessions[spaceName].State = PatchDownloadState.SuccessInitialize;
-			sessions[spaceName].Result = PatchDownloadResult.Success;
 		}
 	}
 

@@ -33,7 +33,7 @@ namespace ReadWriteCsv
 
                 // Add separator if this isn't the first value
                 if (!firstColumn)
-                    builder.Append('\n');
+                    builder.Append(',');
                 
                 builder.AppendFormat("{0}", newValue.Replace("\n", "\\n"));
                 firstColumn = false;
@@ -41,7 +41,6 @@ namespace ReadWriteCsv
 
             row.LineText = builder.ToString();
             WriteLine(row.LineText);
-            Close();
         }
     }
 

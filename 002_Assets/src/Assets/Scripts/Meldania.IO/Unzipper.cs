@@ -41,6 +41,7 @@ namespace Meldania.Ad.IO {
 
             var destinationPath = admeta.ExtractFolder;
             ZendaToHelper.CreateDirectory(destinationPath);
+            SharpCompress.Archives.ArchiveFactory.WriteToDirectory(admeta.CachePath, destinationPath);
 
             Thread.Sleep(100);
 

@@ -955,6 +955,7 @@ public class LevelDownloadTransaction : ILevelAssets {
     public void Dispose ()
     {
         IsDone = true;
+        IsDisposed = true;
 
         DisposeTransactions(ref sequenceTransactions);
         DisposeTransactions(ref graphicTransactions);

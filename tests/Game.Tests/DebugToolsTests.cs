@@ -1,0 +1,79 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using GameServerStandIn;
+using UnityEngine;
+using UnityEngine.StandIn;
+using UnityEngine.UI;
+using Xunit;
+
+namespace Game.Tests
+{
+	// The debug tools: the test centre dialog's resets and the locale CSV selector.
+	public class DebugToolsTests : EngineTest
+	{
+		readonly List<string> scenes = new List<string>();
+
+		public DebugToolsTests()
+		{
+			Player.SceneLoaded += scenes.Add;
+		}
+
+		public override void Dispose()
+		{
+			Player.SceneLoaded -= scenes.Add;
+			base.Dispose();
+		}
+
+		[Fact]
+		public void TestCentreVipResetEndsThePassOnTheServerAndInTheGame()
+		{
+			GameServer.Reset();
+			GameServer.Start();
+			Player.LoadScene("AppLaunch");
+			Player.LoadScene("DebugTools"); // the GlobalManager stays; the start goes no further
+			ChooseDefaultRegion(new GameObject("EN").AddComponent<LocaleStrings>());
+			lock (GameServer.Gate)
+				Accounts.Table.Get(AccountPortal.CurrentAccountID).Set("VIPExpire", GameServer.UnixNow + 3600);
+			Sync();
+			Assert.True(VIPManagerInstance.Instance.IsActive());
+
+			TestCenterDialog.Show();
+			UnityEngine.Object.FindObjectOfType<TestCenterDialog>().SendMessage("ResetVIPButton");
+			Settle();
+			Assert.False(VIPManagerInstance.Instance.IsActive());
+			lock (GameServer.Gate)
+				Assert.True(Accounts.Table.Get(AccountPortal.CurrentAccountID).N("VIPExpire") <= GameServer.UnixNow);
+			Assert.Equal("Success", UnityEngine.Object.FindObjectOfType<UIMsgBox>().title.text);
+		}
+
+		[Fact]
+		public void CsvSelectorLoadsTheChosenCsvIntoItsLocaleThenOpensOptions()
+		{
+			string dir = Path.Combine(Path.GetTempPath(), "csv-selector-" + Environment.ProcessId);
+			Directory.CreateDirectory(Path.Combine(dir, "App", "Localization"));
+			File.WriteAllLines(Path.Combine(dir, "App", "Localization", "en.csv"), new[] { "languageCode,EN", "ok,Fine", "connectionError,No line.\\nTry again." });
+			File.WriteAllLines(Path.Combine(dir, "App", "Localization", "old.csv"), new[] { "languageCode,EN", "ok,Old" });
+			string cwd = Directory.GetCurrentDirectory();
+			Player.LoadScene("AppLaunch");
+			Directory.SetCurrentDirectory(dir);
+			try
+			{
+				Player.LoadScene("CSVSelectorController");
+				Player.Run(1);
+				UnityEngine.Object.FindObjectsOfType<Button>().Single(b => b.GetComponentInChildren<Text>().text == "en.csv").onClick.Invoke();
+				UnityEngine.Object.FindObjectOfType<CSVSelectorController>().OnSelect();
+			}
+			finally
+			{
+				Directory.SetCurrentDirectory(cwd);
+				Directory.Delete(dir, true);
+			}
+			LocaleStrings english = GlobalManager.instance.supportedLocalString_prefabs.Single(l => l.languageCode == "EN");
+			Assert.Equal("Fine", english.ok);
+			Assert.Equal("No line.\nTry again.", english.connectionError);
+			Assert.True(Player.RunUntil(() => scenes.Contains("OptionsScreen"), 5));
+		}
+	}
+}
