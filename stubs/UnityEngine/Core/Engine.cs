@@ -135,7 +135,7 @@ namespace UnityEngine
 
 		public static T Load<T>(string path) where T : Object
 		{
-			return (T)Placeholders.Create(typeof(T), path, 0);
+			return (T)Placeholders.Create(typeof(T), path, null);
 		}
 
 		public static void UnloadAsset(Object assetToUnload)

@@ -22,6 +22,8 @@ namespace UnityEngine
 		internal bool isBlank;
 		// Stands for absent scene or prefab content: GetComponent adds what it lacks.
 		internal bool isPlaceholder;
+		// The root of a scene or of a prefab or its copy: the placeholders below it are one tree's content.
+		internal bool isScopeRoot;
 		internal bool wasActivated;
 
 		public GameObject() : this("New Game Object")
@@ -107,8 +109,19 @@ namespace UnityEngine
 			c.gameObject = this;
 			components.Add(c);
 			if (isBlank || isPlaceholder)
-				Placeholders.FillSerializedFields(c, Placeholders.nesting);
+			{
+				Placeholders.filling++;
+				try
+				{
+					Placeholders.FillSerializedFields(c, this);
+				}
+				finally
+				{
+					Placeholders.filling--;
+				}
+			}
 			Lifecycle.OnAdded(c);
+			Lifecycle.RunDeferred();
 			return c;
 		}
 

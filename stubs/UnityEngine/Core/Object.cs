@@ -219,7 +219,7 @@ namespace UnityEngine
 		public static ScriptableObject CreateInstance(Type type)
 		{
 			ScriptableObject so = (ScriptableObject)Activator.CreateInstance(type, true);
-			Placeholders.FillSerializedFields(so, 0);
+			Placeholders.FillSerializedFields(so, null);
 			Messages.Send(so, "Awake");
 			Messages.Send(so, "OnEnable");
 			return so;

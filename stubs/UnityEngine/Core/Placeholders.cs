@@ -8,14 +8,15 @@ using System.IO;
 using System.Linq;
 using System.Reflection;
 using System.Runtime.CompilerServices;
+using System.Text.RegularExpressions;
 using Newtonsoft.Json.Linq;
 
 namespace UnityEngine.StandIn
 {
 	internal static class Placeholders
 	{
-		const int MaxDepth = 3;
 		internal static readonly HashSet<Type> CoreTypes = new HashSet<Type> { typeof(object), typeof(Object), typeof(Component), typeof(Behaviour), typeof(MonoBehaviour), typeof(Transform), typeof(RectTransform), typeof(ScriptableObject) };
+		static readonly Regex PrefabName = new Regex("prefab|templ|_?ori$|Temp$", RegexOptions.IgnoreCase);
 
 		internal static IEnumerable<FieldInfo> SerializedFields(Type type)
 		{
@@ -31,21 +32,25 @@ namespace UnityEngine.StandIn
 			}
 		}
 
-		// How deep the placeholder being made sits below the scene root (a cycle of prefab fields stops at MaxDepth).
-		[ThreadStatic] internal static int nesting;
+		// While a tree of placeholders is being filled, the components added to it wait for their Awake until the whole
+		// tree is made, as Unity awakes a scene or a prefab's copy once it is loaded.
+		[ThreadStatic] internal static int filling;
+		[ThreadStatic] static List<Type> serializing;
+		[ThreadStatic] static List<GameObject> prefabs;
 
-		internal static void FillSerializedFields(object target, int depth)
+		// Fills the serialized references that the holder's scene or prefab would hold.
+		internal static void FillSerializedFields(object target, GameObject holder)
 		{
 			foreach (FieldInfo f in SerializedFields(target.GetType()))
 			{
 				if (f.GetValue(target) != null)
 					continue;
-				object value = Create(f.FieldType, f.Name, depth + 1);
+				object value = Create(f.FieldType, f.Name, holder);
 				if (value != null)
 					f.SetValue(target, value);
 			}
 			if (target is Component)
-				ApplyPrefabData(target, LoadPrefabData(target.GetType()), depth);
+				ApplyPrefabData(target, LoadPrefabData(target.GetType()), holder);
 		}
 
 		// The serialized values of a prefab that the game ships as data: Prefabs/<Type>.json beside the program.
@@ -55,7 +60,8 @@ namespace UnityEngine.StandIn
 			return File.Exists(path) ? JObject.Parse(File.ReadAllText(path)) : null;
 		}
 
-		static void ApplyPrefabData(object target, JObject data, int depth)
+		// A value names the components of the object it holds as {"Type": {values}}; an array holds several.
+		static void ApplyPrefabData(object target, JObject data, GameObject holder)
 		{
 			if (data == null)
 				return;
@@ -64,26 +70,98 @@ namespace UnityEngine.StandIn
 				JToken value = data[f.Name];
 				if (value == null)
 					continue;
-				Type element = f.FieldType.GetElementType();
-				if (element != null && typeof(Component).IsAssignableFrom(element))
+				Type element = f.FieldType.GetElementType() ?? f.FieldType;
+				if (element == typeof(GameObject) || typeof(Component).IsAssignableFrom(element))
 				{
-					Array items = Array.CreateInstance(element, value.Count());
+					JObject[] items = value is JArray ? value.Cast<JObject>().ToArray() : new[] { (JObject)value };
+					Array objects = Array.CreateInstance(element, items.Length);
 					for (int i = 0; i < items.Length; i++)
-					{
-						object item = Create(element, f.Name, depth + 1);
-						ApplyPrefabData(item, (JObject)value[i], depth + 1);
-						items.SetValue(item, i);
-					}
-					f.SetValue(target, items);
+						objects.SetValue(Build(element, f.Name, items[i], holder), i);
+					f.SetValue(target, f.FieldType.IsArray ? objects : objects.GetValue(0));
 				}
 				else
 					f.SetValue(target, value.ToObject(f.FieldType));
 			}
 		}
 
-		// A blank of the given type: a prefab for a GameObject or Component, a blank asset, an empty string,
+		static object Build(Type type, string name, JObject components, GameObject holder)
+		{
+			GameObject go = NewObject(name, holder != null && !PrefabName.IsMatch(name) ? holder : null);
+			Component first = null;
+			filling++;
+			try
+			{
+				// a component's values alone, or its object's components by type name
+				bool values = type != typeof(GameObject) && components.Properties().All(p => ComponentType(p.Name) == null);
+				foreach (JProperty component in values ? new[] { new JProperty("", components) } : components.Properties())
+				{
+					Component c = go.AddComponent(values ? type : ComponentType(component.Name));
+					ApplyPrefabData(c, (JObject)component.Value, go);
+					if (first == null && type.IsInstanceOfType(c))
+						first = c;
+				}
+			}
+			finally
+			{
+				filling--;
+			}
+			Lifecycle.RunDeferred();
+			return type == typeof(GameObject) ? go : first ?? go.GetComponent(type);
+		}
+
+		static Type ComponentType(string name)
+		{
+			return Player.FindSceneType(name) ?? Type.GetType("UnityEngine." + name + ", UnityEngine");
+		}
+
+		// A placeholder object: scene content is a child of its holder (live in a live scene), a prefab asset an inert
+		// blank root of its own.
+		static GameObject NewObject(string name, GameObject holder)
+		{
+			GameObject go = new GameObject(name, holder == null || holder.isBlank) { isPlaceholder = true, isScopeRoot = holder == null };
+			if (holder != null)
+				go.transform.SetParent(holder.transform, false);
+			return go;
+		}
+
+		// Scene content that the holder's scene or prefab already holds: one object of the game's own type a tree, one
+		// of the engine's and NGUI's for each field name (a label, an audio source), and the object of that field name.
+		static object Find(Type type, string name, GameObject holder)
+		{
+			bool own = type.Assembly != typeof(Object).Assembly && !type.Assembly.GetName().Name.StartsWith("NGUI") && type != typeof(GameObject);
+			Transform scope = holder.transform;
+			while (scope.parent != null && !scope.gameObject.isScopeRoot)
+				scope = scope.parent;
+			foreach (GameObject g in Hierarchy.Descendants(scope.gameObject, true))
+			{
+				if (type == typeof(GameObject) && g.isPlaceholder && g.name == name)
+					return g;
+				if (!own && (!g.isPlaceholder || g.name != name))
+					continue;
+				Component c = g.components.FirstOrDefault(x => type.IsInstanceOfType(x) && !x.isDestroyed);
+				if (c != null)
+					return c;
+				if (!own)
+					return g.AddComponent(type);
+			}
+			return null;
+		}
+
+		// A prefab cannot hold the scene object that makes copies of it: the code hands the copy its owner.
+		static bool HoldsPrefab(Type owner, GameObject prefab)
+		{
+			foreach (FieldInfo f in SerializedFields(owner))
+			{
+				Type t = f.FieldType.GetElementType() ?? (f.FieldType.IsGenericType ? f.FieldType.GetGenericArguments()[0] : f.FieldType);
+				if (PrefabName.IsMatch(f.Name) && !CoreTypes.Contains(t) && typeof(Component).IsAssignableFrom(t) && prefab.components.Any(c => t.IsInstanceOfType(c)))
+					return true;
+			}
+			return false;
+		}
+
+		// A blank of the given type: a placeholder for a GameObject or Component, a blank asset, an empty string,
 		// array or list, or a new [Serializable] object; null where Unity would leave nothing.
-		internal static object Create(Type type, string name, int depth)
+		internal static object Create(Type type, string name, GameObject holder)
 		{
 			if (type == typeof(string))
 				return "";
@@ -95,20 +173,27 @@ namespace UnityEngine.StandIn
 				return null;
 			if (type == typeof(GameObject) || typeof(Component).IsAssignableFrom(type))
 			{
-				GameObject go = new GameObject(name, true) { isPlaceholder = true };
+				if (PrefabName.IsMatch(name))
+					holder = null;
+				// a prefab that holds itself, at any depth, is the one being made
+				GameObject making = prefabs?.FirstOrDefault(g => g.name == name);
+				object found = holder != null ? Find(type, name, holder) : making != null ? making.GetComponent(type) : null;
+				if (found != null)
+					return found;
+				if (holder != null && holder.isBlank && HoldsPrefab(type, holder.transform.root.gameObject))
+					return null;
+				GameObject go = NewObject(name, holder);
 				if (type == typeof(GameObject))
 					return go;
-				if (depth > MaxDepth)
-					return null;
-				int outer = nesting;
-				nesting = depth;
+				prefabs = prefabs ?? new List<GameObject>();
+				prefabs.Add(go);
 				try
 				{
 					return go.AddComponent(type);
 				}
 				finally
 				{
-					nesting = outer;
+					prefabs.Remove(go);
 				}
 			}
 			if (typeof(ScriptableObject).IsAssignableFrom(type) || typeof(Object).IsAssignableFrom(type))
@@ -117,11 +202,22 @@ namespace UnityEngine.StandIn
 				asset.name = name;
 				return asset;
 			}
-			if (type.IsDefined(typeof(SerializableAttribute)) && depth <= MaxDepth && type.GetConstructor(Type.EmptyTypes) != null && !typeof(Delegate).IsAssignableFrom(type))
+			if (type.IsDefined(typeof(SerializableAttribute)) && type.GetConstructor(Type.EmptyTypes) != null && !typeof(Delegate).IsAssignableFrom(type))
 			{
-				object o = Activator.CreateInstance(type);
-				FillSerializedFields(o, depth);
-				return o;
+				serializing = serializing ?? new List<Type>();
+				if (serializing.Contains(type))
+					return null;
+				serializing.Add(type);
+				try
+				{
+					object o = Activator.CreateInstance(type);
+					FillSerializedFields(o, holder);
+					return o;
+				}
+				finally
+				{
+					serializing.Remove(type);
+				}
 			}
 			return null;
 		}
@@ -142,9 +238,8 @@ namespace UnityEngine.StandIn
 					bundle.Add(asset.Name, new Texture2D { name = name });
 					continue;
 				}
-				GameObject prefab = new GameObject(name, true);
-				foreach (JProperty component in ((JObject)asset.Value).Properties())
-					ApplyPrefabData(prefab.AddComponent(Player.FindSceneType(component.Name)), (JObject)component.Value, 1);
+				GameObject prefab = (GameObject)Build(typeof(GameObject), name + "Prefab", (JObject)asset.Value, null);
+				prefab.name = name;
 				bundle.Add(asset.Name, prefab);
 			}
 			return bundle;
@@ -170,6 +265,7 @@ namespace UnityEngine.StandIn
 			Dictionary<object, object> map = new Dictionary<object, object>();
 			GameObject copy = CopyObject(source, map);
 			copy.name = source.name + "(Clone)";
+			copy.isScopeRoot = true;
 			foreach (KeyValuePair<object, object> pair in map.ToArray())
 			{
 				if (pair.Key is Component && !(pair.Key is Transform))

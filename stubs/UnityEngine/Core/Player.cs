@@ -176,7 +176,7 @@ namespace UnityEngine.StandIn
 			Time.levelLoadTime = Time.time;
 			Log("Scene: ", name);
 			GameObject root = new GameObject(name);
-			root.isPlaceholder = true;
+			root.isPlaceholder = root.isScopeRoot = true;
 			Type type = FindSceneType(name);
 			if (type != null)
 				root.AddComponent(type);
@@ -281,7 +281,7 @@ namespace UnityEngine.StandIn
 
 		internal static void Call(MonoBehaviour b, string message)
 		{
-			if (Of(b).started)
+			if (Of(b).started && !b.isDestroyed && b.isActiveAndEnabled)
 				Messages.Send(b, message);
 		}
 
@@ -329,11 +329,29 @@ namespace UnityEngine.StandIn
 			Messages.Send(b, "OnDisable");
 		}
 
+		// Components added while a tree of placeholders is filled, awoken once it is whole.
+		static readonly List<Component> deferred = new List<Component>();
+
+		internal static void RunDeferred()
+		{
+			while (Placeholders.filling == 0 && deferred.Count > 0)
+			{
+				Component c = deferred[0];
+				deferred.RemoveAt(0);
+				OnAdded(c);
+			}
+		}
+
 		internal static void OnAdded(Component c)
 		{
 			MonoBehaviour b = c as MonoBehaviour;
-			if (b == null || !c.gameObject.activeInHierarchy)
+			if (b == null || c.isDestroyed || !c.gameObject.activeInHierarchy)
 				return;
+			if (Placeholders.filling > 0)
+			{
+				deferred.Add(c);
+				return;
+			}
 			Awake(b);
 			Enable(b);
 		}
