@@ -303,7 +303,6 @@ namespace Game.Tests
 			dialog.PlayCall();
 			Assert.True(Reaches("PlayLoadingScreen"));
 			Assert.True(Player.RunUntil(() => !string.IsNullOrEmpty(TheGame.PlayRequestId), 3000)); // downloaded, ticket taken
-			UnityEngine.Object.FindObjectOfType<PlayLoadingScreen>().SendMessage("AnimateOutDone"); // the scene's closing tween ends
 			Assert.True(Reaches("GamePlayScreen"));
 			Assert.Equal("L9001", TheGame.LevelId);
 			Assert.False(string.IsNullOrEmpty(TheGame.PlayRequestId));
@@ -317,7 +316,6 @@ namespace Game.Tests
 			PreGameDialog_New dialog = OpenTestSong();
 			dialog.PlayCall();
 			Assert.True(Player.RunUntil(() => !string.IsNullOrEmpty(TheGame.PlayRequestId), 3000));
-			UnityEngine.Object.FindObjectOfType<PlayLoadingScreen>().SendMessage("AnimateOutDone");
 			Assert.True(Reaches("GamePlayScreen"));
 			GamePlayScreen screen = UnityEngine.Object.FindObjectOfType<GamePlayScreen>();
 			screen.hitEval.ForceAllPerfect(); // as a perfect play ends

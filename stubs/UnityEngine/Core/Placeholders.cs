@@ -60,18 +60,26 @@ namespace UnityEngine.StandIn
 			return File.Exists(path) ? JObject.Parse(File.ReadAllText(path)) : null;
 		}
 
-		// A value names the components of the object it holds as {"Type": {values}}; an array holds several.
+		// A value names the components of the object it holds as {"Type": {values}}, an array several; a name the object
+		// of that name in the same tree. "enabled" is a behaviour's own.
 		static void ApplyPrefabData(object target, JObject data, GameObject holder)
 		{
 			if (data == null)
 				return;
+			if (target is Behaviour behaviour && data["enabled"] != null)
+				behaviour.enabled = (bool)data["enabled"];
 			foreach (FieldInfo f in SerializedFields(target.GetType()))
 			{
 				JToken value = data[f.Name];
 				if (value == null)
 					continue;
 				Type element = f.FieldType.GetElementType() ?? f.FieldType;
-				if (element == typeof(GameObject) || typeof(Component).IsAssignableFrom(element))
+				if (value.Type == JTokenType.String && (element == typeof(GameObject) || typeof(Component).IsAssignableFrom(element)))
+				{
+					GameObject named = Hierarchy.Descendants(ScopeOf(holder), true).First(g => g.name == (string)value);
+					f.SetValue(target, element == typeof(GameObject) ? named : named.GetComponent(element));
+				}
+				else if (element == typeof(GameObject) || typeof(Component).IsAssignableFrom(element))
 				{
 					JObject[] items = value is JArray ? value.Cast<JObject>().ToArray() : new[] { (JObject)value };
 					Array objects = Array.CreateInstance(element, items.Length);
@@ -124,15 +132,20 @@ namespace UnityEngine.StandIn
 			return go;
 		}
 
+		static GameObject ScopeOf(GameObject holder)
+		{
+			Transform scope = holder.transform;
+			while (scope.parent != null && !scope.gameObject.isScopeRoot)
+				scope = scope.parent;
+			return scope.gameObject;
+		}
+
 		// Scene content that the holder's scene or prefab already holds: one object of the game's own type a tree, one
 		// of the engine's and NGUI's for each field name (a label, an audio source), and the object of that field name.
 		static object Find(Type type, string name, GameObject holder)
 		{
 			bool own = type.Assembly != typeof(Object).Assembly && !type.Assembly.GetName().Name.StartsWith("NGUI") && type != typeof(GameObject);
-			Transform scope = holder.transform;
-			while (scope.parent != null && !scope.gameObject.isScopeRoot)
-				scope = scope.parent;
-			foreach (GameObject g in Hierarchy.Descendants(scope.gameObject, true))
+			foreach (GameObject g in Hierarchy.Descendants(ScopeOf(holder), true))
 			{
 				if (type == typeof(GameObject) && g.isPlaceholder && g.name == name)
 					return g;
