@@ -6,6 +6,13 @@ using UnityEngine;
 public class UICamera : MonoBehaviour
 {
 	public static GameObject hoveredObject;
+
+	// A tap on a widget as NGUI delivers it (only tests and drivers call it): the widget is hovered, then clicked.
+	public static void Click(GameObject go)
+	{
+		hoveredObject = go;
+		go.SendMessage("OnClick", SendMessageOptions.DontRequireReceiver);
+	}
 }
 
 // NGUI 2.x's button only tints; the click reaches a UIButtonMessage beside it.
