@@ -134,6 +134,7 @@ namespace Game.Tests
 		[Fact]
 		public void TheTagManagersEventsAndScreensAreRecordedWithTheirLabelsValuesAndDimensions()
 		{
+			StartToHome();
 			MeldaniaAnalyticsTagManager.TrackEventAchievementCoinPrize(25);
 			MeldaniaAnalyticsTagManager.TrackEventIncentAd("ViewSuccess", "ZendaTo", null, AdLocation.EasyShop);
 			MeldaniaAnalyticsTagManager.TrackScreenAdAfterEndGameQuit();

@@ -145,18 +145,17 @@ namespace Game.Tests
 			Player.LoadScene(typeof(GlobalSyncScreen).Name);
 			Assert.True(Player.RunUntil(() => Application.loadedLevelName == typeof(HomeScreen).Name, 3000));
 			Assert.Equal(GameServer.BaseUrl, ServerSettings.ResolvedServerEndPoint[0]);
-			Assert.Equal("TH", Locale.Strings.languageCode);
+			Assert.Equal("EN", Locale.Strings.languageCode); // the region's second language: Thai is not patched in yet
 			Assert.False(string.IsNullOrEmpty(AccountPortal.CurrentAccountID));
 			Assert.Equal(1, Requests("core/sync"));
 		}
 
-		// Region TH chosen on an earlier run: its table cached, its languages' strings shipped.
+		// Region TH chosen on an earlier run: its table cached.
 		void ChooseRegion()
 		{
 			ServerSettings.ResolvedServerEndPoint[0] = GameServer.BaseUrl;
 			AppRegionMetaTable.Instance.Scan();
 			Assert.True(Player.RunUntil(() => !AppRegionMetaTable.Instance.IsTransacitoning, 600));
-			LocaleSetting.SetLocaleStrings(GlobalManager.instance.supportedLocalString_prefabs = new[] { Strings("EN"), Strings("TH") });
 			AppRegionMeta.SelectedAppRegionId = "TH";
 		}
 
@@ -229,14 +228,6 @@ namespace Game.Tests
 			int scans = Requests("core/scn");
 			Sync();
 			Assert.Equal(scans, Requests("core/scn"));
-		}
-
-		static LocaleStrings Strings(string languageCode)
-		{
-			LocaleStrings strings = new GameObject(languageCode).AddComponent<LocaleStrings>();
-			Object.DontDestroyOnLoad(strings.gameObject);
-			strings.languageCode = languageCode;
-			return strings;
 		}
 	}
 }

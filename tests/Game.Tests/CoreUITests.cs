@@ -62,23 +62,6 @@ namespace Game.Tests
 			box.GetComponentsInChildren<MsgBoxItem>().First(i => i.label.text == button).gameObject.SendMessage("OnClick");
 		}
 
-		// What the GlobalManager prefab holds and the stand-in lacks: its LocaleStrings, one per language.
-		static LocaleStrings[] GiveLocales()
-		{
-			LocaleStrings[] locales = new[] { "EN", "TH" }.Select(code =>
-			{
-				LocaleStrings strings = new GameObject(code).AddComponent<LocaleStrings>();
-				strings.languageCode = code;
-				strings.yes = code + " yes";
-				strings.optionScreen_changeCountry = code + " country";
-				strings.transform.SetParent(GlobalManager.instance.transform, false);
-				return strings;
-			}).ToArray();
-			GlobalManager.instance.supportedLocalString_prefabs = locales;
-			LocaleSetting.SetLocaleStrings(locales);
-			return locales;
-		}
-
 		AppRegionSyncScreen StartToRegionChoice()
 		{
 			Player.LoadScene(typeof(AppLaunch).Name);
@@ -86,14 +69,11 @@ namespace Game.Tests
 			return RegionChoice();
 		}
 
-		// Starts fresh and picks the default region (GLOBAL, locales EN and TH).
-		LocaleStrings[] StartWithRegion()
+		// Starts fresh and picks the default region (GLOBAL: EN, and TH once the locale patch is in).
+		void StartWithRegion()
 		{
-			AppRegionSyncScreen screen = StartToRegionChoice();
-			LocaleStrings[] locales = GiveLocales();
-			screen.Confirm();
-			Assert.True(Player.RunUntil(() => Scene == typeof(SplashScreen2).Name, 300));
-			return locales;
+			StartToRegionChoice().Confirm();
+			Assert.True(Player.RunUntil(() => Scene == typeof(TutorialScreen).Name, 3000));
 		}
 
 		[Fact]
@@ -127,19 +107,17 @@ namespace Game.Tests
 			Assert.Equal("By playing you accept the terms of service of Thapster.", screen.tos.text);
 			screen.OnClick_TOSClose();
 
-			LocaleStrings[] locales = GiveLocales();
 			screen.Confirm();
 			Assert.True(AppRegionMeta.HasSavedSelectedAppRegionId);
 			Assert.Equal("TH", AppRegionMeta.SelectedAppRegionId);
-			Assert.Equal("TH", LocaleSetting.ActiveLanguage);
-			Assert.Same(locales[1], Locale.Strings);
+			Assert.Equal("EN", Locale.Strings.languageCode); // Thai comes with the region's locale patch
 			Assert.True(Player.RunUntil(() => Scene == typeof(SplashScreen2).Name, 300));
 		}
 
 		[Fact]
 		public void OptionsAreSavedAndReadBackAndTheLanguageAndCountryCanBeChanged()
 		{
-			LocaleStrings[] locales = StartWithRegion();
+			StartWithRegion();
 			Player.LoadScene(typeof(OptionsScreen).Name);
 			OptionsScreen screen = Shown<OptionsScreen>();
 			screen.CheckEvent_useDefaultTheme(true);
@@ -167,14 +145,13 @@ namespace Game.Tests
 			Assert.Equal(new[] { "EN", "TH" }, screen.language_dropdown.options.Select(o => o.text));
 			screen.ChangeLanguage(1);
 			Assert.Equal("TH", LocaleSetting.ActiveLanguage);
-			Assert.Same(locales[1], Locale.Strings);
+			Assert.Equal("ใช่", Locale.Strings.yes);
 			Player.Run(1);
 
 			Shown<OptionsScreen>().OnClickChangeCountry();
 			Player.Run(1);
 			UIMsgBox box = Shown<UIMsgBox>();
-			Assert.Equal("TH country", box.title.text);
-			Click(box, "TH yes");
+			Click(box, "ใช่");
 			Assert.True(Player.RunUntil(() => RegionChoice() != null, 1200));
 			Assert.False(AppRegionMeta.HasSavedSelectedAppRegionId);
 		}

@@ -33,7 +33,7 @@ namespace Game.Tests
 			GameServer.Start();
 			Player.LoadScene("AppLaunch");
 			Player.LoadScene("DebugTools"); // the GlobalManager stays; the start goes no further
-			ChooseDefaultRegion(new GameObject("EN").AddComponent<LocaleStrings>());
+			ChooseDefaultRegion();
 			lock (GameServer.Gate)
 				Accounts.Table.Get(AccountPortal.CurrentAccountID).Set("VIPExpire", GameServer.UnixNow + 3600);
 			Sync();

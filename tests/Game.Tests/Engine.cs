@@ -31,17 +31,20 @@ namespace Game.Tests
 			LocaleSetting.SetLocaleStrings(null);
 		}
 
-		// The region choice as AppRegionSyncScreen makes it (the default region, in the given English texts), then the
-		// account sync.
-		protected static void ChooseDefaultRegion(LocaleStrings english)
+		// The region choice as AppRegionSyncScreen makes it (the default region, in the GlobalManager's English texts),
+		// then the account sync.
+		protected static void ChooseDefaultRegion(LocaleStrings english = null)
 		{
 			bool resolved = false;
 			ServerResolve.Start(() => resolved = true, e => { });
 			Assert.True(Player.RunUntil(() => resolved, 600));
 			AppRegionMetaTable.Instance.Scan();
 			Assert.True(Player.RunUntil(() => !AppRegionMetaTable.Instance.IsTransacitoning, 600));
-			english.languageCode = "EN";
-			LocaleSetting.SetLocaleStrings(new[] { english });
+			if (english != null)
+			{
+				english.languageCode = "EN";
+				LocaleSetting.SetLocaleStrings(new[] { english });
+			}
 			AppRegionMeta.SelectedAppRegionId = "GLOBAL";
 			Sync();
 		}
@@ -72,6 +75,7 @@ namespace Game.Tests
 		protected static void NewProcess()
 		{
 			typeof(AppLaunch).GetField("isLaunched", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, false);
+			typeof(Locale).GetProperty("Strings").SetValue(null, null);
 			TableBase.UnloadAll();
 		}
 
