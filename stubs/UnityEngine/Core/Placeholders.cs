@@ -94,14 +94,15 @@ namespace UnityEngine.StandIn
 
 		static object Build(Type type, string name, JObject components, GameObject holder)
 		{
-			GameObject go = NewObject(name, holder != null && !PrefabName.IsMatch(name) ? holder : null);
+			// "name": the object's own name (a prefab asset's file name), else the field's
+			GameObject go = NewObject((string)components["name"] ?? name, holder != null && !PrefabName.IsMatch(name) ? holder : null);
 			Component first = null;
 			filling++;
 			try
 			{
 				// a component's values alone, or its object's components by type name
 				bool values = type != typeof(GameObject) && components.Properties().All(p => ComponentType(p.Name) == null);
-				foreach (JProperty component in values ? new[] { new JProperty("", components) } : components.Properties())
+				foreach (JProperty component in values ? new[] { new JProperty("", components) } : components.Properties().Where(p => p.Name != "name"))
 				{
 					Component c = go.AddComponent(values ? type : ComponentType(component.Name));
 					ApplyPrefabData(c, (JObject)component.Value, go);

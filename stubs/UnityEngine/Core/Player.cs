@@ -177,7 +177,8 @@ namespace UnityEngine.StandIn
 			Log("Scene: ", name);
 			GameObject root = new GameObject(name);
 			root.isPlaceholder = root.isScopeRoot = true;
-			Type type = FindSceneType(name);
+			// the scene's bootstrap where the game has one (it makes the scene's object from its prefab)
+			Type type = FindSceneType(name + "Init") ?? FindSceneType(name);
 			if (type != null)
 				root.AddComponent(type);
 			if (op != null)
