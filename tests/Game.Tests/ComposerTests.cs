@@ -1,5 +1,6 @@
 using System.IO;
 using System.Linq;
+using System.Reflection;
 using UnityEngine;
 using UnityEngine.StandIn;
 using Xunit;
@@ -12,13 +13,16 @@ namespace Game.Tests
 		static LevelNoteData[] Active => Notes.rawData.Where(n => n.IsValidAndActive).ToArray();
 		static float SecondsPerBeat => 60f / LevelMetaComposerComponent.instance.CurrentState.bpm;
 
-		// The composer runs beside the game's GlobalManager, which the start creates.
+		// The composer's first start in a new process makes the GlobalManager.
+		public ComposerTests()
+		{
+			typeof(MidiComposer).GetField("firstInstance", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, true);
+		}
+
+		// The composer tool's own start, as the launcher loads it.
 		static void Open()
 		{
-			Player.LoadScene("AppLaunch");
 			Player.LoadScene("MidiComposer");
-			LocaleSetting.ResetLocaleStrings();
-			LocaleSetting.Init(string.Empty);
 			Player.Run(2);
 		}
 
@@ -32,18 +36,18 @@ namespace Game.Tests
 		}
 
 		[Fact]
-		public void OpensWithItsComponentsAndDefaults()
+		public void OpensFromItsStartWithItsComponentsAndTakesKeys()
 		{
 			Open();
+			Assert.NotNull(GlobalManager.instance);
 			Assert.Equal(7, MidiComposer.instance.AllComponents.Count());
-			Assert.Equal(128f, LevelMetaComposerComponent.instance.CurrentState.bpm);
-			Assert.Equal(4, LevelMetaComposerComponent.instance.CurrentState.lanes);
-			Assert.Equal(2, LayoutVisualizerComposerComponent.instance.CurrentState.scale);
-			Assert.Empty(Active);
+			Assert.Equal((128f, 4), (LevelMetaComposerComponent.instance.CurrentState.bpm, LevelMetaComposerComponent.instance.CurrentState.lanes));
+			Press(KeyCode.J);
+			Assert.Equal(new[] { (3, 0f) }, Active.Select(n => (n.lane, n.beat)));
 		}
 
 		[Fact]
-		public void EditsNotesByKeyAndClickAndUndoesAndRedoes()
+		public void EditsNotesByKeyAndClick()
 		{
 			Open();
 			ComposerVideoPlayer.instance.SetTime(2 * SecondsPerBeat);
@@ -69,15 +73,11 @@ namespace Game.Tests
 			var root = Notes.rawData[id];
 			Assert.Equal((false, 2f, 3f, 3.5f), (root.isFlick, root.beat, root.next.Value.beat, root.end.Value.beat));
 
-			// The appended segment is selected: move it right and up a grid step, delete it, undo, redo.
+			// The appended segment is selected: move it right and up a grid step, delete it.
 			Press(KeyCode.RightArrow);
 			Press(KeyCode.UpArrow);
 			Assert.Equal((2, 4f), (Notes.rawData[id].end.Value.lane, Notes.rawData[id].end.Value.beat));
 			Press(KeyCode.Backspace);
-			Assert.Equal(3f, Notes.rawData[id].end.Value.beat);
-			Press(KeyCode.Z, KeyCode.LeftControl);
-			Assert.Equal(4f, Notes.rawData[id].end.Value.beat);
-			Press(KeyCode.Z, KeyCode.LeftControl, KeyCode.LeftShift);
 			Assert.Equal(3f, Notes.rawData[id].end.Value.beat);
 		}
 
@@ -126,11 +126,10 @@ namespace Game.Tests
 		}
 
 		[Fact]
-		public void SavesABackupOnQuit()
+		public void SavesABackupOnQuitThatTheNextStartLoads()
 		{
 			Open();
-			new GameObject("MidiComposerInit").AddComponent<MidiComposerInit>();
-			LevelNotesComposerComponent.instance.AddNote(2, 3f);
+			Press(KeyCode.J);
 			Application.Quit();
 			var backup = Directory.GetFiles(Path.Combine(Application.persistentDataPath, "MidiComposer", "Autosave"), "project.tmc", SearchOption.AllDirectories).Single();
 
@@ -139,7 +138,7 @@ namespace Game.Tests
 			bool loaded = false;
 			MidiComposer.instance.Load(Path.GetDirectoryName(backup), () => loaded = true);
 			Player.RunUntil(() => loaded, 10);
-			Assert.Equal(new[] { (2, 3f) }, Active.Select(n => (n.lane, n.beat)));
+			Assert.Equal(new[] { (3, 0f) }, Active.Select(n => (n.lane, n.beat)));
 		}
 
 		[Fact]
@@ -177,32 +176,36 @@ namespace Game.Tests
 			Assert.Equal(140f, LevelMetaComposerComponent.instance.CurrentState.bpm);
 		}
 
+		// The dialog's OK and Cancel buttons send it OkClick and CancelClick.
 		[Fact]
 		public void AsksForATextWithOkAndCancel()
 		{
 			Open();
-			var prefab = new GameObject("GenericInputDialog");
-			prefab.AddComponent<GenericInputDialog>().input = prefab.AddComponent<UIInput>();
-			MidiComposer.instance.componentPrefabs = new[] { prefab };
-
 			string answer = "none";
 			GenericInputDialog.Show("Song", text => answer = text);
-			var dialog = Object.FindObjectsOfType<GenericInputDialog>().Single(d => d.gameObject != prefab);
+			var dialog = Object.FindObjectOfType<GenericInputDialog>();
 			Assert.Equal("Song", dialog.input.text);
 			dialog.input.text = "Song 2";
 			dialog.SendMessage("OkClick");
-			Player.Run(1);
 			Assert.Equal("Song 2", answer);
+			Player.Run(1);
 
 			GenericInputDialog.Show(null, text => answer = text);
-			Object.FindObjectsOfType<GenericInputDialog>().Single(d => d.gameObject != prefab).SendMessage("CancelClick");
+			dialog = Object.FindObjectOfType<GenericInputDialog>();
+			Assert.Equal("", dialog.input.text);
+			dialog.SendMessage("OkClick");
+			Assert.Equal("", answer);
+			Player.Run(1);
+
+			GenericInputDialog.Show("Song", text => answer = text);
+			Object.FindObjectOfType<GenericInputDialog>().SendMessage("CancelClick");
 			Player.Run(1);
 			Assert.Null(answer);
-			Assert.Single(Object.FindObjectsOfType<GenericInputDialog>());
+			Assert.Null(Object.FindObjectOfType<GenericInputDialog>());
 		}
 
 		[Fact]
-		public void ScrollingIsOneUndoStepAndNoteEditsAreEach()
+		public void ScrollingIsOneUndoStepAndNoteEditsAreEachAndAllRedo()
 		{
 			Open();
 			for (int i = 0; i < 3; ++i)
@@ -221,6 +224,27 @@ namespace Game.Tests
 			Press(KeyCode.Z, KeyCode.LeftControl);
 			Assert.Empty(Active);
 			Assert.Equal(0f, NotesVisualizerComposerComponent.instance.CurrentState.scroll);
+
+			// Ctrl+Shift+Z redoes each step, and leaves the start offset (Shift+Z's nudge) alone.
+			for (int i = 0; i < 3; ++i)
+				Press(KeyCode.Z, KeyCode.LeftControl, KeyCode.LeftShift);
+			Assert.Equal(new[] { 0, 3 }, Active.Select(n => n.lane));
+			Assert.Equal(scrolled, NotesVisualizerComposerComponent.instance.CurrentState.scroll);
+			Assert.Equal(0f, NotesVisualizerComposerComponent.instance.CurrentState.startOffset);
+		}
+
+		[Fact]
+		public void ImportOfAFileThatIsNotMidiStopsOnceAndCallsBack()
+		{
+			Open();
+			Press(KeyCode.J);
+			string file = Path.Combine(Application.persistentDataPath, "notes.txt");
+			File.WriteAllText(file, "not a midi file");
+			int calls = 0;
+			MidiImporter.Import(file, () => calls++);
+			Player.Run(3);
+			Assert.Equal((1, null), (calls, MidiComposer.filePathToImport));
+			Assert.Equal(new[] { (3, 0f) }, Active.Select(n => (n.lane, n.beat)));
 		}
 
 		[Fact]

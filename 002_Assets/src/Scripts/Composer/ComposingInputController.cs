@@ -195,7 +195,7 @@ public class ComposingInputController : ComposerComponent<ComposingInputControll
 			}
 
 			if (Input.GetKey(KeyCode.LeftShift)
-				&& Input.GetKey(KeyCode.Z))
+				&& Input.GetKey(KeyCode.Z) && !LeftCtrl())
 			{
 				float secondsPerBeat = 60f / levelMeta.CurrentState.bpm;
 				notesVisualizer.CurrentState.startOffset -= Time.deltaTime * secondsPerBeat;

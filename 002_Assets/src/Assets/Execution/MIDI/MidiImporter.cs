@@ -23,7 +23,16 @@ public class MidiImporter
     // (its velocity the flick), chain segments an octave higher per chain (1 to 8 in turn); the tempo gives the bpm.
     public static void ImportNow(string filePath)
     {
-        var midiFile = new MidiFile(filePath, false);
+        MidiFile midiFile;
+        try
+        {
+            midiFile = new MidiFile(filePath, false);
+        }
+        catch (Exception e)
+        {
+            Debug.LogError("Cannot import " + filePath + ": " + e.Message);
+            return;
+        }
         var notes = new LevelNotesCollection();
         var chainEnds = new Dictionary<int, int>();
         int nextChainValue = 1;
