@@ -1,6 +1,5 @@
 using System.IO;
 using System.Linq;
-using System.Reflection;
 using UnityEngine;
 using UnityEngine.StandIn;
 using Xunit;
@@ -12,12 +11,6 @@ namespace Game.Tests
 		static LevelNotesCollection Notes => LevelNotesComposerComponent.instance.CurrentState.notes;
 		static LevelNoteData[] Active => Notes.rawData.Where(n => n.IsValidAndActive).ToArray();
 		static float SecondsPerBeat => 60f / LevelMetaComposerComponent.instance.CurrentState.bpm;
-
-		// The composer's first start in a new process makes the GlobalManager.
-		public ComposerTests()
-		{
-			typeof(MidiComposer).GetField("firstInstance", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, true);
-		}
 
 		// The composer tool's own start, as the launcher loads it.
 		static void Open()

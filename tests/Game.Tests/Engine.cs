@@ -71,11 +71,13 @@ namespace Game.Tests
 			Sync();
 		}
 
-		// What a new run of the app on the same saved data starts from: nothing launched, no table in memory.
+		// What a new run of the app on the same saved data starts from: nothing launched, no table in memory, no locale
+		// in use, the composer not yet started.
 		protected static void NewProcess()
 		{
 			typeof(AppLaunch).GetField("isLaunched", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, false);
 			typeof(Locale).GetProperty("Strings").SetValue(null, null);
+			typeof(MidiComposer).GetField("firstInstance", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, true);
 			TableBase.UnloadAll();
 		}
 
