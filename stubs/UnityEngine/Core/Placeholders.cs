@@ -194,7 +194,7 @@ namespace UnityEngine.StandIn
 				object found = holder != null ? Find(type, name, holder) : making != null ? making.GetComponent(type) : null;
 				if (found != null)
 					return found;
-				if (holder != null && holder.isBlank && HoldsPrefab(type, holder.transform.root.gameObject))
+				if (holder != null && holder.isBlank && HoldsPrefab(type, ScopeOf(holder)))
 					return null;
 				GameObject go = NewObject(name, holder);
 				if (type == typeof(GameObject))
