@@ -61,7 +61,7 @@ namespace UnityEngine.StandIn
 		}
 
 		// A value names the components of the object it holds as {"Type": {values}}, an array several; a name the object
-		// of that name in the same tree. "enabled" is a behaviour's own.
+		// of that name in the same tree. "enabled" is a behaviour's own, "children" the objects it holds unnamed.
 		static void ApplyPrefabData(object target, JObject data, GameObject holder)
 		{
 			if (data == null)
@@ -90,11 +90,19 @@ namespace UnityEngine.StandIn
 				else
 					f.SetValue(target, value.ToObject(f.FieldType));
 			}
+			// "children": objects the holder holds that no field names (a grid's items), each a tree of its own, as a
+			// nested prefab is
+			if (target is Component && data["children"] is JArray children)
+			{
+				foreach (JObject child in children)
+					Build(typeof(GameObject), child.Properties().First().Name, child, holder, true);
+			}
 		}
 
-		static object Build(Type type, string name, JObject components, GameObject holder)
+		static object Build(Type type, string name, JObject components, GameObject holder, bool nested = false)
 		{
 			GameObject go = NewObject(name, holder != null && !PrefabName.IsMatch(name) ? holder : null);
+			go.isScopeRoot |= nested;
 			Component first = null;
 			filling++;
 			try
