@@ -61,7 +61,7 @@ namespace UnityEngine.StandIn
 		}
 
 		// A value names the components of the object it holds as {"Type": {values}}, an array several; a name the object
-		// of that name in the same tree. "enabled" is a behaviour's own, "children" the objects it holds unnamed.
+		// of that name in the same tree (nested ones too). "enabled" is a behaviour's own, "children" the objects it holds unnamed.
 		static void ApplyPrefabData(object target, JObject data, GameObject holder)
 		{
 			if (data == null)
@@ -76,7 +76,7 @@ namespace UnityEngine.StandIn
 				Type element = f.FieldType.GetElementType() ?? f.FieldType;
 				if (value.Type == JTokenType.String && (element == typeof(GameObject) || typeof(Component).IsAssignableFrom(element)))
 				{
-					GameObject named = Hierarchy.Descendants(ScopeOf(holder), true).First(g => g.name == (string)value);
+					GameObject named = Hierarchy.Descendants(holder.transform.root.gameObject, true).First(g => g.name == (string)value);
 					f.SetValue(target, element == typeof(GameObject) ? named : named.GetComponent(element));
 				}
 				else if (element == typeof(GameObject) || typeof(Component).IsAssignableFrom(element))
