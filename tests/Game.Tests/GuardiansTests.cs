@@ -179,6 +179,39 @@ namespace Game.Tests
 		}
 
 		[Fact]
+		public void TheProfileShowsTheAccountsTrophySets_AndTheSongsPreGameTrophyWindowClaimsTheAllTrophyRewardOnce()
+		{
+			lock (GameServer.Gate)
+				Tables.Get("AccountScores").Put(new Item().Set("AccountId", AccountPortal.CurrentAccountID).Set("ProductId_Mode_Difficulty", LeaderboardHelper.Key("L9001", Lane.lane4, Difficulty.easy, false))
+					.Set("BestScore", 160000L).Set("BestCombo", 16L).Set("BestPerfect", 16L).Set("BestAccuracy", "1").Set("LastUpdate", "20240101").Set("Clear", 1L).Set("AllCombo", 1L).Set("AllPerfect", 1L));
+			Sync();
+			UICamera.Click(UnityEngine.Object.FindObjectsOfType<UIButtonMessage>().Single(b => b.functionName == "Profile").gameObject);
+			Assert.True(Reaches("ProfileScreen"));
+			ProfileScreen profile = UnityEngine.Object.FindObjectOfType<ProfileScreen>();
+			Wait(() => profile.trophiesSetTable.pageLabel.text == "1/1");
+			ProfileTrophiesSet set = profile.trophiesSetTable.GetComponentsInChildren<ProfileTrophiesSet>().Single();
+			Assert.True(set.meta.cleared && set.meta.allCombo && set.meta.allPerfect && !set.meta.claimedReward);
+			profile.tabItems[3].SendMessage("Callback");
+			Assert.True(profile.tabRoots[3].activeSelf && !profile.tabRoots[1].activeSelf);
+			profile.tabItems[1].SendMessage("Callback");
+
+			// a tap on the set opens its song's pre-game dialog, whose trophy window claims the reward
+			UICamera.Click(set.gameObject);
+			Wait(() => PreGameDialog.Instance != null);
+			Player.Run(2);
+			TrophyWindow window = PreGameDialog.Instance.trophyWindow;
+			Assert.True(window.clearWidget.IsEarned && window.allComboWidget.IsEarned && window.allPerfectOrThapsterWidget.IsEarned);
+			Assert.True(window.result_getRewards.activeSelf);
+			long coins = ServerBalance("ThapCoin");
+			window.SendMessage("GetRewardsCallback");
+			Settle();
+			UnityEngine.Object.FindObjectOfType<AchievementCompleteDialogNewUI>().SendMessage("Close");
+			Player.Run(2);
+			Assert.Equal(coins + 50, ServerBalance("ThapCoin"));
+			Assert.True(PreGameDialog.Instance.trophyWindow.result_completed.activeSelf);
+		}
+
+		[Fact]
 		public void BandShowsInPreGameAndPlay_AndTheEndOfSongBannerReacts()
 		{
 			string[] ids = GiveGuardians("S0001", ("G01", 50, 3), ("G04", 0, 1));
