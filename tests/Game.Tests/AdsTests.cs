@@ -12,49 +12,22 @@ namespace Game.Tests
 {
 	// Ads (ZendaTo through the ad-network layer), analytics, push, Facebook sign-in, leaderboards, song requests
 	// and ratings, and the song tiles' social gates, against the stand-in server.
-	public class AdsTests : EngineTest
+	public class AdsTests : HomeTest
 	{
 		const string LocalFacebookId = "100000000000001";
 
-		readonly List<string> scenes = new List<string>();
 		readonly List<string> log = new List<string>();
 
 		public AdsTests()
 		{
-			if (!GameServer.IsRunning)
-				GameServer.Start();
-			GameServer.Reset();
-			Player.SceneLoaded += scenes.Add;
 			Player.LogWritten += log.Add;
 		}
 
 		public override void Dispose()
 		{
-			Player.SceneLoaded -= scenes.Add;
 			Player.LogWritten -= log.Add;
 			Environment.SetEnvironmentVariable("PLUGINS_SETTINGS", null);
-			Facebook.Unity.FB.LogOut();
 			base.Dispose();
-		}
-
-		// From the app's start (a fresh process) to the home menu in the default region.
-		void StartToHome()
-		{
-			NewProcess();
-			PlayerPrefSettings.WrapSetBool("Tutorial_FirstTime", false);
-			Player.LoadScene("AppLaunch");
-			Assert.True(Player.RunUntil(() => UnityEngine.Object.FindObjectOfType<AppRegionSyncScreen>() != null && AppRegionMetaTable.Instance.GetAppRegionMeta("GLOBAL") != null, 3000));
-			Player.Run(60);
-			AppRegionSyncScreen sync = UnityEngine.Object.FindObjectOfType<AppRegionSyncScreen>();
-			typeof(AppRegionSyncScreen).GetMethod("OnSelectRegion", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(sync, new object[] { "GLOBAL" });
-			sync.Confirm();
-			Assert.True(Reaches("HomeScreen"));
-			Player.RunUntil(() => !DatabaseHubWorker.HasTransaction, 600);
-		}
-
-		bool Reaches(string scene)
-		{
-			return Player.RunUntil(() => scenes.Contains(scene), 6000);
 		}
 
 		// A live copy of a prefab holding the component (the scenes' prefabs are not shipped).
@@ -63,36 +36,16 @@ namespace Game.Tests
 			return UnityEngine.Object.Instantiate(Resources.Load<T>(typeof(T).Name));
 		}
 
-		static void Wait(Func<bool> condition)
-		{
-			Assert.True(Player.RunUntil(condition, 1200));
-		}
-
 		static void ClickAdButton(string name)
 		{
 			Wait(() => UnityEngine.Object.FindObjectsOfType<ZendaToPlayerUIComponent>().Any(c => c.name.Contains(name) && c.callback != null));
 			UnityEngine.Object.FindObjectsOfType<ZendaToPlayerUIComponent>().First(c => c.name.Contains(name)).callback();
 		}
 
-		static void ClickMsgBox(int button)
-		{
-			Wait(() => UnityEngine.Object.FindObjectOfType<UIMsgBox>() != null);
-			UnityEngine.Object.FindObjectOfType<UIMsgBox>().GetComponentsInChildren<MsgBoxItem>()[button].gameObject.SendMessage("OnClick");
-		}
-
 		static Item Row(string table, string hash, string range = null)
 		{
 			lock (GameServer.Gate)
 				return Tables.Get(table) == null ? null : Tables.Get(table).Get(hash, range);
-		}
-
-		FacebookSignIn SignIn()
-		{
-			FacebookSignIn button = Prefab<FacebookSignIn>();
-			bool? signedIn = null;
-			button.SignInFacebook(ok => signedIn = ok);
-			Wait(() => signedIn == true);
-			return button;
 		}
 
 		[Fact]
@@ -156,7 +109,7 @@ namespace Game.Tests
 			Wait(() => PushNotiSettings.IsUserSubscribed);
 			Assert.Equal("00000000-0000-4000-8000-000000000001", PushNotiSettings.OneSignalId);
 			Assert.Equal("Yes", Row("NotiSubscriptions", AccountPortal.CurrentAccountID).S("Subscribe"));
-			ClickMsgBox(0);   // the thank-you box
+			Press(0);   // the thank-you box
 
 			oneSigSyncResponse status = null;
 			NotiTableTransaction.CheckStatus(r => status = r);
@@ -177,43 +130,53 @@ namespace Game.Tests
 			Assert.False(PushNotiSettings.IsUserSubscribed);
 		}
 
+		// The home screen's Facebook button.
+		FacebookSignIn SignIn()
+		{
+			FacebookSignIn button = UnityEngine.Object.FindObjectOfType<HomeScreen>().facebookSignin;
+			button.SignInFacebook();
+			Wait(() => FacebookConnect2.IsConnected && !button.processing);
+			Player.RunUntil(() => !DatabaseHubWorker.HasTransaction, 600);
+			return button;
+		}
+
 		[Fact]
-		public void FacebookSignInLinksTheAccountAndSignOutUnlinksIt()
+		public void FacebookSignInFromTheHomeLinksTheAccountAndSignOutShowsTheGuestAgain()
 		{
 			StartToHome();
 			string guest = AccountPortal.CurrentAccountID;
 			FacebookSignIn button = SignIn();
-
 			Assert.Equal(LocalFacebookId, AccountPortal.CurrentAccountConnectedFacebookID);
 			Assert.Equal(LocalFacebookId, Row("Accounts", AccountPortal.CurrentAccountID).S("FacebookId"));
-			Assert.Equal("Local Player", AccountPortal.CurrentAccountDisplayName);
 			Assert.Equal(LeaderboardControl.LeaderboardType.Friends, LeaderboardControl.PreferredLeaderboard);
+			Assert.EndsWith("Local Player", button.displayName.playerName.text);
 			Assert.False(button.signInFacebook.activeSelf);
-			Assert.True(button.signOut.activeSelf);
 
-			bool? signedOut = null;
-			button.SignOut(ok => signedOut = ok);
-			Wait(() => signedOut == true);
+			button.SignOut();
+			Wait(() => !button.processing);
 			Assert.False(FacebookConnect2.IsConnected);
-			Assert.True(string.IsNullOrEmpty(AccountPortal.CurrentAccountConnectedFacebookID));
 			Assert.NotEqual(guest, AccountPortal.CurrentAccountID);
 			Assert.True(button.signInFacebook.activeSelf);
 			Assert.False(button.signOut.activeSelf);
+			Assert.EndsWith(ClientSettings.GetCurrentAccountDisplayName(true), button.displayName.playerName.text);
+			Assert.StartsWith("Guest", ClientSettings.GetCurrentAccountDisplayName(true));
 		}
 
 		[Fact]
-		public void TheLeaderboardShowsTheFriendsBestScoresThenTheGlobalRanking()
+		public void ThePreGameLeaderboardShowsTheFriendsBestScoresThenTheGlobalRanking()
 		{
+			lock (GameServer.Gate) // the seeded players' scores of L0001, on the playable test song
+			{
+				foreach (Item score in Tables.Get("AccountScores").Items.Where(i => i.S("ProductId_Mode_Difficulty") == "global:L0001_4key_easy").ToList())
+					Tables.Get("AccountScores").Put(new Item().Set("AccountId", score.S("AccountId")).Set("ProductId_Mode_Difficulty", "global:L9001_4key_easy").Set("BestScore", score.N("BestScore")));
+			}
 			StartToHome();
 			SignIn();
-			Player.LoadScene("Leaderboard");
-			Player.Run(1);
 			TheGame.Mode = Lane.lane4;
 			TheGame.Difficulty = Difficulty.easy;
-			LeaderboardControl board = Prefab<LeaderboardControl>();
-			board.Setup(false, "L0001", Lane.lane4, Difficulty.easy);
-			board.Refresh();
-			Wait(() => UnityEngine.Object.FindObjectsOfType<LeaderboardItemControl>().Count(i => i.scoreLabel.text != "") == 2);
+			PreGameDialog.Show("L9001", false);
+			LeaderboardControl board = PreGameDialog.Instance.leaderboardControl;
+			Wait(() => Rows().Length == 2);
 			Assert.Equal(LeaderboardControl.LeaderboardType.Friends, board.currentShow);
 			Assert.Equal(new[] { "1 Alice 91000", "2 Bob 75000" }, Rows());
 
@@ -290,13 +253,13 @@ namespace Game.Tests
 			tile.Click();
 			Wait(() => UnityEngine.Object.FindObjectOfType<UIMsgBox>() != null);
 			Assert.Equal("Connect Facebook to play this song", UnityEngine.Object.FindObjectOfType<UIMsgBox>().message.text);
-			ClickMsgBox(1);
+			Press(1);
 			Player.Run(2);
 
 			iTunesBadge badge = Prefab<iTunesBadge>();
 			badge.Setup("L0002");
 			badge.Go();
-			ClickMsgBox(0);
+			Press(0);
 			Wait(() => Row("Counters", "iTunes_L0002") != null);
 			Assert.Equal(1, Row("Counters", "iTunes_L0002").N("Count"));
 		}

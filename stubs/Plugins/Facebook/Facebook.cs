@@ -99,7 +99,9 @@ namespace Facebook.Unity
 			AccessToken.CurrentAccessToken = null;
 		}
 
-		// Only the signed-in user's own profile ("me", "/me?fields=...") can be read.
+		static readonly List<string> sentRequests = new List<string>();
+
+		// Only the signed-in user's own profile ("me", "/me?fields=...") can be read, and app requests sent.
 		public static void API(string query, HttpMethod method, FacebookDelegate<IGraphResult> callback = null, IDictionary<string, string> formData = null)
 		{
 			var result = new Result();
@@ -114,6 +116,16 @@ namespace Facebook.Unity
 				user.Remove("token");
 				result.RawResult = user.ToString(Formatting.None);
 				result.ResultDictionary = (Dictionary<string, object>)MiniJSON.Deserialize(result.RawResult);
+			}
+			else if (path == "me/apprequests" && method == HttpMethod.POST)
+			{
+				// a request to the users the form names, recorded for the signed-in user
+				var to = formData != null && formData.ContainsKey("to") ? formData["to"].Split(',').ToList<object>() : new List<object>();
+				var id = (900000000000001 + sentRequests.Count).ToString();
+				sentRequests.Add(AccessToken.CurrentAccessToken.UserId + " " + id);
+				var answer = new Dictionary<string, object> { { "request", id }, { "to", to } };
+				result.RawResult = JsonConvert.SerializeObject(answer);
+				result.ResultDictionary = answer;
 			}
 			else
 			{

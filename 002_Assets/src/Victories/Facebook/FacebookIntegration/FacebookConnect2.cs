@@ -89,6 +89,9 @@ public static class FacebookConnect2
 	// Sends a dialog request ("apprequests", ...) with its parameters.
 	public static void ShowDialog(string method, Dictionary<string, string> parameters)
 	{
-		FB.API("me/" + method, HttpMethod.POST, null, parameters);
+		FB.API("me/" + method, HttpMethod.POST, (r) =>
+		{
+			UnityEngine.Debug.Log("Facebook " + method + ": " + (string.IsNullOrEmpty(r.Error) ? r.RawResult : r.Error));
+		}, parameters);
 	}
 }
