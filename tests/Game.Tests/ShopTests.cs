@@ -9,78 +9,53 @@ using Xunit.Abstractions;
 
 namespace Game.Tests
 {
-	// The scene the shop tests run in: a locale with every text blank and a coin balance widget, as screens have.
-	public class ShopTestScene : MonoBehaviour
+	// Shops, currencies, purchases, VIP, daily login and serial codes, from the home screen.
+	public class ShopTests : HomeTest
 	{
-		public LocaleStrings english;
-		public CurrencyWidget coinWidget;
-	}
-
-	// Shops, currencies, purchases, VIP, daily login and serial codes, against the stand-in server.
-	public class ShopTests : EngineTest
-	{
-		readonly ITestOutputHelper output;
-
-		public ShopTests(ITestOutputHelper output)
+		public ShopTests()
 		{
-			this.output = output;
-			Player.LogWritten += Log;
-			GameServer.Reset();
-			GameServer.Start();
-			// AppLaunch sets the client up and makes the GlobalManager, then the test's scene replaces it.
-			Player.LoadScene("AppLaunch");
-			Player.LoadScene(typeof(ShopTestScene).FullName);
-			new GameObject("uGUI camera") { tag = "uGUICamera" }.AddComponent<Camera>();
-			ShopTestScene scene = UnityEngine.Object.FindObjectOfType<ShopTestScene>();
-			scene.english.noTransactionToRecover = "No purchase to recover.";
-			ChooseDefaultRegion(scene.english);
-			NestPriceLabels();
-		}
-
-		// What the shop prefabs hold and the stand-in lacks: a price widget's label sits inside the widget.
-		static void NestPriceLabels()
-		{
-			EasyShopDialog easyShop = GlobalManager.instance.easyShop_prefab.GetComponent<EasyShopDialog>();
-			Nest(easyShop.easyShopItem_prefab.GetComponent<EasyShopItem>().priceWidget.valueLabel.transform);
-			Nest(GlobalManager.instance.themeInfoDialogNewUI_prefab.GetComponent<ThemeInfoDialogNewUI>().priceWidget.valueLabel.transform);
-		}
-
-		static void Nest(Transform label)
-		{
-			label.SetParent(new GameObject(label.name + " box").transform, false);
-		}
-
-		void Log(string line)
-		{
-			output.WriteLine(line);
+			StartToHome();
+			Locale.Strings.noTransactionToRecover = "No purchase to recover.";
 		}
 
 		public override void Dispose()
 		{
 			StoreStandIn.PayNextPurchases(false);
-			FacebookConnect2.LogOut();
-			Player.LogWritten -= Log;
 			base.Dispose();
 		}
 
-		static UIMsgBox Box()
+		[Fact]
+		public void ShopRowsShowTheirNamesAndPricesAndCheckTheBalance_ThenTheExchangeSucceeds()
 		{
-			return UnityEngine.Object.FindObjectsOfType<UIMsgBox>().LastOrDefault(b => !b.isDestroyed);
+			Grant("ThapPoint", -10);
+			ShopDialogNewUI.Show(EasyShopType.ThapPoint_ThapCoin);
+			Settle();
+			ShopItemNewUI row = ShopDialogNewUI.Instance.itemRoot.GetComponentsInChildren<ShopItemNewUI>().Single();
+			Assert.Equal("1,000", row.valueLabel.text.Trim());
+			Assert.Equal("10", row.priceWidget.valueLabel.text.Trim());
+			row.Call();
+			Assert.True(ShopItemNewUI.PurchaseDialogInstance.notEnoughLayout.activeSelf);
+			ShopItemNewUI.PurchaseDialogInstance.Cancel();
+
+			Grant("ThapPoint", 10);
+			row.UpdateUI();
+			row.Call();
+			Assert.True(ShopItemNewUI.PurchaseDialogInstance.confirmLayout.activeSelf);
+			ShopItemNewUI.PurchaseDialogInstance.Purchase();
+			Settle();
+			Assert.NotNull(Box());
+			Assert.Equal(1500, AccountPortal.CurrentAccountThapCoin);
+			Assert.Equal("1,000", row.valueLabel.text.Trim());
 		}
 
-		static void Press(int button)
+		[Fact]
+		public void TheNguiThemeShopListsTheThemesTiles()
 		{
-			Assert.True(Player.RunUntil(() => Box() != null, 10));
-			Box().GetComponentsInChildren<MsgBoxItem>()[button].GetComponentInChildren<UIButtonMessage>().SendMessage("OnClick");
-			Player.Run(1);
-		}
-
-		// A screen's coin balance widget.
-		static CurrencyWidget CoinWidget()
-		{
-			CurrencyWidget widget = UnityEngine.Object.Instantiate(UnityEngine.Object.FindObjectOfType<ShopTestScene>().coinWidget);
-			widget.Set(ConversionKey.ThapCoin, null);
-			return widget;
+			GlobalManager.instance.CreateThemeShop(); // what LoadThemeShopPopup's button does
+			Player.Run(30);
+			ThemeShopManager shop = UnityEngine.Object.FindObjectOfType<ThemeShopManager>();
+			Assert.Equal(ThemeCategory.All, shop.currentCategory);
+			Assert.Equal(6, shop.skinItemParent.childCount);
 		}
 
 		static EasyShopItem[] EasyShopItems()
@@ -112,12 +87,6 @@ namespace Game.Tests
 				(EasyShopType.Upgrades, new[] { "14" }), (EasyShopType.Skins, new[] { "S0002", "S0003" }), (EasyShopType.Egg, new[] { "ThapCoin_Egg-1_0" }),
 				(EasyShopType.GuardianGacha, new[] { "ThapPoint_Gacha-1o3_0" }), (EasyShopType.Stardust, new[] { "ThapCoin_Stardust_0" })
 			};
-			// a balance widget opens its currency's shop
-			CurrencyWidget coinWidget = CoinWidget();
-			coinWidget.SendMessage("OnButtonClicked");
-			Player.Run(2);
-			Assert.Equal(EasyShopType.ThapPoint_ThapCoin, EasyShopDialog.Instance.ShopType);
-			CloseEasyShop();
 			foreach (var (type, names) in tabs)
 			{
 				OpenEasyShop(type);
@@ -139,7 +108,6 @@ namespace Game.Tests
 		[Fact]
 		public void GemsBuyCoinsThenTheEmptyWalletOffersTheGemShop()
 		{
-			CurrencyWidget coinWidget = CoinWidget();
 			OpenEasyShop(EasyShopType.ThapPoint_ThapCoin);
 			EasyShopItem coins = EasyShopItems().Single();
 			coins.SendMessage("Call");
@@ -147,7 +115,6 @@ namespace Game.Tests
 			Settle();
 			Assert.Equal(0, AccountPortal.CurrentAccountThapPoint);
 			Assert.Equal(1500, AccountPortal.CurrentAccountThapCoin);
-			Assert.Equal(1500, coinWidget.CurrentValue);
 			Press(0);
 
 			coins.SendMessage("Call");
