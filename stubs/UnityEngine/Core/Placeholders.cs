@@ -61,7 +61,7 @@ namespace UnityEngine.StandIn
 		}
 
 		// A value names the components of the object it holds as {"Type": {values}}, an array several; a name the object
-		// of that name in the same tree. "enabled" is a behaviour's own.
+		// of that name in the same tree (nested ones too). "enabled" is a behaviour's own, "children" the objects it holds unnamed.
 		static void ApplyPrefabData(object target, JObject data, GameObject holder)
 		{
 			if (data == null)
@@ -76,7 +76,7 @@ namespace UnityEngine.StandIn
 				Type element = f.FieldType.GetElementType() ?? f.FieldType;
 				if (value.Type == JTokenType.String && (element == typeof(GameObject) || typeof(Component).IsAssignableFrom(element)))
 				{
-					GameObject named = Hierarchy.Descendants(ScopeOf(holder), true).First(g => g.name == (string)value);
+					GameObject named = Hierarchy.Descendants(holder.transform.root.gameObject, true).First(g => g.name == (string)value);
 					f.SetValue(target, element == typeof(GameObject) ? named : named.GetComponent(element));
 				}
 				else if (element == typeof(GameObject) || typeof(Component).IsAssignableFrom(element))
@@ -90,12 +90,20 @@ namespace UnityEngine.StandIn
 				else
 					f.SetValue(target, value.ToObject(f.FieldType));
 			}
+			// "children": objects the holder holds that no field names (a grid's items), each a tree of its own, as a
+			// nested prefab is
+			if (target is Component && data["children"] is JArray children)
+			{
+				foreach (JObject child in children)
+					Build(typeof(GameObject), child.Properties().First().Name, child, holder, true);
+			}
 		}
 
-		static object Build(Type type, string name, JObject components, GameObject holder)
+		static object Build(Type type, string name, JObject components, GameObject holder, bool nested = false)
 		{
 			// "name": the object's own name (a prefab asset's file name), else the field's
 			GameObject go = NewObject((string)components["name"] ?? name, holder != null && !PrefabName.IsMatch(name) ? holder : null);
+			go.isScopeRoot |= nested;
 			Component first = null;
 			filling++;
 			try
