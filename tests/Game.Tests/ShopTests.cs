@@ -45,6 +45,7 @@ namespace Game.Tests
 			Settle();
 			Assert.NotNull(Box());
 			Assert.Equal(1500, AccountPortal.CurrentAccountThapCoin);
+			Assert.Equal("1,500", ShopDialogNewUI.Instance.currencyWidgetCoin_prefab.valueLabel.text.Trim());
 			Assert.Equal("1,000", row.valueLabel.text.Trim());
 		}
 

@@ -101,8 +101,10 @@ namespace UnityEngine.StandIn
 
 		static object Build(Type type, string name, JObject components, GameObject holder, bool nested = false)
 		{
-			// "name": the object's own name (a prefab asset's file name), else the field's
-			GameObject go = NewObject((string)components["name"] ?? name, holder != null && !PrefabName.IsMatch(name) ? holder : null);
+			// "name": the object's own name (a prefab asset's file name), else the field's; "prefab": false, scene content
+			// under a prefab's name
+			bool asset = PrefabName.IsMatch(name) && (bool?)components["prefab"] != false;
+			GameObject go = NewObject((string)components["name"] ?? name, holder != null && !asset ? holder : null);
 			go.isScopeRoot |= nested;
 			Component first = null;
 			filling++;
@@ -110,7 +112,7 @@ namespace UnityEngine.StandIn
 			{
 				// a component's values alone, or its object's components by type name
 				bool values = type != typeof(GameObject) && components.Properties().All(p => ComponentType(p.Name) == null);
-				foreach (JProperty component in values ? new[] { new JProperty("", components) } : components.Properties().Where(p => p.Name != "name"))
+				foreach (JProperty component in values ? new[] { new JProperty("", components) } : components.Properties().Where(p => p.Name != "name" && p.Name != "prefab"))
 				{
 					Component c = go.AddComponent(values ? type : ComponentType(component.Name));
 					ApplyPrefabData(c, (JObject)component.Value, go);
@@ -150,10 +152,13 @@ namespace UnityEngine.StandIn
 		}
 
 		// Scene content that the holder's scene or prefab already holds: one object of the game's own type a tree, one
-		// of the engine's and NGUI's for each field name (a label, an audio source), and the object of that field name.
+		// of the engine's for each field name (an audio source, a camera), and the object of that field name; a widget
+		// (NGUI, Unity UI) is its holder's own.
 		static object Find(Type type, string name, GameObject holder)
 		{
-			bool own = type.Assembly != typeof(Object).Assembly && !type.Assembly.GetName().Name.StartsWith("NGUI") && type != typeof(GameObject);
+			if (type.Assembly.GetName().Name.StartsWith("NGUI") || type.Namespace == "UnityEngine.UI")
+				return null;
+			bool own = type.Assembly != typeof(Object).Assembly && type != typeof(GameObject);
 			foreach (GameObject g in Hierarchy.Descendants(ScopeOf(holder), true))
 			{
 				if (type == typeof(GameObject) && g.isPlaceholder && g.name == name)
