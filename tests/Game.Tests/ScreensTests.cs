@@ -1,6 +1,3 @@
-using System.Collections.Generic;
-using System.Linq;
-using GameServerStandIn;
 using UnityEngine;
 using UnityEngine.StandIn;
 using Xunit;
@@ -8,23 +5,8 @@ using Xunit;
 namespace Game.Tests
 {
 	// The tutorial, credits, calibration and serial screens, reached from the app's start as a new user does.
-	public class ScreensTests : EngineTest
+	public class ScreensTests : HomeTest
 	{
-		readonly List<string> scenes = new List<string>();
-
-		public ScreensTests()
-		{
-			GameServer.Start();
-			GameServer.Reset();
-			Player.SceneLoaded += scenes.Add;
-		}
-
-		public override void Dispose()
-		{
-			Player.SceneLoaded -= scenes.Add;
-			base.Dispose();
-		}
-
 		// A fresh start up to the region choice, confirmed with the default region; then on to the given scene.
 		T StartTo<T>() where T : Object
 		{
@@ -42,12 +24,6 @@ namespace Game.Tests
 			return Object.FindObjectOfType<T>();
 		}
 
-		static long Coins()
-		{
-			lock (GameServer.Gate)
-				return Wallet.Balance(AccountPortal.CurrentAccountID, "ThapCoin");
-		}
-
 		[Fact]
 		public void FirstRunOffersTheTutorialWhoseEndGrantsItsAchievementOnce_AndTheNextRunGoesHome()
 		{
@@ -60,7 +36,7 @@ namespace Game.Tests
 			tutorial = Reach<TutorialScreen>();
 			Assert.True(tutorial.confirm.activeSelf);
 			tutorial.Accept();
-			long coins = Coins();
+			long coins = ServerBalance("ThapCoin");
 			for (int i = 0; i < 23; i++)
 				tutorial.Next();
 			Player.Run(10);
@@ -69,7 +45,7 @@ namespace Game.Tests
 			Settle();
 			Object.FindObjectOfType<AchievementCompleteDialogNewUI>().SendMessage("Close"); // its close button
 			home = Reach<HomeScreen>();
-			Assert.Equal(coins + 100, Coins());
+			Assert.Equal(coins + 100, ServerBalance("ThapCoin"));
 			Assert.True(AccountAchievementsTable.Instance.IsCompleted("Tutorial_BasicGamePlay"));
 
 			home.HowToPlay();
@@ -134,7 +110,7 @@ namespace Game.Tests
 			Assert.True(options.serialButton != null);
 			options.Serial();
 			SerialScreen screen = Reach<SerialScreen>();
-			long coins = Coins();
+			long coins = ServerBalance("ThapCoin");
 
 			string Submit(string code)
 			{
@@ -149,10 +125,10 @@ namespace Game.Tests
 			}
 
 			Assert.Equal("You received 500 Coins.", Submit("welcome500"));
-			Assert.Equal(coins + 500, Coins());
+			Assert.Equal(coins + 500, ServerBalance("ThapCoin"));
 			Assert.Equal("This serial code has already been used.", Submit("WELCOME500"));
 			Assert.Equal("This serial code is not valid.", Submit(""));
-			Assert.Equal(coins + 500, Coins());
+			Assert.Equal(coins + 500, ServerBalance("ThapCoin"));
 			screen.backButton.BackCall();
 			Reach<OptionsScreen>();
 		}
