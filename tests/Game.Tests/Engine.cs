@@ -33,18 +33,13 @@ namespace Game.Tests
 
 		// The region choice as AppRegionSyncScreen makes it (the default region, in the GlobalManager's English texts),
 		// then the account sync.
-		protected static void ChooseDefaultRegion(LocaleStrings english = null)
+		protected static void ChooseDefaultRegion()
 		{
 			bool resolved = false;
 			ServerResolve.Start(() => resolved = true, e => { });
 			Assert.True(Player.RunUntil(() => resolved, 600));
 			AppRegionMetaTable.Instance.Scan();
 			Assert.True(Player.RunUntil(() => !AppRegionMetaTable.Instance.IsTransacitoning, 600));
-			if (english != null)
-			{
-				english.languageCode = "EN";
-				LocaleSetting.SetLocaleStrings(new[] { english });
-			}
 			AppRegionMeta.SelectedAppRegionId = "GLOBAL";
 			Sync();
 		}
