@@ -328,6 +328,18 @@ namespace UnityEngine
 	{
 	}
 
+	// A script's place in the frame: lower orders get Update (and the other per-frame messages) first.
+	[AttributeUsage(AttributeTargets.Class)]
+	public sealed class DefaultExecutionOrder : Attribute
+	{
+		public DefaultExecutionOrder(int order)
+		{
+			this.order = order;
+		}
+
+		public int order { get; }
+	}
+
 	[AttributeUsage(AttributeTargets.Field)]
 	public sealed class MultilineAttribute : Attribute
 	{

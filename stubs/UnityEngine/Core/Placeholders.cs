@@ -61,13 +61,15 @@ namespace UnityEngine.StandIn
 		}
 
 		// A value names the components of the object it holds as {"Type": {values}}, an array several; a name the object
-		// of that name in the same tree. "enabled" is a behaviour's own.
+		// of that name in the same tree. "enabled" is a behaviour's own, "localPosition" its object's place in its parent.
 		static void ApplyPrefabData(object target, JObject data, GameObject holder)
 		{
 			if (data == null)
 				return;
 			if (target is Behaviour behaviour && data["enabled"] != null)
 				behaviour.enabled = (bool)data["enabled"];
+			if (target is Component placed && data["localPosition"] != null)
+				placed.transform.localPosition = data["localPosition"].ToObject<Vector3>();
 			foreach (FieldInfo f in SerializedFields(target.GetType()))
 			{
 				JToken value = data[f.Name];

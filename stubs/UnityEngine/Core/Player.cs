@@ -78,7 +78,8 @@ namespace UnityEngine.StandIn
 
 		static IEnumerable<MonoBehaviour> Behaviours()
 		{
-			return LiveObjects().Where(g => g.activeInHierarchy).SelectMany(g => g.components.OfType<MonoBehaviour>().ToArray()).Where(b => b.enabled && !b.isDestroyed).ToArray();
+			return LiveObjects().Where(g => g.activeInHierarchy).SelectMany(g => g.components.OfType<MonoBehaviour>().ToArray()).Where(b => b.enabled && !b.isDestroyed)
+				.OrderBy(b => b.GetType().GetCustomAttribute<DefaultExecutionOrder>(true)?.order ?? 0).ToArray();
 		}
 
 		// Sends a message to every active behaviour, as the engine does for OnApplicationPause/Focus.
