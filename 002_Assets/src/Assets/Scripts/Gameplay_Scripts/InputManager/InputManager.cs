@@ -1,6 +1,8 @@
 using UnityEngine;
 
-// The frame's touches as hit spots (a held finger counts as moving), and each finger's history since it went down.
+// The frame's touches as hit spots (a held finger counts as moving), and each finger's history since it went down;
+// read before the tap bar and the notes read them.
+[DefaultExecutionOrder(-100)]
 public class InputManager : MonoBehaviour
 {
 	const int maxFingers = 20;
