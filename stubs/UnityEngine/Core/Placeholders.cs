@@ -61,7 +61,7 @@ namespace UnityEngine.StandIn
 		}
 
 		// A value names the components of the object it holds as {"Type": {values}}, an array several; a name the object
-		// of that name in the same tree. "enabled" is a behaviour's own, "localPosition" its object's place in its parent.
+		// of that name in the same tree. "enabled" is a behaviour's own; "localPosition" and "name" are its object's.
 		static void ApplyPrefabData(object target, JObject data, GameObject holder)
 		{
 			if (data == null)
@@ -70,6 +70,8 @@ namespace UnityEngine.StandIn
 				behaviour.enabled = (bool)data["enabled"];
 			if (target is Component placed && data["localPosition"] != null)
 				placed.transform.localPosition = data["localPosition"].ToObject<Vector3>();
+			if (target is Component renamed && data["name"] != null)
+				renamed.gameObject.name = (string)data["name"];
 			foreach (FieldInfo f in SerializedFields(target.GetType()))
 			{
 				JToken value = data[f.Name];
