@@ -204,5 +204,32 @@ namespace Game.Tests
 			UICamera.Click(Find<UIMsgBox>().GetComponentsInChildren<UIButtonMessage>()[1].gameObject); // Quit
 			Assert.True(Reaches("SongSelectScreen"));
 		}
+
+		[Fact]
+		public void AComingSoonSongAndTheInfoButtonOpenSongInfoWhosePlayButtonStartsAPlay()
+		{
+			StartToSongSelect();
+			Tile("L9002").PlayCall(); // not yet released
+			Assert.True(Reaches("SongInfoScreen"));
+			Player.Run(30);
+			SongInfoControl info = Find<SongInfoControl>();
+			Assert.Equal("Coming Up", info.songName.text);
+			info.PlayCall();
+			Player.Run(10);
+			Assert.Null(Find<PreGameDialog>());
+			Press(Find<SongInfoScreen>().backButton, "OnClick");
+			Assert.True(Reaches("SongSelectScreen"));
+			Player.Run(60);
+			Find<PageNavigator>().Next();
+			Player.Run(60);
+			Tile("L9001").InfoCall();
+			scenes.Clear();
+			Assert.True(Reaches("SongInfoScreen"));
+			Player.Run(30);
+			Find<SongInfoControl>().PlayCall();
+			Player.Run(10);
+			Press(Find<PreGameDialog>(), "PlayCall_Free");
+			Playing();
+		}
 	}
 }
