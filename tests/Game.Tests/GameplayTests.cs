@@ -231,5 +231,57 @@ namespace Game.Tests
 			Press(Find<PreGameDialog>(), "PlayCall_Free");
 			Playing();
 		}
+
+		[Fact]
+		public void ThePreGameDialogShowsTheSongClosesTogglesDifficultyAndSpeedAndPlays()
+		{
+			StartToSongSelect();
+			Find<PageNavigator>().Next();
+			Player.Run(60);
+			Tile("L9001").PlayCall();
+			Player.Run(10);
+			PreGameDialog dialog = Find<PreGameDialog>();
+			Assert.Equal("Test Beat", dialog.nameLabel.text);
+			Assert.Contains("The Tappers", dialog.artistLabel.text);
+			Press(dialog, "CloseCall");
+			Player.Run(30);
+			Assert.Null(Find<PreGameDialog>());
+			Tile("L9001").PlayCall();
+			Player.Run(10);
+			dialog = Find<PreGameDialog>();
+			Press(dialog, "DifficultyToggleCall"); // 4 keys: easy, then hard
+			Assert.Equal(Difficulty.hard, TheGame.Difficulty);
+			Press(dialog.speedAdjuster, "RightCallback");
+			Assert.Equal("x 1.5", dialog.speedAdjuster.label.text);
+			Press(dialog, "PlayCall_Free");
+			Playing();
+			Assert.Equal(Difficulty.hard, TheGame.Difficulty);
+			Assert.Equal(1.5f, TheGame.Speed_Multiplier);
+		}
+
+		[Fact]
+		public void AnAutoPerfectBoughtInPreGameTurnsLateTapsPerfect()
+		{
+			StartToSongSelect();
+			Grant("ThapCoin", 100);
+			Find<PageNavigator>().Next();
+			Player.Run(60);
+			Tile("L9001").PlayCall();
+			Player.Run(10);
+			PreGameDialog dialog = Find<PreGameDialog>();
+			dialog.GetComponentsInChildren<PreGameItem>(true).First(i => i.OriginalConversion.Output.conversionKey == ConversionKey.AutoPerfect).ToggleCall();
+			Press(dialog, "PlayCall_Free");
+			Playing();
+			Assert.Equal(500, AccountPortal.CurrentAccountThapCoin); // bought at the start, of the 600 held
+			play.useItemButtonRoot.UseItems(); // the play's button of the items bought
+			Player.Run(10);
+			foreach (float beat in new[] { 4.2f, 5.2f }) // 0.1 s late: great, unless the item is left
+			{
+				StepTo(beat);
+				Touch((int)beat - 4, TouchPhase.Began);
+				Touch((int)beat - 4, TouchPhase.Ended);
+			}
+			Assert.Equal(2, (int)play.hitEval.record.perfect);
+		}
 	}
 }
