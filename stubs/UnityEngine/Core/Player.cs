@@ -145,8 +145,12 @@ namespace UnityEngine.StandIn
 		// Leaves a clean engine (no objects, no scene, time at zero) for the next test.
 		public static void Reset()
 		{
-			foreach (GameObject go in LiveObjects().Where(g => g.transform.parent == null))
-				go.DestroyNow();
+			// what an OnDestroy makes on the way (a kept runner made anew) goes too
+			while (LiveObjects().Any(g => g.transform.parent == null))
+			{
+				foreach (GameObject go in LiveObjects().Where(g => g.transform.parent == null))
+					go.DestroyNow();
+			}
 			live.Clear();
 			destroys.Clear();
 			Coroutines.all.Clear();
