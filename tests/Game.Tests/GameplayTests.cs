@@ -121,6 +121,7 @@ namespace Game.Tests
 		public override void Dispose()
 		{
 			Player.SceneLoaded -= scenes.Add;
+			TheGame.Speed_Multiplier = 1f; // as a new process has it
 			base.Dispose();
 		}
 
@@ -282,6 +283,37 @@ namespace Game.Tests
 				Touch((int)beat - 4, TouchPhase.Ended);
 			}
 			Assert.Equal(2, (int)play.hitEval.record.perfect);
+		}
+
+		[Fact]
+		public void ATrialOfASongNotOwnedEndsInTheTrialEndDialog()
+		{
+			PlayFromSongSelect("L0003"); // not free, not owned: 4 keys easy offers a trial
+			Assert.Equal("trial", TheGame.Currency);
+			Assert.True(Player.RunUntil(() => Find<TrialEndDialog>() != null, 600));
+			Player.Run(2);
+			TrialEndDialog dialog = Find<TrialEndDialog>();
+			Assert.Equal("Monsoon", dialog.songName.text);
+			Assert.True(play.timer.isPausing);
+			Press(dialog, "CloseCall");
+			Assert.True(Reaches("AdAfterEndGameScreen"));
+		}
+
+		[Fact]
+		public void TheYoutubeSongsVideoNeverLoadsSoItsLoadingOffersRetryOrCancel()
+		{
+			StartToSongSelect();
+			Find<PageNavigator>().Next();
+			Player.Run(60);
+			Tile("L9003").PlayCall();
+			Player.Run(10);
+			Press(Find<PreGameDialog>(), "PlayCall_Free");
+			Assert.True(Reaches("PlayLoadingScreen"));
+			Assert.True(Player.RunUntil(() => Find<UIMsgBox>() != null, 6000)); // tried twice
+			Assert.False(scenes.Contains("GamePlayScreen"));
+			UICamera.Click(Find<UIMsgBox>().GetComponentsInChildren<UIButtonMessage>()[1].gameObject); // Cancel
+			scenes.Clear();
+			Assert.True(Reaches("SongSelectScreen"));
 		}
 	}
 }
