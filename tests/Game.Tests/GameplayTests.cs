@@ -159,10 +159,13 @@ namespace Game.Tests
 			Assert.Equal(16, (int)play.hitEval.record.perfect);
 			Assert.Equal(16, (int)play.hitEval.record.maxcombo);
 			Assert.True(Player.RunUntil(() => Find<PostGameDialog>() != null, 3000)); // the song ended by itself, its score submitted
+			Assert.True(play.endTrophy.allPerfect.activeSelf); // the all-perfect banner
 			Assert.Equal(HitEval.MaxBaseScore, AccountScoresTable.Instance.GetBestScore(false, "L9001", Lane.lane4, Difficulty.easy));
 			Assert.True(AccountPortal.CurrentAccountExp > exp);
 			Player.Run(300);
-			Press(Find<PostGameDialog>(), "Next");
+			PostGameDialog result = Find<PostGameDialog>();
+			Assert.NotEmpty(result.rewardGrid.GetComponentsInChildren<PostGameDialogRewardItem>()); // the reward row, spun
+			Press(result, "Next");
 			Assert.True(Reaches("LevelSummaryScreen"));
 			Player.Run(60);
 			Press(Find<LevelSummaryScreen>(), "Replay");
@@ -170,9 +173,19 @@ namespace Game.Tests
 			Press(Find<PreGameDialog>(), "PlayCall_Free");
 			Playing();
 			Assert.True(Player.RunUntil(() => Find<PostGameDialog>() != null, 3000)); // no touch: every key missed
+			Assert.True(play.endTrophy.fail.activeSelf);
 			Assert.Equal(16, (int)play.hitEval.record.miss);
 			Assert.Equal(0, (int)play.hitEval.record.score);
 			Assert.Equal(HitEval.Rank.F, play.hitEval.record.GetRank(false));
+			Player.Run(120);
+			Press(Find<PostGameDialog>(), "Next");
+			Assert.True(Reaches("LevelSummaryScreen"));
+			Player.Run(60);
+			Press(Find<LevelSummaryScreen>(), "Next");
+			Assert.True(Reaches("AdAfterEndGameScreen")); // the ended ad, from the stand-in ad server
+			Player.Run(120);
+			Press(Find<AdAfterEndGameScreen>(), "NextCall");
+			Assert.True(Reaches("SongSelectScreen"));
 		}
 
 		[Fact]
