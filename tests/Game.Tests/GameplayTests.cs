@@ -210,8 +210,13 @@ namespace Game.Tests
 			play.Pause();
 			play.pauseMenu.CallRestart();
 			Player.Run(10);
-			Find<PreGameDialog_New>().PlayCall();
+			PreGameDialog_New restart = Find<PreGameDialog_New>();
+			Assert.Equal("Test Beat", restart.songNameText.text);
+			restart.speedSlider.value = 2f; // x 2
+			restart.SpeedChange();
+			restart.PlayCall();
 			Playing();
+			Assert.Equal(2f, TheGame.Speed_Multiplier);
 			play.Pause();
 			play.pauseMenu.CallQuit();
 			Player.Run(10);
