@@ -78,7 +78,8 @@ namespace UnityEngine.StandIn
 
 		static IEnumerable<MonoBehaviour> Behaviours()
 		{
-			return LiveObjects().Where(g => g.activeInHierarchy).SelectMany(g => g.components.OfType<MonoBehaviour>().ToArray()).Where(b => b.enabled && !b.isDestroyed).ToArray();
+			return LiveObjects().Where(g => g.activeInHierarchy).SelectMany(g => g.components.OfType<MonoBehaviour>().ToArray()).Where(b => b.enabled && !b.isDestroyed)
+				.OrderBy(b => b.GetType().GetCustomAttribute<DefaultExecutionOrder>(true)?.order ?? 0).ToArray();
 		}
 
 		// Sends a message to every active behaviour, as the engine does for OnApplicationPause/Focus.
@@ -144,8 +145,12 @@ namespace UnityEngine.StandIn
 		// Leaves a clean engine (no objects, no scene, time at zero) for the next test.
 		public static void Reset()
 		{
-			foreach (GameObject go in LiveObjects().Where(g => g.transform.parent == null))
-				go.DestroyNow();
+			// what an OnDestroy makes on the way (a kept runner made anew) goes too
+			while (LiveObjects().Any(g => g.transform.parent == null))
+			{
+				foreach (GameObject go in LiveObjects().Where(g => g.transform.parent == null))
+					go.DestroyNow();
+			}
 			live.Clear();
 			destroys.Clear();
 			Coroutines.all.Clear();
