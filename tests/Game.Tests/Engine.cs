@@ -67,12 +67,13 @@ namespace Game.Tests
 		}
 
 		// What a new run of the app on the same saved data starts from: nothing launched, no table in memory, no locale
-		// in use, the composer not yet started.
+		// in use, the composer not yet started, the play's speed as TheGame starts it.
 		protected static void NewProcess()
 		{
 			typeof(AppLaunch).GetField("isLaunched", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, false);
 			typeof(Locale).GetProperty("Strings").SetValue(null, null);
 			typeof(MidiComposer).GetField("firstInstance", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, true);
+			TheGame.Speed_Multiplier = 1f;
 			TableBase.UnloadAll();
 		}
 

@@ -121,7 +121,6 @@ namespace Game.Tests
 		public override void Dispose()
 		{
 			Player.SceneLoaded -= scenes.Add;
-			TheGame.Speed_Multiplier = 1f; // as a new process has it
 			base.Dispose();
 		}
 
@@ -208,6 +207,11 @@ namespace Game.Tests
 			Press(Find<InGameOption>(), "Done_Clicked");
 			Assert.True(Player.RunUntil(() => play.gameVis.IsCountingDown, 60));
 			play.Pause();
+			play.pauseMenu.CallRestart();
+			Player.Run(10);
+			Find<PreGameDialog_New>().CloseCall(); // its closing animation ends, then it closes
+			Player.Run(30);
+			Assert.Null(Find<PreGameDialog_New>());
 			play.pauseMenu.CallRestart();
 			Player.Run(10);
 			PreGameDialog_New restart = Find<PreGameDialog_New>();

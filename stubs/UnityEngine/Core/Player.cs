@@ -107,6 +107,7 @@ namespace UnityEngine.StandIn
 				Lifecycle.Call(b, "Update");
 			Coroutines.Resume(false);
 			Invokes.Run();
+			Animator.RunPlaying();
 			foreach (MonoBehaviour b in Behaviours())
 				Lifecycle.Call(b, "LateUpdate");
 			foreach (MonoBehaviour b in Behaviours())
@@ -155,6 +156,7 @@ namespace UnityEngine.StandIn
 			destroys.Clear();
 			Coroutines.all.Clear();
 			Invokes.all.Clear();
+			Animator.Clear();
 			Lifecycle.pendingStart.Clear();
 			pendingScene = null;
 			pendingOperation = null;
