@@ -50,13 +50,23 @@ namespace Game.Tests
 		}
 
 		[Fact]
-		public void TheNguiThemeShopListsTheThemesTiles()
+		public void TheNguiThemeShopListsTheThemesTiles_ThenBuysOneAndSelectsIt()
 		{
 			GlobalManager.instance.CreateThemeShop(); // what LoadThemeShopPopup's button does
 			Player.Run(30);
 			ThemeShopManager shop = UnityEngine.Object.FindObjectOfType<ThemeShopManager>();
 			Assert.Equal(ThemeCategory.All, shop.currentCategory);
 			Assert.Equal(6, shop.skinItemParent.childCount);
+
+			ProductSkinControl neon = shop.skinItemParent.GetComponentsInChildren<ProductSkinControl>().Single(t => t.name == "S0002");
+			neon.OnClickBuy();
+			Press(0);
+			Settle();
+			Assert.Equal(200, ServerBalance("ThapCoin"));
+			Assert.True(InventoryTable.Instance.HasProduct("S0002"));
+			Press(1);
+			shop.skinInfoControl.OnClickFavorite();
+			Assert.Equal("S0002", UserTheme.LastSelectedTheme);
 		}
 
 		static EasyShopItem[] EasyShopItems()
