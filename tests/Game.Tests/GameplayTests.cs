@@ -1,7 +1,5 @@
-using System.Collections.Generic;
 using System.Linq;
 using System.Reflection;
-using GameServerStandIn;
 using UnityEngine;
 using UnityEngine.StandIn;
 using Xunit;
@@ -10,9 +8,8 @@ namespace Game.Tests
 {
 	// From the app's start to song select, the pre-game dialog, the play of a seeded song (stubs/GameServer/data) with
 	// touches on the lanes, and its finish.
-	public class GameplayTests : EngineTest
+	public class GameplayTests : HomeTest
 	{
-		readonly List<string> scenes = new List<string>();
 		GamePlayScreen play;
 
 		static T Find<T>() where T : Object
@@ -26,11 +23,6 @@ namespace Game.Tests
 			target.GetType().GetMethod(handler, BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Instance).Invoke(target, null);
 		}
 
-		bool Reaches(string scene)
-		{
-			return Player.RunUntil(() => scenes.Contains(scene), 6000);
-		}
-
 		static ProductControl Tile(string productId)
 		{
 			return Object.FindObjectsOfType<ProductControl>().FirstOrDefault(t => t.ProductId == productId);
@@ -39,17 +31,7 @@ namespace Game.Tests
 		// The app's start, the region chosen, then the home menu's Play and 4 keys easy.
 		SongSelectScreen StartToSongSelect()
 		{
-			GameServer.Start();
-			GameServer.Reset();
-			Player.SceneLoaded += scenes.Add;
-			PlayerPrefSettings.WrapSetBool("Tutorial_FirstTime", false);
-			Player.LoadScene("AppLaunch");
-			Assert.True(Player.RunUntil(() => Find<AppRegionSyncScreen>() != null && AppRegionMetaTable.Instance.GetAppRegionMeta("GLOBAL") != null, 3000));
-			Player.Run(60);
-			AppRegionSyncScreen sync = Find<AppRegionSyncScreen>();
-			typeof(AppRegionSyncScreen).GetMethod("OnSelectRegion", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(sync, new object[] { "GLOBAL" });
-			sync.Confirm();
-			Assert.True(Reaches("HomeScreen"));
+			StartToHome();
 			HomeScreen home = Find<HomeScreen>();
 			home.PlayCall();
 			home.Diff_4Key_Easy();
@@ -116,12 +98,6 @@ namespace Game.Tests
 			StepTo(11f);
 			Touch(2, TouchPhase.Began);
 			Touch(2, TouchPhase.Ended);
-		}
-
-		public override void Dispose()
-		{
-			Player.SceneLoaded -= scenes.Add;
-			base.Dispose();
 		}
 
 		[Fact]
