@@ -32,6 +32,11 @@ namespace Game.Tests
 		SongSelectScreen StartToSongSelect()
 		{
 			StartToHome();
+			return ToSongSelect();
+		}
+
+		SongSelectScreen ToSongSelect()
+		{
 			HomeScreen home = Find<HomeScreen>();
 			home.PlayCall();
 			home.Diff_4Key_Easy();
@@ -44,6 +49,11 @@ namespace Game.Tests
 		GamePlayScreen PlayFromSongSelect(string productId)
 		{
 			StartToSongSelect();
+			return PlayTile(productId);
+		}
+
+		GamePlayScreen PlayTile(string productId)
+		{
 			Find<PageNavigator>().Next();
 			Player.Run(60);
 			Tile(productId).PlayCall();
@@ -161,6 +171,47 @@ namespace Game.Tests
 			Player.Run(120);
 			Press(Find<AdAfterEndGameScreen>(), "NextCall");
 			Assert.True(Reaches("SongSelectScreen"));
+		}
+
+		// Home > Options > Calibrate: taps a tenth of a second after the beat; back through the options and song select
+		// to the home menu, then a play judges taps as late as that perfect.
+		[Fact]
+		public void ACalibratedTouchDelayJudgesTheNextPlaysLateTapsPerfect()
+		{
+			StartToHome();
+			Find<HomeScreen>().Options();
+			Assert.True(Reaches("OptionsScreen"));
+			Find<OptionsScreen>().Calibrate();
+			Assert.True(Reaches("CalibrateScreen"));
+			Player.Run(2);
+			CalibrateScreen calibrate = Find<CalibrateScreen>();
+			calibrate.Begin();
+			Player.Run(6);
+			for (int i = 0; i < 4; i++)
+			{
+				Player.Run(30);
+				calibrate.Tap();
+			}
+			calibrate.Finish();
+			scenes.Clear();
+			calibrate.backButton.BackCall();
+			Assert.True(Reaches("OptionsScreen"));
+			Player.Run(2);
+			Find<OptionsScreen>().OnClickBack();
+			Assert.True(Reaches("SongSelectScreen"));
+			scenes.Clear();
+			Press(Find<SongSelectScreen>(), "Back");
+			Assert.True(Reaches("HomeScreen"));
+			Player.Run(2);
+			ToSongSelect();
+			PlayTile("L9001");
+			for (int lane = 0; lane < 3; lane++)
+			{
+				StepTo(4f + lane + 0.1f / SequenceData.period);
+				Touch(lane, TouchPhase.Began);
+				Touch(lane, TouchPhase.Ended);
+			}
+			Assert.Equal(3, (int)play.hitEval.record.perfect);
 		}
 
 		[Fact]
