@@ -245,9 +245,11 @@ namespace Game.Tests
 			Assert.Equal("Test Beat", restart.songNameText.text);
 			restart.speedSlider.value = 2f; // x 2
 			restart.SpeedChange();
+			restart.ClickNormalToggle(); // classic mode: 4 keys medium
 			restart.PlayCall();
 			Playing();
 			Assert.Equal(2f, TheGame.Speed_Multiplier);
+			Assert.Equal(Difficulty.medium, TheGame.Difficulty);
 			play.Pause();
 			play.pauseMenu.CallQuit();
 			Player.Run(10);
