@@ -126,6 +126,7 @@ namespace Game.Tests
 			Settle();
 			Assert.Equal(0, AccountPortal.CurrentAccountThapPoint);
 			Assert.Equal(1500, AccountPortal.CurrentAccountThapCoin);
+			Assert.Equal(new[] { "0", "1,500" }, EasyShopDialog.Instance.GetComponentsInChildren<CurrencyWidget>().Select(w => w.valueLabel.text)); // the dialog's own widgets
 			Press(0);
 
 			coins.SendMessage("Call");
