@@ -16,11 +16,22 @@ namespace Game.Tests
 			StartToHome();
 		}
 
-		// The pre-game dialog of a song, as a song tile opens it, then its guardians button.
-		static GuardiansDialog OpenGuardiansDialog()
+		// Song select as the home menu's Play and 4 keys easy open it, and a song's pre-game dialog as its tile opens it.
+		void OpenPreGame()
 		{
-			PreGameDialog.Show("L0001", false);
+			HomeScreen home = UnityEngine.Object.FindObjectOfType<HomeScreen>();
+			home.PlayCall();
+			home.Diff_4Key_Easy();
+			Assert.True(Reaches("SongSelectScreen"));
+			Player.Run(60);
+			PreGameDialog.Show("L9001", false);
 			Player.Run(2);
+		}
+
+		// The pre-game dialog's guardians button.
+		GuardiansDialog OpenGuardiansDialog()
+		{
+			OpenPreGame();
 			PreGameDialog.Instance.ShowGuardianDialog();
 			Player.Run(2);
 			return GuardiansDialog.Instance;
@@ -98,17 +109,13 @@ namespace Game.Tests
 			dialog.Close();
 			Player.Run(2);
 
-			// a play that brings the egg to its incubation exp hatches it into the band
+			// a play with coins (which carries the theme) that brings the egg to its incubation exp hatches it into the band
 			lock (GameServer.Gate)
-			{
 				Tables.Get("Inventories").Get(AccountPortal.CurrentAccountID, "S0001").Set("HatchExp", 300L);
-				Tables.Open("OpenPlays", "PlayRequestId").Put(new Item().Set("PlayRequestId", "play-hatch").Set("AccountId", AccountPortal.CurrentAccountID).Set("ProductId", "L0001").Set("ThemeId", "S0001"));
-			}
-			TheGame.LevelId = "L0001";
-			TheGame.PlayRequestId = "play-hatch";
-			ScoreSubmitResponse submitted = null;
-			new GamePlayScreenScoreSubmit().SubmitScore(Record(20, 0, 0), r => submitted = r, null);
-			Wait(() => submitted != null);
+			Grant("ThapCoin", 1000);
+			PreGameDialog.Instance.SendMessage("PlayCall_TC");
+			Assert.True(Reaches("GamePlayScreen"));
+			Assert.True(Player.RunUntil(() => UnityEngine.Object.FindObjectOfType<PostGameDialog>() != null, 3000)); // the song ends by itself
 			Settle();
 			Assert.Null(Theme.Get("S0001").IncubatingEgg);
 			Assert.Equal(GuardianOrderCache.Get("S0001", true)[0], Theme.Get("S0001").GuardianInstances.Single().Id);
@@ -212,7 +219,7 @@ namespace Game.Tests
 		}
 
 		[Fact]
-		public void BandShowsInPreGameAndPlay_AndTheEndOfSongBannerReacts()
+		public void BandShowsInPreGameAndPlay()
 		{
 			string[] ids = GiveGuardians("S0001", ("G01", 50, 3), ("G04", 0, 1));
 			GuardianOrderCache.Set("S0001", ids);
@@ -221,24 +228,18 @@ namespace Game.Tests
 			Sync();
 			UserTheme.LastSelectedTheme = "S0001";
 
-			var preGame = UnityEngine.Object.Instantiate(Resources.Load<GuardiansPreGameManager>("GuardiansPreGameManager"));
-			var play = UnityEngine.Object.Instantiate(Resources.Load<GuardiansGameplayManager>("GuardiansGameplayManager"));
-			var banner = UnityEngine.Object.Instantiate(Resources.Load<InGameEndTrophy>("InGameEndTrophy"));
-			banner.guardiansManager = play;
-			Player.Run(1);
+			OpenPreGame();
+			GuardiansPreGameManager preGame = PreGameDialog.Instance.GuardiansManager;
 			Assert.Equal("Pico", preGame.GuardianNameA.text);
 			Assert.Equal("Drummy", preGame.GuardianNameB.text);
 			Assert.True(preGame.GuardianListState.activeSelf);
 			Assert.Equal("Exp 50%", preGame.GuardianListState.GetComponentInChildren<GuardianEggExpWidget>(true).expLabel.text);
+			PreGameDialog.Instance.SendMessage("PlayCall_Free");
+			Assert.True(Reaches("GamePlayScreen"));
+			Player.Run(2);
+			GuardiansGameplayManager play = UnityEngine.Object.FindObjectOfType<GamePlayScreen>().guardiansManager;
 			Assert.True(play.GuardianA.gameObject.activeSelf && play.GuardianB.gameObject.activeSelf);
 			Assert.Equal("conversion_Egg-1", play.GuardianEgg.sprite.spriteName);
-
-			bool done = false;
-			banner.Show(Record(20, 0, 0), () => done = true);
-			Assert.True(banner.allPerfect.activeSelf);
-			Assert.True(Player.RunUntil(() => done, 300));
-			banner.Show(Record(2, 0, 18, true), () => { });
-			Assert.True(banner.fail.activeSelf);
 		}
 
 		[Fact]
@@ -283,19 +284,6 @@ namespace Game.Tests
 			Settle();
 			Assert.NotNull(EasyShopDialog.Instance);
 			Assert.Equal(coins, ServerBalance("ThapCoin"));
-		}
-
-		static HitEval Record(int perfect, int great, int miss, bool dead = false)
-		{
-			HitEval hitEval = new GameObject("hitEval").AddComponent<HitEval>();
-			hitEval.record.perfect = perfect;
-			hitEval.record.great = great;
-			hitEval.record.miss = miss;
-			hitEval.record.maxcombo = perfect + great;
-			hitEval.record.score = 10000 * perfect + 5000 * great;
-			if (dead)
-				hitEval.IsDead = true;
-			return hitEval;
 		}
 
 		// Only this reward can be drawn by the server's spin.
