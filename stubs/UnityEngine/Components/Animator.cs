@@ -8,8 +8,7 @@ namespace UnityEngine
 {
 	public class Animator : Behaviour
 	{
-		static readonly List<KeyValuePair<Animator, AnimationClip>> playing = new List<KeyValuePair<Animator, AnimationClip>>();
-		static readonly List<float> ends = new List<float>();
+		static readonly List<(Animator animator, AnimationClip clip, float end)> playing = new List<(Animator, AnimationClip, float)>();
 
 		readonly Dictionary<string, object> parameters = new Dictionary<string, object>();
 		[SerializeField] Dictionary<string, float> clips;
@@ -36,24 +35,19 @@ namespace UnityEngine
 			AnimationClip clip = runtimeAnimatorController?.animationClips.FirstOrDefault(c => c.name == stateName);
 			if (clip == null)
 				return;
-			playing.Add(new KeyValuePair<Animator, AnimationClip>(this, clip));
-			ends.Add(Time.time + clip.length);
+			playing.Add((this, clip, Time.time + clip.length));
 		}
 
 		// Each frame: the clips that have run their length send their events.
 		internal static void RunPlaying()
 		{
-			for (int i = 0; i < playing.Count; i++)
+			foreach (var p in playing.Where(p => Time.time >= p.end).ToArray())
 			{
-				if (Time.time < ends[i])
-					continue;
-				KeyValuePair<Animator, AnimationClip> p = playing[i];
-				playing.RemoveAt(i);
-				ends.RemoveAt(i--);
-				if (p.Key != null && p.Key.isActiveAndEnabled)
+				playing.Remove(p);
+				if (p.animator != null && p.animator.isActiveAndEnabled)
 				{
-					foreach (AnimationEvent e in p.Value.events)
-						p.Key.gameObject.SendMessage(e.functionName, e, SendMessageOptions.DontRequireReceiver);
+					foreach (AnimationEvent e in p.clip.events)
+						p.animator.gameObject.SendMessage(e.functionName, e, SendMessageOptions.DontRequireReceiver);
 				}
 			}
 		}
@@ -61,7 +55,6 @@ namespace UnityEngine
 		internal static void Clear()
 		{
 			playing.Clear();
-			ends.Clear();
 		}
 	}
 }

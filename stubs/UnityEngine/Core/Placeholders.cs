@@ -106,10 +106,9 @@ namespace UnityEngine.StandIn
 
 		static object Build(Type type, string name, JObject components, GameObject holder, bool nested = false)
 		{
-			// "name": the object's own name (a prefab asset's file name), else the field's; "prefab": false, scene content
-			// under a prefab's name
+			// "prefab": false, scene content under a prefab's name
 			bool asset = PrefabName.IsMatch(name) && (bool?)components["prefab"] != false;
-			GameObject go = NewObject((string)components["name"] ?? name, holder != null && !asset ? holder : null);
+			GameObject go = NewObject(name, holder != null && !asset ? holder : null);
 			go.isScopeRoot |= nested;
 			Component first = null;
 			filling++;
@@ -117,7 +116,7 @@ namespace UnityEngine.StandIn
 			{
 				// a component's values alone, or its object's components by type name
 				bool values = type != typeof(GameObject) && components.Properties().All(p => ComponentType(p.Name) == null);
-				foreach (JProperty component in values ? new[] { new JProperty("", components) } : components.Properties().Where(p => p.Name != "name" && p.Name != "prefab"))
+				foreach (JProperty component in values ? new[] { new JProperty("", components) } : components.Properties().Where(p => p.Name != "prefab"))
 				{
 					Component c = go.AddComponent(values ? type : ComponentType(component.Name));
 					ApplyPrefabData(c, (JObject)component.Value, go);
