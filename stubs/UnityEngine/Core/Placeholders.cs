@@ -157,13 +157,14 @@ namespace UnityEngine.StandIn
 
 		// Scene content that the holder's scene or prefab already holds: one object of the game's own type a tree, one
 		// of the engine's for each field name (an audio source, a camera), and the object of that field name; a widget
-		// (NGUI, Unity UI) is its holder's own.
+		// (NGUI, Unity UI) is its holder's own. A nested tree (a prefab's copy, a child shipped as data) holds its own.
 		static object Find(Type type, string name, GameObject holder)
 		{
 			if (type.Assembly.GetName().Name.StartsWith("NGUI") || type.Namespace == "UnityEngine.UI")
 				return null;
 			bool own = type.Assembly != typeof(Object).Assembly && type != typeof(GameObject);
-			foreach (GameObject g in Hierarchy.Descendants(ScopeOf(holder), true))
+			GameObject scope = ScopeOf(holder);
+			foreach (GameObject g in Hierarchy.Descendants(scope, true).Where(g => ScopeOf(g) == scope))
 			{
 				if (type == typeof(GameObject) && g.isPlaceholder && g.name == name)
 					return g;
