@@ -150,8 +150,11 @@ namespace Game.Tests
 			Player.Run(300);
 			PostGameDialog result = Find<PostGameDialog>();
 			Assert.NotEmpty(result.rewardGrid.GetComponentsInChildren<PostGameDialogRewardItem>()); // the reward row, spun
+			UICamera.Click(result.ratingWidget.GetComponentsInChildren<PostGameDialogRatingItem>()[3].gameObject); // rated Great
 			Press(result, "Next");
 			Assert.True(Reaches("LevelSummaryScreen"));
+			lock (GameServerStandIn.GameServer.Gate)
+				Assert.Equal((long)SongRatingChoice.Great, GameServerStandIn.Tables.Get("SongRatings").Items.Single().N("Rating"));
 			Player.Run(60);
 			Press(Find<LevelSummaryScreen>(), "Replay");
 			Player.Run(10);

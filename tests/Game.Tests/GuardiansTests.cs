@@ -116,6 +116,14 @@ namespace Game.Tests
 			PreGameDialog.Instance.SendMessage("PlayCall_TC");
 			Assert.True(Reaches("GamePlayScreen"));
 			Assert.True(Player.RunUntil(() => UnityEngine.Object.FindObjectOfType<PostGameDialog>() != null, 3000)); // the song ends by itself
+			PostGameDialog post = UnityEngine.Object.FindObjectOfType<PostGameDialog>();
+			PostGameDialogGuardianInstanceGrid grid = post.guardianInstanceGrid;
+			PostGameDialogExpBar eggBar = grid.GetComponentInChildren<PostGameDialogEggItem>().expBar;
+			Assert.Equal("86%", eggBar.percentLabel.text); // the egg's 300 of 350 exp before the play, on its own bar
+			Assert.Equal(GuardianOrderCache.BandSize, grid.GetComponentsInChildren<PostGameDialogGuardianInstanceItem>().Length);
+			Assert.True(post.playerWidget.expBar.gameObject.activeSelf); // the player's own bar, not an empty slot's
+			Player.Run(200);
+			Assert.Equal("Max", eggBar.percentLabel.text);
 			Settle();
 			Assert.Null(Theme.Get("S0001").IncubatingEgg);
 			Assert.Equal(GuardianOrderCache.Get("S0001", true)[0], Theme.Get("S0001").GuardianInstances.Single().Id);
