@@ -125,14 +125,24 @@ namespace Game.Tests
 			pages.Previous();
 			Player.Run(30);
 			Assert.NotNull(Tile("L9002"));
-			screen.Filter_Others(SongFilter.TopChart, SongSorting.Rank);
+			UICamera.Click(Tab(SongFilter.TopChart));
 			Assert.Equal(new[] { "L0002", "L0001" }, screen.lister.filteredProductIds);
 			screen.lister.FilterAndSort(SongFilter.All, SongSorting.Name, "neon");
 			Assert.Equal(new[] { "L0002" }, screen.lister.filteredProductIds);
-			screen.Filter_Others(SongFilter.Discover, SongSorting.Default);
+			UICamera.Click(Tab(SongFilter.Discover));
 			Player.Run(30);
 			Assert.True(screen.discoverPanel.gameObject.activeInHierarchy);
 			Assert.NotEmpty(Object.FindObjectsOfType<SongSelectDiscoverRowItem>());
+
+			// the side menu's song request opens the song search
+			UICamera.Click(Object.FindObjectsOfType<SongSelectMenu>().Single(m => m.type == SongSelectMenuType.YoutubeRequest).gameObject);
+			Player.Run(2);
+			Assert.NotNull(Find<YoutubeRequest>());
+		}
+
+		static GameObject Tab(SongFilter filter)
+		{
+			return Object.FindObjectsOfType<SongFilterTab>().Single(t => t.filter == filter).gameObject;
 		}
 
 		[Fact]
