@@ -261,6 +261,20 @@ namespace Game.Tests
 		}
 
 		[Fact]
+		public void HomesFacebookSignInChecksInOnTheBoardOfSevenDays()
+		{
+			UnityEngine.Object.FindObjectOfType<HomeScreen>().facebookSignin.SignInFacebook();
+			DailyLogInNewDialog board = null;
+			Wait(() => (board = UnityEngine.Object.FindObjectOfType<DailyLogInNewDialog>()) != null);
+			Settle();
+			DailyLogInItem[] days = { board.Day1, board.Day2, board.Day3, board.Day4, board.Day5, board.Day6, board.Day7 };
+			Assert.Equal(Enumerable.Range(1, 7), days.Select(d => d.dateNumber));
+			Assert.Equal(new[] { "x 40", "x 60", "x 80", "x 100", "x 120", "x 140", "x 5" }, days.Select(d => d.priceWidget.valueLabel.text));
+			Assert.Equal("slide_item_slot_active", days[0].frame.spriteName);
+			Assert.Equal("", days[1].frame.spriteName);
+		}
+
+		[Fact]
 		public void SerialCodeGrantsItsRewardOnceAndAWrongOneIsRefused()
 		{
 			SerialSubmitResponse answer = null;

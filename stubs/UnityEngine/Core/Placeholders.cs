@@ -39,18 +39,22 @@ namespace UnityEngine.StandIn
 		[ThreadStatic] static List<GameObject> prefabs;
 
 		// Fills the serialized references that the holder's scene or prefab would hold.
+		// Fields of one component that share a type hold distinct objects; a field that prefab data sets gets no blank.
 		internal static void FillSerializedFields(object target, GameObject holder)
 		{
-			foreach (FieldInfo f in SerializedFields(target.GetType()))
+			JObject data = target is Component ? LoadPrefabData(target.GetType()) : null;
+			FieldInfo[] fields = SerializedFields(target.GetType()).ToArray();
+			List<object> taken = fields.Select(f => f.GetValue(target)).Where(v => v != null).ToList();
+			foreach (FieldInfo f in fields)
 			{
-				if (f.GetValue(target) != null)
+				if (f.GetValue(target) != null || data?[f.Name] != null)
 					continue;
-				object value = Create(f.FieldType, f.Name, holder);
+				object value = Create(f.FieldType, f.Name, holder, fields.Count(g => g.FieldType == f.FieldType) > 1 ? taken : null);
 				if (value != null)
 					f.SetValue(target, value);
+				taken.Add(value);
 			}
-			if (target is Component)
-				ApplyPrefabData(target, LoadPrefabData(target.GetType()), holder);
+			ApplyPrefabData(target, data, holder);
 		}
 
 		// The serialized values of a prefab that the game ships as data: Prefabs/<Type>.json beside the program.
@@ -158,7 +162,7 @@ namespace UnityEngine.StandIn
 		// Scene content that the holder's scene or prefab already holds: one object of the game's own type a tree, one
 		// of the engine's for each field name (an audio source, a camera), and the object of that field name; a widget
 		// (NGUI, Unity UI) is its holder's own.
-		static object Find(Type type, string name, GameObject holder)
+		static object Find(Type type, string name, GameObject holder, List<object> taken)
 		{
 			if (type.Assembly.GetName().Name.StartsWith("NGUI") || type.Namespace == "UnityEngine.UI")
 				return null;
@@ -169,7 +173,7 @@ namespace UnityEngine.StandIn
 					return g;
 				if (!own && (!g.isPlaceholder || g.name != name))
 					continue;
-				Component c = g.components.FirstOrDefault(x => type.IsInstanceOfType(x) && !x.isDestroyed);
+				Component c = g.components.FirstOrDefault(x => type.IsInstanceOfType(x) && !x.isDestroyed && taken?.Contains(x) != true);
 				if (c != null)
 					return c;
 				if (!own)
@@ -192,7 +196,7 @@ namespace UnityEngine.StandIn
 
 		// A blank of the given type: a placeholder for a GameObject or Component, a blank asset, an empty string,
 		// array or list, or a new [Serializable] object; null where Unity would leave nothing.
-		internal static object Create(Type type, string name, GameObject holder)
+		internal static object Create(Type type, string name, GameObject holder, List<object> taken = null)
 		{
 			if (type == typeof(string))
 				return "";
@@ -208,7 +212,7 @@ namespace UnityEngine.StandIn
 					holder = null;
 				// a prefab that holds itself, at any depth, is the one being made
 				GameObject making = prefabs?.FirstOrDefault(g => g.name == name);
-				object found = holder != null ? Find(type, name, holder) : making != null ? making.GetComponent(type) : null;
+				object found = holder != null ? Find(type, name, holder, taken) : making != null ? making.GetComponent(type) : null;
 				if (found != null)
 					return found;
 				if (holder != null && holder.isBlank && HoldsPrefab(type, ScopeOf(holder)))
