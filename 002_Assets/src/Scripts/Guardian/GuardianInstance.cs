@@ -48,7 +48,7 @@ public struct GuardianInstance {
 	}
 	public float ExpProgress {
 		get {
-			if (IsLevelMaxed || Guardian.ExpPerLevel <= 0) {
+			if (IsLevelMaxed) {
 				return 1f;
 			} else {
 				return ((float)(Exp % Guardian.ExpPerLevel) / (float)Guardian.ExpPerLevel);

@@ -254,13 +254,6 @@ public static class ProductPurchase
 			}
 		}
 
-		if (expectCurrencyParamName == null)
-		{
-			errorMessage = "Product is not for sale";
-			errorcode = 403;
-			return false;
-		}
-
 		errorMessage = null;
 		return true;
 	}

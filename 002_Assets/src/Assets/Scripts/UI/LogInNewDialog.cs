@@ -188,8 +188,7 @@ public class DailyLogInNewDialog : MonoBehaviour
 		}
 
 		ConversionAttribute attr;
-		long value;
-		long.TryParse(currentDateMeta.Value, out value);
+		long value = long.Parse(currentDateMeta.Value);
 		if(record.isJustCheckedIn && ConversionAttribute.TryParse(currentDateMeta.Type, out attr))
 		{
 			MeldaniaAnalyticsTagManager.TrackEventDailyLogin(currentDate);

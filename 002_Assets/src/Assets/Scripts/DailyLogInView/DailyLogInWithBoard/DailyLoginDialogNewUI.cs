@@ -132,8 +132,7 @@ public class DailyLoginDialogNewUI : MonoBehaviour
             MarkThisDay(dailyItemList[currentDate - 1]);
 
         ConversionAttribute attribute;
-        long temp_value;
-        long.TryParse(data.Value, out temp_value);
+        long temp_value = long.Parse(data.Value);
 
         if (record.isJustCheckedIn)
         {

@@ -28,7 +28,7 @@ public class PostGameDialogEggItem : MonoBehaviour
 
 		expBar.gameObject.SetActive (true);
 		expBar.Setup (eggMeta.eggOldExp, eggMeta.eggNewExp, (exp) => {
-			return eggMeta.hatchExp > 0 ? 1 + exp / eggMeta.hatchExp : 1;
+			return 1 + exp / eggMeta.hatchExp;
 		}, (level) => {
 			if (level <= 0) {
 				return 0;
