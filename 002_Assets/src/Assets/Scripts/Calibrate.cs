@@ -23,10 +23,10 @@ public static class Calibrate
 
     public static void Initialize()
     {
-        Calibrate._wasCalibrated = PlayerPrefSettings.WrapGetBool(Calibrate.wasCalibratedKey, false);
-        Calibrate._calibrationSuggested = PlayerPrefSettings.WrapGetBool(Calibrate.calibrationSuggestedKey, false);
-        Calibrate._touchDelay = PlayerPrefSettings.GetFloat(Calibrate.touchDelayKey, 0f);
-        Calibrate._audioDelay = PlayerPrefSettings.GetFloat(Calibrate.audioDelayKey, 0f);
+        Calibrate._wasCalibrated = PlayerPrefSettings.WrapGetBool(Calibrate.wasCalibratedKey);
+        Calibrate._calibrationSuggested = PlayerPrefSettings.WrapGetBool(Calibrate.calibrationSuggestedKey);
+        Calibrate._touchDelay = PlayerPrefSettings.GetFloat(Calibrate.touchDelayKey);
+        Calibrate._audioDelay = PlayerPrefSettings.GetFloat(Calibrate.audioDelayKey);
     }
 
     public static Boolean WasCalibrated

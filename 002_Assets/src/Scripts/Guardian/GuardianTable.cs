@@ -25,7 +25,7 @@ public class GuardiansTable : TableBase {
 
 	#region Get Info
 	public DdbItem GetGuardian(string guardianId) {
-		return ddbTable.GetItem(guardianId, null);
+		return ddbTable.GetItem(guardianId);
 	}
 
 	public DdbItem GetParentGuardian(string guardianId) {

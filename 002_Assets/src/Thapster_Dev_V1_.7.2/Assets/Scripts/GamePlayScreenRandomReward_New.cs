@@ -103,7 +103,7 @@ public class GamePlayScreenRandomReward_New : MonoBehaviour
         if (respinMeta.HasValue)
         {
             spinType = respinMeta.Value.currency;
-            cost = (int)CurrencyHelper.GetCurrentAmount(respinMeta.Value.currency, null);
+            cost = (int)CurrencyHelper.GetCurrentAmount(respinMeta.Value.currency);
             spinIndex = respinMeta.Value.spinIndex;
         }
         else

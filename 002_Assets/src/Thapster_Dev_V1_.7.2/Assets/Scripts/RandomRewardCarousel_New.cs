@@ -206,7 +206,7 @@ public class RandomRewardCarousel_New : MonoBehaviour
     public void ButtonRespin()
     {
         var next = currentRewardSet.NextSpin.Value;
-        if (CurrencyHelper.GetCurrentAmount(next.currency, null) < next.value)
+        if (CurrencyHelper.GetCurrentAmount(next.currency) < next.value)
         {
             EasyShopDialog.Show(next.currency);
             return;

@@ -77,7 +77,7 @@ public class GamePlayScreenRandomReward
         if (respinMeta != null)
         {
             currencyType = respinMeta.Value.currency;
-            currencyCurrentAmount = CurrencyHelper.GetCurrentAmount(respinMeta.Value.currency, null);
+            currencyCurrentAmount = CurrencyHelper.GetCurrentAmount(respinMeta.Value.currency);
 
             // 0-based.
             spinIndex = respinMeta.Value.spinIndex;

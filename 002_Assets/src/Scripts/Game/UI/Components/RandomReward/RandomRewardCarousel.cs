@@ -60,7 +60,7 @@ public class RandomRewardCarousel : MonoBehaviour
             return;
         }
 
-        int currentVal = CurrencyHelper.GetCurrentAmount(currentRewardSet.NextSpin.Value.currency, null);
+        int currentVal = CurrencyHelper.GetCurrentAmount(currentRewardSet.NextSpin.Value.currency);
         if (currentVal < currentRewardSet.NextSpin.Value.value)
         {
             gameObject.SetActive(false);
@@ -224,7 +224,7 @@ public class RandomRewardCarousel : MonoBehaviour
     {
         get
         {
-            int currentAmount = CurrencyHelper.GetCurrentAmount(currentRewardSet.NextSpin.Value.currency, null);
+            int currentAmount = CurrencyHelper.GetCurrentAmount(currentRewardSet.NextSpin.Value.currency);
             return currentAmount >= currentRewardSet.NextSpin.Value.value;
         }
     }
