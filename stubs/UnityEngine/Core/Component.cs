@@ -1,5 +1,4 @@
 // Stand-in for the Unity engine's Component, Behaviour and MonoBehaviour: lookup, enabling, coroutines and Invoke.
-using System;
 using System.Collections;
 using UnityEngine.StandIn;
 
@@ -18,16 +17,6 @@ namespace UnityEngine
 			return owner.GetComponent<T>();
 		}
 
-		public Component GetComponent(Type type)
-		{
-			return owner.GetComponent(type);
-		}
-
-		public Component GetComponent(string type)
-		{
-			return owner.GetComponent(type);
-		}
-
 		public T GetComponentInChildren<T>()
 		{
 			return owner.GetComponentInChildren<T>();
@@ -38,24 +27,9 @@ namespace UnityEngine
 			return owner.GetComponentInChildren<T>(includeInactive);
 		}
 
-		public Component GetComponentInChildren(Type type)
-		{
-			return owner.GetComponentInChildren(type);
-		}
-
 		public T GetComponentInParent<T>()
 		{
 			return owner.GetComponentInParent<T>();
-		}
-
-		public T[] GetComponents<T>()
-		{
-			return owner.GetComponents<T>();
-		}
-
-		public Component[] GetComponents(Type type)
-		{
-			return owner.GetComponents(type);
 		}
 
 		public T[] GetComponentsInChildren<T>()
@@ -71,31 +45,6 @@ namespace UnityEngine
 		public void SendMessage(string methodName)
 		{
 			owner.SendMessage(methodName);
-		}
-
-		public void SendMessage(string methodName, object value)
-		{
-			owner.SendMessage(methodName, value);
-		}
-
-		public void SendMessage(string methodName, object value, SendMessageOptions options)
-		{
-			owner.SendMessage(methodName, value, options);
-		}
-
-		public void BroadcastMessage(string methodName)
-		{
-			owner.BroadcastMessage(methodName);
-		}
-
-		public void BroadcastMessage(string methodName, object parameter)
-		{
-			owner.BroadcastMessage(methodName, parameter);
-		}
-
-		public void BroadcastMessage(string methodName, object parameter, SendMessageOptions options)
-		{
-			owner.BroadcastMessage(methodName, parameter, options);
 		}
 
 		internal override void DestroyNow()
@@ -160,34 +109,9 @@ namespace UnityEngine
 			return Coroutines.Start(this, routine, methodName);
 		}
 
-		public void StopCoroutine(Coroutine routine)
-		{
-			Coroutines.Stop(this, c => c == routine);
-		}
-
-		public void StopCoroutine(IEnumerator routine)
-		{
-			Coroutines.Stop(this, c => c.root == routine);
-		}
-
-		public void StopCoroutine(string methodName)
-		{
-			Coroutines.Stop(this, c => c.methodName == methodName);
-		}
-
-		public void StopAllCoroutines()
-		{
-			Coroutines.Stop(this, c => true);
-		}
-
 		public void Invoke(string methodName, float time)
 		{
 			Invokes.Add(this, methodName, time, -1f);
-		}
-
-		public void InvokeRepeating(string methodName, float time, float repeatRate)
-		{
-			Invokes.Add(this, methodName, time, repeatRate);
 		}
 
 		public void CancelInvoke()
@@ -198,16 +122,6 @@ namespace UnityEngine
 		public void CancelInvoke(string methodName)
 		{
 			Invokes.Cancel(this, methodName);
-		}
-
-		public bool IsInvoking(string methodName)
-		{
-			return Invokes.IsInvoking(this, methodName);
-		}
-
-		public bool IsInvoking()
-		{
-			return Invokes.IsInvoking(this, null);
 		}
 	}
 }

@@ -3,7 +3,6 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
-using UnityEngine.StandIn;
 
 namespace UnityEngine
 {
@@ -150,11 +149,6 @@ namespace UnityEngine.StandIn
 		internal static void Cancel(MonoBehaviour owner, string method)
 		{
 			all.RemoveAll(e => e.owner == (object)owner && (method == null || e.method == method));
-		}
-
-		internal static bool IsInvoking(MonoBehaviour owner, string method)
-		{
-			return all.Any(e => e.owner == (object)owner && (method == null || e.method == method));
 		}
 
 		internal static void Run()

@@ -20,7 +20,6 @@ namespace UnityEngine
 		public static float timeScale { get; set; } = 1f;
 		public static float time { get; internal set; }
 		public static float unscaledTime { get; internal set; }
-		public static float realtimeSinceStartup { get { return unscaledTime; } }
 		public static float timeSinceLevelLoad { get { return time - levelLoadTime; } }
 		public static int frameCount { get; internal set; }
 	}
@@ -32,19 +31,9 @@ namespace UnityEngine
 			Player.Log("", message);
 		}
 
-		public static void Log(object message, Object context)
-		{
-			Log(message);
-		}
-
 		public static void LogWarning(object message)
 		{
 			Player.Log("Warning: ", message);
-		}
-
-		public static void LogWarning(object message, Object context)
-		{
-			LogWarning(message);
 		}
 
 		public static void LogError(object message)
@@ -52,19 +41,9 @@ namespace UnityEngine
 			Player.Log("Error: ", message);
 		}
 
-		public static void LogError(object message, Object context)
-		{
-			LogError(message);
-		}
-
 		public static void LogException(Exception exception)
 		{
 			Player.Log("Exception: ", exception);
-		}
-
-		public static void LogFormat(string format, params object[] args)
-		{
-			Log(string.Format(format, args));
 		}
 	}
 
@@ -222,12 +201,6 @@ namespace UnityEngine
 				Save();
 		}
 
-		public static void DeleteAll()
-		{
-			Values.Clear();
-			Save();
-		}
-
 		public static void Save()
 		{
 			File.WriteAllText(FilePath, JsonConvert.SerializeObject(Values));
@@ -267,55 +240,9 @@ namespace UnityEngine
 		}
 	}
 
-	public sealed class WaitForSecondsRealtime : CustomYieldInstruction
-	{
-		readonly float until;
-
-		public WaitForSecondsRealtime(float time)
-		{
-			until = Time.realtimeSinceStartup + time;
-		}
-
-		public override bool keepWaiting { get { return Time.realtimeSinceStartup < until; } }
-	}
-
-	public sealed class WaitUntil : CustomYieldInstruction
-	{
-		readonly Func<bool> predicate;
-
-		public WaitUntil(Func<bool> predicate)
-		{
-			this.predicate = predicate;
-		}
-
-		public override bool keepWaiting { get { return !predicate(); } }
-	}
-
-	public sealed class WaitWhile : CustomYieldInstruction
-	{
-		readonly Func<bool> predicate;
-
-		public WaitWhile(Func<bool> predicate)
-		{
-			this.predicate = predicate;
-		}
-
-		public override bool keepWaiting { get { return predicate(); } }
-	}
-
 	public class AsyncOperation : YieldInstruction
 	{
-		internal bool holdActivation;
-
 		public bool isDone { get; internal set; }
-		public float progress { get { return isDone ? 1f : (holdActivation ? 0.9f : 0f); } }
-		public int priority { get; set; }
-
-		public bool allowSceneActivation
-		{
-			get { return !holdActivation; }
-			set { holdActivation = !value; }
-		}
 	}
 
 	[AttributeUsage(AttributeTargets.Field)]
@@ -344,10 +271,6 @@ namespace UnityEngine
 	public sealed class MultilineAttribute : Attribute
 	{
 		public MultilineAttribute()
-		{
-		}
-
-		public MultilineAttribute(int lines)
 		{
 		}
 	}

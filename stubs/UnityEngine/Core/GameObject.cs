@@ -2,7 +2,6 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using UnityEngine.SceneManagement;
 using UnityEngine.StandIn;
 
 namespace UnityEngine
@@ -83,11 +82,6 @@ namespace UnityEngine
 			Lifecycle.ApplyActivation(this, before);
 		}
 
-		public bool CompareTag(string tag)
-		{
-			return this.tag == tag;
-		}
-
 		public T AddComponent<T>() where T : Component
 		{
 			return (T)AddComponent(typeof(T));
@@ -142,11 +136,6 @@ namespace UnityEngine
 			return null;
 		}
 
-		public Component GetComponent(string type)
-		{
-			return components.FirstOrDefault(c => c.GetType().Name == type && !c.isDestroyed);
-		}
-
 		public T GetComponentInChildren<T>()
 		{
 			return GetComponentInChildren<T>(false);
@@ -155,11 +144,6 @@ namespace UnityEngine
 		public T GetComponentInChildren<T>(bool includeInactive)
 		{
 			return (T)(object)GetComponentInChildren(typeof(T), includeInactive);
-		}
-
-		public Component GetComponentInChildren(Type type)
-		{
-			return GetComponentInChildren(type, false);
 		}
 
 		public Component GetComponentInChildren(Type type, bool includeInactive)
@@ -191,11 +175,6 @@ namespace UnityEngine
 			return components.Where(c => c is T && !c.isDestroyed).Cast<T>().ToArray();
 		}
 
-		public Component[] GetComponents(Type type)
-		{
-			return components.Where(c => type.IsInstanceOfType(c) && !c.isDestroyed).ToArray();
-		}
-
 		public T[] GetComponentsInChildren<T>()
 		{
 			return GetComponentsInChildren<T>(false);
@@ -206,19 +185,9 @@ namespace UnityEngine
 			return Hierarchy.Descendants(this, includeInactive).SelectMany(g => g.components).Where(c => c is T && !c.isDestroyed).Cast<T>().ToArray();
 		}
 
-		public Component[] GetComponentsInChildren(Type type, bool includeInactive = false)
-		{
-			return Hierarchy.Descendants(this, includeInactive).SelectMany(g => g.components).Where(c => type.IsInstanceOfType(c) && !c.isDestroyed).ToArray();
-		}
-
 		public void SendMessage(string methodName)
 		{
 			SendMessage(methodName, null, SendMessageOptions.RequireReceiver);
-		}
-
-		public void SendMessage(string methodName, object value)
-		{
-			SendMessage(methodName, value, SendMessageOptions.RequireReceiver);
 		}
 
 		public void SendMessage(string methodName, SendMessageOptions options)
@@ -238,27 +207,6 @@ namespace UnityEngine
 			}
 			if (!received && options == SendMessageOptions.RequireReceiver)
 				Debug.LogError("SendMessage " + methodName + " has no receiver!");
-		}
-
-		public void BroadcastMessage(string methodName)
-		{
-			BroadcastMessage(methodName, null, SendMessageOptions.RequireReceiver);
-		}
-
-		public void BroadcastMessage(string methodName, object parameter)
-		{
-			BroadcastMessage(methodName, parameter, SendMessageOptions.RequireReceiver);
-		}
-
-		public void BroadcastMessage(string methodName, SendMessageOptions options)
-		{
-			BroadcastMessage(methodName, null, options);
-		}
-
-		public void BroadcastMessage(string methodName, object parameter, SendMessageOptions options)
-		{
-			foreach (GameObject g in Hierarchy.Descendants(this, false).ToArray())
-				g.SendMessage(methodName, parameter, SendMessageOptions.DontRequireReceiver);
 		}
 
 		public static GameObject Find(string name)

@@ -108,11 +108,6 @@ namespace UnityEngine
 			return (T)Instantiate((Object)original);
 		}
 
-		public static T Instantiate<T>(T original, Transform parent) where T : Object
-		{
-			return Instantiate(original, parent, false);
-		}
-
 		public static T Instantiate<T>(T original, Transform parent, bool worldPositionStays) where T : Object
 		{
 			T copy = (T)Clone(original, parent, worldPositionStays);
@@ -122,18 +117,6 @@ namespace UnityEngine
 		public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation) where T : Object
 		{
 			return (T)Instantiate((Object)original, position, rotation);
-		}
-
-		public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation, Transform parent) where T : Object
-		{
-			T copy = Instantiate(original, parent, false);
-			Transform t = (copy as GameObject)?.transform ?? (copy as Component)?.transform;
-			if (t != null)
-			{
-				t.position = position;
-				t.rotation = rotation;
-			}
-			return copy;
 		}
 
 		public static Object Instantiate(Object original)

@@ -82,13 +82,6 @@ namespace UnityEngine.StandIn
 				.OrderBy(b => b.GetType().GetCustomAttribute<DefaultExecutionOrder>(true)?.order ?? 0).ToArray();
 		}
 
-		// Sends a message to every active behaviour, as the engine does for OnApplicationPause/Focus.
-		public static void Broadcast(string message, object value)
-		{
-			foreach (MonoBehaviour b in Behaviours())
-				Messages.Send(b, message, value);
-		}
-
 		public static void LoadScene(string name)
 		{
 			RequestScene(name, null);
@@ -121,7 +114,7 @@ namespace UnityEngine.StandIn
 					Object.DestroyImmediate(d.Key);
 				}
 			}
-			if (pendingScene != null && (pendingOperation == null || !pendingOperation.holdActivation))
+			if (pendingScene != null)
 				LoadPendingScene();
 			InputFeed.EndFrame();
 		}

@@ -75,14 +75,6 @@ namespace UnityEngine
 			return b == 0f ? a : a / b;
 		}
 
-		public void SetSiblingIndex(int index)
-		{
-			if (parentValue == null)
-				return;
-			parentValue.children.Remove(this);
-			parentValue.children.Insert(Mathf.Clamp(index, 0, parentValue.children.Count), this);
-		}
-
 		public Transform Find(string n)
 		{
 			Transform t = this;
@@ -189,8 +181,7 @@ namespace UnityEngine
 
 	public enum Space
 	{
-		World,
-		Self
+		Self = 1
 	}
 
 	public class RectTransform : Transform
