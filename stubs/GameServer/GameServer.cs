@@ -20,7 +20,7 @@
 //           static void Purchase(Request q, Reply r)
 //           {
 //               Item account = q.Account;               // the "Accounts" row of aid/acid (null if none)
-//               long price = q.Long("extc");            // q["name"]: query, then form field; q.Long/q.Int/q.Bool
+//               long price = q.Long("extc");            // q["name"]: query, then form field; q.Long/q.Bool
 //               if (Wallet.Balance(q.Aid, "ThapCoin") < price) { r.Fail(402, "not enough coins"); return; }
 //               long balance = Wallet.Add(q.Aid, "ThapCoin", -price);
 //               Item row = Tables.Open("Inventories", "AccountId", "ProductId").Put(
@@ -45,7 +45,6 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
-using System.Linq;
 using System.Net;
 using System.Reflection;
 using System.Text;
@@ -320,20 +319,10 @@ namespace GameServerStandIn
 			}
 		}
 
-		public bool Has(string name)
-		{
-			return this[name] != null;
-		}
-
 		public long Long(string name, long valueIfAbsent = 0)
 		{
 			long v;
 			return long.TryParse(this[name], out v) ? v : valueIfAbsent;
-		}
-
-		public int Int(string name, int valueIfAbsent = 0)
-		{
-			return (int)Long(name, valueIfAbsent);
 		}
 
 		public double Double(string name, double valueIfAbsent = 0)

@@ -227,7 +227,7 @@ public class UIAnchor : MonoBehaviour
 
 public class UIStretch : MonoBehaviour
 {
-	public enum Style { None, Horizontal, Vertical, Both, BasedOnHeight }
+	public enum Style { None, Horizontal, Vertical, BasedOnHeight = 4 }
 
 	public Camera uiCamera;
 	public UIWidget widgetContainer;

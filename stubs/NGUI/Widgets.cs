@@ -6,7 +6,7 @@ using UnityEngine;
 // Concrete (NGUI's is abstract) so a placeholder field of this type can hold a blank widget.
 public class UIWidget : MonoBehaviour
 {
-	public enum Pivot { TopLeft, Top, TopRight, Left, Center, Right, BottomLeft, Bottom, BottomRight }
+	public enum Pivot { TopLeft, Left = 3, Center, Right }
 
 	[SerializeField] Color mColor = Color.white;
 	[SerializeField] Pivot mPivot = Pivot.Center;
@@ -95,7 +95,7 @@ public enum ThapsterAtlasId
 
 public class UISprite : UIWidget
 {
-	public enum Type { Simple, Sliced, Tiled, Filled }
+	public enum Type { Simple, Sliced, Tiled }
 
 	[SerializeField] UIAtlas mAtlas;
 	[SerializeField] string mSpriteName = "";

@@ -1,8 +1,7 @@
-// The shop's scripts: currency exchange (Conversions), buying songs and themes (Products -> Inventories), store
+// Stand-in for the game server's shop scripts: currency exchange (Conversions), buying songs and themes (Products -> Inventories), store
 // receipts (IAP), serial codes (SerialCodes) and the test centre's VIP and theme resets.
 using System;
 using System.Collections.Generic;
-using System.Globalization;
 using System.Linq;
 using System.Text;
 using Newtonsoft.Json.Linq;

@@ -21,11 +21,6 @@ namespace UnityEngine
 			return JsonConvert.DeserializeObject<T>(json, settings);
 		}
 
-		public static void FromJsonOverwrite(string json, object objectToOverwrite)
-		{
-			JsonConvert.PopulateObject(json, objectToOverwrite, settings);
-		}
-
 		public static string ToJson(object obj)
 		{
 			return obj == null ? "" : JsonConvert.SerializeObject(obj, settings);

@@ -11,8 +11,5 @@ namespace UnityEngine.EventSystems
 
 	public class BaseEventData
 	{
-		public BaseEventData(EventSystem eventSystem)
-		{
-		}
 	}
 }

@@ -9,7 +9,6 @@ namespace UnityEngine
 		float m_X, m_Y, m_Width, m_Height;
 
 		public Rect(float x, float y, float width, float height) { m_X = x; m_Y = y; m_Width = width; m_Height = height; }
-		public Rect(Vector2 position, Vector2 size) : this(position.x, position.y, size.x, size.y) { }
 
 		public float x { get => m_X; set => m_X = value; }
 		public float y { get => m_Y; set => m_Y = value; }

@@ -1,6 +1,6 @@
 // Stand-in for Unity's UnityEngine.Rendering enums.
 namespace UnityEngine.Rendering
 {
-	public enum ShadowCastingMode { Off, On, TwoSided, ShadowsOnly }
-	public enum ReflectionProbeUsage { Off, BlendProbes, BlendProbesAndSkybox, Simple }
+	public enum ShadowCastingMode { Off, On }
+	public enum ReflectionProbeUsage { Off, BlendProbes }
 }

@@ -3,8 +3,7 @@ namespace UnityEngine
 {
 	public enum RenderMode
 	{
-		ScreenSpaceOverlay,
-		ScreenSpaceCamera,
+		ScreenSpaceCamera = 1,
 		WorldSpace
 	}
 

@@ -9,10 +9,6 @@ namespace UnityEngine.UI
 
 		public virtual Color color { get { return m_Color; } set { m_Color = value; } }
 
-		public virtual void SetNativeSize()
-		{
-		}
-
 		protected void SetSize(float width, float height)
 		{
 			RectTransform rt = transform as RectTransform;
@@ -33,7 +29,7 @@ namespace UnityEngine.UI
 		public Sprite sprite { get { return m_Sprite; } set { m_Sprite = value; } }
 		public float fillAmount { get { return m_FillAmount; } set { m_FillAmount = Mathf.Clamp01(value); } }
 
-		public override void SetNativeSize()
+		public void SetNativeSize()
 		{
 			if (m_Sprite != null)
 				SetSize(m_Sprite.rect.width, m_Sprite.rect.height);
@@ -48,7 +44,7 @@ namespace UnityEngine.UI
 		public Texture texture { get { return m_Texture; } set { m_Texture = value; } }
 		public Rect uvRect { get { return m_UVRect; } set { m_UVRect = value; } }
 
-		public override void SetNativeSize()
+		public void SetNativeSize()
 		{
 			if (m_Texture != null)
 				SetSize(Mathf.RoundToInt(m_Texture.width * m_UVRect.width), Mathf.RoundToInt(m_Texture.height * m_UVRect.height));
