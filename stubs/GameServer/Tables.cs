@@ -1,4 +1,4 @@
-// The stand-in server's tables: DynamoDB-shaped items held in memory, seeded from data/*.json.
+// Stand-in for the game server's database: DynamoDB-shaped tables held in memory, seeded from data/*.json.
 using System;
 using System.Collections.Generic;
 using System.Globalization;

@@ -1,4 +1,4 @@
-// Ads and social: the ZendaTo ad server (creatives, event logs), incentivised-ad rewards, click counters, global and
+// Stand-in for the ZendaTo ad server (creatives, event logs) and the game server's ad rewards, click counters, global and
 // friends leaderboards, song-request votes and search, and song ratings. Seeds: data/Ads.json.
 using System;
 using System.Collections.Generic;

@@ -1,4 +1,5 @@
-// The start and the account: server status, account sync, sign-in, region, push subscription, daily login, file URLs.
+// Stand-in for the game server's start and account scripts: status, account sync, sign-in, region, push subscription,
+// daily login, file URLs.
 using System;
 using System.Collections.Generic;
 using System.Globalization;

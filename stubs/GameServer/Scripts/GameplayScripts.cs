@@ -1,5 +1,5 @@
-// Playing a song: the play ticket (core/ppy), the score (core/scsm), who is playing a song now (core/lvct) and the
-// most voted song requests (core/tpvs).
+// Stand-in for the game server's play scripts: the play ticket (core/ppy), the score (core/scsm), who is playing a song
+// now (core/lvct) and the most voted song requests (core/tpvs).
 using System;
 using System.Collections.Generic;
 using System.Globalization;

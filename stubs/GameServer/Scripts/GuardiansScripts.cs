@@ -1,4 +1,4 @@
-// Guardians, eggs and gacha, the post-song reward spin, achievements and incentive activities.
+// Stand-in for the game server's scripts of guardians, eggs and gacha, the post-song reward spin, achievements and incentive activities.
 // Seeds (data/Guardians.json): Guardians (GuardianId, Name, ParentId, Rarity, InstrumentId, EvolveExp, EvolveStardust,
 // ReleaseStardust, MaxLevel, Chance, ExclusiveTo, Ability_<level>_<type>), RandomRewards (RewardId, Type, Value,
 // Weight), RandomRewardSpins (SpinIndex, Type, Value: the price of each respin), IncentActivity (IncentActivityId,

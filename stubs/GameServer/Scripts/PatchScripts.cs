@@ -1,4 +1,4 @@
-// The patch server: whether patching is on (GameVar PatchEnabled) and the files of a patch space (table PatchFiles:
+// Stand-in for the patch server: whether patching is on (GameVar PatchEnabled) and the files of a patch space (table PatchFiles:
 // SpaceName, FileName, Key, ContentType, LastModified, PatchVersion; the file itself is data/files/<Key>), answered
 // in the plain JSON of the client's PatchJSON: the file list (PatchFileList) wrapped in HashData with its signature.
 using System;

@@ -1,4 +1,4 @@
-// Table scans (TableBase): ?tn=Table&hk=HashKey&aid=..&token=..[&lh=lastHash&lr=lastRange], paged.
+// Stand-in for the game server's table scans (TableBase): ?tn=Table&hk=HashKey&aid=..&token=..[&lh=lastHash&lr=lastRange], paged.
 using System.Collections.Generic;
 using System.Linq;
 
