@@ -204,7 +204,7 @@ namespace Game.Tests
 			Assert.True(InventoryTable.Instance.HasProduct("S0002"));
 			Press(0);
 
-			info.SetFavourite();
+			neon.OnSetFavourite();
 			Assert.True(ShopNewUIHelper.IsThemeFavorite("S0002"));
 			Assert.Equal("S0002", UserTheme.LastSelectedTheme);
 		}
