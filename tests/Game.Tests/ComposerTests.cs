@@ -35,6 +35,8 @@ namespace Game.Tests
 			Assert.NotNull(GlobalManager.instance);
 			Assert.Equal(7, MidiComposer.instance.AllComponents.Count());
 			Assert.Equal((128f, 4), (LevelMetaComposerComponent.instance.CurrentState.bpm, LevelMetaComposerComponent.instance.CurrentState.lanes));
+			// the layout's lanes, and its beat bars every half beat up the 720-high view
+			Assert.Equal((4, 29), (Object.FindObjectsOfType<LayoutVisualizerLane>().Length, Object.FindObjectsOfType<LayoutVisualizerBar>().Length));
 			Press(KeyCode.J);
 			Assert.Equal(new[] { (3, 0f) }, Active.Select(n => (n.lane, n.beat)));
 		}
@@ -50,7 +52,7 @@ namespace Game.Tests
 			// Ctrl+Shift+click on lane 3 at beat 1 of the view adds a half-beat hold, selected.
 			InputFeed.mousePosition = new Vector3(0, Screen.height * LayoutVisualizerComposerComponent.instance.CurrentState.beatSpace / 720f, 0);
 			InputFeed.Hold(KeyCode.LeftControl, KeyCode.LeftShift);
-			ComposingInputController.SignalOnLaneClick(3);
+			UICamera.Click(Object.FindObjectsOfType<LayoutVisualizerLane>().Single(l => l.laneIndex == 3).gameObject);
 			InputFeed.Release(KeyCode.LeftControl, KeyCode.LeftShift);
 			Player.Run(1);
 			var hold = Active.Single(n => n.lane == 3 && n.isChainRoot);

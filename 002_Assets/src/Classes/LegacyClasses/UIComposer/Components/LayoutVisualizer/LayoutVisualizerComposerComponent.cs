@@ -13,14 +13,12 @@ public class LayoutVisualizerComposerComponent : ComposerComponent<LayoutVisuali
     }
 
     protected override void HandleSelfStateChanged (ComposingEvent parentEvent, LayoutVisualizerState state) {
-        if (layoutUIInstance == null) return;
         layoutUIInstance.SetLaneWidth (state.laneWidth);
         layoutUIInstance.SetBeatSpace (state.beatSpace);
         layoutUIInstance.SetScale (state.scale);
     }
 
     protected override void HandleOtherStateChanged (ComposingEvent parentEvent, IComposerState state) {
-        if (layoutUIInstance == null) return;
         if (state is LevelMetaComposerState) {
             layoutUIInstance.SetLanes ((state as LevelMetaComposerState).lanes);
             layoutUIInstance.SetBPM ((state as LevelMetaComposerState).bpm);
@@ -45,7 +43,6 @@ public class LayoutVisualizerComposerComponent : ComposerComponent<LayoutVisuali
     }
 
     void Update () {
-        if (layoutUIInstance == null) return;
         if (Time.frameCount % 3 == 0) {
             layoutUIInstance.SetTime (videoPlayer.GetTime());
         }
