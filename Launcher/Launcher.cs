@@ -4,6 +4,7 @@
 //   --until   stop with success once this scene is loaded (exit 2 if the frames run out first)
 //   --frames  the most frames to run (default 36000, ten minutes of game time at 60 frames a second)
 // Scene changes and log lines go to the console; exit 1 if any exception reached the engine ("Exception: ...").
+// The run ends as Unity's player quits: OnApplicationQuit is sent (Application.Quit) unless the game quit itself.
 using System;
 using System.Reflection;
 using GameServerStandIn;
@@ -42,6 +43,8 @@ static class Launcher
 			GameServer.Start();
 			Player.LoadScene(scene);
 			Player.RunUntil(() => reached || exceptions > 0, frames);
+			if (exceptions == 0 && !Player.QuitRequested)
+				UnityEngine.Application.Quit();
 		}
 		catch (Exception e)
 		{

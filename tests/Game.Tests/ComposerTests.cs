@@ -120,12 +120,13 @@ namespace Game.Tests
 			Assert.Equal(folder, MidiComposerSettings.LastProjectFolder);
 		}
 
+		// The launcher's run (J pressed on its first frame) ends as the player quits, which backs the project up.
 		[Fact]
 		public void SavesABackupOnQuitThatTheNextStartLoads()
 		{
-			Open();
-			Press(KeyCode.J);
-			Application.Quit();
+			InputFeed.Press(KeyCode.J);
+			var launcher = System.Type.GetType("Launcher, Launcher").GetMethod("Main", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static);
+			Assert.Equal(0, launcher.Invoke(null, new object[] { new[] { "MidiComposer", "--frames", "10" } }));
 			var backup = Directory.GetFiles(Path.Combine(Application.persistentDataPath, "MidiComposer", "Autosave"), "project.tmc", SearchOption.AllDirectories).Single();
 
 			Player.Reset();
