@@ -56,11 +56,10 @@ namespace Game.Tests
 			File.WriteAllLines(Path.Combine(dir, "App", "Localization", "en.csv"), new[] { "languageCode,EN", "ok,Fine", "connectionError,No line.\\nTry again." });
 			File.WriteAllLines(Path.Combine(dir, "App", "Localization", "old.csv"), new[] { "languageCode,EN", "ok,Old" });
 			string cwd = Directory.GetCurrentDirectory();
-			Player.LoadScene("AppLaunch");
 			Directory.SetCurrentDirectory(dir);
 			try
 			{
-				Player.LoadScene("CSVSelectorController");
+				Player.LoadScene("CSVSelectorController"); // its own start, as the launcher loads it
 				Player.Run(1);
 				UnityEngine.Object.FindObjectsOfType<Button>().Single(b => b.GetComponentInChildren<Text>().text == "en.csv").onClick.Invoke();
 				UnityEngine.Object.FindObjectOfType<CSVSelectorController>().OnSelect();
