@@ -79,17 +79,25 @@ namespace UnityEngine.StandIn
 				if (value == null)
 					continue;
 				Type element = f.FieldType.GetElementType() ?? f.FieldType;
-				if (value.Type == JTokenType.String && (element == typeof(GameObject) || typeof(Component).IsAssignableFrom(element)))
+				bool unityObject = element == typeof(GameObject) || typeof(Component).IsAssignableFrom(element);
+				if (value.Type == JTokenType.String && unityObject)
 				{
 					GameObject named = Hierarchy.Descendants(holder.transform.root.gameObject, true).First(g => g.name == (string)value);
 					f.SetValue(target, element == typeof(GameObject) ? named : named.GetComponent(element));
 				}
-				else if (element == typeof(GameObject) || typeof(Component).IsAssignableFrom(element))
+				// a [Serializable] object's values one by one, so that a name in them finds the object of the tree (the
+				// calls an event's scene wires)
+				else if (unityObject || Nested(element, value))
 				{
 					JObject[] items = value is JArray ? value.Cast<JObject>().ToArray() : new[] { (JObject)value };
 					Array objects = Array.CreateInstance(element, items.Length);
 					for (int i = 0; i < items.Length; i++)
-						objects.SetValue(Build(element, f.Name, items[i], holder), i);
+					{
+						object o = unityObject ? Build(element, f.Name, items[i], holder) : New(element);
+						if (!unityObject)
+							ApplyPrefabData(o, items[i], holder);
+						objects.SetValue(o, i);
+					}
 					f.SetValue(target, f.FieldType.IsArray ? objects : objects.GetValue(0));
 				}
 				else
@@ -102,6 +110,12 @@ namespace UnityEngine.StandIn
 				foreach (JObject child in children)
 					Build(typeof(GameObject), child.Properties().First().Name, child, holder, true);
 			}
+		}
+
+		internal static bool Nested(Type type, JToken value = null)
+		{
+			return (value == null || (value is JArray a && a.Count > 0 ? a[0] : value).Type == JTokenType.Object) && type.IsClass && type.IsDefined(typeof(SerializableAttribute), false)
+				&& !typeof(Object).IsAssignableFrom(type) && !typeof(IEnumerable).IsAssignableFrom(type) && !typeof(Delegate).IsAssignableFrom(type);
 		}
 
 		static object Build(Type type, string name, JObject components, GameObject holder, bool nested = false)
@@ -276,7 +290,7 @@ namespace UnityEngine.StandIn
 			return bundle;
 		}
 
-		static object New(Type type)
+		internal static object New(Type type)
 		{
 			try
 			{
@@ -383,6 +397,13 @@ namespace UnityEngine.StandIn
 				foreach (object o in list)
 					l.Add(Map(o, map));
 				return l;
+			}
+			// a [Serializable] object is the copy's own (an event and the calls it wires)
+			if (Placeholders.Nested(value.GetType()))
+			{
+				object copy = map[value] = Placeholders.New(value.GetType());
+				CopyFields(value, copy, map);
+				return copy;
 			}
 			return value;
 		}

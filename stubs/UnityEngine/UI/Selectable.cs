@@ -14,22 +14,26 @@ namespace UnityEngine.UI
 
 	public class Button : Selectable
 	{
+		[System.Serializable]
 		public class ButtonClickedEvent : UnityEvent
 		{
 		}
 
-		public ButtonClickedEvent onClick { get; } = new ButtonClickedEvent();
+		[SerializeField] ButtonClickedEvent m_OnClick = new ButtonClickedEvent();
+
+		public ButtonClickedEvent onClick { get { return m_OnClick; } }
 	}
 
 	public class Toggle : Selectable
 	{
+		[System.Serializable]
 		public class ToggleEvent : UnityEvent<bool>
 		{
 		}
 
 		[SerializeField] bool m_IsOn;
 
-		public ToggleEvent onValueChanged { get; } = new ToggleEvent();
+		public ToggleEvent onValueChanged = new ToggleEvent();
 
 		public bool isOn
 		{
@@ -46,6 +50,7 @@ namespace UnityEngine.UI
 
 	public class Slider : Selectable
 	{
+		[System.Serializable]
 		public class SliderEvent : UnityEvent<float>
 		{
 		}
@@ -53,8 +58,9 @@ namespace UnityEngine.UI
 		[SerializeField] float m_MinValue;
 		[SerializeField] float m_MaxValue = 1f;
 		[SerializeField] float m_Value;
+		[SerializeField] SliderEvent m_OnValueChanged = new SliderEvent();
 
-		public SliderEvent onValueChanged { get; } = new SliderEvent();
+		public SliderEvent onValueChanged { get { return m_OnValueChanged; } }
 
 		public float maxValue
 		{
@@ -106,6 +112,7 @@ namespace UnityEngine.UI
 			}
 		}
 
+		[System.Serializable]
 		public class DropdownEvent : UnityEvent<int>
 		{
 		}
@@ -114,10 +121,11 @@ namespace UnityEngine.UI
 		[SerializeField] Image m_CaptionImage;
 		[SerializeField] int m_Value;
 		[SerializeField] List<OptionData> m_Options = new List<OptionData>();
+		[SerializeField] DropdownEvent m_OnValueChanged = new DropdownEvent();
 
 		public Image captionImage { get { return m_CaptionImage; } }
 		public List<OptionData> options { get { return m_Options; } }
-		public DropdownEvent onValueChanged { get; } = new DropdownEvent();
+		public DropdownEvent onValueChanged { get { return m_OnValueChanged; } }
 
 		public int value
 		{
