@@ -120,15 +120,10 @@ namespace Game.Tests
 			StartWithRegion();
 			Player.LoadScene(typeof(OptionsScreen).Name);
 			OptionsScreen screen = Shown<OptionsScreen>();
-			screen.CheckEvent_useDefaultTheme(true);
-			screen.CheckEvent_lowGraphics(true);
-			screen.CheckEvent_audioEffect(true);
-			screen.CheckEvent_nonWifiAlert(false);
-			screen.BGMSlider.maxValue = screen.SFXSlider.maxValue = 100;
+			screen.checkBox_useDefaultTheme.isOn = screen.checkBox_lowGraphics.isOn = screen.checkBox_audioEffect.isOn = true;
+			screen.checkBox_nonWifiAlert.isOn = false;
 			screen.BGMSlider.value = 40;
-			screen.OnBGMSliderValueChange();
 			screen.SFXSlider.value = 70;
-			screen.OnSFXSliderValueChange();
 			Player.Run(1);
 			Assert.Equal(0.4f, Shown<ThemeSong>().GetComponent<AudioSource>().volume, 3);
 
@@ -141,9 +136,13 @@ namespace Game.Tests
 			Player.Run(1);
 			Assert.Equal(0.4f, Shown<ThemeSong>().GetComponent<AudioSource>().volume, 3);
 			Assert.Equal(70, PlayerPrefSettings.WrapGetPositiveInt("SFXValue", 100));
+			screen.Reset(); // restore default
+			Options.Initialize();
+			Assert.False(Options.UseDefaultTheme || Options.LowGraphics || Options.AudioEffect);
+			Assert.True(Options.NonWifiAlert);
 
 			Assert.Equal(new[] { "EN", "TH" }, screen.language_dropdown.options.Select(o => o.text));
-			screen.ChangeLanguage(1);
+			screen.language_dropdown.value = 1;
 			Assert.Equal("TH", LocaleSetting.ActiveLanguage);
 			Assert.Equal("ใช่", Locale.Strings.yes);
 			Player.Run(1);
