@@ -124,13 +124,15 @@ namespace UnityEngine.StandIn
 			bool asset = PrefabName.IsMatch(name) && (bool?)components["prefab"] != false;
 			GameObject go = NewObject(name, holder != null && !asset ? holder : null);
 			go.isScopeRoot |= nested;
+			// "active": false, an object inactive until the code shows it
+			go.activeSelfValue = (bool?)components["active"] != false;
 			Component first = null;
 			filling++;
 			try
 			{
 				// a component's values alone, or its object's components by type name
 				bool values = type != typeof(GameObject) && components.Properties().All(p => ComponentType(p.Name) == null);
-				foreach (JProperty component in values ? new[] { new JProperty("", components) } : components.Properties().Where(p => p.Name != "prefab"))
+				foreach (JProperty component in values ? new[] { new JProperty("", components) } : components.Properties().Where(p => p.Name != "prefab" && p.Name != "active"))
 				{
 					Component c = go.AddComponent(values ? type : ComponentType(component.Name));
 					ApplyPrefabData(c, (JObject)component.Value, go);
