@@ -110,6 +110,13 @@ namespace Game.Tests
 			Touch(2, TouchPhase.Ended);
 		}
 
+		// The end banners the play shows.
+		GameObject[] Banners()
+		{
+			InGameEndTrophy t = play.endTrophy;
+			return new[] { t.fail, t.clear, t.allCombo, t.allPerfect, t.allThapster }.Where(b => b.activeSelf).ToArray();
+		}
+
 		[Fact]
 		public void SongSelectShowsTheSeededSongsAsTilesInPagesFiltersThemAndOpensDiscover()
 		{
@@ -144,7 +151,7 @@ namespace Game.Tests
 			Assert.Equal(16, (int)play.hitEval.record.perfect);
 			Assert.Equal(16, (int)play.hitEval.record.maxcombo);
 			Assert.True(Player.RunUntil(() => Find<PostGameDialog>() != null, 3000)); // the song ended by itself, its score submitted
-			Assert.True(play.endTrophy.allPerfect.activeSelf); // the all-perfect banner
+			Assert.Equal(new[] { play.endTrophy.allPerfect }, Banners());
 			Assert.Equal(HitEval.MaxBaseScore, AccountScoresTable.Instance.GetBestScore(false, "L9001", Lane.lane4, Difficulty.easy));
 			Assert.True(AccountPortal.CurrentAccountExp > exp);
 			Player.Run(300);
@@ -158,7 +165,7 @@ namespace Game.Tests
 			Press(Find<PreGameDialog>(), "PlayCall_Free");
 			Playing();
 			Assert.True(Player.RunUntil(() => Find<PostGameDialog>() != null, 3000)); // no touch: every key missed
-			Assert.True(play.endTrophy.fail.activeSelf);
+			Assert.Equal(new[] { play.endTrophy.fail }, Banners());
 			Assert.Equal(16, (int)play.hitEval.record.miss);
 			Assert.Equal(0, (int)play.hitEval.record.score);
 			Assert.Equal(HitEval.Rank.F, play.hitEval.record.GetRank(false));
