@@ -100,26 +100,25 @@ namespace Game.Tests
 			Assert.Contains("TH", LocaleSetting.SupportedLanguages); // the locale patch brings Thai
 		}
 
-		// The patched skin's art replaces the texture of the same name where a replacer sits (uGUI and NGUI).
+		// The patched skin's art replaces the texture of the same name where a replacer sits: PatchScreen's background
+		// and logo once the patch is synced (uGUI), and an NGUI texture.
 		[Fact]
 		public void PatchedArtReplacesTexturesOfTheSameName()
 		{
 			FirstStart("GLOBAL");
-			Assert.True(Reaches("HomeScreen"));
+			Assert.True(Player.RunUntil(() => Object.FindObjectOfType<PatchScreen>() != null, 3000));
+			PatchScreen patch = Object.FindObjectOfType<PatchScreen>();
+			Assert.False(patch.bgImageReplacer.enabled || patch.logoImageReplacer.enabled);
+			Assert.True(Player.RunUntil(() => patch.logoImageReplacer.enabled, 3000));
+			Player.Run(1);
 			AssetBundle skin = GlobalManager.instance.assetBundle["textures"];
-			RawImage logo = new GameObject("logo").AddComponent<RawImage>();
-			logo.texture = new Texture2D(4, 4) { name = "logo" };
-			logo.gameObject.AddComponent<ThapsterPatchRawImageReplacer>();
-			RawImage icon = new GameObject("icon").AddComponent<RawImage>();
-			icon.texture = new Texture2D(4, 4) { name = "icon" };
-			icon.gameObject.AddComponent<ThapsterPatchRawImageReplacer>();
+			Assert.Same(skin.LoadAsset("background"), patch.bgImageReplacer.GetComponent<RawImage>().texture);
+			Assert.Same(skin.LoadAsset("logo"), patch.logoImageReplacer.GetComponent<RawImage>().texture);
 			UITexture background = new GameObject("background").AddComponent<UITexture>();
 			background.mainTexture = new Texture2D(4, 4) { name = "background" };
 			background.gameObject.AddComponent<ThapsterPatchTextureReplacer>().relativePath = "Textures";
 			Player.Run(1);
-			Assert.Same(skin.LoadAsset("logo"), logo.texture);
 			Assert.Same(skin.LoadAsset("background"), background.mainTexture);
-			Assert.Equal(4, icon.texture.width); // not in the patch: kept
 		}
 
 		LevelDownloadTransaction DownloadSongAudio()
