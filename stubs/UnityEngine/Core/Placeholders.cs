@@ -112,6 +112,7 @@ namespace UnityEngine.StandIn
 			}
 		}
 
+		// A [Serializable] object that is not an asset, a collection or a delegate (given as {values} where a value is)
 		internal static bool Nested(Type type, JToken value = null)
 		{
 			return (value == null || (value is JArray a && a.Count > 0 ? a[0] : value).Type == JTokenType.Object) && type.IsClass && type.IsDefined(typeof(SerializableAttribute), false)
