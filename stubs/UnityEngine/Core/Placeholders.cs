@@ -83,17 +83,25 @@ namespace UnityEngine.StandIn
 				if (value == null)
 					continue;
 				Type element = f.FieldType.GetElementType() ?? f.FieldType;
-				if (value.Type == JTokenType.String && (element == typeof(GameObject) || typeof(Component).IsAssignableFrom(element)))
+				bool unityObject = element == typeof(GameObject) || typeof(Component).IsAssignableFrom(element);
+				if (value.Type == JTokenType.String && unityObject)
 				{
 					GameObject named = Hierarchy.Descendants(holder.transform.root.gameObject, true).First(g => g.name == (string)value);
 					f.SetValue(target, element == typeof(GameObject) ? named : named.GetComponent(element));
 				}
-				else if (element == typeof(GameObject) || typeof(Component).IsAssignableFrom(element))
+				// a [Serializable] object's values one by one, so that a name in them finds the object of the tree (the
+				// calls an event's scene wires)
+				else if (unityObject || Nested(element, value))
 				{
 					JObject[] items = value is JArray ? value.Cast<JObject>().ToArray() : new[] { (JObject)value };
 					Array objects = Array.CreateInstance(element, items.Length);
 					for (int i = 0; i < items.Length; i++)
-						objects.SetValue(Build(element, f.Name, items[i], holder), i);
+					{
+						object o = unityObject ? Build(element, f.Name, items[i], holder) : New(element);
+						if (!unityObject)
+							ApplyPrefabData(o, items[i], holder);
+						objects.SetValue(o, i);
+					}
 					f.SetValue(target, f.FieldType.IsArray ? objects : objects.GetValue(0));
 				}
 				else
@@ -108,19 +116,28 @@ namespace UnityEngine.StandIn
 			}
 		}
 
+		// A [Serializable] object that is not an asset, a collection or a delegate (given as {values} where a value is)
+		internal static bool Nested(Type type, JToken value = null)
+		{
+			return (value == null || (value is JArray a && a.Count > 0 ? a[0] : value).Type == JTokenType.Object) && type.IsClass && type.IsDefined(typeof(SerializableAttribute), false)
+				&& !typeof(Object).IsAssignableFrom(type) && !typeof(IEnumerable).IsAssignableFrom(type) && !typeof(Delegate).IsAssignableFrom(type);
+		}
+
 		static object Build(Type type, string name, JObject components, GameObject holder, bool nested = false)
 		{
 			// "prefab": false, scene content under a prefab's name
 			bool asset = PrefabName.IsMatch(name) && (bool?)components["prefab"] != false;
 			GameObject go = NewObject(name, holder != null && !asset ? holder : null);
 			go.isScopeRoot |= nested;
+			// "active": false, an object inactive until the code shows it
+			go.activeSelfValue = (bool?)components["active"] != false;
 			Component first = null;
 			filling++;
 			try
 			{
 				// a component's values alone, or its object's components by type name
 				bool values = type != typeof(GameObject) && components.Properties().All(p => ComponentType(p.Name) == null);
-				foreach (JProperty component in values ? new[] { new JProperty("", components) } : components.Properties().Where(p => p.Name != "prefab"))
+				foreach (JProperty component in values ? new[] { new JProperty("", components) } : components.Properties().Where(p => p.Name != "prefab" && p.Name != "active"))
 				{
 					Component c = go.AddComponent(values ? type : ComponentType(component.Name));
 					ApplyPrefabData(c, (JObject)component.Value, go);
@@ -280,7 +297,7 @@ namespace UnityEngine.StandIn
 			return bundle;
 		}
 
-		static object New(Type type)
+		internal static object New(Type type)
 		{
 			try
 			{
@@ -387,6 +404,13 @@ namespace UnityEngine.StandIn
 				foreach (object o in list)
 					l.Add(Map(o, map));
 				return l;
+			}
+			// a [Serializable] object is the copy's own (an event and the calls it wires)
+			if (Placeholders.Nested(value.GetType()))
+			{
+				object copy = map[value] = Placeholders.New(value.GetType());
+				CopyFields(value, copy, map);
+				return copy;
 			}
 			return value;
 		}
