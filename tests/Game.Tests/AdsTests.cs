@@ -180,6 +180,8 @@ namespace Game.Tests
 			Wait(() => Rows().Length == 2);
 			Assert.Equal(LeaderboardControl.LeaderboardType.Friends, board.currentShow);
 			Assert.Equal(new[] { "1 Alice 91000", "2 Bob 75000" }, Rows());
+			UICamera.Click(board.GetComponentInChildren<LeaderboardSuggestFriend>().gameObject); // the "invite more friends" row
+			Assert.Contains(log, l => l.StartsWith("Facebook apprequests: {\"request\""));
 
 			board.ToggleGlobal();
 			Wait(() => Rows().Length == 3);
