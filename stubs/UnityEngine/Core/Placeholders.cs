@@ -254,7 +254,8 @@ namespace UnityEngine.StandIn
 		}
 
 		// A downloaded asset bundle: after Unity's "UnityFS" header, a bundle file of the stand-in lists its assets as JSON,
-		// asset path -> {} for a texture, or for a prefab its components by type name with their serialized values.
+		// asset path -> {} for a texture (a sound by its extension), or for a prefab its components by type name with their
+		// serialized values.
 		internal static AssetBundle ReadBundle(byte[] data)
 		{
 			AssetBundle bundle = new AssetBundle();
@@ -266,7 +267,7 @@ namespace UnityEngine.StandIn
 				string name = Path.GetFileNameWithoutExtension(asset.Name);
 				if (!asset.Name.EndsWith(".prefab"))
 				{
-					bundle.Add(asset.Name, new Texture2D { name = name });
+					bundle.Add(asset.Name, Regex.IsMatch(asset.Name, @"\.(wav|mp3|ogg)$") ? new AudioClip { name = name } : new Texture2D { name = name });
 					continue;
 				}
 				GameObject prefab = (GameObject)Build(typeof(GameObject), name + "Prefab", (JObject)asset.Value, null);
