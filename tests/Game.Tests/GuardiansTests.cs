@@ -156,7 +156,7 @@ namespace Game.Tests
 			// the second slot emptied, then given its guardian back from the theme's guardians
 			dialog.guardians.items[1].Clicked();
 			dialog.guardians.SendMessage("Remove");
-			Assert.Equal(new[] { ids[0], "" }, GuardianOrderCache.Get("S0001", true));
+			Assert.Equal(new[] { ids[0] }, GuardianOrderCache.Get("S0001", true));
 			dialog.guardians.items[1].Clicked();
 			Assert.Equal(GuardiansDialogState.Editing, dialog.GuardiansDialogState);
 			dialog.selectGuardian.OnSelect(dialog.selectGuardian.itemsGrid.GetComponentsInChildren<GuardiansDialogSelectGuardianItem>().Single(i => i.GuardianInstance.Id == ids[1]));
@@ -182,7 +182,7 @@ namespace Game.Tests
 			Assert.False(GuardianInstance.Get(ids[0]).IsValid);
 			Assert.Equal(35, ServerBalance("Stardust"));
 			Assert.Equal("You received 25 Melodusts.", Box().message.text);
-			Assert.False(dialog.guardians.items[0].GuardianInstance.IsValid);
+			Assert.Equal(ids[1], dialog.guardians.items[0].GuardianInstance.Id); // the band closes up
 		}
 
 		[Fact]
@@ -219,10 +219,10 @@ namespace Game.Tests
 		}
 
 		[Fact]
-		public void BandShowsInPreGameAndPlay()
+		public void BandShowsInPreGameAndACoinPlay_ItsGuardiansGainExp()
 		{
 			string[] ids = GiveGuardians("S0001", ("G01", 50, 3), ("G04", 0, 1));
-			GuardianOrderCache.Set("S0001", ids);
+			GuardianOrderCache.Set("S0001", new[] { ids[0], "", ids[1] });
 			lock (GameServer.Gate)
 				Tables.Get("Inventories").Put(new Item().Set("AccountId", AccountPortal.CurrentAccountID).Set("ProductId", "S0001").Set("IncubatingEgg", "Egg-1").Set("HatchExp", 175L));
 			Sync();
@@ -234,12 +234,16 @@ namespace Game.Tests
 			Assert.Equal("Drummy", preGame.GuardianNameB.text);
 			Assert.True(preGame.GuardianListState.activeSelf);
 			Assert.Equal("Exp 50%", preGame.GuardianListState.GetComponentInChildren<GuardianEggExpWidget>(true).expLabel.text);
-			PreGameDialog.Instance.SendMessage("PlayCall_Free");
+			Grant("ThapCoin", 1000);
+			PreGameDialog.Instance.SendMessage("PlayCall_TC"); // the play downloads the band's bundles
 			Assert.True(Reaches("GamePlayScreen"));
 			Player.Run(2);
 			GuardiansGameplayManager play = UnityEngine.Object.FindObjectOfType<GamePlayScreen>().guardiansManager;
-			Assert.True(play.GuardianA.gameObject.activeSelf && play.GuardianB.gameObject.activeSelf);
+			Assert.Equal("guardian_G04(Clone)", play.GuardianB.GuardianObject.name);
 			Assert.Equal("conversion_Egg-1", play.GuardianEgg.sprite.spriteName);
+			Assert.True(Player.RunUntil(() => UnityEngine.Object.FindObjectOfType<PostGameDialog>() != null, 3000));
+			Settle();
+			Assert.True(GuardianInstance.Get(ids[0]).Exp > 50 && GuardianInstance.Get(ids[1]).Exp > 0);
 		}
 
 		[Fact]

@@ -7,9 +7,11 @@ public static class GuardianAssetHelper {
 	static readonly Dictionary<string, AssetBundle> bundles = new Dictionary<string, AssetBundle>();
 	static readonly Dictionary<string, List<Action<AssetBundle>>> waiting = new Dictionary<string, List<Action<AssetBundle>>>();
 
-	// Calls back with the bundle, or null when it cannot be had.
+	// Calls back with the bundle, or null when it cannot be had. The play's download asks by the band's instance ids:
+	// their bundle is their guardian's.
 	public static void GetGuardianAssetBundle(string guardianId, Action<AssetBundle> callback) {
-		var name = "guardian_" + guardianId;
+		var instance = GuardianInstance.Get(guardianId);
+		var name = "guardian_" + (instance.IsValid ? instance.GuardianId : guardianId);
 		AssetBundle bundle;
 		if (bundles.TryGetValue(name, out bundle)) {
 			callback(bundle);

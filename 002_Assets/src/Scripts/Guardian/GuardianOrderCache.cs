@@ -10,7 +10,8 @@ public static class GuardianOrderCache {
 		return "GuardianOrder_" + themeProductId;
 	}
 
-	// With validate, slots whose guardian is gone or hosted by another theme come back empty.
+	// With validate, only the band's guardians come back: empty slots, and guardians gone or hosted by another theme,
+	// are skipped (the play asks for the bundles of these).
 	public static string[] Get(string themeProductId, bool validate) {
 		var stored = PlayerPrefSettings.GetString(Key(themeProductId), null);
 		if (string.IsNullOrEmpty(stored)) {
@@ -18,12 +19,7 @@ public static class GuardianOrderCache {
 		}
 		var ids = stored.Split(',');
 		if (validate) {
-			for (int i = 0; i < ids.Length; i++) {
-				var instance = GuardianInstance.Get(ids[i]);
-				if (!instance.IsValid || instance.HostingThemeProductId != themeProductId) {
-					ids[i] = string.Empty;
-				}
-			}
+			ids = ids.Where(id => GuardianInstance.Get(id).IsValid && GuardianInstance.Get(id).HostingThemeProductId == themeProductId).ToArray();
 		}
 		return ids;
 	}
