@@ -243,7 +243,9 @@ namespace Game.Tests
 			Assert.Equal("conversion_Egg-1", play.GuardianEgg.sprite.spriteName);
 			Assert.True(Player.RunUntil(() => UnityEngine.Object.FindObjectOfType<PostGameDialog>() != null, 3000));
 			Settle();
-			Assert.True(GuardianInstance.Get(ids[0]).Exp > 50 && GuardianInstance.Get(ids[1]).Exp > 0);
+			PostGameDialogResultMetaGuardianInstance[] shown = PostGameDialog.Instance.ResultMeta.guardianInstances;
+			Assert.Equal(new[] { (50, GuardianInstance.Get(ids[0]).Exp), (0, GuardianInstance.Get(ids[1]).Exp) }, shown.Select(g => (g.guardianOldExp, g.guardianNewExp)));
+			Assert.True(shown[1].guardianNewExp > 0 && GuardianInstance.Get(ids[0]).Level == 1 + shown[0].guardianNewExp / 25);
 		}
 
 		[Fact]

@@ -114,10 +114,10 @@ namespace GameServerStandIn
 			r["expTotal"] = account.N("Exp");
 			r["tcGain"] = tcGain;
 			r["tcTotal"] = Wallet.Add(aid, "ThapCoin", tcGain);
-			// the band's guardians gain the song's exp; the theme's egg gains HatchExp and hatches at its IncubationExp
+			// the band's guardians gain the song's exp (and the levels it makes); the theme's egg gains HatchExp and hatches at its IncubationExp
 			Table guardians = Tables.Open("AccountGuardians", "AccountId", "GuardianInstanceId");
 			List<Item> band = (play.S("GuardianInstanceIds") ?? "").Split(',').Select(id => guardians.Get(aid, id)).Where(g => g != null)
-				.Select(g => guardians.Put(g.Set("Exp", g.N("Exp") + expGain).Set("LastUpdated", GameServer.UnixNow))).ToList();
+				.Select(g => guardians.Put(g.Set("Exp", g.N("Exp") + expGain).Set("Level", GuardiansScripts.Level(g)).Set("LastUpdated", GameServer.UnixNow))).ToList();
 			Table inventories = Tables.Open("Inventories", "AccountId", "ProductId");
 			Item theme = play.S("ThemeId") == null ? null : inventories.Get(aid, play.S("ThemeId"));
 			string egg = theme == null ? null : theme.S("IncubatingEgg");

@@ -49,6 +49,14 @@ namespace GameServerStandIn
 			return Accounts.VipRemain(account);
 		}
 
+		// A guardian's level by its exp: its EvolveExp spread over levels 1 to MaxLevel, as the client reads it.
+		internal static long Level(Item instance)
+		{
+			Item guardian = Guardians.Get(instance.S("GuardianId")) ?? new Item();
+			long perLevel = guardian.N("MaxLevel") > 1 ? guardian.N("EvolveExp") / (guardian.N("MaxLevel") - 1) : 0;
+			return perLevel > 0 ? Math.Min(guardian.N("MaxLevel"), 1 + instance.N("Exp") / perLevel) : 1;
+		}
+
 		static Item Instance(Request q, Reply r)
 		{
 			Item instance = AccountGuardians.Get(q.Aid, q["gdinstid"]);
