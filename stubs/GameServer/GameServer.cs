@@ -38,7 +38,7 @@
 //   { "Guardians": { "HashKey": "GuardianId", "RangeKey": null, "Items": [ { "GuardianId": {"S": "G1"}, ... } ] } }
 // Files load in name order and merge by table name (the first to name a table sets its keys). Account tables have
 // hash key AccountId and are declared empty in Core.json; core/qry answers an account's rows, core/scn whole tables.
-// Files under data/files/<bucket>/<key> are served at /files/... (see common/s3dlurl; a missing one is empty).
+// Files under data/files/<bucket>/<key> are served at /files/... (see common/s3dlurl; a missing one is 404).
 // Helpers: Tables.Open/Get, Accounts (Table, Create, VipRemain), Wallet (Balance, Add), CoreScripts.GameVar(name),
 // GameServer.Now/UnixNow/Today (TimeShift moves the server's clock for tests).
 // Requests are handled one at a time under GameServer.Gate; tests may lock it to read or change the tables.
@@ -213,7 +213,10 @@ namespace GameServerStandIn
 			{
 				Handled?.Invoke(path);
 				string file = Path.Combine(DataPath, Uri.UnescapeDataString(path));
-				Send(context.Response, 200, File.Exists(file) ? File.ReadAllBytes(file) : new byte[0], "application/octet-stream");
+				if (File.Exists(file))
+					Send(context.Response, 200, File.ReadAllBytes(file), "application/octet-stream");
+				else
+					Send(context.Response, 404, Encoding.UTF8.GetBytes("no file " + path), "text/plain");
 				return;
 			}
 			string script = path.EndsWith(".php") ? path.Substring(0, path.Length - 4) : path;

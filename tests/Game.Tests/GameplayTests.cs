@@ -1,5 +1,7 @@
+using System.IO;
 using System.Linq;
 using System.Reflection;
+using GameServerStandIn;
 using UnityEngine;
 using UnityEngine.StandIn;
 using Xunit;
@@ -54,12 +56,17 @@ namespace Game.Tests
 
 		GamePlayScreen PlayTile(string productId)
 		{
+			PlayCall(productId);
+			return Playing();
+		}
+
+		void PlayCall(string productId)
+		{
 			Find<PageNavigator>().Next();
 			Player.Run(60);
 			Tile(productId).PlayCall();
 			Player.Run(10);
 			Press(Find<PreGameDialog>(), "PlayCall_Free");
-			return Playing();
 		}
 
 		// The loading screen downloads the song and goes on to the play by itself.
@@ -350,21 +357,33 @@ namespace Game.Tests
 			Assert.True(Reaches("AdAfterEndGameScreen"));
 		}
 
+		// The YouTube song's video never loads, and a song file taken away from the server is not found (404): each loading
+		// offers Retry or Cancel, and Retry once the file is back plays.
 		[Fact]
-		public void TheYoutubeSongsVideoNeverLoadsSoItsLoadingOffersRetryOrCancel()
+		public void TheYoutubeSongsVideoAndAMissingSongFileNeverLoadSoTheirLoadingOffersRetryOrCancel()
 		{
 			StartToSongSelect();
-			Find<PageNavigator>().Next();
-			Player.Run(60);
-			Tile("L9003").PlayCall();
-			Player.Run(10);
-			Press(Find<PreGameDialog>(), "PlayCall_Free");
+			PlayCall("L9003");
 			Assert.True(Reaches("PlayLoadingScreen"));
 			Assert.True(Player.RunUntil(() => Find<UIMsgBox>() != null, 6000)); // tried twice
 			Assert.False(scenes.Contains("GamePlayScreen"));
 			UICamera.Click(Find<UIMsgBox>().GetComponentsInChildren<UIButtonMessage>()[1].gameObject); // Cancel
 			scenes.Clear();
 			Assert.True(Reaches("SongSelectScreen"));
+			Player.Run(60);
+			string file = Path.Combine(GameServer.DataPath, "files", "thapster-local-sequence", "testbeat.mid");
+			File.Move(file, file + ".away");
+			try
+			{
+				PlayCall("L9001");
+				Assert.True(Player.RunUntil(() => Find<UIMsgBox>() != null, 6000));
+			}
+			finally
+			{
+				File.Move(file + ".away", file);
+			}
+			UICamera.Click(Find<UIMsgBox>().GetComponentsInChildren<UIButtonMessage>()[0].gameObject); // Retry
+			Playing();
 		}
 	}
 }

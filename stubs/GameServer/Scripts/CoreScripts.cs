@@ -267,7 +267,7 @@ namespace GameServerStandIn
 		}
 
 		// Where a stored file is: the URL of /files/<bucket>/<obj or filename>, which serves data/files/<bucket>/...
-		// (an empty file when there is none); AES-encrypted plain text, no envelope.
+		// (404 when there is none); AES-encrypted plain text, no envelope.
 		[Script("common/s3dlurl")]
 		static void S3DownloadUrl(Request q, Reply r)
 		{
