@@ -231,10 +231,12 @@ namespace GameServerStandIn
 			return account == null ? 0 : Math.Max(0, account.N("VIPExpire") - GameServer.UnixNow);
 		}
 
-		public static Item Create(string deviceId)
+		// A new account in the account pool that the caller's id names ("th:..." as ApplicationHelper.SubApplicationUniqueID
+		// names a device's first account of the region).
+		public static Item Create(string deviceId, string callerId)
 		{
-			string aid = Guid.NewGuid().ToString("N").Substring(0, 16);
-			Item account = Table.Put(new Item().Set("AccountId", aid).Set("DisplayName", "Player " + aid.Substring(0, 4)).Set("Exp", 0L).Set("DeviceId", deviceId ?? ""));
+			string id = Guid.NewGuid().ToString("N").Substring(0, 16), aid = (callerId ?? "").Substring(0, (callerId ?? "").IndexOf(':') + 1) + id;
+			Item account = Table.Put(new Item().Set("AccountId", aid).Set("DisplayName", "Player " + id.Substring(0, 4)).Set("Exp", 0L).Set("DeviceId", deviceId ?? ""));
 			// a new account's currencies: the seed table StartingWallet (Type, Value)
 			foreach (Item start in Tables.Open("StartingWallet", "Type").Items)
 				Wallet.Add(aid, start.S("Type"), start.N("Value"));

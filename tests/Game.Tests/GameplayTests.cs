@@ -180,6 +180,30 @@ namespace Game.Tests
 			Assert.True(Reaches("SongSelectScreen"));
 		}
 
+		// The best of a play in the Thai region (its own leaderboard pool) shows in the song's info.
+		[Fact]
+		public void AThaiRegionPlaysBestShowsInSongInfo()
+		{
+			StartToHome("TH");
+			ToSongSelect();
+			PlayTile("L9001");
+			PlayPerfectly();
+			Assert.True(Player.RunUntil(() => Find<PostGameDialog>() != null, 3000));
+			Player.Run(300);
+			Press(Find<PostGameDialog>(), "Next");
+			Assert.True(Reaches("LevelSummaryScreen"));
+			Player.Run(60);
+			Press(Find<LevelSummaryScreen>(), "Next");
+			Assert.True(Reaches("SongSelectScreen"));
+			Player.Run(60);
+			Find<PageNavigator>().Next();
+			Player.Run(60);
+			Tile("L9001").InfoCall();
+			Assert.True(Reaches("SongInfoScreen"));
+			Player.Run(60);
+			Assert.Equal("1000000", Find<SongInfoControl>().highScore.text);
+		}
+
 		// Home > Options > Calibrate: taps a tenth of a second after the beat; back through the options and song select
 		// to the home menu, then a play judges taps as late as that perfect.
 		[Fact]

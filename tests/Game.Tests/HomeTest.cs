@@ -29,15 +29,15 @@ namespace Game.Tests
 			base.Dispose();
 		}
 
-		protected void StartToHome()
+		protected void StartToHome(string region = "GLOBAL")
 		{
 			NewProcess();
 			PlayerPrefSettings.WrapSetBool("Tutorial_FirstTime", false);
 			Player.LoadScene("AppLaunch");
-			Assert.True(Player.RunUntil(() => Object.FindObjectOfType<AppRegionSyncScreen>() != null && AppRegionMetaTable.Instance.GetAppRegionMeta("GLOBAL") != null, 3000));
+			Assert.True(Player.RunUntil(() => Object.FindObjectOfType<AppRegionSyncScreen>() != null && AppRegionMetaTable.Instance.GetAppRegionMeta(region) != null, 3000));
 			Player.Run(60);
 			AppRegionSyncScreen sync = Object.FindObjectOfType<AppRegionSyncScreen>();
-			typeof(AppRegionSyncScreen).GetMethod("OnSelectRegion", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(sync, new object[] { "GLOBAL" });
+			typeof(AppRegionSyncScreen).GetMethod("OnSelectRegion", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(sync, new object[] { region });
 			sync.Confirm();
 			Assert.True(Reaches("HomeScreen"));
 			Player.RunUntil(() => !DatabaseHubWorker.HasTransaction, 600);

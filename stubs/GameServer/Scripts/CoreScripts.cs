@@ -47,7 +47,7 @@ namespace GameServerStandIn
 			if (account == null && string.IsNullOrEmpty(q.Aid) && !string.IsNullOrEmpty(did))
 				account = Accounts.Table.Where(a => a.S("DeviceId") == did && a.S("FacebookId") == null).FirstOrDefault();
 			if (account == null)
-				account = Accounts.Create(did);
+				account = Accounts.Create(did, q.Aid);
 			string aid = account.S("AccountId");
 			if (!string.IsNullOrEmpty(did))
 				account.Set("DeviceId", did).Set("TrustedDevices", account.SS("TrustedDevices").Append(did));
@@ -103,7 +103,7 @@ namespace GameServerStandIn
 			{
 				account = q.Account;
 				if (account == null || account.S("FacebookId") != null)
-					account = Accounts.Create(q["did"]);
+					account = Accounts.Create(q["did"], q.Aid);
 				account.Set("FacebookId", fid);
 			}
 			if (!string.IsNullOrEmpty(q["fn"]))

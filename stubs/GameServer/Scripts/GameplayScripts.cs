@@ -84,7 +84,7 @@ namespace GameServerStandIn
 			long score = q.Long("ss"), combo = q.Long("sc"), perfect = q.Long("sp");
 			double accuracy = q.Double("acy");
 			Table regions = Tables.Open("AppRegionMeta", "AppRegionId");
-			Item region = regions.Where(i => i.Yes("IsDefaultRegion")).FirstOrDefault();
+			Item region = regions.Where(i => aid.StartsWith(i.S("AccountPoolId") + ":")).FirstOrDefault(); // the player's, as its account pool names it
 			string pool = region == null ? "" : region.S("LeaderboardPoolId");
 			string key = (string.IsNullOrEmpty(pool) ? "" : pool + ":") + (isThapster ? "TM_" : "") + pid + "_" + q["m"] + "_" + q["d"];
 
