@@ -191,13 +191,17 @@ namespace Game.Tests
 			Assert.True(Reaches("HomeScreen"));
 		}
 
+		// The Thai region's own spaces (sharing the global files) patch it, and its Options offer Thai.
 		[Fact]
-		public void RegionWithoutPatchSpaceGoesOnUnpatched()
+		public void TheThaiRegionIsPatchedAndItsOptionsOfferThai()
 		{
 			FirstStart("TH");
 			Assert.True(Reaches("HomeScreen"));
-			Assert.True(Called("patch/list"));
-			Assert.False(GlobalManager.instance.assetBundle.ContainsKey("textures"));
+			Assert.True(MeldaniaCache.Exists("Patch/skin-th/textures/bundle"));
+			Object.FindObjectOfType<HomeScreen>().Options();
+			Assert.True(Reaches("OptionsScreen"));
+			Player.Run(2);
+			Assert.Contains("TH", Object.FindObjectOfType<OptionsScreen>().language_dropdown.options.ConvertAll(o => o.text));
 		}
 
 		[Fact]

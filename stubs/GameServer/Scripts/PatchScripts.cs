@@ -1,6 +1,7 @@
 // The patch server: whether patching is on (GameVar PatchEnabled) and the files of a patch space (table PatchFiles:
-// SpaceName, FileName, Key, ContentType, LastModified, PatchVersion; the file itself is data/files/<Key>), answered
-// in the plain JSON of the client's PatchJSON: the file list (PatchFileList) wrapped in HashData with its signature.
+// SpaceName, FileName, Key, ContentType, LastModified, PatchVersion; the file itself is data/files/<Key>, which spaces
+// may share), answered in the plain JSON of the client's PatchJSON: the file list (PatchFileList) wrapped in HashData
+// with its signature.
 using System;
 using System.Collections.Generic;
 using System.IO;
