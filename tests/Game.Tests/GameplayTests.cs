@@ -409,5 +409,29 @@ namespace Game.Tests
 			UICamera.Click(Find<UIMsgBox>().GetComponentsInChildren<UIButtonMessage>()[0].gameObject); // Retry
 			Playing();
 		}
+
+		// Neon Run, a paid song, is bought with gems in its song info, and refused while the wallet holds too few.
+		[Fact]
+		public void APaidSongIsBoughtInSongInfoWithEnoughGemsAndRefusedWithout()
+		{
+			StartToSongSelect();
+			Find<PageNavigator>().Next();
+			Player.Run(60);
+			Tile("L0002").InfoCall();
+			Assert.True(Reaches("SongInfoScreen"));
+			Player.Run(30);
+			SongInfoControl info = Find<SongInfoControl>();
+			info.BuyCall();
+			Press(1); // Buy, with 10 gems of its 25
+			Wait(() => Box()?.title.text == "TP"); // not enough
+			Press(1);
+			Assert.False(InventoryTable.Instance.HasProduct("L0002"));
+			Grant("ThapPoint", 15);
+			info.BuyCall();
+			Press(1);
+			Settle();
+			Assert.True(InventoryTable.Instance.HasProduct("L0002"));
+			Assert.Equal(0, AccountPortal.CurrentAccountThapPoint);
+		}
 	}
 }
