@@ -229,15 +229,20 @@ namespace Game.Tests
 			Assert.Equal(4, Row("SongRatings", "L0001_lane4_easy", aid).N("Rating"));
 		}
 
+		// The song request (what song select's request menu opens): words typed and Return list the videos holding them.
 		[Fact]
-		public void TheSongRequestSearchFindsTheVideosOfTheKeyword()
+		public void TheSongRequestSearchFindsTheVideosOfTheWords()
 		{
 			StartToHome();
-			SongVotingSearchResult? found = null;
-			SongVotingSearch.Search("sunrise", r => found = r);
-			Wait(() => found.HasValue);
-			Assert.Equal(new[] { "yt0000000001", "yt0000000002" }, found.Value.items.Select(i => i.id.videoId));
-			Assert.Equal("Blue Lantern", found.Value.items[0].snippet.channelTitle);
+			YoutubeRequest request = GlobalManager.instance.CreateYoutubeRequest();
+			Player.Run(2);
+			request.input.text = "city lights";
+			request.input.selected = true;
+			InputFeed.Press(KeyCode.Return);
+			Wait(() => UnityEngine.Object.FindObjectsOfType<YoutubeRequestItem>().Length > 0);
+			YoutubeRequestItem found = UnityEngine.Object.FindObjectsOfType<YoutubeRequestItem>().Single();
+			Assert.Equal("City Lights", found.name.text);
+			Assert.Equal("Night Harbor", found.channel.text);
 		}
 
 		[Fact]

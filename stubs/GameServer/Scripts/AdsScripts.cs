@@ -169,14 +169,15 @@ namespace GameServerStandIn
 			r["alreadyVoted"] = already;
 		}
 
-		// The search resolver: the videos of SongRequests (YoutubeId, Title, Channel, Thumbnail) whose title or channel holds keyword, as YouTube lists them.
+		// The search resolver: the videos of SongRequests (YoutubeId, Title, Channel, Thumbnail) whose title or channel holds
+		// every word of keyword (words joined by '+' or spaces), as YouTube lists them.
 		[Script("api/search", Unsigned = true)]
 		static void Search(Request q, Reply r)
 		{
-			string keyword = q["keyword"] ?? "";
+			string[] words = (q["keyword"] ?? "").Split(new[] { '+', ' ' }, StringSplitOptions.RemoveEmptyEntries);
 			r.Raw(JsonConvert.SerializeObject(new
 			{
-				items = Videos.Items.Where(v => (v.S("Title") + " " + v.S("Channel")).IndexOf(keyword, StringComparison.OrdinalIgnoreCase) >= 0).Select(v => new
+				items = Videos.Items.Where(v => words.All(w => (v.S("Title") + " " + v.S("Channel")).IndexOf(w, StringComparison.OrdinalIgnoreCase) >= 0)).Select(v => new
 				{
 					id = new { videoId = v.S("YoutubeId") },
 					snippet = new { title = v.S("Title"), channelTitle = v.S("Channel"), thumbnails = new { medium = new { url = v.S("Thumbnail") } } }
