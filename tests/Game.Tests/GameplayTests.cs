@@ -62,11 +62,16 @@ namespace Game.Tests
 
 		void PlayCall(string productId)
 		{
-			Find<PageNavigator>().Next();
-			Player.Run(60);
-			Tile(productId).PlayCall();
+			NextPageTile(productId).PlayCall();
 			Player.Run(10);
 			Press(Find<PreGameDialog>(), "PlayCall_Free");
+		}
+
+		ProductControl NextPageTile(string productId)
+		{
+			Find<PageNavigator>().Next();
+			Player.Run(60);
+			return Tile(productId);
 		}
 
 		// The loading screen downloads the song and goes on to the play by itself.
@@ -196,9 +201,7 @@ namespace Game.Tests
 			Press(Find<LevelSummaryScreen>(), "Next");
 			Assert.True(Reaches("SongSelectScreen"));
 			Player.Run(60);
-			Find<PageNavigator>().Next();
-			Player.Run(60);
-			Tile("L9001").InfoCall();
+			NextPageTile("L9001").InfoCall();
 			Assert.True(Reaches("SongInfoScreen"));
 			Player.Run(60);
 			Assert.Equal("1000000", Find<SongInfoControl>().highScore.text);
@@ -415,9 +418,7 @@ namespace Game.Tests
 		public void APaidSongIsBoughtInSongInfoWithEnoughGemsAndRefusedWithout()
 		{
 			StartToSongSelect();
-			Find<PageNavigator>().Next();
-			Player.Run(60);
-			Tile("L0002").InfoCall();
+			NextPageTile("L0002").InfoCall();
 			Assert.True(Reaches("SongInfoScreen"));
 			Player.Run(30);
 			SongInfoControl info = Find<SongInfoControl>();
