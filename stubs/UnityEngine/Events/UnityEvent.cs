@@ -16,7 +16,7 @@ namespace UnityEngine.Events
 
 		internal void Invoke(object arg)
 		{
-			m_Target.SendMessage(m_MethodName, arg);
+			m_Target.SendMessage(m_MethodName, arg, SendMessageOptions.RequireReceiver);
 		}
 	}
 
