@@ -212,8 +212,7 @@ namespace GameServerStandIn
 			if (path.StartsWith("files/"))
 			{
 				Handled?.Invoke(path);
-				string file = Path.Combine(DataPath, Uri.UnescapeDataString(path));
-				Send(context.Response, 200, File.Exists(file) ? File.ReadAllBytes(file) : new byte[0], "application/octet-stream");
+				Send(context.Response, 200, PatchScripts.Read(Uri.UnescapeDataString(path.Substring(6))), "application/octet-stream");
 				return;
 			}
 			string script = path.EndsWith(".php") ? path.Substring(0, path.Length - 4) : path;

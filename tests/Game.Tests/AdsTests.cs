@@ -246,14 +246,13 @@ namespace Game.Tests
 			lock (GameServer.Gate)
 				Tables.Get("Products").Get("L0002").Set("RequireFacebook", "Yes").Set("iTunes", "https://music.example/neon-run");
 			StartToHome();
-			Locale.Strings.songSelectRequireFacebook = "Connect Facebook to play this song";
 			SmallSongItem tile = Prefab<SmallSongItem>();
 			TheGame.Mode = Lane.lane4;
 			TheGame.Difficulty = Difficulty.easy;
 			tile.Setup("L0002");
 			tile.Click();
 			Wait(() => UnityEngine.Object.FindObjectOfType<UIMsgBox>() != null);
-			Assert.Equal("Connect Facebook to play this song", UnityEngine.Object.FindObjectOfType<UIMsgBox>().message.text);
+			Assert.Equal("Sign in with Facebook to play this song.", UnityEngine.Object.FindObjectOfType<UIMsgBox>().message.text);
 			Press(1);
 			Player.Run(2);
 

@@ -148,7 +148,6 @@ namespace Game.Tests
 		public void TheBandIsOrderedAndItsGuardiansEvolvedWhenEnoughAndReleased()
 		{
 			string[] ids = GiveGuardians("S0001", ("G01", 100, 5), ("G04", 0, 1));
-			Locale.Strings.GuardianDialog_releaseSuccess_message = "You received XXXXX.";
 			GuardiansDialog dialog = OpenGuardiansDialog();
 			Commands().SendMessage("EditingPreview_AutoAssign");
 			Assert.Equal(ids, GuardianOrderCache.Get("S0001", true));

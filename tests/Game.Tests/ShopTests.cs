@@ -15,7 +15,6 @@ namespace Game.Tests
 		public ShopTests()
 		{
 			StartToHome();
-			Locale.Strings.noTransactionToRecover = "No purchase to recover.";
 		}
 
 		public override void Dispose()
@@ -180,7 +179,7 @@ namespace Game.Tests
 			OpenEasyShop(EasyShopType.IAP);
 			EasyShopDialog.Instance.SendMessage("Restore");
 			Assert.True(Player.RunUntil(() => Box() != null, 10));
-			Assert.Equal(Locale.Strings.noTransactionToRecover, Box().message.text);
+			Assert.Equal("No purchase to restore.", Box().message.text);
 			Press(0);
 			Assert.False(EasyShopDialog.Instance.Processing);
 		}

@@ -1,12 +1,16 @@
 // The patch server: whether patching is on (GameVar PatchEnabled) and the files of a patch space (table PatchFiles:
 // SpaceName, FileName, Key, ContentType, LastModified, PatchVersion; the file itself is data/files/<Key>), answered
 // in the plain JSON of the client's PatchJSON: the file list (PatchFileList) wrapped in HashData with its signature.
+// A locale space's bundle carries the game's own locale texts (its GlobalManager prefab data) with what the patch file
+// changes laid over them, so the texts are written once.
 using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Security.Cryptography;
+using System.Text;
 using Newtonsoft.Json;
+using Newtonsoft.Json.Linq;
 
 namespace GameServerStandIn
 {
@@ -34,8 +38,7 @@ namespace GameServerStandIn
 				latestPatchVersion = version,
 				data = rows.Select(i =>
 				{
-					string file = Path.Combine(GameServer.DataPath, "files", i.S("Key"));
-					byte[] bytes = File.Exists(file) ? File.ReadAllBytes(file) : new byte[0];
+					byte[] bytes = Read(i.S("Key"));
 					return new
 					{
 						FileName = i.S("FileName"), Key = i.S("Key"), ContentLength = bytes.Length, ContentType = i.S("ContentType"),
@@ -45,6 +48,27 @@ namespace GameServerStandIn
 				})
 			});
 			r.Raw(JsonConvert.SerializeObject(new { ok = true, error = false, errorcode = 0, message = "", latestPatchVersion = version, rawData = fileList, data = EncodeHelper.SimpleHash(fileList) }));
+		}
+
+		// The stored file data/files/<key> (empty if none); a locale space's bundle made as said above.
+		public static byte[] Read(string key)
+		{
+			string file = Path.Combine(GameServer.DataPath, "files", key);
+			byte[] bytes = File.Exists(file) ? File.ReadAllBytes(file) : new byte[0];
+			bool locale = Tables.Open("PatchFiles", "SpaceName", "FileName").Where(i => i.S("Key") == key)
+				.Any(i => Tables.Get("AppRegionMeta").Where(m => m.S("LocalePatchSpaceName") == i.S("SpaceName")).Any());
+			if (!locale || Path.GetFileName(key) != "bundle")
+				return bytes;
+			int start = Array.IndexOf(bytes, (byte)'{');
+			JObject assets = JObject.Parse(Encoding.UTF8.GetString(bytes, start, bytes.Length - start));
+			JObject game = JObject.Parse(File.ReadAllText(Path.Combine(AppContext.BaseDirectory, "Prefabs", "GlobalManager.json")));
+			foreach (JObject prefab in game["supportedLocalString_prefabs"])
+			{
+				string asset = "Assets/Patch/Locales/" + prefab["LocaleStrings"]["languageCode"] + ".prefab";
+				prefab.Merge(assets[asset]);
+				assets[asset] = prefab;
+			}
+			return Encoding.UTF8.GetBytes(Encoding.UTF8.GetString(bytes, 0, start) + assets);
 		}
 	}
 }
