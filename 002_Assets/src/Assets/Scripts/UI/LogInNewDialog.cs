@@ -321,6 +321,7 @@ public class DailyLogInNewDialog : MonoBehaviour
 
 	private void Close()
 	{
+		HardwareBack.Unregister(Close);
 		_instance = null;
 		if(onClosedCallback != null)
 		{
