@@ -30,7 +30,7 @@ namespace Game.Tests
 			ShopDialogNewUI.Show(EasyShopType.ThapPoint_ThapCoin);
 			Settle();
 			ShopItemNewUI row = ShopDialogNewUI.Instance.itemRoot.GetComponentsInChildren<ShopItemNewUI>().Single();
-			Assert.Equal("1,000", row.valueLabel.text.Trim());
+			Assert.Equal("1,000 ThapCoins", row.valueLabel.text);
 			Assert.Equal("10", row.priceWidget.valueLabel.text.Trim());
 			row.Call();
 			Assert.True(ShopItemNewUI.PurchaseDialogInstance.notEnoughLayout.activeSelf);
@@ -45,7 +45,7 @@ namespace Game.Tests
 			Assert.NotNull(Box());
 			Assert.Equal(1500, AccountPortal.CurrentAccountThapCoin);
 			Assert.Equal("1,500", ShopDialogNewUI.Instance.currencyWidgetCoin_prefab.valueLabel.text.Trim());
-			Assert.Equal("1,000", row.valueLabel.text.Trim());
+			Assert.Equal("1,000 ThapCoins", row.valueLabel.text);
 		}
 
 		[Fact]
