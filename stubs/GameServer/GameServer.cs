@@ -211,9 +211,8 @@ namespace GameServerStandIn
 			if (path.StartsWith("files/"))
 			{
 				Handled?.Invoke(path);
-				string file = Path.Combine(DataPath, Uri.UnescapeDataString(path));
-				if (File.Exists(file))
-					Send(context.Response, 200, File.ReadAllBytes(file), "application/octet-stream");
+				if (File.Exists(Path.Combine(DataPath, Uri.UnescapeDataString(path))))
+					Send(context.Response, 200, PatchScripts.Read(Uri.UnescapeDataString(path.Substring(6))), "application/octet-stream");
 				else
 					Send(context.Response, 404, Encoding.UTF8.GetBytes("no file " + path), "text/plain");
 				return;

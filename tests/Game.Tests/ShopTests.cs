@@ -15,7 +15,6 @@ namespace Game.Tests
 		public ShopTests()
 		{
 			StartToHome();
-			Locale.Strings.noTransactionToRecover = "No purchase to recover.";
 		}
 
 		public override void Dispose()
@@ -31,7 +30,7 @@ namespace Game.Tests
 			ShopDialogNewUI.Show(EasyShopType.ThapPoint_ThapCoin);
 			Settle();
 			ShopItemNewUI row = ShopDialogNewUI.Instance.itemRoot.GetComponentsInChildren<ShopItemNewUI>().Single();
-			Assert.Equal("1,000", row.valueLabel.text.Trim());
+			Assert.Equal("1,000 ThapCoins", row.valueLabel.text);
 			Assert.Equal("10", row.priceWidget.valueLabel.text.Trim());
 			row.Call();
 			Assert.True(ShopItemNewUI.PurchaseDialogInstance.notEnoughLayout.activeSelf);
@@ -46,7 +45,7 @@ namespace Game.Tests
 			Assert.NotNull(Box());
 			Assert.Equal(1500, AccountPortal.CurrentAccountThapCoin);
 			Assert.Equal("1,500", ShopDialogNewUI.Instance.currencyWidgetCoin_prefab.valueLabel.text.Trim());
-			Assert.Equal("1,000", row.valueLabel.text.Trim());
+			Assert.Equal("1,000 ThapCoins", row.valueLabel.text);
 		}
 
 		[Fact]
@@ -180,7 +179,7 @@ namespace Game.Tests
 			OpenEasyShop(EasyShopType.IAP);
 			EasyShopDialog.Instance.SendMessage("Restore");
 			Assert.True(Player.RunUntil(() => Box() != null, 10));
-			Assert.Equal(Locale.Strings.noTransactionToRecover, Box().message.text);
+			Assert.Equal("No purchase to restore.", Box().message.text);
 			Press(0);
 			Assert.False(EasyShopDialog.Instance.Processing);
 		}

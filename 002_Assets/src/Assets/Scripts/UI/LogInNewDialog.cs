@@ -320,6 +320,7 @@ public class DailyLogInNewDialog : MonoBehaviour
 
 	private void Close()
 	{
+		HardwareBack.Unregister(Close);
 		_instance = null;
 		if(onClosedCallback != null)
 		{
