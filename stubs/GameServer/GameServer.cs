@@ -20,7 +20,7 @@
 //           static void Purchase(Request q, Reply r)
 //           {
 //               Item account = q.Account;               // the "Accounts" row of aid/acid (null if none)
-//               long price = q.Long("extc");            // q["name"]: query, then form field; q.Long/q.Int/q.Bool
+//               long price = q.Long("extc");            // q["name"]: query, then form field; q.Long/q.Bool
 //               if (Wallet.Balance(q.Aid, "ThapCoin") < price) { r.Fail(402, "not enough coins"); return; }
 //               long balance = Wallet.Add(q.Aid, "ThapCoin", -price);
 //               Item row = Tables.Open("Inventories", "AccountId", "ProductId").Put(
@@ -38,14 +38,13 @@
 //   { "Guardians": { "HashKey": "GuardianId", "RangeKey": null, "Items": [ { "GuardianId": {"S": "G1"}, ... } ] } }
 // Files load in name order and merge by table name (the first to name a table sets its keys). Account tables have
 // hash key AccountId and are declared empty in Core.json; core/qry answers an account's rows, core/scn whole tables.
-// Files under data/files/<bucket>/<key> are served at /files/... (see common/s3dlurl; a missing one is empty).
+// Files under data/files/<bucket>/<key> are served at /files/... (see common/s3dlurl; a missing one is 404).
 // Helpers: Tables.Open/Get, Accounts (Table, Create, VipRemain), Wallet (Balance, Add), CoreScripts.GameVar(name),
 // GameServer.Now/UnixNow/Today (TimeShift moves the server's clock for tests).
 // Requests are handled one at a time under GameServer.Gate; tests may lock it to read or change the tables.
 using System;
 using System.Collections.Generic;
 using System.IO;
-using System.Linq;
 using System.Net;
 using System.Reflection;
 using System.Text;
@@ -212,8 +211,10 @@ namespace GameServerStandIn
 			if (path.StartsWith("files/"))
 			{
 				Handled?.Invoke(path);
-				string file = Path.Combine(DataPath, Uri.UnescapeDataString(path));
-				Send(context.Response, 200, File.Exists(file) ? File.ReadAllBytes(file) : new byte[0], "application/octet-stream");
+				if (File.Exists(Path.Combine(DataPath, Uri.UnescapeDataString(path))))
+					Send(context.Response, 200, PatchScripts.Read(Uri.UnescapeDataString(path.Substring(6))), "application/octet-stream");
+				else
+					Send(context.Response, 404, Encoding.UTF8.GetBytes("no file " + path), "text/plain");
 				return;
 			}
 			string script = path.EndsWith(".php") ? path.Substring(0, path.Length - 4) : path;
@@ -320,20 +321,10 @@ namespace GameServerStandIn
 			}
 		}
 
-		public bool Has(string name)
-		{
-			return this[name] != null;
-		}
-
 		public long Long(string name, long valueIfAbsent = 0)
 		{
 			long v;
 			return long.TryParse(this[name], out v) ? v : valueIfAbsent;
-		}
-
-		public int Int(string name, int valueIfAbsent = 0)
-		{
-			return (int)Long(name, valueIfAbsent);
 		}
 
 		public double Double(string name, double valueIfAbsent = 0)

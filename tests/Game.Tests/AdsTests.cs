@@ -180,6 +180,8 @@ namespace Game.Tests
 			Wait(() => Rows().Length == 2);
 			Assert.Equal(LeaderboardControl.LeaderboardType.Friends, board.currentShow);
 			Assert.Equal(new[] { "1 Alice 91000", "2 Bob 75000" }, Rows());
+			UICamera.Click(board.GetComponentInChildren<LeaderboardSuggestFriend>().gameObject); // the "invite more friends" row
+			Assert.Contains(log, l => l.StartsWith("Facebook apprequests: {\"request\""));
 
 			board.ToggleGlobal();
 			Wait(() => Rows().Length == 3);
@@ -229,15 +231,20 @@ namespace Game.Tests
 			Assert.Equal(4, Row("SongRatings", "L0001_lane4_easy", aid).N("Rating"));
 		}
 
+		// The song request (what song select's request menu opens): words typed and Return list the videos holding them.
 		[Fact]
-		public void TheSongRequestSearchFindsTheVideosOfTheKeyword()
+		public void TheSongRequestSearchFindsTheVideosOfTheWords()
 		{
 			StartToHome();
-			SongVotingSearchResult? found = null;
-			SongVotingSearch.Search("sunrise", r => found = r);
-			Wait(() => found.HasValue);
-			Assert.Equal(new[] { "yt0000000001", "yt0000000002" }, found.Value.items.Select(i => i.id.videoId));
-			Assert.Equal("Blue Lantern", found.Value.items[0].snippet.channelTitle);
+			YoutubeRequest request = GlobalManager.instance.CreateYoutubeRequest();
+			Player.Run(2);
+			request.input.text = "city lights";
+			request.input.selected = true;
+			InputFeed.Press(KeyCode.Return);
+			Wait(() => UnityEngine.Object.FindObjectsOfType<YoutubeRequestItem>().Length > 0);
+			YoutubeRequestItem found = UnityEngine.Object.FindObjectsOfType<YoutubeRequestItem>().Single();
+			Assert.Equal("City Lights", found.name.text);
+			Assert.Equal("Night Harbor", found.channel.text);
 		}
 
 		[Fact]
@@ -246,14 +253,13 @@ namespace Game.Tests
 			lock (GameServer.Gate)
 				Tables.Get("Products").Get("L0002").Set("RequireFacebook", "Yes").Set("iTunes", "https://music.example/neon-run");
 			StartToHome();
-			Locale.Strings.songSelectRequireFacebook = "Connect Facebook to play this song";
 			SmallSongItem tile = Prefab<SmallSongItem>();
 			TheGame.Mode = Lane.lane4;
 			TheGame.Difficulty = Difficulty.easy;
 			tile.Setup("L0002");
 			tile.Click();
 			Wait(() => UnityEngine.Object.FindObjectOfType<UIMsgBox>() != null);
-			Assert.Equal("Connect Facebook to play this song", UnityEngine.Object.FindObjectOfType<UIMsgBox>().message.text);
+			Assert.Equal("Sign in with Facebook to play this song.", UnityEngine.Object.FindObjectOfType<UIMsgBox>().message.text);
 			Press(1);
 			Player.Run(2);
 

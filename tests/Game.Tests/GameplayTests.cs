@@ -1,5 +1,7 @@
+using System.IO;
 using System.Linq;
 using System.Reflection;
+using GameServerStandIn;
 using UnityEngine;
 using UnityEngine.StandIn;
 using Xunit;
@@ -54,12 +56,22 @@ namespace Game.Tests
 
 		GamePlayScreen PlayTile(string productId)
 		{
-			Find<PageNavigator>().Next();
-			Player.Run(60);
-			Tile(productId).PlayCall();
+			PlayCall(productId);
+			return Playing();
+		}
+
+		void PlayCall(string productId)
+		{
+			NextPageTile(productId).PlayCall();
 			Player.Run(10);
 			Press(Find<PreGameDialog>(), "PlayCall_Free");
-			return Playing();
+		}
+
+		ProductControl NextPageTile(string productId)
+		{
+			Find<PageNavigator>().Next();
+			Player.Run(60);
+			return Tile(productId);
 		}
 
 		// The loading screen downloads the song and goes on to the play by itself.
@@ -110,6 +122,13 @@ namespace Game.Tests
 			Touch(2, TouchPhase.Ended);
 		}
 
+		// The end banners the play shows.
+		GameObject[] Banners()
+		{
+			InGameEndTrophy t = play.endTrophy;
+			return new[] { t.fail, t.clear, t.allCombo, t.allPerfect, t.allThapster }.Where(b => b.activeSelf).ToArray();
+		}
+
 		[Fact]
 		public void SongSelectShowsTheSeededSongsAsTilesInPagesFiltersThemAndOpensDiscover()
 		{
@@ -154,7 +173,7 @@ namespace Game.Tests
 			Assert.Equal(16, (int)play.hitEval.record.perfect);
 			Assert.Equal(16, (int)play.hitEval.record.maxcombo);
 			Assert.True(Player.RunUntil(() => Find<PostGameDialog>() != null, 3000)); // the song ended by itself, its score submitted
-			Assert.True(play.endTrophy.allPerfect.activeSelf); // the all-perfect banner
+			Assert.Equal(new[] { play.endTrophy.allPerfect }, Banners());
 			Assert.Equal(HitEval.MaxBaseScore, AccountScoresTable.Instance.GetBestScore(false, "L9001", Lane.lane4, Difficulty.easy));
 			Assert.True(AccountPortal.CurrentAccountExp > exp);
 			Player.Run(300);
@@ -171,7 +190,7 @@ namespace Game.Tests
 			Press(Find<PreGameDialog>(), "PlayCall_Free");
 			Playing();
 			Assert.True(Player.RunUntil(() => Find<PostGameDialog>() != null, 3000)); // no touch: every key missed
-			Assert.True(play.endTrophy.fail.activeSelf);
+			Assert.Equal(new[] { play.endTrophy.fail }, Banners());
 			Assert.Equal(16, (int)play.hitEval.record.miss);
 			Assert.Equal(0, (int)play.hitEval.record.score);
 			Assert.Equal(HitEval.Rank.F, play.hitEval.record.GetRank(false));
@@ -184,6 +203,28 @@ namespace Game.Tests
 			Player.Run(120);
 			Press(Find<AdAfterEndGameScreen>(), "NextCall");
 			Assert.True(Reaches("SongSelectScreen"));
+		}
+
+		// The best of a play in the Thai region (its own leaderboard pool) shows in the song's info.
+		[Fact]
+		public void AThaiRegionPlaysBestShowsInSongInfo()
+		{
+			StartToHome("TH");
+			ToSongSelect();
+			PlayTile("L9001");
+			PlayPerfectly();
+			Assert.True(Player.RunUntil(() => Find<PostGameDialog>() != null, 3000));
+			Player.Run(300);
+			Press(Find<PostGameDialog>(), "Next");
+			Assert.True(Reaches("LevelSummaryScreen"));
+			Player.Run(60);
+			Press(Find<LevelSummaryScreen>(), "Next");
+			Assert.True(Reaches("SongSelectScreen"));
+			Player.Run(60);
+			NextPageTile("L9001").InfoCall();
+			Assert.True(Reaches("SongInfoScreen"));
+			Player.Run(60);
+			Assert.Equal("1000000", Find<SongInfoControl>().highScore.text);
 		}
 
 		// Home > Options > Calibrate: taps a tenth of a second after the beat; back through the options and song select
@@ -363,21 +404,55 @@ namespace Game.Tests
 			Assert.True(Reaches("AdAfterEndGameScreen"));
 		}
 
+		// The YouTube song's video never loads, and a song file taken away from the server is not found (404): each loading
+		// offers Retry or Cancel, and Retry once the file is back plays.
 		[Fact]
-		public void TheYoutubeSongsVideoNeverLoadsSoItsLoadingOffersRetryOrCancel()
+		public void TheYoutubeSongsVideoAndAMissingSongFileNeverLoadSoTheirLoadingOffersRetryOrCancel()
 		{
 			StartToSongSelect();
-			Find<PageNavigator>().Next();
-			Player.Run(60);
-			Tile("L9003").PlayCall();
-			Player.Run(10);
-			Press(Find<PreGameDialog>(), "PlayCall_Free");
+			PlayCall("L9003");
 			Assert.True(Reaches("PlayLoadingScreen"));
 			Assert.True(Player.RunUntil(() => Find<UIMsgBox>() != null, 6000)); // tried twice
 			Assert.False(scenes.Contains("GamePlayScreen"));
 			UICamera.Click(Find<UIMsgBox>().GetComponentsInChildren<UIButtonMessage>()[1].gameObject); // Cancel
 			scenes.Clear();
 			Assert.True(Reaches("SongSelectScreen"));
+			Player.Run(60);
+			string file = Path.Combine(GameServer.DataPath, "files", "thapster-local-sequence", "testbeat.mid");
+			File.Move(file, file + ".away");
+			try
+			{
+				PlayCall("L9001");
+				Assert.True(Player.RunUntil(() => Find<UIMsgBox>() != null, 6000));
+			}
+			finally
+			{
+				File.Move(file + ".away", file);
+			}
+			UICamera.Click(Find<UIMsgBox>().GetComponentsInChildren<UIButtonMessage>()[0].gameObject); // Retry
+			Playing();
+		}
+
+		// Neon Run, a paid song, is bought with gems in its song info, and refused while the wallet holds too few.
+		[Fact]
+		public void APaidSongIsBoughtInSongInfoWithEnoughGemsAndRefusedWithout()
+		{
+			StartToSongSelect();
+			NextPageTile("L0002").InfoCall();
+			Assert.True(Reaches("SongInfoScreen"));
+			Player.Run(30);
+			SongInfoControl info = Find<SongInfoControl>();
+			info.BuyCall();
+			Press(1); // Buy, with 10 gems of its 25
+			Wait(() => Box()?.title.text == "TP"); // not enough
+			Press(1);
+			Assert.False(InventoryTable.Instance.HasProduct("L0002"));
+			Grant("ThapPoint", 15);
+			info.BuyCall();
+			Press(1);
+			Settle();
+			Assert.True(InventoryTable.Instance.HasProduct("L0002"));
+			Assert.Equal(0, AccountPortal.CurrentAccountThapPoint);
 		}
 	}
 }

@@ -15,7 +15,6 @@ namespace Game.Tests
 		public ShopTests()
 		{
 			StartToHome();
-			Locale.Strings.noTransactionToRecover = "No purchase to recover.";
 		}
 
 		public override void Dispose()
@@ -31,7 +30,7 @@ namespace Game.Tests
 			ShopDialogNewUI.Show(EasyShopType.ThapPoint_ThapCoin);
 			Settle();
 			ShopItemNewUI row = ShopDialogNewUI.Instance.itemRoot.GetComponentsInChildren<ShopItemNewUI>().Single();
-			Assert.Equal("1,000", row.valueLabel.text.Trim());
+			Assert.Equal("1,000 ThapCoins", row.valueLabel.text);
 			Assert.Equal("10", row.priceWidget.valueLabel.text.Trim());
 			row.Call();
 			Assert.True(ShopItemNewUI.PurchaseDialogInstance.notEnoughLayout.activeSelf);
@@ -46,7 +45,7 @@ namespace Game.Tests
 			Assert.NotNull(Box());
 			Assert.Equal(1500, AccountPortal.CurrentAccountThapCoin);
 			Assert.Equal("1,500", ShopDialogNewUI.Instance.currencyWidgetCoin_prefab.valueLabel.text.Trim());
-			Assert.Equal("1,000", row.valueLabel.text.Trim());
+			Assert.Equal("1,000 ThapCoins", row.valueLabel.text);
 		}
 
 		[Fact]
@@ -180,7 +179,7 @@ namespace Game.Tests
 			OpenEasyShop(EasyShopType.IAP);
 			EasyShopDialog.Instance.SendMessage("Restore");
 			Assert.True(Player.RunUntil(() => Box() != null, 10));
-			Assert.Equal(Locale.Strings.noTransactionToRecover, Box().message.text);
+			Assert.Equal("No purchase to restore.", Box().message.text);
 			Press(0);
 			Assert.False(EasyShopDialog.Instance.Processing);
 		}
@@ -204,7 +203,7 @@ namespace Game.Tests
 			Assert.True(InventoryTable.Instance.HasProduct("S0002"));
 			Press(0);
 
-			info.SetFavourite();
+			neon.OnSetFavourite();
 			Assert.True(ShopNewUIHelper.IsThemeFavorite("S0002"));
 			Assert.Equal("S0002", UserTheme.LastSelectedTheme);
 		}
@@ -258,6 +257,20 @@ namespace Game.Tests
 			Assert.True(closed);
 			Assert.Null(UnityEngine.Object.FindObjectOfType<DailyLoginDialogNewUI>());
 			Assert.Equal(540, AccountPortal.CurrentAccountThapCoin);
+		}
+
+		[Fact]
+		public void HomesFacebookSignInChecksInOnTheBoardOfSevenDays()
+		{
+			UnityEngine.Object.FindObjectOfType<HomeScreen>().facebookSignin.SignInFacebook();
+			DailyLogInNewDialog board = null;
+			Wait(() => (board = UnityEngine.Object.FindObjectOfType<DailyLogInNewDialog>()) != null);
+			Settle();
+			DailyLogInItem[] days = { board.Day1, board.Day2, board.Day3, board.Day4, board.Day5, board.Day6, board.Day7 };
+			Assert.Equal(Enumerable.Range(1, 7), days.Select(d => d.dateNumber));
+			Assert.Equal(new[] { "x 40", "x 60", "x 80", "x 100", "x 120", "x 140", "x 5" }, days.Select(d => d.priceWidget.valueLabel.text));
+			Assert.Equal("slide_item_slot_active", days[0].frame.spriteName);
+			Assert.Equal("", days[1].frame.spriteName);
 		}
 
 		[Fact]

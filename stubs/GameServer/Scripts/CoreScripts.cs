@@ -1,4 +1,5 @@
-// The start and the account: server status, account sync, sign-in, region, push subscription, daily login, file URLs.
+// Stand-in for the game server's start and account scripts: status, account sync, sign-in, region, push subscription,
+// daily login, file URLs.
 using System;
 using System.Collections.Generic;
 using System.Globalization;
@@ -47,7 +48,7 @@ namespace GameServerStandIn
 			if (account == null && string.IsNullOrEmpty(q.Aid) && !string.IsNullOrEmpty(did))
 				account = Accounts.Table.Where(a => a.S("DeviceId") == did && a.S("FacebookId") == null).FirstOrDefault();
 			if (account == null)
-				account = Accounts.Create(did);
+				account = Accounts.Create(did, q.Aid);
 			string aid = account.S("AccountId");
 			if (!string.IsNullOrEmpty(did))
 				account.Set("DeviceId", did).Set("TrustedDevices", account.SS("TrustedDevices").Append(did));
@@ -103,7 +104,7 @@ namespace GameServerStandIn
 			{
 				account = q.Account;
 				if (account == null || account.S("FacebookId") != null)
-					account = Accounts.Create(q["did"]);
+					account = Accounts.Create(q["did"], q.Aid);
 				account.Set("FacebookId", fid);
 			}
 			if (!string.IsNullOrEmpty(q["fn"]))
@@ -267,7 +268,7 @@ namespace GameServerStandIn
 		}
 
 		// Where a stored file is: the URL of /files/<bucket>/<obj or filename>, which serves data/files/<bucket>/...
-		// (an empty file when there is none); AES-encrypted plain text, no envelope.
+		// (404 when there is none); AES-encrypted plain text, no envelope.
 		[Script("common/s3dlurl")]
 		static void S3DownloadUrl(Request q, Reply r)
 		{

@@ -1,5 +1,5 @@
-// Playing a song: the play ticket (core/ppy), the score (core/scsm), who is playing a song now (core/lvct) and the
-// most voted song requests (core/tpvs).
+// Stand-in for the game server's play scripts: the play ticket (core/ppy), the score (core/scsm), who is playing a song
+// now (core/lvct) and the most voted song requests (core/tpvs).
 using System;
 using System.Collections.Generic;
 using System.Globalization;
@@ -84,7 +84,7 @@ namespace GameServerStandIn
 			long score = q.Long("ss"), combo = q.Long("sc"), perfect = q.Long("sp");
 			double accuracy = q.Double("acy");
 			Table regions = Tables.Open("AppRegionMeta", "AppRegionId");
-			Item region = regions.Where(i => i.Yes("IsDefaultRegion")).FirstOrDefault();
+			Item region = regions.Where(i => aid.StartsWith(i.S("AccountPoolId") + ":")).FirstOrDefault(); // the player's, as its account pool names it
 			string pool = region == null ? "" : region.S("LeaderboardPoolId");
 			string key = (string.IsNullOrEmpty(pool) ? "" : pool + ":") + (isThapster ? "TM_" : "") + pid + "_" + q["m"] + "_" + q["d"];
 
@@ -114,10 +114,10 @@ namespace GameServerStandIn
 			r["expTotal"] = account.N("Exp");
 			r["tcGain"] = tcGain;
 			r["tcTotal"] = Wallet.Add(aid, "ThapCoin", tcGain);
-			// the band's guardians gain the song's exp; the theme's egg gains HatchExp and hatches at its IncubationExp
+			// the band's guardians gain the song's exp (and the levels it makes); the theme's egg gains HatchExp and hatches at its IncubationExp
 			Table guardians = Tables.Open("AccountGuardians", "AccountId", "GuardianInstanceId");
 			List<Item> band = (play.S("GuardianInstanceIds") ?? "").Split(',').Select(id => guardians.Get(aid, id)).Where(g => g != null)
-				.Select(g => guardians.Put(g.Set("Exp", g.N("Exp") + expGain).Set("LastUpdated", GameServer.UnixNow))).ToList();
+				.Select(g => guardians.Put(g.Set("Exp", g.N("Exp") + expGain).Set("Level", GuardiansScripts.Level(g)).Set("LastUpdated", GameServer.UnixNow))).ToList();
 			Table inventories = Tables.Open("Inventories", "AccountId", "ProductId");
 			Item theme = play.S("ThemeId") == null ? null : inventories.Get(aid, play.S("ThemeId"));
 			string egg = theme == null ? null : theme.S("IncubatingEgg");

@@ -1,4 +1,4 @@
-// Guardians, eggs and gacha, the post-song reward spin, achievements and incentive activities.
+// Stand-in for the game server's scripts of guardians, eggs and gacha, the post-song reward spin, achievements and incentive activities.
 // Seeds (data/Guardians.json): Guardians (GuardianId, Name, ParentId, Rarity, InstrumentId, EvolveExp, EvolveStardust,
 // ReleaseStardust, MaxLevel, Chance, ExclusiveTo, Ability_<level>_<type>), RandomRewards (RewardId, Type, Value,
 // Weight), RandomRewardSpins (SpinIndex, Type, Value: the price of each respin), IncentActivity (IncentActivityId,
@@ -47,6 +47,14 @@ namespace GameServerStandIn
 			Item account = Accounts.Table.Get(accountId);
 			account.Set("VIPExpire", Math.Max(account.N("VIPExpire"), GameServer.UnixNow) + value * 3600);
 			return Accounts.VipRemain(account);
+		}
+
+		// A guardian's level by its exp: its EvolveExp spread over levels 1 to MaxLevel, as the client reads it.
+		internal static long Level(Item instance)
+		{
+			Item guardian = Guardians.Get(instance.S("GuardianId")) ?? new Item();
+			long perLevel = guardian.N("MaxLevel") > 1 ? guardian.N("EvolveExp") / (guardian.N("MaxLevel") - 1) : 0;
+			return perLevel > 0 ? Math.Min(guardian.N("MaxLevel"), 1 + instance.N("Exp") / perLevel) : 1;
 		}
 
 		static Item Instance(Request q, Reply r)

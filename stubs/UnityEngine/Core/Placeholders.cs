@@ -39,18 +39,22 @@ namespace UnityEngine.StandIn
 		[ThreadStatic] static List<GameObject> prefabs;
 
 		// Fills the serialized references that the holder's scene or prefab would hold.
+		// Fields of one component that share a type hold distinct objects; a field that prefab data sets gets no blank.
 		internal static void FillSerializedFields(object target, GameObject holder)
 		{
-			foreach (FieldInfo f in SerializedFields(target.GetType()))
+			JObject data = target is Component ? LoadPrefabData(target.GetType()) : null;
+			FieldInfo[] fields = SerializedFields(target.GetType()).ToArray();
+			List<object> taken = fields.Select(f => f.GetValue(target)).Where(v => v != null).ToList();
+			foreach (FieldInfo f in fields)
 			{
-				if (f.GetValue(target) != null)
+				if (f.GetValue(target) != null || data?[f.Name] != null)
 					continue;
-				object value = Create(f.FieldType, f.Name, holder);
+				object value = Create(f.FieldType, f.Name, holder, fields.Count(g => g.FieldType == f.FieldType) > 1 ? taken : null);
 				if (value != null)
 					f.SetValue(target, value);
+				taken.Add(value);
 			}
-			if (target is Component)
-				ApplyPrefabData(target, LoadPrefabData(target.GetType()), holder);
+			ApplyPrefabData(target, data, holder);
 		}
 
 		// The serialized values of a prefab that the game ships as data: Prefabs/<Type>.json beside the program.
@@ -79,17 +83,25 @@ namespace UnityEngine.StandIn
 				if (value == null)
 					continue;
 				Type element = f.FieldType.GetElementType() ?? f.FieldType;
-				if (value.Type == JTokenType.String && (element == typeof(GameObject) || typeof(Component).IsAssignableFrom(element)))
+				bool unityObject = element == typeof(GameObject) || typeof(Component).IsAssignableFrom(element);
+				if (value.Type == JTokenType.String && unityObject)
 				{
 					GameObject named = Hierarchy.Descendants(holder.transform.root.gameObject, true).First(g => g.name == (string)value);
 					f.SetValue(target, element == typeof(GameObject) ? named : named.GetComponent(element));
 				}
-				else if (element == typeof(GameObject) || typeof(Component).IsAssignableFrom(element))
+				// a [Serializable] object's values one by one, so that a name in them finds the object of the tree (the
+				// calls an event's scene wires)
+				else if (unityObject || Nested(element, value))
 				{
 					JObject[] items = value is JArray ? value.Cast<JObject>().ToArray() : new[] { (JObject)value };
 					Array objects = Array.CreateInstance(element, items.Length);
 					for (int i = 0; i < items.Length; i++)
-						objects.SetValue(Build(element, f.Name, items[i], holder), i);
+					{
+						object o = unityObject ? Build(element, f.Name, items[i], holder) : New(element);
+						if (!unityObject)
+							ApplyPrefabData(o, items[i], holder);
+						objects.SetValue(o, i);
+					}
 					f.SetValue(target, f.FieldType.IsArray ? objects : objects.GetValue(0));
 				}
 				else
@@ -104,19 +116,28 @@ namespace UnityEngine.StandIn
 			}
 		}
 
+		// A [Serializable] object that is not an asset, a collection or a delegate (given as {values} where a value is)
+		internal static bool Nested(Type type, JToken value = null)
+		{
+			return (value == null || (value is JArray a && a.Count > 0 ? a[0] : value).Type == JTokenType.Object) && type.IsClass && type.IsDefined(typeof(SerializableAttribute), false)
+				&& !typeof(Object).IsAssignableFrom(type) && !typeof(IEnumerable).IsAssignableFrom(type) && !typeof(Delegate).IsAssignableFrom(type);
+		}
+
 		static object Build(Type type, string name, JObject components, GameObject holder, bool nested = false)
 		{
 			// "prefab": false, scene content under a prefab's name
 			bool asset = PrefabName.IsMatch(name) && (bool?)components["prefab"] != false;
 			GameObject go = NewObject(name, holder != null && !asset ? holder : null);
 			go.isScopeRoot |= nested;
+			// "active": false, an object inactive until the code shows it
+			go.activeSelfValue = (bool?)components["active"] != false;
 			Component first = null;
 			filling++;
 			try
 			{
 				// a component's values alone, or its object's components by type name
 				bool values = type != typeof(GameObject) && components.Properties().All(p => ComponentType(p.Name) == null);
-				foreach (JProperty component in values ? new[] { new JProperty("", components) } : components.Properties().Where(p => p.Name != "prefab"))
+				foreach (JProperty component in values ? new[] { new JProperty("", components) } : components.Properties().Where(p => p.Name != "prefab" && p.Name != "active"))
 				{
 					Component c = go.AddComponent(values ? type : ComponentType(component.Name));
 					ApplyPrefabData(c, (JObject)component.Value, go);
@@ -158,7 +179,7 @@ namespace UnityEngine.StandIn
 		// Scene content that the holder's scene or prefab already holds: one object of the game's own type a tree, one
 		// of the engine's for each field name (an audio source, a camera), and the object of that field name; a widget
 		// (NGUI, Unity UI) is its holder's own. A nested tree (a prefab's copy, a child shipped as data) holds its own.
-		static object Find(Type type, string name, GameObject holder)
+		static object Find(Type type, string name, GameObject holder, List<object> taken)
 		{
 			if (type.Assembly.GetName().Name.StartsWith("NGUI") || type.Namespace == "UnityEngine.UI")
 				return null;
@@ -170,7 +191,7 @@ namespace UnityEngine.StandIn
 					return g;
 				if (!own && (!g.isPlaceholder || g.name != name))
 					continue;
-				Component c = g.components.FirstOrDefault(x => type.IsInstanceOfType(x) && !x.isDestroyed);
+				Component c = g.components.FirstOrDefault(x => type.IsInstanceOfType(x) && !x.isDestroyed && taken?.Contains(x) != true);
 				if (c != null)
 					return c;
 				if (!own)
@@ -193,7 +214,7 @@ namespace UnityEngine.StandIn
 
 		// A blank of the given type: a placeholder for a GameObject or Component, a blank asset, an empty string,
 		// array or list, or a new [Serializable] object; null where Unity would leave nothing.
-		internal static object Create(Type type, string name, GameObject holder)
+		internal static object Create(Type type, string name, GameObject holder, List<object> taken = null)
 		{
 			if (type == typeof(string))
 				return "";
@@ -209,7 +230,7 @@ namespace UnityEngine.StandIn
 					holder = null;
 				// a prefab that holds itself, at any depth, is the one being made
 				GameObject making = prefabs?.FirstOrDefault(g => g.name == name);
-				object found = holder != null ? Find(type, name, holder) : making != null ? making.GetComponent(type) : null;
+				object found = holder != null ? Find(type, name, holder, taken) : making != null ? making.GetComponent(type) : null;
 				if (found != null)
 					return found;
 				if (holder != null && holder.isBlank && HoldsPrefab(type, ScopeOf(holder)))
@@ -255,7 +276,8 @@ namespace UnityEngine.StandIn
 		}
 
 		// A downloaded asset bundle: after Unity's "UnityFS" header, a bundle file of the stand-in lists its assets as JSON,
-		// asset path -> {} for a texture, or for a prefab its components by type name with their serialized values.
+		// asset path -> {} for a texture (a sound by its extension), or for a prefab its components by type name with their
+		// serialized values.
 		internal static AssetBundle ReadBundle(byte[] data)
 		{
 			AssetBundle bundle = new AssetBundle();
@@ -267,7 +289,7 @@ namespace UnityEngine.StandIn
 				string name = Path.GetFileNameWithoutExtension(asset.Name);
 				if (!asset.Name.EndsWith(".prefab"))
 				{
-					bundle.Add(asset.Name, new Texture2D { name = name });
+					bundle.Add(asset.Name, Regex.IsMatch(asset.Name, @"\.(wav|mp3|ogg)$") ? new AudioClip { name = name } : new Texture2D { name = name });
 					continue;
 				}
 				GameObject prefab = (GameObject)Build(typeof(GameObject), name + "Prefab", (JObject)asset.Value, null);
@@ -277,7 +299,7 @@ namespace UnityEngine.StandIn
 			return bundle;
 		}
 
-		static object New(Type type)
+		internal static object New(Type type)
 		{
 			try
 			{
@@ -384,6 +406,13 @@ namespace UnityEngine.StandIn
 				foreach (object o in list)
 					l.Add(Map(o, map));
 				return l;
+			}
+			// a [Serializable] object is the copy's own (an event and the calls it wires)
+			if (Placeholders.Nested(value.GetType()))
+			{
+				object copy = map[value] = Placeholders.New(value.GetType());
+				CopyFields(value, copy, map);
+				return copy;
 			}
 			return value;
 		}
