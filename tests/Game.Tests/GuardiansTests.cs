@@ -253,6 +253,9 @@ namespace Game.Tests
 			PostGameDialogResultMetaGuardianInstance[] shown = PostGameDialog.Instance.ResultMeta.guardianInstances;
 			Assert.Equal(new[] { (50, GuardianInstance.Get(ids[0]).Exp), (0, GuardianInstance.Get(ids[1]).Exp) }, shown.Select(g => (g.guardianOldExp, g.guardianNewExp)));
 			Assert.True(shown[1].guardianNewExp > 0 && GuardianInstance.Get(ids[0]).Level == 1 + shown[0].guardianNewExp / 25);
+			var slots = PostGameDialog.Instance.guardianInstanceGrid.GetComponentsInChildren<PostGameDialogGuardianInstanceItem>();
+			Assert.Equal(new[] { "Pico", "Drummy", "" }, slots.Select(i => i.nameLabel.text)); // the post-game's slots, each with its exp bar
+			Assert.True(slots[1].HasExpAnimation && slots[1].expBar.gameObject.activeSelf && !slots[2].expBar.gameObject.activeSelf);
 		}
 
 		[Fact]
