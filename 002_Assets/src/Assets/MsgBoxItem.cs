@@ -3,5 +3,5 @@ using UnityEngine;
 // A button of the message box.
 public class MsgBoxItem : MonoBehaviour
 {
-	public UILabel label;
+    public UILabel label;
 }

@@ -4,25 +4,25 @@ using UnityEngine;
 // overrideBackScreen names the scene it was opened from.
 public class SerialScreen : MonoBehaviour
 {
-	public static string overrideBackScreen;
+    public static string overrideBackScreen;
 
-	public BackButton backButton;
-	public UIInput input;
+    public BackButton backButton;
+    public UIInput input;
 
-	void Start()
-	{
-		backButton.allowFilter = (b) => { return !SerialSubmit.IsTransactioning; };
-		if (!string.IsNullOrEmpty(overrideBackScreen))
-		{
-			backButton.screen = overrideBackScreen;
-			overrideBackScreen = null;
-		}
-	}
+    void Start()
+    {
+        backButton.allowFilter = (b) => { return !SerialSubmit.IsTransactioning; };
+        if (!string.IsNullOrEmpty(overrideBackScreen))
+        {
+            backButton.screen = overrideBackScreen;
+            overrideBackScreen = null;
+        }
+    }
 
-	public void Submit()
-	{
-		GlobalManager.PlaySFX(SoundEffectManager.SFXLocation.ButtonMain);
-		ActivityView.Show(Locale.Strings.pleaseWait);
-		SerialSubmit.Submit(input.text, (response) => ActivityView.Hide());
-	}
+    public void Submit()
+    {
+        GlobalManager.PlaySFX(SoundEffectManager.SFXLocation.ButtonMain);
+        ActivityView.Show(Locale.Strings.pleaseWait);
+        SerialSubmit.Submit(input.text, (response) => ActivityView.Hide());
+    }
 }

@@ -2,8 +2,8 @@ using UnityEngine.SceneManagement;
 
 public static class TutorialScreenLauncher
 {
-	public static void Load()
-	{
-		SceneManager.LoadScene(typeof(TutorialScreen).Name);
-	}
+    public static void Load()
+    {
+        SceneManager.LoadScene(typeof(TutorialScreen).Name);
+    }
 }

@@ -1,7 +1,7 @@
 // Where the current song comes from.
 public enum TheGameMode
 {
-	None,
-	Classic,
-	YouTube
+    None,
+    Classic,
+    YouTube
 }

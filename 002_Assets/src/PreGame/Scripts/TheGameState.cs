@@ -1,9 +1,9 @@
 // Where the game session stands.
 public enum TheGameState
 {
-	None,
-	Loading,
-	InGame,
-	Summary,
-	OffGame
+    None,
+    Loading,
+    InGame,
+    Summary,
+    OffGame
 }

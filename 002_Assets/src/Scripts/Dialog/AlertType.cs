@@ -1,5 +1,5 @@
 // Warnings shown once a session before an action.
 public enum AlertType
 {
-	MobileDataCharge
+    MobileDataCharge
 }

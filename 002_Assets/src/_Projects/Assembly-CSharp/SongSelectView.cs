@@ -1,6 +1,6 @@
 // How the uGUI song select lays out its songs.
 public enum SongSelectView
 {
-	Grid,
-	List
+    Grid,
+    List
 }

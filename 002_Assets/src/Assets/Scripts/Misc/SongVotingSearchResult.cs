@@ -1,5 +1,5 @@
 // The videos a song-request search found (none when it failed).
 public struct SongVotingSearchResult
 {
-	public YoutubeSearchItem[] items;
+    public YoutubeSearchItem[] items;
 }

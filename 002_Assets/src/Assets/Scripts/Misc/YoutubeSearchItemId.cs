@@ -4,5 +4,5 @@ using System;
 [Serializable]
 public struct YoutubeSearchItemId
 {
-	public string videoId;
+    public string videoId;
 }

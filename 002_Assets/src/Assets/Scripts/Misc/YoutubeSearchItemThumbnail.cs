@@ -4,5 +4,5 @@ using System;
 [Serializable]
 public struct YoutubeSearchItemThumbnail
 {
-	public string url;
+    public string url;
 }

@@ -4,5 +4,5 @@ using System;
 [Serializable]
 public struct YoutubeSearchItemThumbnails
 {
-	public YoutubeSearchItemThumbnail medium;
+    public YoutubeSearchItemThumbnail medium;
 }

@@ -4,5 +4,5 @@ using System;
 [Serializable]
 public class YoutubeSearchResult
 {
-	public YoutubeSearchItem[] items;
+    public YoutubeSearchItem[] items;
 }

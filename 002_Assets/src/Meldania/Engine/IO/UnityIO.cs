@@ -4,32 +4,32 @@ using System.Collections.Generic;
 // Starts IOInstructions as UnityIOJobs and runs them each frame on a hidden, kept object.
 public static class UnityIO
 {
-	class Runner : MonoBehaviour
-	{
-		void Update()
-		{
-			UnityIOJob[] running = jobs.ToArray();
-			foreach (UnityIOJob job in running)
-			{
-				if (job.Update())
-					jobs.Remove(job);
-			}
-		}
-	}
+    class Runner : MonoBehaviour
+    {
+        void Update()
+        {
+            UnityIOJob[] running = jobs.ToArray();
+            foreach (UnityIOJob job in running)
+            {
+                if (job.Update())
+                    jobs.Remove(job);
+            }
+        }
+    }
 
-	static readonly List<UnityIOJob> jobs = new List<UnityIOJob>();
-	static Runner runner;
+    static readonly List<UnityIOJob> jobs = new List<UnityIOJob>();
+    static Runner runner;
 
-	public static UnityIOJob Load(IOInstruction instruction)
-	{
-		if (runner == null)
-		{
-			GameObject go = new GameObject(typeof(UnityIO).Name);
-			Object.DontDestroyOnLoad(go);
-			runner = go.AddComponent<Runner>();
-		}
-		UnityIOJob job = new UnityIOJob(instruction);
-		jobs.Add(job);
-		return job;
-	}
+    public static UnityIOJob Load(IOInstruction instruction)
+    {
+        if (runner == null)
+        {
+            GameObject go = new GameObject(typeof(UnityIO).Name);
+            Object.DontDestroyOnLoad(go);
+            runner = go.AddComponent<Runner>();
+        }
+        UnityIOJob job = new UnityIOJob(instruction);
+        jobs.Add(job);
+        return job;
+    }
 }

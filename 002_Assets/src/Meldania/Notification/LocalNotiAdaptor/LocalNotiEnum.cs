@@ -1,8 +1,8 @@
 namespace Meldania.Notification.LocalNotiAdaptor
 {
-	// The kinds of local notification; a new one of a kind replaces the pending one.
-	public enum LocalNotiEnum
-	{
-		DailyLoginNoti = 1
-	}
+    // The kinds of local notification; a new one of a kind replaces the pending one.
+    public enum LocalNotiEnum
+    {
+        DailyLoginNoti = 1
+    }
 }

@@ -4,8 +4,8 @@ using System;
 [Serializable]
 public class TopVoteData
 {
-	public string Title;
-	public string Channel;
-	public string YoutubeId;
-	public string Thumbnail;
+    public string Title;
+    public string Channel;
+    public string YoutubeId;
+    public string Thumbnail;
 }

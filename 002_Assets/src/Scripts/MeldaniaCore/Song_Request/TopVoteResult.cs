@@ -4,5 +4,5 @@ using System;
 [Serializable]
 public class TopVoteResult
 {
-	public TopVoteData[] verify;
+    public TopVoteData[] verify;
 }

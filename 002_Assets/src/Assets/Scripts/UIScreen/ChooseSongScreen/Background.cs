@@ -4,24 +4,24 @@ using UnityEngine;
 // while that mode is picked.
 public class Background : MonoBehaviour
 {
-	public GameObject animatedLayer;
-	public GameObject thapsterModeLayer;
+    public GameObject animatedLayer;
+    public GameObject thapsterModeLayer;
 
-	public static void TryUpdate()
-	{
-		Background background = FindObjectOfType<Background>();
-		if (background != null)
-			background.UpdateLook();
-	}
+    public static void TryUpdate()
+    {
+        Background background = FindObjectOfType<Background>();
+        if (background != null)
+            background.UpdateLook();
+    }
 
-	void Start()
-	{
-		UpdateLook();
-	}
+    void Start()
+    {
+        UpdateLook();
+    }
 
-	void UpdateLook()
-	{
-		animatedLayer.SetActive(!Options.LowGraphics);
-		thapsterModeLayer.SetActive(TheGame.IsThapsterMode);
-	}
+    void UpdateLook()
+    {
+        animatedLayer.SetActive(!Options.LowGraphics);
+        thapsterModeLayer.SetActive(TheGame.IsThapsterMode);
+    }
 }

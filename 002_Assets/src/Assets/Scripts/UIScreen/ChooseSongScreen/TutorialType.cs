@@ -1,7 +1,7 @@
 public enum TutorialType
 {
-	BasicGamePlayConfirm,
-	MainMenu,
-	PreGameDialog,
-	BuySong
+    BasicGamePlayConfirm,
+    MainMenu,
+    PreGameDialog,
+    BuySong
 }

@@ -4,6 +4,6 @@ using System;
 [Serializable]
 public class AndroidReceipt
 {
-	public string json;
-	public string signature;
+    public string json;
+    public string signature;
 }

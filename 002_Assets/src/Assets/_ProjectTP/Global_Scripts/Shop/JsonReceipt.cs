@@ -4,7 +4,7 @@ using System;
 [Serializable]
 public class JsonReceipt
 {
-	public string Store;
-	public string TransactionID;
-	public string Payload;
+    public string Store;
+    public string TransactionID;
+    public string Payload;
 }

@@ -1,6 +1,6 @@
 // Whether a post-game guardian slot shows a guardian.
 public enum PostGameDialogGuardianInstanceItemState
 {
-	Empty,
-	Guardian
+    Empty,
+    Guardian
 }

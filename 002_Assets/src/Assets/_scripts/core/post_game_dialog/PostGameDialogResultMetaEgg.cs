@@ -2,10 +2,10 @@
 // it hatched into (null while it incubates).
 public struct PostGameDialogResultMetaEgg
 {
-	public bool isHatching;
-	public int hatchingEggType;
-	public int eggOldExp;
-	public int eggNewExp;
-	public int hatchExp;
-	public string hatchedGuardianInstanceId;
+    public bool isHatching;
+    public int hatchingEggType;
+    public int eggOldExp;
+    public int eggNewExp;
+    public int hatchExp;
+    public string hatchedGuardianInstanceId;
 }

@@ -1,6 +1,6 @@
 // What an entry of the song-select side menu opens.
 public enum SongSelectMenuType
 {
-	YoutubeRequest,
-	Event
+    YoutubeRequest,
+    Event
 }
