@@ -1,7 +1,6 @@
 using UnityEngine;
 
 // A button of the message box.
-public class MsgBoxItem : MonoBehaviour
-{
+public class MsgBoxItem : MonoBehaviour {
     public UILabel label;
 }

@@ -1,10 +1,8 @@
 using UnityEngine;
 
 // The menu sound effects, one clip per SFXLocation; GlobalManager makes one that lasts the whole run.
-public class SoundEffectManager : MonoBehaviour
-{
-    public enum SFXLocation
-    {
+public class SoundEffectManager : MonoBehaviour {
+    public enum SFXLocation {
         ButtonMain,
         ButtonTab,
         ButtonBack,
@@ -16,13 +14,11 @@ public class SoundEffectManager : MonoBehaviour
 
     public AudioClip[] audioClips;
 
-    void Awake()
-    {
+    void Awake() {
         DontDestroyOnLoad(gameObject);
     }
 
-    public AudioClip GetAudioClip(int location)
-    {
+    public AudioClip GetAudioClip(int location) {
         return location < audioClips.Length ? audioClips[location] : null;
     }
 }

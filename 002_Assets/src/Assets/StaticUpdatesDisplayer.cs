@@ -1,6 +1,5 @@
 using UnityEngine;
 
 // The news display made by GlobalManager.CreateStaticUpdateDisplay; its content is the prefab's.
-public class StaticUpdatesDisplayer : MonoBehaviour
-{
+public class StaticUpdatesDisplayer : MonoBehaviour {
 }

@@ -1,6 +1,5 @@
 using UnityEngine;
 
 // The Facebook share dialog made by GlobalManager.CreateFacebookShareDialog; its content is the prefab's.
-public class UIFacebookShare : MonoBehaviour
-{
+public class UIFacebookShare : MonoBehaviour {
 }

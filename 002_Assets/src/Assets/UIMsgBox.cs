@@ -4,8 +4,7 @@ using UnityEngine;
 
 // The message box GlobalManager shows: a title, a message, an icon (a sprite of one of the game's atlases,
 // or a texture) and a row of buttons made from buttonPrefab. A button, or the exit button, closes it.
-public class UIMsgBox : MonoBehaviour
-{
+public class UIMsgBox : MonoBehaviour {
     public static string defaultSpriteIcon = "info";
 
     public UILabel title;
@@ -22,8 +21,7 @@ public class UIMsgBox : MonoBehaviour
     List<MsgBoxItem> items = new List<MsgBoxItem>();
     Action[] actions;
 
-    public void Set(string title, string message, string[] buttons, Action[] actions, bool hasExitButton, string sprite, Texture texture, TextAlignment alignment, ThapsterAtlasId atlasId)
-    {
+    public void Set(string title, string message, string[] buttons, Action[] actions, bool hasExitButton, string sprite, Texture texture, TextAlignment alignment, ThapsterAtlasId atlasId) {
         this.title.text = title;
         this.message.text = message;
         this.message.pivot = alignment == TextAlignment.Left ? UIWidget.Pivot.Left : (alignment == TextAlignment.Right ? UIWidget.Pivot.Right : UIWidget.Pivot.Center);
@@ -34,8 +32,7 @@ public class UIMsgBox : MonoBehaviour
         iconTexture.enabled = texture != null;
         exitButton.SetActive(hasExitButton);
         this.actions = actions;
-        for (int i = 0; i < buttons.Length; i++)
-        {
+        for (int i = 0; i < buttons.Length; i++) {
             GameObject button = Instantiate(buttonPrefab) as GameObject;
             button.transform.SetParent(transform, false);
             button.transform.localPosition = new Vector3((i - (buttons.Length - 1) * 0.5f) * buttonSpacing, buttonRowY, 0f);
@@ -48,19 +45,16 @@ public class UIMsgBox : MonoBehaviour
         }
     }
 
-    void OnClickButton(GameObject button)
-    {
+    void OnClickButton(GameObject button) {
         Close(actions[items.IndexOf(button.GetComponentInParent<MsgBoxItem>())]);
     }
 
     // Sent by the exit button.
-    void OnClickExit()
-    {
+    void OnClickExit() {
         Close(null);
     }
 
-    void Close(Action action)
-    {
+    void Close(Action action) {
         if (isDestroyed)
             return;
         isDestroyed = true;
@@ -69,8 +63,7 @@ public class UIMsgBox : MonoBehaviour
             action();
     }
 
-    void OnDestroy()
-    {
+    void OnDestroy() {
         isDestroyed = true;
     }
 }

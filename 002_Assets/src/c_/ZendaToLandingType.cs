@@ -1,6 +1,5 @@
 // Where a click on an ad leads (ZendaToHelper.GetLandingURL); the Facebook ones are told by their name.
-public enum ZendaToLandingType
-{
+public enum ZendaToLandingType {
     Browser,
     iOSAppStore,
     GooglePlayStore,

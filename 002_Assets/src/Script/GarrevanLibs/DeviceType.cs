@@ -1,6 +1,5 @@
 // The kind of device, from the screen's size in inches.
-public enum DeviceType
-{
+public enum DeviceType {
     UnknownDevice,
     Phone,
     Tablet

@@ -1,6 +1,5 @@
 // Where in the game an ad is shown; the names are read back from the region's ad settings (<Net>_Locations).
-public enum AdLocation
-{
+public enum AdLocation {
 	None,
 	Splash,
 	Loading,

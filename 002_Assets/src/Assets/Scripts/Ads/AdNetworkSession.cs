@@ -3,8 +3,7 @@ using System.Collections.Generic;
 
 // One ad for a location, from the networks the region weighs for it: shown at once (ShowAd) or cached to be
 // shown later (CacheAd). A network that fails hands over to the next unless RetryDisabled.
-public class AdNetworkSession
-{
+public class AdNetworkSession {
 	// How long a cache with retries disabled waits for an ad, unless SetTimeout says otherwise.
 	const float CacheTimeout = 10f;
 
@@ -24,13 +23,11 @@ public class AdNetworkSession
 	public bool IsEnded { get; private set; }
 	public bool RetryDisabled { get; set; }
 
-	public AdPlacementBase ActiveNetwork
-	{
+	public AdPlacementBase ActiveNetwork {
 		get { return ActivePlacement; }
 	}
 
-	internal AdNetworkSession(AdLocation location, bool incent, List<AdNetworkTable.AdWeight> candidates, Action onDone, float delay, bool showAtOnce, bool retryDisabled)
-	{
+	internal AdNetworkSession(AdLocation location, bool incent, List<AdNetworkTable.AdWeight> candidates, Action onDone, float delay, bool showAtOnce, bool retryDisabled) {
 		this.location = location;
 		this.incent = incent;
 		this.candidates = candidates;
@@ -40,27 +37,22 @@ public class AdNetworkSession
 		RetryDisabled = retryDisabled;
 	}
 
-	float Timeout
-	{
+	float Timeout {
 		get { return timeout >= 0f ? timeout : !showAtOnce && RetryDisabled ? CacheTimeout : float.MaxValue; }
 	}
 
 	// Gives up when no ad has shown (ShowAd) or been cached (CacheAd) within the given seconds.
-	public void SetTimeout(float seconds)
-	{
+	public void SetTimeout(float seconds) {
 		timeout = seconds;
 	}
 
-	public bool HasCache()
-	{
+	public bool HasCache() {
 		return cached && !IsEnded;
 	}
 
 	// Shows the cached ad; the callback gets (shown, incentive earned, network) once it is over, or at once if nothing is cached.
-	public void TryShowCachedAd(Action<bool, bool, AdNetworkType> callback)
-	{
-		if (!HasCache() || onShown != null)
-		{
+	public void TryShowCachedAd(Action<bool, bool, AdNetworkType> callback) {
+		if (!HasCache() || onShown != null) {
 			callback(false, false, AdNetworkType.None);
 			return;
 		}
@@ -69,13 +61,11 @@ public class AdNetworkSession
 		ActivePlacement.Unhide();
 	}
 
-	public void EndSession()
-	{
+	public void EndSession() {
 		if (IsEnded)
 			return;
 		IsEnded = true;
-		if (ActivePlacement != null)
-		{
+		if (ActivePlacement != null) {
 			ActivePlacement.End();
 			ActivePlacement.Update();
 		}
@@ -91,20 +81,17 @@ public class AdNetworkSession
 	}
 
 	// The next network by weight, or the end when none is left.
-	void NextPlacement()
-	{
+	void NextPlacement() {
 		int total = 0;
 		foreach (AdNetworkTable.AdWeight candidate in candidates)
 			total += candidate.weight;
-		if (total == 0)
-		{
+		if (total == 0) {
 			EndSession();
 			return;
 		}
 		int pick = UnityEngine.Random.Range(0, total);
 		AdNetworkTable.AdWeight chosen = candidates[0];
-		foreach (AdNetworkTable.AdWeight candidate in candidates)
-		{
+		foreach (AdNetworkTable.AdWeight candidate in candidates) {
 			chosen = candidate;
 			pick -= candidate.weight;
 			if (pick < 0)
@@ -115,12 +102,10 @@ public class AdNetworkSession
 	}
 
 	// Run each frame by AdNetwork.
-	internal void Update(float deltaTime)
-	{
+	internal void Update(float deltaTime) {
 		if (IsEnded)
 			return;
-		if (delay > 0f)
-		{
+		if (delay > 0f) {
 			delay -= deltaTime;
 			return;
 		}
@@ -130,19 +115,14 @@ public class AdNetworkSession
 			return;
 
 		ActivePlacement.Update();
-		if (showAtOnce || onShown != null)
-		{
+		if (showAtOnce || onShown != null) {
 			ActivePlacement.internalShow();
-			if (!displayed && ActivePlacement.IsShowing)
-			{
+			if (!displayed && ActivePlacement.IsShowing) {
 				displayed = true;
 				MeldaniaAnalyticsTagManager.TrackEventAdNetwork(ActivePlacement.AdNetworkType, location);
 			}
-		}
-		else if (cached || ActivePlacement.IsCached)
-		{
-			if (!cached)
-			{
+		} else if (cached || ActivePlacement.IsCached) {
+			if (!cached) {
 				cached = true;
 				Action done = onDone;
 				onDone = null;
@@ -152,13 +132,10 @@ public class AdNetworkSession
 			return;
 		}
 
-		if (ActivePlacement.IsEnded)
-		{
+		if (ActivePlacement.IsEnded) {
 			if (!ActivePlacement.IsFailed || RetryDisabled || onShown != null || candidates.Count == 0)
 				EndSession();
-		}
-		else if (!displayed)
-		{
+		} else if (!displayed) {
 			waited += deltaTime;
 			if (waited >= Timeout)
 				EndSession();

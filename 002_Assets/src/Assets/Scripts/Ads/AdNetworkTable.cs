@@ -1,10 +1,8 @@
 // The ad networks table the account sync keeps up to date; the region's ad settings weigh its networks.
-public class AdNetworkTable : TableBase
-{
+public class AdNetworkTable : TableBase {
 	public static AdNetworkTable Instance { get; private set; }
 
-	static AdNetworkTable()
-	{
+	static AdNetworkTable() {
 		Instance = new AdNetworkTable();
 
 		Instance.Setup(ServerScripts.Core_GenericScan,
@@ -14,8 +12,7 @@ public class AdNetworkTable : TableBase
 				       null);
 	}
 
-	public struct AdWeight
-	{
+	public struct AdWeight {
 		public AdNetworkType network;
 		public int weight;
 	}

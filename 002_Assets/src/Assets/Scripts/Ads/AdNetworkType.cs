@@ -1,6 +1,5 @@
 // The ad networks the game can mediate; the names are read back from the region's AdNetworks setting.
-public enum AdNetworkType
-{
+public enum AdNetworkType {
 	None,
 	ZendaTo
 }

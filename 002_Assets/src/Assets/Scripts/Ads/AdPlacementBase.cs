@@ -2,8 +2,7 @@ using System;
 
 // One ad of a network for a location: it is cached, shown, hidden and ended for an AdNetworkSession,
 // and tells the screens (OnDisplay, OnDismiss) when it covers them.
-public abstract class AdPlacementBase
-{
+public abstract class AdPlacementBase {
 	public static event Action<AdPlacementBase> OnDisplay;
 	public static event Action<AdPlacementBase> OnDismiss;
 
@@ -22,16 +21,12 @@ public abstract class AdPlacementBase
 	public abstract void End();
 
 	// Called each frame by the session: raises OnDisplay once the ad shows and OnDismiss once it is gone.
-	internal void Update()
-	{
-		if (!displayed && IsShowing)
-		{
+	internal void Update() {
+		if (!displayed && IsShowing) {
 			displayed = true;
 			if (OnDisplay != null)
 				OnDisplay(this);
-		}
-		else if (displayed && IsEnded)
-		{
+		} else if (displayed && IsEnded) {
 			displayed = false;
 			if (OnDismiss != null)
 				OnDismiss(this);

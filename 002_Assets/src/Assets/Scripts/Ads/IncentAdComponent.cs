@@ -4,8 +4,7 @@ using UnityEngine;
 
 // The "watch a video for a reward" part of a screen: keeps an incentivised ad cached for its location, shows it,
 // and after a full view claims the location's reward from the server, unless the caller handles the result itself.
-public class IncentAdComponent : MonoBehaviour
-{
+public class IncentAdComponent : MonoBehaviour {
 	static readonly List<IncentAdComponent> all = new List<IncentAdComponent>();
 
 	public AdLocation location;
@@ -20,55 +19,47 @@ public class IncentAdComponent : MonoBehaviour
 	public int IncentSuccessCount { get; private set; }
 	public bool IsAdShowing { get; private set; }
 
-	public bool HasCache
-	{
+	public bool HasCache {
 		get { return session != null && session.HasCache(); }
 	}
 
-	void Awake()
-	{
+	void Awake() {
 		all.Add(this);
 	}
 
 	// Screens that do not call StartCaching cache for the location set on the component.
-	void Start()
-	{
+	void Start() {
 		if (!caching)
 			StartCaching(location, null);
 	}
 
-	void OnDestroy()
-	{
+	void OnDestroy() {
 		all.Remove(this);
 		EndSession();
 	}
 
 	// Caches ads for the location from now on; onCached gets whether each try found one.
-	public void StartCaching(AdLocation location, Action<bool> onCached)
-	{
+	public void StartCaching(AdLocation location, Action<bool> onCached) {
 		this.location = location;
 		this.onCached = onCached;
 		caching = true;
 		CacheNextIncentAd();
 	}
 
-	public void StopCaching()
-	{
+	public void StopCaching() {
 		caching = false;
 		CancelInvoke("CacheNextIncentAd");
 		EndSession();
 	}
 
-	public void CacheNextIncentAd()
-	{
+	public void CacheNextIncentAd() {
 		if (!caching || suspended || IsAdShowing || HasCache)
 			return;
 		EndSession();
 		session = AdNetwork.CacheAd(location, true, OnCached, true);
 	}
 
-	void OnCached()
-	{
+	void OnCached() {
 		bool cached = session != null && session.HasCache();
 		if (onCached != null)
 			onCached(cached);
@@ -76,46 +67,37 @@ public class IncentAdComponent : MonoBehaviour
 			Invoke("CacheNextIncentAd", 2f);
 	}
 
-	public void EndSession()
-	{
-		if (session != null)
-		{
+	public void EndSession() {
+		if (session != null) {
 			session.EndSession();
 			session = null;
 		}
 	}
 
 	// Seconds since the ad began to show.
-	public double ShownTime()
-	{
+	public double ShownTime() {
 		return (DateTime.UtcNow - shownAt).TotalSeconds;
 	}
 
-	public void IncentAdAnalytic(string action, string network)
-	{
+	public void IncentAdAnalytic(string action, string network) {
 		MeldaniaAnalyticsTagManager.TrackEventIncentAd(action, network, session, location);
 	}
 
 	// Shows the cached ad, then claims the reward when it was watched to the end.
-	public void TryShowCachedVideo()
-	{
+	public void TryShowCachedVideo() {
 		TryShowCachedVideo(ClaimReward);
 	}
 
-	public void TryShowCachedVideo(Action<bool, bool, AdNetworkType> callback)
-	{
-		if (!HasCache)
-		{
+	public void TryShowCachedVideo(Action<bool, bool, AdNetworkType> callback) {
+		if (!HasCache) {
 			callback(false, false, AdNetworkType.None);
 			return;
 		}
 		IsAdShowing = true;
 		shownAt = DateTime.UtcNow;
-		session.TryShowCachedAd((shown, incentSuccess, network) =>
-		{
+		session.TryShowCachedAd((shown, incentSuccess, network) => {
 			IsAdShowing = false;
-			if (incentSuccess)
-			{
+			if (incentSuccess) {
 				IncentSuccessCount++;
 				MeldaniaAnalyticsTagManager.TrackEventIncentAdLocation(network);
 			}
@@ -125,11 +107,9 @@ public class IncentAdComponent : MonoBehaviour
 		});
 	}
 
-	void ClaimReward(bool shown, bool incentSuccess, AdNetworkType network)
-	{
+	void ClaimReward(bool shown, bool incentSuccess, AdNetworkType network) {
 		EndSession();
-		if (!incentSuccess)
-		{
+		if (!incentSuccess) {
 			IncentAdAnalytic("ViewFail", network.ToString());
 			if (shown)
 				GlobalManager.instance.CreateIncentAdRewardDialog().SetIncentFail(Locale.Strings.IncentAdReward_notFinish);
@@ -147,16 +127,12 @@ public class IncentAdComponent : MonoBehaviour
 		response.transaction = transaction;
 		response.requestToken = requestToken;
 		response.script = script;
-		transaction.callback = (t) =>
-		{
+		transaction.callback = (t) => {
 			IncentAdRewardDialog dialog = GlobalManager.instance.CreateIncentAdRewardDialog();
-			if (response.ParseTransaction(t))
-			{
+			if (response.ParseTransaction(t)) {
 				MeldaniaAnalyticsTagManager.TrackEventIncentAdPrize(response);
 				dialog.SetReward(response.conversionAttribute, response.rewardAmountReceived);
-			}
-			else
-			{
+			} else {
 				dialog.SetIncentFail(response.errorMessage);
 			}
 		};
@@ -164,10 +140,8 @@ public class IncentAdComponent : MonoBehaviour
 	}
 
 	// Stops every other component's caching (an ad shown elsewhere needs the network); they are kept in the list.
-	public static void SuspendCachingAllOthers(List<IncentAdComponent> suspended)
-	{
-		foreach (IncentAdComponent component in all)
-		{
+	public static void SuspendCachingAllOthers(List<IncentAdComponent> suspended) {
+		foreach (IncentAdComponent component in all) {
 			if (component.suspended || component.IsAdShowing)
 				continue;
 			component.suspended = true;
@@ -176,10 +150,8 @@ public class IncentAdComponent : MonoBehaviour
 		}
 	}
 
-	public static void ResumeCachingAllOthers(List<IncentAdComponent> suspended)
-	{
-		foreach (IncentAdComponent component in suspended)
-		{
+	public static void ResumeCachingAllOthers(List<IncentAdComponent> suspended) {
+		foreach (IncentAdComponent component in suspended) {
 			if (component == null)
 				continue;
 			component.suspended = false;

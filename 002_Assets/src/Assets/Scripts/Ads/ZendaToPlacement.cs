@@ -1,6 +1,5 @@
 // A ZendaTo ad for a location, at the placement id the region's ad settings give it.
-public class ZendaToPlacement : AdPlacementBase
-{
+public class ZendaToPlacement : AdPlacementBase {
 	public ZendaToSession session;
 	public string placementId;
 
@@ -9,60 +8,49 @@ public class ZendaToPlacement : AdPlacementBase
 	bool failed;
 	bool incentSuccess;
 
-	public ZendaToPlacement(AdLocation location, bool incent)
-	{
+	public ZendaToPlacement(AdLocation location, bool incent) {
 		AdNetworkType = AdNetworkType.ZendaTo;
 		placementId = AppRegionMeta.Active.GetAdId(AdNetworkType.ZendaTo, location);
 
 		option = new ZendaToShowOption();
-		if (incent)
-		{
+		if (incent) {
 			option.ClientTargeting.CreativeFormat = ZendaToCreativeFormat.InterstitialVideo;
 			option.ClientTargeting.VideoBehaviour = ZendaToVideoBehaviour.NonSkippable;
 		}
-		option.OnEndedEvent = (success) =>
-		{
+		option.OnEndedEvent = (success) => {
 			incentSuccess = success;
 			ended = true;
 		};
-		option.OnFailedEvent = () =>
-		{
+		option.OnFailedEvent = () => {
 			failed = true;
 			ended = true;
 		};
 	}
 
-	public override bool IsCached
-	{
+	public override bool IsCached {
 		get { return !string.IsNullOrEmpty(placementId) && ZendaTo.IsReady(placementId, option); }
 	}
 
-	public override bool IsShowing
-	{
+	public override bool IsShowing {
 		get { return session != null && !ended && (session.AdPlayer != null || (session.IsCreativeReady && !session.IsHidden)); }
 	}
 
-	public override bool IsEnded
-	{
+	public override bool IsEnded {
 		get { return ended; }
 	}
 
-	public override bool IsFailed
-	{
+	public override bool IsFailed {
 		get { return failed; }
 	}
 
-	public override bool IsIncentSuccess
-	{
+	public override bool IsIncentSuccess {
 		get { return incentSuccess; }
 	}
 
-	public override void internalShow()
-	{
+	public override void internalShow() {
 		if (session != null || ended)
 			return;
-		if (string.IsNullOrEmpty(placementId))
-		{
+		if (string.IsNullOrEmpty(placementId)) {
 			failed = true;
 			ended = true;
 			return;
@@ -70,20 +58,17 @@ public class ZendaToPlacement : AdPlacementBase
 		session = ZendaTo.Show(placementId, option);
 	}
 
-	public override void Hide()
-	{
+	public override void Hide() {
 		if (session != null)
 			session.Hide();
 	}
 
-	public override void Unhide()
-	{
+	public override void Unhide() {
 		if (session != null)
 			session.Show();
 	}
 
-	public override void End()
-	{
+	public override void End() {
 		if (session != null && !session.IsSessionEnded)
 			session.ForceEndSession();
 		ended = true;

@@ -3,8 +3,7 @@ using UnityEngine;
 
 // A camera of the play field: it fades in at the start, out for breaks and at the end (through the black cover
 // in front of it), and carries the Sudden and Hidden effectors that mask the far or near part of the lanes.
-public class CameraScript : MonoBehaviour
-{
+public class CameraScript : MonoBehaviour {
 	const float fadeSpeed = 1f;
 	const float breakFadeMargin = 1.5f;
 
@@ -21,48 +20,38 @@ public class CameraScript : MonoBehaviour
 	float visibility;
 	bool fadingOut;
 
-	public void ScheduleBreaktime(BreakTimeInfo info)
-	{
+	public void ScheduleBreaktime(BreakTimeInfo info) {
 		breaks.Add(info);
 	}
 
-	public void FadeOut(bool immediate)
-	{
+	public void FadeOut(bool immediate) {
 		fadingOut = true;
-		if (immediate)
-		{
+		if (immediate) {
 			visibility = 0f;
 			Apply();
 		}
 	}
 
-	public void AppendSuddenEffector()
-	{
+	public void AppendSuddenEffector() {
 		Append(suddenEffectorPrefab);
 	}
 
-	public void AppendHiddenEffector()
-	{
+	public void AppendHiddenEffector() {
 		Append(hiddenEffectorPrefab);
 	}
 
-	void Append(GameObject prefab)
-	{
+	void Append(GameObject prefab) {
 		GameObject effector = Instantiate(prefab);
 		effector.transform.parent = cameraObj.transform;
 		effector.transform.localPosition = prefab.transform.localPosition;
 		effector.transform.localRotation = prefab.transform.localRotation;
 	}
 
-	bool InBreak
-	{
-		get
-		{
+	bool InBreak {
+		get {
 			float time = timer.currentBeat * SequenceData.period;
-			foreach (BreakTimeInfo b in breaks)
-			{
-				if (time > b.startTime + breakFadeMargin && time < b.endTime - breakFadeMargin)
-				{
+			foreach (BreakTimeInfo b in breaks) {
+				if (time > b.startTime + breakFadeMargin && time < b.endTime - breakFadeMargin) {
 					return true;
 				}
 			}
@@ -70,19 +59,16 @@ public class CameraScript : MonoBehaviour
 		}
 	}
 
-	void Update()
-	{
+	void Update() {
 		float target = fadingOut || InBreak ? 0f : 1f;
 		visibility = Mathf.MoveTowards(visibility, target, Time.deltaTime * fadeSpeed);
-		if (visibility >= 1f)
-		{
+		if (visibility >= 1f) {
 			fadingInDone = true;
 		}
 		Apply();
 	}
 
-	void Apply()
-	{
+	void Apply() {
 		fadeCover.color = new Color(0f, 0f, 0f, 1f - visibility);
 	}
 }

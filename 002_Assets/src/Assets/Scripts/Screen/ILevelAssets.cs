@@ -1,8 +1,7 @@
 using UnityEngine;
 
 // The downloaded files of a level that the gameplay screen plays.
-public interface ILevelAssets
-{
+public interface ILevelAssets {
 	string ProductId { get; }
 	string SkinProductId { get; }
 	Texture2D GetDownloadedGraphic(string type);

@@ -1,6 +1,5 @@
 // A section of the song list, in the order the sections are shown.
-public enum ProductSectionType
-{
+public enum ProductSectionType {
     None,
     NewRelease,
     WLS,

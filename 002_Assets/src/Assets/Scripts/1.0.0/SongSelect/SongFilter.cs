@@ -1,6 +1,5 @@
 // Which songs a song-select list shows (SongFilterer applies it); the names are also shown and logged.
-public enum SongFilter
-{
+public enum SongFilter {
     All,
     Discover,
     Featured,

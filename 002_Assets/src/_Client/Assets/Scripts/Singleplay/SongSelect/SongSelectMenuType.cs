@@ -1,6 +1,5 @@
 // What an entry of the song-select side menu opens.
-public enum SongSelectMenuType
-{
+public enum SongSelectMenuType {
     YoutubeRequest,
     Event
 }
