@@ -1,7 +1,6 @@
 // The kind of device, from the screen's size in inches.
-public enum DeviceType
-{
-	UnknownDevice,
-	Phone,
-	Tablet
+public enum DeviceType {
+    UnknownDevice,
+    Phone,
+    Tablet
 }
