@@ -171,7 +171,10 @@ namespace Game.Tests
 			Assert.NotEmpty(result.rewardGrid.GetComponentsInChildren<PostGameDialogRewardItem>()); // the reward row, spun
 			Press(result, "Next");
 			Assert.True(Reaches("LevelSummaryScreen"));
-			Player.Run(60);
+			Player.Run(90);
+			Assert.InRange(int.Parse(Find<LevelSummaryScreen>().totalScore.text), 1, HitEval.MaxBaseScore - 1); // the score counting up
+			Player.Run(40);
+			Assert.Equal(HitEval.MaxBaseScore.ToString("00000"), Find<LevelSummaryScreen>().totalScore.text);
 			Press(Find<LevelSummaryScreen>(), "Replay");
 			Player.Run(10);
 			Press(Find<PreGameDialog>(), "PlayCall_Free");

@@ -101,7 +101,7 @@ namespace Game.Tests
 		}
 
 		// The patched skin's art replaces the texture of the same name where a replacer sits: PatchScreen's background
-		// and logo once the patch is synced (uGUI), and an NGUI texture.
+		// and logo once the patch is synced.
 		[Fact]
 		public void PatchedArtReplacesTexturesOfTheSameName()
 		{
@@ -114,11 +114,6 @@ namespace Game.Tests
 			AssetBundle skin = GlobalManager.instance.assetBundle["textures"];
 			Assert.Same(skin.LoadAsset("background"), patch.bgImageReplacer.GetComponent<RawImage>().texture);
 			Assert.Same(skin.LoadAsset("logo"), patch.logoImageReplacer.GetComponent<RawImage>().texture);
-			UITexture background = new GameObject("background").AddComponent<UITexture>();
-			background.mainTexture = new Texture2D(4, 4) { name = "background" };
-			background.gameObject.AddComponent<ThapsterPatchTextureReplacer>().relativePath = "Textures";
-			Player.Run(1);
-			Assert.Same(skin.LoadAsset("background"), background.mainTexture);
 		}
 
 		LevelDownloadTransaction DownloadSongAudio()

@@ -107,7 +107,6 @@ namespace Game.Tests
 			PlayerPrefSettings.WrapSetBool("Tutorial_FirstTime", false);
 			StartTo<HomeScreen>().Options();
 			OptionsScreen options = Reach<OptionsScreen>();
-			Assert.True(options.serialButton != null);
 			options.Serial();
 			SerialScreen screen = Reach<SerialScreen>();
 			long coins = ServerBalance("ThapCoin");

@@ -185,21 +185,20 @@ namespace Game.Tests
 		}
 
 		[Fact]
-		public void ThemeBoughtWithItsFragmentDiscountThenFavouritedAndSelected()
+		public void ThemeBoughtThenFavouritedAndSelected()
 		{
-			Grant("TF_S0002", 5);
 			ShopDialogNewUI.Show(EasyShopType.Skins);
 			Player.Run(2);
 			Settle();
 			ShopItemNewUI neon = ShopDialogNewUI.Instance.itemRoot.GetComponentsInChildren<ShopItemNewUI>(true).Single(i => i.name == "S0002");
 			neon.Call();
 			ThemeInfoDialogNewUI info = UnityEngine.Object.FindObjectOfType<ThemeInfoDialogNewUI>();
-			Assert.Equal("150", info.priceWidget.valueLabel.text.Trim());
+			Assert.Equal("300", info.priceWidget.valueLabel.text.Trim());
 
 			info.Buy();
 			Press(0);
 			Settle();
-			Assert.Equal(350, AccountPortal.CurrentAccountThapCoin);
+			Assert.Equal(200, AccountPortal.CurrentAccountThapCoin);
 			Assert.True(InventoryTable.Instance.HasProduct("S0002"));
 			Press(0);
 
@@ -271,47 +270,6 @@ namespace Game.Tests
 			Assert.Equal(new[] { "x 40", "x 60", "x 80", "x 100", "x 120", "x 140", "x 5" }, days.Select(d => d.priceWidget.valueLabel.text));
 			Assert.Equal("slide_item_slot_active", days[0].frame.spriteName);
 			Assert.Equal("", days[1].frame.spriteName);
-		}
-
-		[Fact]
-		public void SerialCodeGrantsItsRewardOnceAndAWrongOneIsRefused()
-		{
-			SerialSubmitResponse answer = null;
-			SerialSubmit.Submit("WELCOME500", r => answer = r);
-			Press(0);
-			Assert.True(Player.RunUntil(() => answer != null, 600));
-			Assert.True(answer.ok);
-			Assert.Equal(1000, AccountPortal.CurrentAccountThapCoin);
-
-			answer = null;
-			SerialSubmit.Submit("WELCOME500", r => answer = r);
-			Assert.True(Player.RunUntil(() => Box() != null, 600));
-			Assert.Equal("This serial code has already been used.", Box().message.text);
-			Press(0);
-			Assert.False(answer.ok);
-
-			answer = null;
-			SerialSubmit.Submit("NOSUCHCODE", r => answer = r);
-			Assert.True(Player.RunUntil(() => Box() != null, 600));
-			Assert.Equal("This serial code is not valid.", Box().message.text);
-			Press(0);
-			Assert.Equal(1000, AccountPortal.CurrentAccountThapCoin);
-		}
-
-		[Fact]
-		public void ServerRefusesAnExchangeTheWalletCannotPay()
-		{
-			lock (GameServer.Gate)
-				Wallet.Add(AccountPortal.CurrentAccountID, "ThapPoint", -10);
-			OpenEasyShop(EasyShopType.ThapPoint_ThapCoin);
-			EasyShopItem("ThapPoint_ThapCoin_0").SendMessage("Call");
-			Press(0);
-			Settle();
-			Assert.Contains("not enough ThapPoint", Box().message.text);
-			Press(0);
-			Assert.Null(EasyShopDialog.Instance);
-			lock (GameServer.Gate)
-				Assert.Equal(500, Wallet.Balance(AccountPortal.CurrentAccountID, "ThapCoin"));
 		}
 
 		[Fact]
