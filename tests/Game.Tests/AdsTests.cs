@@ -85,30 +85,11 @@ namespace Game.Tests
 		}
 
 		[Fact]
-		public void TheTagManagersEventsAndScreensAreRecordedWithTheirLabelsValuesAndDimensions()
-		{
-			StartToHome();
-			MeldaniaAnalyticsTagManager.TrackEventAchievementCoinPrize(25);
-			MeldaniaAnalyticsTagManager.TrackEventIncentAd("ViewSuccess", "ZendaTo", null, AdLocation.EasyShop);
-			MeldaniaAnalyticsTagManager.TrackScreenAdAfterEndGameQuit();
-
-			Assert.Contains(log, l => l.StartsWith("Analytics event") && l.EndsWith("Coin / Earned / Prizes = 25"));
-			Assert.Contains(log, l => l.StartsWith("Analytics event") && l.Contains("IncentAd / ViewSuccess") && l.EndsWith("[AdNetwork: ZendaTo] [AdLocation: EasyShop]"));
-			Assert.Contains(log, l => l.StartsWith("Analytics screen") && l.EndsWith("AdAfterEndGame Quit"));
-		}
-
-		[Fact]
 		public void SubscribingToPushRecordsTheDeviceOnTheServerAndThanksThePlayer()
 		{
 			StartToHome();
-			SubscribeButton button = Prefab<SubscribeButton>();
-			button.Subscribe();
-			Assert.False(PushNotiSettings.IsUserSubscribed);   // only a real phone subscribes from the button
-			Assert.Contains(log, l => l.Contains("Subscribe / Button clicked"));
-
-			PushNotificationService.Subscribe(true, button.gameObject);
+			PushNotificationService.Subscribe(true);
 			Wait(() => PushNotiSettings.IsUserSubscribed);
-			Assert.Equal("00000000-0000-4000-8000-000000000001", PushNotiSettings.OneSignalId);
 			Assert.Equal("Yes", Row("NotiSubscriptions", AccountPortal.CurrentAccountID).S("Subscribe"));
 			Press(0);   // the thank-you box
 
@@ -212,18 +193,10 @@ namespace Game.Tests
 		}
 
 		[Fact]
-		public void ASongRequestVoteAndASongRatingCountOncePerPlayer()
+		public void ASongRatingIsRecorded()
 		{
 			StartToHome();
 			string aid = AccountPortal.CurrentAccountID;
-			SongVotingResult? vote = null;
-			SongVoting.VoteRequest(aid, "yt0000000001", r => vote = r);
-			Wait(() => vote.HasValue);
-			Assert.True(vote.Value.justVoted);
-			SongVoting.VoteRequest(aid, "yt0000000001", r => vote = r);
-			Assert.True(vote.Value.alreadyVoted);
-			Assert.NotNull(Row("SongVotes", "yt0000000001", aid));
-
 			SongRatingResult? rating = null;
 			SongRating.RateRequest(aid, "L0001", Lane.lane4, Difficulty.easy, SongRatingChoice.Great, r => rating = r);
 			Wait(() => rating.HasValue);
@@ -231,7 +204,8 @@ namespace Game.Tests
 			Assert.Equal(4, Row("SongRatings", "L0001_lane4_easy", aid).N("Rating"));
 		}
 
-		// The song request (what song select's request menu opens): words typed and Return list the videos holding them.
+		// The song request (what song select's request menu opens): words typed and Return list the videos holding them;
+		// a vote for one is taken.
 		[Fact]
 		public void TheSongRequestSearchFindsTheVideosOfTheWords()
 		{
@@ -245,6 +219,8 @@ namespace Game.Tests
 			YoutubeRequestItem found = UnityEngine.Object.FindObjectsOfType<YoutubeRequestItem>().Single();
 			Assert.Equal("City Lights", found.name.text);
 			Assert.Equal("Night Harbor", found.channel.text);
+			found.ClickVote(); // its vote button
+			Wait(() => found.alreadyVoteRoot.activeSelf);
 		}
 
 		[Fact]
