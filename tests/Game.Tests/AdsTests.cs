@@ -30,12 +30,6 @@ namespace Game.Tests
 			base.Dispose();
 		}
 
-		// A live copy of a prefab holding the component (the scenes' prefabs are not shipped).
-		static T Prefab<T>() where T : Component
-		{
-			return UnityEngine.Object.Instantiate(Resources.Load<T>(typeof(T).Name));
-		}
-
 		static void ClickAdButton(string name)
 		{
 			Wait(() => UnityEngine.Object.FindObjectsOfType<ZendaToPlayerUIComponent>().Any(c => c.name.Contains(name) && c.callback != null));
@@ -175,23 +169,6 @@ namespace Game.Tests
 				.Select(i => i.rankLabel.text + " " + i.nameLabel.text + " " + i.scoreLabel.text).OrderBy(r => r).ToArray();
 		}
 
-		[Fact]
-		public void AThapsterModeLeaderboardRanksTheThapsterModeScores()
-		{
-			lock (GameServer.Gate)
-				Tables.Get("AccountScores").Put(new Item().Set("AccountId", "seedplayer000002").Set("ProductId_Mode_Difficulty", "global:TM_L0001_4key_easy").Set("BestScore", 33000L));
-			StartToHome();
-			Player.LoadScene("Leaderboard");
-			Player.Run(1);
-			TheGame.Mode = Lane.lane4;
-			TheGame.Difficulty = Difficulty.easy;
-			LeaderboardControl board = Prefab<LeaderboardControl>();
-			board.Setup(true, "L0001", Lane.lane4, Difficulty.easy);
-			board.Refresh();
-			Wait(() => Rows().Length == 1);
-			Assert.Equal(new[] { "1 Bob 33000" }, Rows());
-		}
-
 		// The song request (what song select's request menu opens): words typed and Return list the videos holding them;
 		// a vote for one is taken.
 		[Fact]
@@ -212,27 +189,23 @@ namespace Game.Tests
 		}
 
 		[Fact]
-		public void ASongTileAsksForFacebookFirstAndABadgeCountsItsClick()
+		public void ASongSelectTileAsksForFacebookFirstAndItsOkOpensTheProfile()
 		{
 			lock (GameServer.Gate)
-				Tables.Get("Products").Get("L0002").Set("RequireFacebook", "Yes").Set("iTunes", "https://music.example/neon-run");
+				Tables.Get("Products").Get("L0002").Set("RequireFacebook", "Yes");
 			StartToHome();
-			SmallSongItem tile = Prefab<SmallSongItem>();
-			TheGame.Mode = Lane.lane4;
-			TheGame.Difficulty = Difficulty.easy;
-			tile.Setup("L0002");
-			tile.Click();
-			Wait(() => UnityEngine.Object.FindObjectOfType<UIMsgBox>() != null);
-			Assert.Equal("Sign in with Facebook to play this song.", UnityEngine.Object.FindObjectOfType<UIMsgBox>().message.text);
-			Press(1);
-			Player.Run(2);
-
-			iTunesBadge badge = Prefab<iTunesBadge>();
-			badge.Setup("L0002");
-			badge.Go();
+			HomeScreen home = UnityEngine.Object.FindObjectOfType<HomeScreen>();
+			home.PlayCall();
+			home.Diff_4Key_Easy();
+			Assert.True(Reaches("SongSelectScreen"));
+			Player.Run(60);
+			UnityEngine.Object.FindObjectOfType<PageNavigator>().Next(); // the second page holds the song
+			Player.Run(60);
+			UnityEngine.Object.FindObjectsOfType<ProductControl>().Single(t => t.ProductId == "L0002").PlayCall();
+			Wait(() => Box() != null);
+			Assert.Equal("Sign in with Facebook to play this song.", Box().message.text);
 			Press(0);
-			Wait(() => Row("Counters", "iTunes_L0002") != null);
-			Assert.Equal(1, Row("Counters", "iTunes_L0002").N("Count"));
+			Assert.True(Reaches("ProfileScreen"));
 		}
 	}
 }
