@@ -91,10 +91,7 @@ public class LargeSongItem: MonoBehaviour
         }
 
 
-        isSongLockedByLevel = ProductLocker.IsLockedSong(productId);
-        minimumLevel = ProductLocker.GetMinimumLevel(productId);
-        lockLevel.text = "Lv. " + minimumLevel;
-        lockSong.SetActive(isSongLockedByLevel);
+        lockSong.SetActive(false);
 
     }
 

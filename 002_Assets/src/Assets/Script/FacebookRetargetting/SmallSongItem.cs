@@ -118,10 +118,7 @@ public class SmallSongItem: MonoBehaviour
             bpmLabel.text = string.Empty;
         }
 
-        isSongLockedByLevel = ProductLocker.IsLockedSong(productId);
-        minimumLevel = ProductLocker.GetMinimumLevel(productId);
-        lockLevel.text = "Lv. " + minimumLevel;
-        lockSong.SetActive(isSongLockedByLevel);
+        lockSong.SetActive(false);
 
     }
 
