@@ -2,7 +2,8 @@
 // SpaceName, FileName, Key, ContentType, LastModified, PatchVersion; the file itself is data/files/<Key>, which spaces
 // may share), answered in the plain JSON of the client's PatchJSON: the file list (PatchFileList) wrapped in HashData
 // with its signature. A locale space's bundle carries the game's own locale texts (its GlobalManager prefab data) with
-// what the patch file changes laid over them, so the texts are written once.
+// what the patch file changes laid over them, so the texts are written once; a language the game has no texts of is laid
+// over its English texts.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -62,9 +63,11 @@ namespace GameServerStandIn
 			int start = Array.IndexOf(bytes, (byte)'{');
 			JObject assets = JObject.Parse(Encoding.UTF8.GetString(bytes, start, bytes.Length - start));
 			JObject game = JObject.Parse(File.ReadAllText(Path.Combine(AppContext.BaseDirectory, "Prefabs", "GlobalManager.json")));
-			foreach (JObject prefab in game["supportedLocalString_prefabs"])
+			JToken[] prefabs = game["supportedLocalString_prefabs"].ToArray();
+			foreach (string code in prefabs.Select(p => (string)p["LocaleStrings"]["languageCode"]).Union(assets.Properties().Select(a => Path.GetFileNameWithoutExtension(a.Name))).ToList())
 			{
-				string asset = "Assets/Patch/Locales/" + prefab["LocaleStrings"]["languageCode"] + ".prefab";
+				string asset = "Assets/Patch/Locales/" + code + ".prefab";
+				JObject prefab = (JObject)(prefabs.FirstOrDefault(p => (string)p["LocaleStrings"]["languageCode"] == code) ?? prefabs.First(p => (string)p["LocaleStrings"]["languageCode"] == "EN")).DeepClone();
 				prefab.Merge(assets[asset]);
 				assets[asset] = prefab;
 			}
