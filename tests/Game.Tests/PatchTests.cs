@@ -185,13 +185,15 @@ namespace Game.Tests
 			Assert.True(Reaches("HomeScreen"));
 		}
 
-		// The Thai region's own spaces (sharing the global files) patch it, and its Options offer Thai.
+		// The Thai region's own spaces (sharing the global files) patch it, its texts Thai where the patch has them, else
+		// English, and its Options offer Thai.
 		[Fact]
 		public void TheThaiRegionIsPatchedAndItsOptionsOfferThai()
 		{
 			FirstStart("TH");
 			Assert.True(Reaches("HomeScreen"));
 			Assert.True(MeldaniaCache.Exists("Patch/skin-th/textures/bundle"));
+			Assert.Equal(("TH", "ตกลง", "Quit?"), (LocaleSetting.ActiveLanguage, Locale.Strings.ok, Locale.Strings.confirmQuit));
 			Object.FindObjectOfType<HomeScreen>().Options();
 			Assert.True(Reaches("OptionsScreen"));
 			Player.Run(2);
