@@ -155,13 +155,14 @@ namespace Game.Tests
 		[Fact]
 		public void TheBandIsOrderedAndItsGuardiansEvolvedWhenEnoughAndReleased()
 		{
-			string[] ids = GiveGuardians("S0001", ("G01", 100, 5), ("G04", 0, 1));
+			string[] ids = GiveGuardians("S0001", ("G01", 100, 5), ("G04", 50, 3));
 			GuardiansDialog dialog = OpenGuardiansDialog();
 			Commands().SendMessage("EditingPreview_AutoAssign");
 			Assert.Equal(ids, GuardianOrderCache.Get("S0001", true));
 
-			// the second slot emptied, then given its guardian back from the theme's guardians
+			// the second slot (its info shows the Lv 3 guardian's ability) emptied, then given its guardian back
 			dialog.guardians.items[1].Clicked();
+			Assert.Equal("+1", dialog.guardianInfo.ability_antiMiss_label.text);
 			dialog.guardians.SendMessage("Remove");
 			Assert.Equal(new[] { ids[0] }, GuardianOrderCache.Get("S0001", true));
 			dialog.guardians.items[1].Clicked();
