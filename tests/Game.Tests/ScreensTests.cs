@@ -67,6 +67,18 @@ namespace Game.Tests
 		}
 
 		[Fact]
+		public void BackAtHomeAsksThenQuitQuits()
+		{
+			PlayerPrefSettings.WrapSetBool("Tutorial_FirstTime", false);
+			StartTo<HomeScreen>();
+			InputFeed.Press(KeyCode.Escape);
+			Wait(() => Box() != null);
+			Assert.Equal("Quit?", Box().title.text);
+			Press(0);
+			Assert.True(Player.RunUntil(() => Player.QuitRequested, 600));
+		}
+
+		[Fact]
 		public void CalibrationKeepsTheTapsMeanLatenessAsTheTouchDelay_EarlyTapsGiveNone_ResetClearsIt()
 		{
 			PlayerPrefSettings.WrapSetBool("Tutorial_FirstTime", false);

@@ -1,6 +1,10 @@
 using UnityEngine;
 
-// The scene of that name.
+// The scene of that name: it quits the program.
 public class QuitScene : MonoBehaviour
 {
+    void Awake()
+    {
+        Application.Quit();
+    }
 }
