@@ -202,9 +202,12 @@ namespace Game.Tests
 			Assert.True(InventoryTable.Instance.HasProduct("S0002"));
 			Press(0);
 
-			neon.OnSetFavourite();
+			info.setFavouriteButton.GetComponent<UnityEngine.UI.Button>().onClick.Invoke(); // the dialog's own buttons
 			Assert.True(ShopNewUIHelper.IsThemeFavorite("S0002"));
 			Assert.Equal("S0002", UserTheme.LastSelectedTheme);
+			Assert.Equal("2/5", ShopDialogNewUI.Instance.themeFavouritedAmount.text);
+			info.removeFavouriteButton.GetComponent<UnityEngine.UI.Button>().onClick.Invoke();
+			Assert.Equal("1/5", ShopDialogNewUI.Instance.themeFavouritedAmount.text);
 		}
 
 		[Fact]

@@ -14,12 +14,16 @@ public class ThemeInfoDialogNewUI : InfoDialogNewUI
 	public GameObject removeFavouriteButton;
 
 	string skinId;
+	Action onSetFavourite;
+	Action onRemoveFavourite;
 	Action onPurchased;
 
 	public static ThemeInfoDialogNewUI Show(string skinId, Action onSetFavourite, Action onRemoveFavourite, Action onPurchased)
 	{
 		ThemeInfoDialogNewUI dialog = GlobalManager.instance.CreateThemeInfoDialogNewUI();
 		dialog.skinId = skinId;
+		dialog.onSetFavourite = onSetFavourite;
+		dialog.onRemoveFavourite = onRemoveFavourite;
 		dialog.onPurchased = onPurchased;
 		dialog.productIcon.Set(skinId);
 		dialog.productIcon.SetupForThemeRarity(ProductsTable.Instance.GetSkinRarity(skinId));
@@ -87,5 +91,23 @@ public class ThemeInfoDialogNewUI : InfoDialogNewUI
 				UpdateUI();
 			});
 		});
+	}
+
+	public void SetFavourite()
+	{
+		if (onSetFavourite != null)
+		{
+			onSetFavourite();
+		}
+		UpdateUI();
+	}
+
+	public void RemoveFavourite()
+	{
+		if (onRemoveFavourite != null)
+		{
+			onRemoveFavourite();
+		}
+		UpdateUI();
 	}
 }
