@@ -247,6 +247,7 @@ namespace Game.Tests
 			Player.Run(2);
 			GuardiansGameplayManager play = UnityEngine.Object.FindObjectOfType<GamePlayScreen>().guardiansManager;
 			Assert.Equal("guardian_G04(Clone)", play.GuardianB.GuardianObject.name);
+			Assert.False(play.GuardianC.gameObject.activeSelf); // the band's empty slot
 			Assert.Equal("conversion_Egg-1", play.GuardianEgg.sprite.spriteName);
 			Assert.True(Player.RunUntil(() => UnityEngine.Object.FindObjectOfType<PostGameDialog>() != null, 3000));
 			Settle();
