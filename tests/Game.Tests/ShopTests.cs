@@ -97,6 +97,7 @@ namespace Game.Tests
 				(EasyShopType.Upgrades, new[] { "14" }), (EasyShopType.Skins, new[] { "S0002", "S0003" }), (EasyShopType.Egg, new[] { "ThapCoin_Egg-1_0" }),
 				(EasyShopType.GuardianGacha, new[] { "ThapPoint_Gacha-1o3_0" }), (EasyShopType.Stardust, new[] { "ThapCoin_Stardust_0" })
 			};
+			UnityEngine.Object.FindObjectOfType<HomeScreen>().Shop(); // the home menu's shop button
 			foreach (var (type, names) in tabs)
 			{
 				OpenEasyShop(type);
@@ -105,13 +106,21 @@ namespace Game.Tests
 				CloseEasyShop();
 				Assert.Null(EasyShopDialog.Instance);
 
-				ShopDialogNewUI.Show(type);
+				ShopDialogNewUI.Instance.menuRoot.GetComponentsInChildren<ShopMenuItemNewUI>().Single(t => t.shopType == type).GetComponent<UnityEngine.UI.Button>().onClick.Invoke();
 				Player.Run(2);
 				Settle();
 				Assert.Equal(type, ShopDialogNewUI.Instance.ShopType);
 				Assert.Superset(names.ToHashSet(), ShopDialogNewUI.Instance.itemRoot.GetComponentsInChildren<ShopItemNewUI>(true).Select(i => i.name).ToHashSet());
-				ShopDialogNewUI.Instance.SendMessage("Close");
-				Player.Run(1);
+			}
+
+			// the NGUI shop's tab row: the tabs its Awake leaves shown
+			OpenEasyShop(EasyShopType.Egg);
+			foreach (EasyShopType type in new[] { EasyShopType.IAP, EasyShopType.ThapPoint_ThapCoin, EasyShopType.Items, EasyShopType.VIP })
+			{
+				UICamera.Click(EasyShopDialog.Instance.menuRoot.GetComponentsInChildren<EasyShopMenuItem>().Single(t => t.shopType == type).gameObject);
+				Player.Run(2);
+				Settle();
+				Assert.Equal(type, EasyShopDialog.Instance.ShopType);
 			}
 		}
 
