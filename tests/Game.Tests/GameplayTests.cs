@@ -159,6 +159,19 @@ namespace Game.Tests
 			Assert.NotNull(Find<YoutubeRequest>());
 		}
 
+		[Fact]
+		public void TheFeaturedTabListsTheFeaturedSongsAndATapOpensItsPreGame()
+		{
+			StartToSongSelect();
+			UICamera.Click(Tab(SongFilter.Featured));
+			Player.Run(30);
+			SongSelectFeaturedRowItem[] songs = Object.FindObjectsOfType<SongSelectFeaturedRowItem>();
+			Assert.Equal(new[] { "L0001", "L0004" }, songs.Select(s => s.productId).OrderBy(id => id));
+			UICamera.Click(songs.Single(s => s.productId == "L0001").gameObject);
+			Player.Run(10);
+			Assert.Equal("First Steps", Find<PreGameDialog>().nameLabel.text);
+		}
+
 		static GameObject Tab(SongFilter filter)
 		{
 			return Object.FindObjectsOfType<SongFilterTab>().Single(t => t.filter == filter).gameObject;
