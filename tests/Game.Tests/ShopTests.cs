@@ -112,6 +112,8 @@ namespace Game.Tests
 				Assert.Equal(type, ShopDialogNewUI.Instance.ShopType);
 				Assert.Superset(names.ToHashSet(), ShopDialogNewUI.Instance.itemRoot.GetComponentsInChildren<ShopItemNewUI>(true).Select(i => i.name).ToHashSet());
 			}
+			ShopDialogNewUI.Instance.backButton.onClick.Invoke(); // closes once its tween ends
+			Assert.True(Player.RunUntil(() => ShopDialogNewUI.Instance == null, 120));
 
 			// the NGUI shop's tab row: the tabs its Awake leaves shown
 			OpenEasyShop(EasyShopType.Egg);
