@@ -38,7 +38,7 @@
 //   { "Guardians": { "HashKey": "GuardianId", "RangeKey": null, "Items": [ { "GuardianId": {"S": "G1"}, ... } ] } }
 // Files load in name order and merge by table name (the first to name a table sets its keys). Account tables have
 // hash key AccountId and are declared empty in Core.json; core/qry answers an account's rows, core/scn whole tables.
-// Files under data/files/<bucket>/<key> are served at /files/... (see common/s3dlurl; a missing one is 404).
+// Files under data/files/<bucket>/<key> are served at /files/... (see common/s3dlurl; a missing one is 404; .mp4 as video).
 // Helpers: Tables.Open/Get, Accounts (Table, Create, VipRemain), Wallet (Balance, Add), CoreScripts.GameVar(name),
 // GameServer.Now/UnixNow/Today (TimeShift moves the server's clock for tests).
 // Requests are handled one at a time under GameServer.Gate; tests may lock it to read or change the tables.
@@ -212,7 +212,7 @@ namespace GameServerStandIn
 			{
 				Handled?.Invoke(path);
 				if (File.Exists(Path.Combine(DataPath, Uri.UnescapeDataString(path))))
-					Send(context.Response, 200, PatchScripts.Read(Uri.UnescapeDataString(path.Substring(6))), "application/octet-stream");
+					Send(context.Response, 200, PatchScripts.Read(Uri.UnescapeDataString(path.Substring(6))), path.EndsWith(".mp4") ? "video/mp4" : "application/octet-stream");
 				else
 					Send(context.Response, 404, Encoding.UTF8.GetBytes("no file " + path), "text/plain");
 				return;

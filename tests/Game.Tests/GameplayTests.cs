@@ -122,6 +122,16 @@ namespace Game.Tests
 			Touch(2, TouchPhase.Ended);
 		}
 
+		// The song ends by itself, its result dialog's Next goes on to the summary.
+		void ToSummary()
+		{
+			Assert.True(Player.RunUntil(() => Find<PostGameDialog>() != null, 3000));
+			Player.Run(300);
+			Press(Find<PostGameDialog>(), "Next");
+			Assert.True(Reaches("LevelSummaryScreen"));
+			Player.Run(60);
+		}
+
 		// The end banners the play shows.
 		GameObject[] Banners()
 		{
@@ -216,11 +226,7 @@ namespace Game.Tests
 			ToSongSelect();
 			PlayTile("L9001");
 			PlayPerfectly();
-			Assert.True(Player.RunUntil(() => Find<PostGameDialog>() != null, 3000));
-			Player.Run(300);
-			Press(Find<PostGameDialog>(), "Next");
-			Assert.True(Reaches("LevelSummaryScreen"));
-			Player.Run(60);
+			ToSummary();
 			Press(Find<LevelSummaryScreen>(), "Next");
 			Assert.True(Reaches("SongSelectScreen"));
 			Player.Run(60);
@@ -393,8 +399,10 @@ namespace Game.Tests
 			Assert.Equal(2, (int)play.hitEval.record.perfect);
 		}
 
+		// The after-game ad screen then offers its reward video (EndGame: 20 coins in the seeds), which pays when
+		// watched to its end.
 		[Fact]
-		public void ATrialOfASongNotOwnedEndsInTheTrialEndDialog()
+		public void ATrialOfASongNotOwnedEndsInTheTrialEndDialogThenTheAfterGameRewardVideoPays()
 		{
 			PlayFromSongSelect("L0003"); // not free, not owned: 4 keys easy offers a trial
 			Assert.Equal("trial", TheGame.Currency);
@@ -405,17 +413,53 @@ namespace Game.Tests
 			Assert.True(play.timer.isPausing);
 			Press(dialog, "CloseCall");
 			Assert.True(Reaches("AdAfterEndGameScreen"));
+			Player.Run(2);
+			AdAfterEndGameScreen screen = Find<AdAfterEndGameScreen>();
+			Assert.True(Player.RunUntil(() => screen.ignoreIncentAd.activeSelf, 600)); // its video cached
+			long coins = AccountPortal.CurrentAccountThapCoin;
+			screen.incentAd.TryShowCachedVideo(); // the watch button
+			Assert.True(Player.RunUntil(() => Find<IncentAdRewardDialog>() != null, 1200));
+			Settle();
+			Assert.Equal("+20", Find<IncentAdRewardDialog>().rewardAmountLabel.text);
+			Assert.Equal(coins + 20, AccountPortal.CurrentAccountThapCoin);
+			Assert.Equal(coins + 20, ServerBalance("ThapCoin"));
 		}
 
-		// The YouTube song's video never loads, and a song file taken away from the server is not found (404): each loading
+		// Video Beat's background video comes from the stand-in YouTube: it is the play's media (the song as long as the
+		// video), the play is judged from touches and finishes; the replay takes the cached video.
+		[Fact]
+		public void TheYoutubeSongPlaysWithItsDownloadedVideoAndItsReplayTakesTheCachedOne()
+		{
+			int watched = 0;
+			System.Action<string> count = s => { if (s == "watch") System.Threading.Interlocked.Increment(ref watched); };
+			GameServer.Handled += count;
+			PlayFromSongSelect("L9003");
+			Assert.True(play.timer.IsVideoMedia);
+			Assert.Equal(6f, play.timer.Media.Length);
+			PlayPerfectly();
+			Assert.Equal(16, (int)play.hitEval.record.perfect);
+			ToSummary();
+			Press(Find<LevelSummaryScreen>(), "Replay");
+			Player.Run(10);
+			Press(Find<PreGameDialog>(), "PlayCall_Free");
+			Playing();
+			GameServer.Handled -= count;
+			Assert.True(play.timer.IsVideoMedia);
+			Assert.Equal(1, watched);
+		}
+
+		// A video the stand-in YouTube does not list, and a song file taken away from the server (404): each loading
 		// offers Retry or Cancel, and Retry once the file is back plays.
 		[Fact]
-		public void TheYoutubeSongsVideoAndAMissingSongFileNeverLoadSoTheirLoadingOffersRetryOrCancel()
+		public void AnUnknownVideoAndAMissingSongFileNeverLoadSoTheirLoadingOffersRetryOrCancel()
 		{
+			lock (GameServer.Gate)
+				Tables.Get("Products").Get("L9003").Set("BackgroundVideoYoutubeId", "yt-unknown");
 			StartToSongSelect();
 			PlayCall("L9003");
 			Assert.True(Reaches("PlayLoadingScreen"));
 			Assert.True(Player.RunUntil(() => Find<UIMsgBox>() != null, 6000)); // tried twice
+			Assert.Equal("Cannot download the song", Box().title.text);
 			Assert.False(scenes.Contains("GamePlayScreen"));
 			UICamera.Click(Find<UIMsgBox>().GetComponentsInChildren<UIButtonMessage>()[1].gameObject); // Cancel
 			scenes.Clear();

@@ -230,6 +230,46 @@ namespace Game.Tests
 			Assert.False(Promotions.IsFSD("L0003"));
 		}
 
+		static ShopFreeVIPItemNewUI OpenFreeVip()
+		{
+			ShopDialogNewUI.Show(EasyShopType.VIP);
+			Player.Run(2);
+			Settle();
+			ShopFreeVIPItemNewUI item = UnityEngine.Object.FindObjectOfType<ShopFreeVIPItemNewUI>();
+			Wait(() => item.buttonRoot.activeSelf); // its ad cached
+			return item;
+		}
+
+		// The VIP tab's "Free 1 day": an ad closed early (the back key closes the shop under it) gets "Error 3535"; three
+		// ads watched to their end count 1/3, 2/3 and 3/3, then the server grants a day of VIP and the widget shows it.
+		[Fact]
+		public void TheFreeVipAdsWatchedToTheEndThreeTimesGrantADayOfVip()
+		{
+			ShopFreeVIPItemNewUI item = OpenFreeVip();
+			Assert.Equal("Free 1 day", item.rewardText.text);
+			item.Click();
+			Player.Run(120);
+			InputFeed.Press(KeyCode.Escape);
+			Wait(() => Box() != null);
+			Assert.Equal("Error 3535", Box().title.text);
+			Press(0);
+
+			item = OpenFreeVip();
+			Assert.Equal("0/3", item.progressLabel.text);
+			foreach (string count in new[] { "1/3", "2/3", "3/3" })
+			{
+				Wait(() => item.buttonRoot.activeSelf);
+				item.Click();
+				Wait(() => item.progressLabel.text == count); // the 15 s ad played to its end
+				Press(0);
+			}
+			Settle();
+			lock (GameServer.Gate)
+				Assert.InRange(Accounts.VipRemain(Accounts.Table.Get(AccountPortal.CurrentAccountID)), 86400 - 60, 86400);
+			Assert.True(VIPManagerInstance.Instance.IsActive());
+			Assert.Equal("1 day", ShopDialogNewUI.Instance.currencyWidgetVIP_prefab.valueLabel.text);
+		}
+
 		static Item AccountWith(string attr, object value)
 		{
 			return Accounts.Table.Get(AccountPortal.CurrentAccountID).Set(attr, value);

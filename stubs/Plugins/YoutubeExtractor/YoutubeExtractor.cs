@@ -1,6 +1,12 @@
-// Stand-in for YoutubeExtractor: no video can be reached, so the resolver finds no download and a download saves nothing.
+// Stand-in for YoutubeExtractor: a watch URL resolves to the streams that the stand-in YouTube lists for its video id
+// (the /watch route of this machine's stand-in server, at the port of the game's ThapsterConfig.json); an unknown id
+// lists none. The audio downloader saves nothing: it finishes at once without a file.
 using System;
 using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Net.Http;
+using Newtonsoft.Json.Linq;
 
 namespace YoutubeExtractor
 {
@@ -17,7 +23,16 @@ namespace YoutubeExtractor
 	{
 		public static IEnumerable<VideoInfo> GetDownloadUrls(string videoUrl, bool decryptSignature = true)
 		{
-			return new VideoInfo[0];
+			JObject config = JObject.Parse(File.ReadAllText(Path.Combine(AppContext.BaseDirectory, "ThapsterConfig.json")));
+			string watch = "http://127.0.0.1:" + new Uri((string)config["server1"]).Port + "/watch" + new Uri(videoUrl).Query;
+			using (HttpClient client = new HttpClient())
+			{
+				JArray streams = JArray.Parse(client.GetStringAsync(watch).Result);
+				return streams.Select(s => new VideoInfo
+				{
+					DownloadUrl = (string)s["url"], Resolution = (int)s["resolution"], AudioBitrate = (int)s["audioBitrate"], VideoExtension = (string)s["extension"]
+				}).ToList();
+			}
 		}
 
 		public static void DecryptDownloadUrl(VideoInfo videoInfo)

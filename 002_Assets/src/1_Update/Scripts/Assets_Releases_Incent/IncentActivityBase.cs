@@ -102,13 +102,14 @@ public abstract class IncentActivityBase : IIncentActivity
                 if (ConversionAttribute.TryParse(response.ParseStringResult("balanceType"), out balance))
                 {
                     balance.CurrentAmount = response.ParseIntResult("balanceValue", 0);
-                    CurrencyWidget.SyncAllWidgets();
                 }
                 long? vipTimeRemain = response.ParseLongResult("vipTimeRemain");
                 if (vipTimeRemain != null)
                 {
                     VIPManagerInstance.Instance.UpdateExpireTime(vipTimeRemain.Value);
                 }
+                CurrencyWidget.SyncAllWidgets();
+                CurrencyWidgetNewUI.SyncAllWidgets();
                 AccountIncentActivityTable.Instance.ddbTable.AppendResult(response.json, "ddbItem", true);
                 AccountIncentActivityTable.Instance.recordedTableVersion = response.ParseStringResult("incentActivityVersion");
                 AccountIncentActivityTable.Instance.SaveCacheFile();

@@ -19,12 +19,18 @@ public class ZendaToPlacement : AdPlacementBase {
 		}
 		option.OnEndedEvent = (success) => {
 			incentSuccess = success;
-			ended = true;
+			Ended();
 		};
 		option.OnFailedEvent = () => {
 			failed = true;
-			ended = true;
+			Ended();
 		};
+	}
+
+	// Asked as the session ends, the engine requests the placement's next ad then.
+	void Ended() {
+		ended = true;
+		ZendaTo.IsReady(placementId, option);
 	}
 
 	public override bool IsCached {
