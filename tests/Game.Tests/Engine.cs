@@ -67,7 +67,7 @@ namespace Game.Tests
 		}
 
 		// What a new run of the app on the same saved data starts from: nothing launched, no table in memory, no locale
-		// in use, the composer not yet started, the play's speed as TheGame starts it, the incentives made anew.
+		// in use, the composer not yet started, the play's speed as TheGame starts it, the incentives made anew, no back-key handler.
 		protected static void NewProcess()
 		{
 			typeof(AppLaunch).GetField("isLaunched", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, false);
@@ -76,6 +76,7 @@ namespace Game.Tests
 			TheGame.Speed_Multiplier = 1f;
 			typeof(IncentActivity).GetProperty("Instance").SetValue(null, new IncentActivity());
 			typeof(IncentActivity).GetMethod("Start", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(IncentActivity.Instance, null);
+			((System.Collections.IList)typeof(HardwareBack).GetField("handlers", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null)).Clear();
 			TableBase.UnloadAll();
 		}
 
