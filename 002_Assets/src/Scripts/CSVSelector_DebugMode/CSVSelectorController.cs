@@ -40,6 +40,7 @@ public class CSVSelectorController : MonoBehaviour {
         int indexlc = 0;
         GameObject GlobalManager_gb = GameObject.Find("GlobalManager");
         globalManager = GlobalManager_gb.GetComponent<GlobalManager>();
+        LocaleSetting.Init(string.Empty, null);
         foreach(LocaleStrings local in globalManager.supportedLocalString_prefabs)
         {
         	if (!localeDictTemp.ContainsKey(local.languageCode))
