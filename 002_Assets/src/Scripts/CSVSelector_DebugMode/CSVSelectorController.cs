@@ -41,6 +41,7 @@ public class CSVSelectorController : MonoBehaviour {
         GameObject GlobalManager_gb = GameObject.Find("GlobalManager");
         globalManager = GlobalManager_gb.GetComponent<GlobalManager>();
         LocaleSetting.Init(string.Empty, null);
+        AppRegionMeta.Active = new AppRegionMeta(string.Empty);
         foreach(LocaleStrings local in globalManager.supportedLocalString_prefabs)
         {
         	if (!localeDictTemp.ContainsKey(local.languageCode))
