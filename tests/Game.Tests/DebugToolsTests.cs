@@ -14,15 +14,18 @@ namespace Game.Tests
 	public class DebugToolsTests : EngineTest
 	{
 		readonly List<string> scenes = new List<string>();
+		readonly List<string> log = new List<string>();
 
 		public DebugToolsTests()
 		{
 			Player.SceneLoaded += scenes.Add;
+			Player.LogWritten += log.Add;
 		}
 
 		public override void Dispose()
 		{
 			Player.SceneLoaded -= scenes.Add;
+			Player.LogWritten -= log.Add;
 			base.Dispose();
 		}
 
@@ -73,6 +76,21 @@ namespace Game.Tests
 			Assert.Equal("Fine", english.ok);
 			Assert.Equal("No line.\nTry again.", english.connectionError);
 			Assert.True(Player.RunUntil(() => scenes.Contains("OptionsScreen"), 5));
+			Player.Run(2);
+			Assert.DoesNotContain(log, l => l.StartsWith("Exception: "));
+		}
+
+		[Fact]
+		public void CsvSelectorPreviewHidesTheUiRootAndCancelShowsItAgain()
+		{
+			Player.LoadScene("CSVSelectorController");
+			Player.Run(1);
+			var selector = UnityEngine.Object.FindObjectOfType<CSVSelectorController>();
+			selector.CallCSVPreview();
+			Assert.Null(GameObject.Find("UI Root"));
+			selector.OnCancel();
+			Assert.NotNull(GameObject.Find("UI Root"));
+			Assert.False(selector.CSVSelectorObject.activeSelf);
 		}
 	}
 }

@@ -67,11 +67,14 @@ namespace Game.Tests
 		}
 
 		// What a new run of the app on the same saved data starts from: nothing launched, no table in memory, no locale
-		// in use, the composer not yet started, the play's speed as TheGame starts it, the incentives made anew, no back-key handler.
+		// set up or in use, no active region, the composer not yet started, the play's speed as TheGame starts it, the
+		// incentives made anew, no back-key handler.
 		protected static void NewProcess()
 		{
 			typeof(AppLaunch).GetField("isLaunched", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, false);
 			typeof(Locale).GetProperty("Strings").SetValue(null, null);
+			typeof(LocaleSetting).GetProperty("SupportedLanguages").SetValue(null, null);
+			typeof(AppRegionMeta).GetField("_active", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
 			typeof(MidiComposer).GetField("firstInstance", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, true);
 			TheGame.Speed_Multiplier = 1f;
 			typeof(IncentActivity).GetProperty("Instance").SetValue(null, new IncentActivity());
