@@ -35,6 +35,7 @@ namespace Game.Tests
 			row.Call();
 			Assert.True(ShopItemNewUI.PurchaseDialogInstance.notEnoughLayout.activeSelf);
 			ShopItemNewUI.PurchaseDialogInstance.Cancel();
+			Assert.True(Player.RunUntil(() => ShopItemNewUI.PurchaseDialogInstance == null, 120)); // closes once its tween ends
 
 			Grant("ThapPoint", 10);
 			row.UpdateUI();
@@ -46,6 +47,7 @@ namespace Game.Tests
 			Assert.Equal(1500, AccountPortal.CurrentAccountThapCoin);
 			Assert.Equal("1,500", ShopDialogNewUI.Instance.currencyWidgetCoin_prefab.valueLabel.text.Trim());
 			Assert.Equal("1,000 ThapCoins", row.valueLabel.text);
+			Assert.True(Player.RunUntil(() => ShopItemNewUI.PurchaseDialogInstance == null, 120));
 		}
 
 		[Fact]
@@ -112,6 +114,19 @@ namespace Game.Tests
 				Assert.Equal(type, ShopDialogNewUI.Instance.ShopType);
 				Assert.Superset(names.ToHashSet(), ShopDialogNewUI.Instance.itemRoot.GetComponentsInChildren<ShopItemNewUI>(true).Select(i => i.name).ToHashSet());
 			}
+			// the Items tab: each row's buy box closes on Cancel, and the tab's info button opens the items' info, which closes
+			ShopDialogNewUI.Instance.menuRoot.GetComponentsInChildren<ShopMenuItemNewUI>().Single(t => t.shopType == EasyShopType.Items).GetComponent<UnityEngine.UI.Button>().onClick.Invoke();
+			Settle();
+			foreach (ShopItemNewUI row in ShopDialogNewUI.Instance.itemRoot.GetComponentsInChildren<ShopItemNewUI>())
+			{
+				row.Call();
+				ShopItemNewUI.PurchaseDialogInstance.Cancel();
+				Assert.True(Player.RunUntil(() => ShopItemNewUI.PurchaseDialogInstance == null, 120));
+			}
+			ShopDialogNewUI.Instance.itemInfoButton.GetComponent<UnityEngine.UI.Button>().onClick.Invoke();
+			ItemInfoDialogNewUI info = UnityEngine.Object.FindObjectsOfType<ItemInfoDialogNewUI>().Single(d => d.transform.parent == null);
+			info.AnimateClose();
+			Assert.True(Player.RunUntil(() => info == null, 120));
 			ShopDialogNewUI.Instance.backButton.onClick.Invoke(); // closes once its tween ends
 			Assert.True(Player.RunUntil(() => ShopDialogNewUI.Instance == null, 120));
 
@@ -206,19 +221,30 @@ namespace Game.Tests
 			ThemeInfoDialogNewUI info = UnityEngine.Object.FindObjectOfType<ThemeInfoDialogNewUI>();
 			Assert.Equal("300", info.priceWidget.valueLabel.text.Trim());
 
-			info.Buy();
+			info.buyButton.onClick.Invoke(); // the dialog's own buttons
 			Press(0);
 			Settle();
 			Assert.Equal(200, AccountPortal.CurrentAccountThapCoin);
 			Assert.True(InventoryTable.Instance.HasProduct("S0002"));
 			Press(0);
 
-			info.setFavouriteButton.GetComponent<UnityEngine.UI.Button>().onClick.Invoke(); // the dialog's own buttons
+			info.setFavouriteButton.GetComponent<UnityEngine.UI.Button>().onClick.Invoke();
 			Assert.True(ShopNewUIHelper.IsThemeFavorite("S0002"));
 			Assert.Equal("S0002", UserTheme.LastSelectedTheme);
 			Assert.Equal("2/5", ShopDialogNewUI.Instance.themeFavouritedAmount.text);
 			info.removeFavouriteButton.GetComponent<UnityEngine.UI.Button>().onClick.Invoke();
 			Assert.Equal("1/5", ShopDialogNewUI.Instance.themeFavouritedAmount.text);
+			info.AnimateClose();
+			Assert.True(Player.RunUntil(() => info == null, 120));
+
+			// Ocean's 50 gems are more than the account has: the box's shop button opens the gem shop in place of the info
+			ShopDialogNewUI.Instance.itemRoot.GetComponentsInChildren<ShopItemNewUI>(true).Single(i => i.name == "S0003").Call();
+			info = UnityEngine.Object.FindObjectOfType<ThemeInfoDialogNewUI>();
+			info.buyButton.onClick.Invoke();
+			Press(0);
+			Settle();
+			Assert.Equal(EasyShopType.IAP, ShopDialogNewUI.Instance.ShopType);
+			Assert.True(Player.RunUntil(() => info == null, 120));
 		}
 
 		[Fact]
