@@ -174,6 +174,7 @@ namespace Game.Tests
 			// evolving needs the stardust, then the guardian evolves
 			dialog.guardians.items[0].Clicked();
 			Assert.Equal("Pico", dialog.guardianInfo.nameLabel.text);
+			Assert.Equal("+0", dialog.guardianInfo.ability_antiMiss_label.text); // not the Drummy's shown before
 			dialog.guardianInfo.SendMessage("Evolve");
 			Press(0);
 			Assert.Equal("G01", GuardianInstance.Get(ids[0]).GuardianId);

@@ -14,7 +14,7 @@ public class GuardianAbilityDex
     }
 
     /// <summary>
-    /// The abilities the guardian has at the level (those with a value).
+    /// The guardian's abilities at the level, each type (0 where it has none).
     /// </summary>
     public GuardianAbilityDexItem[] GetAbilities(int level)
     {
@@ -22,10 +22,7 @@ public class GuardianAbilityDex
         foreach (GuardianAbilityType type in Enum.GetValues(typeof(GuardianAbilityType)))
         {
             float value = GuardiansTable.Instance.GetGuardianAbilityValue(guardianId, level, type);
-            if (value != 0)
-            {
-                result.Add(new GuardianAbilityDexItem() { abilityType = type, abilityValue = value });
-            }
+            result.Add(new GuardianAbilityDexItem() { abilityType = type, abilityValue = value });
         }
         return result.ToArray();
     }
