@@ -230,7 +230,7 @@ namespace Game.Tests
 		[Fact]
 		public void BandShowsInPreGameAndACoinPlay_ItsGuardiansGainExp()
 		{
-			string[] ids = GiveGuardians("S0001", ("G01", 50, 3), ("G04", 0, 1));
+			string[] ids = GiveGuardians("S0001", ("G01", 100, 5), ("G04", 0, 1));
 			GuardianOrderCache.Set("S0001", new[] { ids[0], "", ids[1] });
 			lock (GameServer.Gate)
 				Tables.Get("Inventories").Put(new Item().Set("AccountId", AccountPortal.CurrentAccountID).Set("ProductId", "S0001").Set("IncubatingEgg", "Egg-1").Set("HatchExp", 175L));
@@ -254,11 +254,12 @@ namespace Game.Tests
 			Assert.True(Player.RunUntil(() => UnityEngine.Object.FindObjectOfType<PostGameDialog>() != null, 3000));
 			Settle();
 			PostGameDialogResultMetaGuardianInstance[] shown = PostGameDialog.Instance.ResultMeta.guardianInstances;
-			Assert.Equal(new[] { (50, GuardianInstance.Get(ids[0]).Exp), (0, GuardianInstance.Get(ids[1]).Exp) }, shown.Select(g => (g.guardianOldExp, g.guardianNewExp)));
+			Assert.Equal(new[] { (100, 100), (0, GuardianInstance.Get(ids[1]).Exp) }, shown.Select(g => (g.guardianOldExp, g.guardianNewExp))); // the maxed Pico's exp stops at its EvolveExp
 			Assert.True(shown[1].guardianNewExp > 0 && GuardianInstance.Get(ids[0]).Level == 1 + shown[0].guardianNewExp / 25);
 			var slots = PostGameDialog.Instance.guardianInstanceGrid.GetComponentsInChildren<PostGameDialogGuardianInstanceItem>();
 			Assert.Equal(new[] { "Pico", "Drummy", "" }, slots.Select(i => i.nameLabel.text)); // the post-game's slots, each with its exp bar
 			Assert.True(slots[1].HasExpAnimation && slots[1].expBar.gameObject.activeSelf && !slots[2].expBar.gameObject.activeSelf);
+			Assert.Equal("Max", slots[0].expBar.percentLabel.text);
 		}
 
 		[Fact]

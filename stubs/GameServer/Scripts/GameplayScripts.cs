@@ -114,10 +114,16 @@ namespace GameServerStandIn
 			r["expTotal"] = account.N("Exp");
 			r["tcGain"] = tcGain;
 			r["tcTotal"] = Wallet.Add(aid, "ThapCoin", tcGain);
-			// the band's guardians gain the song's exp (and the levels it makes); the theme's egg gains HatchExp and hatches at its IncubationExp
+			// the band's guardians gain the song's exp up to their EvolveExp (and the levels it makes); the theme's egg gains HatchExp and hatches at its IncubationExp
 			Table guardians = Tables.Open("AccountGuardians", "AccountId", "GuardianInstanceId");
-			List<Item> band = (play.S("GuardianInstanceIds") ?? "").Split(',').Select(id => guardians.Get(aid, id)).Where(g => g != null)
-				.Select(g => guardians.Put(g.Set("Exp", g.N("Exp") + expGain).Set("Level", GuardiansScripts.Level(g)).Set("LastUpdated", GameServer.UnixNow))).ToList();
+			var gains = new Dictionary<string, long>();
+			List<Item> band = (play.S("GuardianInstanceIds") ?? "").Split(',').Select(id => guardians.Get(aid, id)).Where(g => g != null).ToList();
+			foreach (Item g in band)
+			{
+				long exp = GuardiansScripts.ExpAfter(g, expGain);
+				gains[g.S("GuardianInstanceId")] = exp - g.N("Exp");
+				guardians.Put(g.Set("Exp", exp).Set("Level", GuardiansScripts.Level(g)).Set("LastUpdated", GameServer.UnixNow));
+			}
 			Table inventories = Tables.Open("Inventories", "AccountId", "ProductId");
 			Item theme = play.S("ThemeId") == null ? null : inventories.Get(aid, play.S("ThemeId"));
 			string egg = theme == null ? null : theme.S("IncubatingEgg");
@@ -147,7 +153,7 @@ namespace GameServerStandIn
 				r["inventoryVersion"] = inventories.VersionOf(aid);
 			}
 			r["guardians"] = band.Select(g => new Dictionary<string, object> { { "ddbItem", new Dictionary<string, object> { { "Item", g.Ddb } } },
-				{ "expGain", g.S("GuardianInstanceId") == r["hatchedGuardianInstanceId"] as string ? 0 : expGain } }).ToList();
+				{ "expGain", gains.ContainsKey(g.S("GuardianInstanceId")) ? gains[g.S("GuardianInstanceId")] : 0 } }).ToList();
 			r["accountGuardiansVersion"] = guardians.VersionOf(aid);
 		}
 

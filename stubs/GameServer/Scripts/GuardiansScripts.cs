@@ -57,6 +57,13 @@ namespace GameServerStandIn
 			return perLevel > 0 ? Math.Min(guardian.N("MaxLevel"), 1 + instance.N("Exp") / perLevel) : 1;
 		}
 
+		// A guardian's exp after a gain: it stops at its EvolveExp (its max level), where it can evolve.
+		internal static long ExpAfter(Item instance, long gain)
+		{
+			Item guardian = Guardians.Get(instance.S("GuardianId")) ?? new Item();
+			return Math.Max(instance.N("Exp"), Math.Min(instance.N("Exp") + gain, guardian.N("EvolveExp")));
+		}
+
 		static Item Instance(Request q, Reply r)
 		{
 			Item instance = AccountGuardians.Get(q.Aid, q["gdinstid"]);
