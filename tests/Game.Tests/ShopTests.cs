@@ -124,7 +124,9 @@ namespace Game.Tests
 				Assert.True(Player.RunUntil(() => ShopItemNewUI.PurchaseDialogInstance == null, 120));
 			}
 			ShopDialogNewUI.Instance.itemInfoButton.GetComponent<UnityEngine.UI.Button>().onClick.Invoke();
-			ItemInfoDialogNewUI info = UnityEngine.Object.FindObjectsOfType<ItemInfoDialogNewUI>().Single(d => d.transform.parent == null);
+			ItemInfoDialogNewUI info = UnityEngine.Object.FindObjectsOfType<ItemInfoDialogNewUI>().Single();
+			Player.Run(1);
+			Assert.Equal(2, info.itemRoot.childCount); // each item once
 			info.AnimateClose();
 			Assert.True(Player.RunUntil(() => info == null, 120));
 			ShopDialogNewUI.Instance.backButton.onClick.Invoke(); // closes once its tween ends

@@ -125,8 +125,8 @@ namespace UnityEngine.StandIn
 
 		static object Build(Type type, string name, JObject components, GameObject holder, bool nested = false)
 		{
-			// "prefab": false, scene content under a prefab's name
-			bool asset = PrefabName.IsMatch(name) && (bool?)components["prefab"] != false;
+			// "prefab": false, scene content under a prefab's name; true, a prefab under another name
+			bool asset = (bool?)components["prefab"] ?? PrefabName.IsMatch(name);
 			GameObject go = NewObject(name, holder != null && !asset ? holder : null);
 			go.isScopeRoot |= nested;
 			// "active": false, an object inactive until the code shows it
