@@ -33,8 +33,14 @@ public class ZendaToPlacement : AdPlacementBase {
 		ZendaTo.IsReady(placementId, option);
 	}
 
+	// A placement not ready sends the request the engine queued for it: the engine itself sends one only as a session ends.
 	public override bool IsCached {
-		get { return !string.IsNullOrEmpty(placementId) && ZendaTo.IsReady(placementId, option); }
+		get {
+			if (string.IsNullOrEmpty(placementId) || ZendaTo.IsReady(placementId, option))
+				return !string.IsNullOrEmpty(placementId);
+			ZendaToEngine.Instance.Scanner.ScanQueuedRequest();
+			return false;
+		}
 	}
 
 	public override bool IsShowing {
