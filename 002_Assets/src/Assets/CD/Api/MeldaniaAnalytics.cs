@@ -1,6 +1,7 @@
 using UnityEngine;
 
-// The game's analytics: who plays (set at launch and on account changes) and what they do, written to the log.
+// Stand-in for the maker's analytics service (the service cannot be had here): who plays (set at launch and on account
+// changes) and what they do, each event and screen written to the log.
 public static class MeldaniaAnalytics
 {
 	public static string UserId { get; private set; }
