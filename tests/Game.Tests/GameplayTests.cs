@@ -231,6 +231,28 @@ namespace Game.Tests
 			Assert.True(Reaches("SongSelectScreen"));
 		}
 
+		// The summary's ad shows after each play, also when the last summary's Done was pressed as soon as its ad closed.
+		[Fact]
+		public void EachPlaysSummaryShowsItsAdThoughTheLastDoneWasPressedAsItsAdClosed()
+		{
+			StartToSongSelect();
+			for (int play = 0; play < 2; play++)
+			{
+				PlayTile("L9001");
+				ToSummary();
+				Assert.True(Player.RunUntil(() => Object.FindObjectsOfType<ZendaToPlayerUIComponent>().Any(c => c.name.Contains("close") && c.callback != null), 600));
+				Object.FindObjectsOfType<ZendaToPlayerUIComponent>().First(c => c.name.Contains("close")).callback();
+				Press(Find<LevelSummaryScreen>(), "Next");
+				Assert.True(Reaches("AdAfterEndGameScreen"));
+				Player.Run(120);
+				Press(Find<AdAfterEndGameScreen>(), "NextCall");
+				Assert.True(Reaches("SongSelectScreen"));
+				Player.Run(60);
+			}
+			lock (GameServer.Gate)
+				Assert.Equal(2, Tables.Get("ZendaToEvents").Items.Where(e => e.S("CreativeId") == "CR_IMAGE_SUMMARY" && e.S("PlacementId") == "zt-summary").SelectMany(e => e.SS("Events")).Count(e => e == "Show"));
+		}
+
 		// The best of a play in the Thai region (its own leaderboard pool) shows in the song's info.
 		[Fact]
 		public void AThaiRegionPlaysBestShowsInSongInfo()
