@@ -458,6 +458,8 @@ namespace Game.Tests
 			Assert.Equal("+20", Find<IncentAdRewardDialog>().rewardAmountLabel.text);
 			Assert.Equal(coins + 20, AccountPortal.CurrentAccountThapCoin);
 			Assert.Equal(coins + 20, ServerBalance("ThapCoin"));
+			lock (GameServer.Gate) // the view's events, stored under the after-game placement
+				Assert.Equal(new[] { "zt-endgame" }, Tables.Get("ZendaToEvents").Items.Where(e => e.S("CreativeId").StartsWith("CR_INCENT")).Select(e => e.S("PlacementId")).Distinct());
 		}
 
 		// Video Beat's background video comes from the stand-in YouTube: it is the play's media (the song as long as the

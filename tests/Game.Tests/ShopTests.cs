@@ -282,6 +282,8 @@ namespace Game.Tests
 				Assert.InRange(Accounts.VipRemain(Accounts.Table.Get(AccountPortal.CurrentAccountID)), 86400 - 60, 86400);
 			Assert.True(VIPManagerInstance.Instance.IsActive());
 			Assert.Equal("1 day", ShopDialogNewUI.Instance.currencyWidgetVIP_prefab.valueLabel.text);
+			lock (GameServer.Gate) // the views' events, stored under the free-VIP placement
+				Assert.Equal(new[] { "zt-freevip" }, Tables.Get("ZendaToEvents").Items.Where(e => e.S("CreativeId").StartsWith("CR_INCENT")).Select(e => e.S("PlacementId")).Distinct());
 		}
 
 		static Item AccountWith(string attr, object value)
