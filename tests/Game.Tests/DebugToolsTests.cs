@@ -51,9 +51,25 @@ namespace Game.Tests
 			Assert.Equal("Success", UnityEngine.Object.FindObjectOfType<UIMsgBox>().title.text);
 		}
 
-		[Fact]
-		public void CsvSelectorLoadsTheChosenCsvIntoItsLocaleThenOpensOptions()
+		// on a fresh profile, and on a played one, which keeps its region and account
+		[Theory]
+		[InlineData(false)]
+		[InlineData(true)]
+		public void CsvSelectorLoadsTheChosenCsvIntoItsLocaleThenOpensOptions(bool played)
 		{
+			string account = null;
+			if (played)
+			{
+				GameServer.Reset();
+				GameServer.Start();
+				Player.LoadScene("AppLaunch");
+				Player.LoadScene("DebugTools");
+				ChooseDefaultRegion();
+				account = AccountPortal.CurrentAccountID;
+				Player.Reset();
+				NewProcess();
+				LocaleSetting.SetLocaleStrings(null);
+			}
 			string dir = Path.Combine(Path.GetTempPath(), "csv-selector-" + Environment.ProcessId);
 			Directory.CreateDirectory(Path.Combine(dir, "App", "Localization"));
 			File.WriteAllLines(Path.Combine(dir, "App", "Localization", "en.csv"), new[] { "languageCode,EN", "ok,Fine", "connectionError,No line.\\nTry again." });
@@ -78,6 +94,8 @@ namespace Game.Tests
 			Assert.True(Player.RunUntil(() => scenes.Contains("OptionsScreen"), 5));
 			Player.Run(2);
 			Assert.DoesNotContain(log, l => l.StartsWith("Exception: "));
+			if (played)
+				Assert.Equal(account, AccountPortal.CurrentAccountID);
 		}
 
 		[Fact]

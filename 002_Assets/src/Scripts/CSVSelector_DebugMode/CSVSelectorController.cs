@@ -40,8 +40,11 @@ public class CSVSelectorController : MonoBehaviour {
         int indexlc = 0;
         GameObject GlobalManager_gb = GameObject.Find("GlobalManager");
         globalManager = GlobalManager_gb.GetComponent<GlobalManager>();
+        ClientSettings.Initialize();
+        ServerSettings.Initialize();
+        TableBase.LoadAll();
         LocaleSetting.Init(string.Empty, null);
-        AppRegionMeta.Active = new AppRegionMeta(string.Empty);
+        if (!AppRegionMeta.HasSavedSelectedAppRegionId) AppRegionMeta.Active = new AppRegionMeta(string.Empty);
         foreach(LocaleStrings local in globalManager.supportedLocalString_prefabs)
         {
         	if (!localeDictTemp.ContainsKey(local.languageCode))
