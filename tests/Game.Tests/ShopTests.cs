@@ -127,6 +127,7 @@ namespace Game.Tests
 			ItemInfoDialogNewUI info = UnityEngine.Object.FindObjectsOfType<ItemInfoDialogNewUI>().Single();
 			Player.Run(1);
 			Assert.Equal(2, info.itemRoot.childCount); // each item once
+			Assert.Equal(new[] { "Auto-Perfect 3", "Auto perfect x 3", "Anti-Miss 5", "Anti-miss x 5" }, info.itemRoot.GetComponentsInChildren<UnityEngine.UI.Text>().Select(t => t.text));
 			info.AnimateClose();
 			Assert.True(Player.RunUntil(() => info == null, 120));
 			ShopDialogNewUI.Instance.backButton.onClick.Invoke(); // closes once its tween ends
@@ -218,7 +219,13 @@ namespace Game.Tests
 			ShopDialogNewUI.Show(EasyShopType.Skins);
 			Player.Run(2);
 			Settle();
-			ShopItemNewUI neon = ShopDialogNewUI.Instance.itemRoot.GetComponentsInChildren<ShopItemNewUI>(true).Single(i => i.name == "S0002");
+			Func<string, ShopItemNewUI> row = id => ShopDialogNewUI.Instance.itemRoot.GetComponentsInChildren<ShopItemNewUI>(true).Single(i => i.name == id);
+			// each row shows what applies: buy, Used, Set, the owned and VIP icons
+			Func<ShopItemNewUI, bool[]> shown = r => new[] { r.buyButtonSprite.gameObject.activeSelf, r.themeUsedButton.activeSelf, r.themeSetButton.activeSelf, r.ownedIcon.activeSelf, r.vipIcon.activeSelf };
+			ShopItemNewUI neon = row("S0002");
+			Assert.Equal(new[] { true, false, false, false, false }, shown(neon));
+			Assert.Equal(new[] { false, true, false, false, false }, shown(row("S0001"))); // free, in use
+			Assert.Equal(new[] { false, false, true, false, true }, shown(row("S0004"))); // free for VIP
 			neon.Call();
 			ThemeInfoDialogNewUI info = UnityEngine.Object.FindObjectOfType<ThemeInfoDialogNewUI>();
 			Assert.Equal("300", info.priceWidget.valueLabel.text.Trim());
@@ -228,6 +235,7 @@ namespace Game.Tests
 			Settle();
 			Assert.Equal(200, AccountPortal.CurrentAccountThapCoin);
 			Assert.True(InventoryTable.Instance.HasProduct("S0002"));
+			Assert.Equal(new[] { false, false, true, false, false }, shown(neon));
 			Press(0);
 
 			info.setFavouriteButton.GetComponent<UnityEngine.UI.Button>().onClick.Invoke();
