@@ -66,14 +66,22 @@ namespace Game.Tests
 			bool done = false;
 			AdNetwork.ShowAd(AdLocation.Splash, false, () => done = true, 0f, true);
 			Wait(() => UnityEngine.Object.FindObjectOfType<ZendaToImagePlayer>() != null);
-			ClickAdButton("close");
+			Player.Run(90); // its image takes clicks after 0.5 s, its close button after 1 s
+			// mouse clicks as the player's Update reads them: the image opens its link, the close button closes it
+			foreach (string clicked in new[] { "Image", "close" })
+			{
+				InputFeed.mousePosition = UnityEngine.Object.FindObjectsOfType<GUITexture>().First(g => g.name.Contains(clicked)).GetScreenRect().center;
+				InputFeed.ReleaseMouseButton(0);
+				Player.Run(1);
+			}
+			Assert.Contains("OpenURL: https://www.example.com/", log);
 			Func<List<string>> uploaded = () =>
 			{
 				lock (GameServer.Gate)
 					return Tables.Open("ZendaToEvents", "EventId").Items.Where(e => e.S("CreativeId") == "CR_IMAGE" && e.S("PlacementId") == "zt-splash").SelectMany(e => e.SS("Events")).ToList();
 			};
-			Wait(() => done && uploaded().Count == 4);
-			Assert.Equal(new[] { "Close", "Close_Image", "Show", "ShowImage" }, uploaded().OrderBy(e => e));
+			Wait(() => done && uploaded().Count == 8);
+			Assert.Equal(new[] { "Click", "Click_ImageLink", "Click_ImageLink_Unique", "Click_Unique", "Close", "Close_Image", "Show", "ShowImage" }, uploaded().OrderBy(e => e));
 			Assert.Empty(Directory.GetFiles(Meldania.Engine.Cache.MeldaniaCache.GetFullCachePath(ZendaToEventLogFile.LOG_FOLDER_RELATIVE)));
 		}
 
