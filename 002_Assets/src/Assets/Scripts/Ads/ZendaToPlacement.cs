@@ -36,8 +36,10 @@ public class ZendaToPlacement : AdPlacementBase {
 	// A placement not ready sends the request the engine queued for it: the engine itself sends one only as a session ends.
 	public override bool IsCached {
 		get {
-			if (string.IsNullOrEmpty(placementId) || ZendaTo.IsReady(placementId, option))
-				return !string.IsNullOrEmpty(placementId);
+			if (string.IsNullOrEmpty(placementId))
+				return false;
+			if (ZendaTo.IsReady(placementId, option))
+				return true;
 			ZendaToEngine.Instance.Scanner.ScanQueuedRequest();
 			return false;
 		}
