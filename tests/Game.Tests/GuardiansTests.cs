@@ -93,7 +93,7 @@ namespace Game.Tests
 			dialog.selectEgg.guardianEggShopAd.SendMessage("OpenEggShop");
 			Settle();
 			Grant("ThapCoin", 200);
-			EasyShopDialog.Instance.itemsGrid.GetComponentsInChildren<EasyShopItem>().Single(i => i.name == "ThapCoin_Egg-1_0").SendMessage("Call");
+			UICamera.Click(EasyShopDialog.Instance.itemsGrid.GetComponentsInChildren<EasyShopItem>().Single(i => i.name == "ThapCoin_Egg-1_0").buyButtonCollider.gameObject);
 			Press(0);
 			Settle();
 			Press(0);

@@ -32,14 +32,14 @@ namespace Game.Tests
 			ShopItemNewUI row = ShopDialogNewUI.Instance.itemRoot.GetComponentsInChildren<ShopItemNewUI>().Single();
 			Assert.Equal("1,000 ThapCoins", row.valueLabel.text);
 			Assert.Equal("10", row.priceWidget.valueLabel.text.Trim());
-			row.Call();
+			row.buyButtonSprite.onClick.Invoke();
 			Assert.True(ShopItemNewUI.PurchaseDialogInstance.notEnoughLayout.activeSelf);
 			ShopItemNewUI.PurchaseDialogInstance.Cancel();
 			Assert.True(Player.RunUntil(() => ShopItemNewUI.PurchaseDialogInstance == null, 120)); // closes once its tween ends
 
 			Grant("ThapPoint", 10);
 			row.UpdateUI();
-			row.Call();
+			row.buyButtonSprite.onClick.Invoke();
 			Assert.True(ShopItemNewUI.PurchaseDialogInstance.confirmLayout.activeSelf);
 			ShopItemNewUI.PurchaseDialogInstance.Purchase();
 			Settle();
@@ -119,7 +119,7 @@ namespace Game.Tests
 			Settle();
 			foreach (ShopItemNewUI row in ShopDialogNewUI.Instance.itemRoot.GetComponentsInChildren<ShopItemNewUI>())
 			{
-				row.Call();
+				row.buyButtonSprite.onClick.Invoke();
 				ShopItemNewUI.PurchaseDialogInstance.Cancel();
 				Assert.True(Player.RunUntil(() => ShopItemNewUI.PurchaseDialogInstance == null, 120));
 			}
@@ -130,6 +130,13 @@ namespace Game.Tests
 			Assert.Equal(new[] { "Auto-Perfect 3", "Auto perfect x 3", "Anti-Miss 5", "Anti-miss x 5" }, info.itemRoot.GetComponentsInChildren<UnityEngine.UI.Text>().Select(t => t.text));
 			info.AnimateClose();
 			Assert.True(Player.RunUntil(() => info == null, 120));
+			// the VIP tab's info button opens the VIP info, which closes
+			ShopDialogNewUI.Instance.menuRoot.GetComponentsInChildren<ShopMenuItemNewUI>().Single(t => t.shopType == EasyShopType.VIP).GetComponent<UnityEngine.UI.Button>().onClick.Invoke();
+			Settle();
+			ShopDialogNewUI.Instance.vipInfoButton.GetComponent<UnityEngine.UI.Button>().onClick.Invoke();
+			InfoDialogNewUI vipInfo = UnityEngine.Object.FindObjectsOfType<InfoDialogNewUI>().Single(d => d.GetType() == typeof(InfoDialogNewUI));
+			vipInfo.AnimateClose();
+			Assert.True(Player.RunUntil(() => vipInfo == null, 120));
 			ShopDialogNewUI.Instance.backButton.onClick.Invoke(); // closes once its tween ends
 			Assert.True(Player.RunUntil(() => ShopDialogNewUI.Instance == null, 120));
 
@@ -149,7 +156,7 @@ namespace Game.Tests
 		{
 			OpenEasyShop(EasyShopType.ThapPoint_ThapCoin);
 			EasyShopItem coins = EasyShopItems().Single();
-			coins.SendMessage("Call");
+			UICamera.Click(coins.buyButtonCollider.gameObject);
 			Press(0);
 			Settle();
 			Assert.Equal(0, AccountPortal.CurrentAccountThapPoint);
@@ -157,14 +164,14 @@ namespace Game.Tests
 			Assert.Equal(new[] { "0", "1,500" }, EasyShopDialog.Instance.GetComponentsInChildren<CurrencyWidget>().Select(w => w.valueLabel.text)); // the dialog's own widgets
 			Press(0);
 
-			coins.SendMessage("Call");
+			UICamera.Click(coins.buyButtonCollider.gameObject);
 			Press(0);
 			Player.Run(2);
 			Assert.Equal(EasyShopType.IAP, EasyShopDialog.Instance.ShopType);
 			CloseEasyShop();
 
 			OpenEasyShop(EasyShopType.Egg);
-			EasyShopItem("ThapCoin_Egg-1_0").SendMessage("Call");
+			UICamera.Click(EasyShopItem("ThapCoin_Egg-1_0").buyButtonCollider.gameObject);
 			Press(0);
 			Settle();
 			Assert.Equal(1300, AccountPortal.CurrentAccountThapCoin);
@@ -180,7 +187,7 @@ namespace Game.Tests
 		public void MoneyPurchasesAreRefusedUnpaidAndRedeemedWhenPaid()
 		{
 			OpenEasyShop(EasyShopType.IAP);
-			EasyShopItem("tp_pack_1").SendMessage("Call");
+			UICamera.Click(EasyShopItem("tp_pack_1").buyButtonCollider.gameObject);
 			Assert.True(Player.RunUntil(() => Box() != null, 10));
 			Assert.StartsWith("[605]", Box().title.text);
 			Press(0);
@@ -188,7 +195,7 @@ namespace Game.Tests
 			Assert.Equal(10, AccountPortal.CurrentAccountThapPoint);
 
 			StoreStandIn.PayNextPurchases(true);
-			EasyShopItem("tp_pack_1").SendMessage("Call");
+			UICamera.Click(EasyShopItem("tp_pack_1").buyButtonCollider.gameObject);
 			Settle();
 			Assert.Equal(110, AccountPortal.CurrentAccountThapPoint);
 			Assert.False(EasyShopDialog.Instance.Processing);
@@ -196,7 +203,7 @@ namespace Game.Tests
 			CloseEasyShop();
 
 			OpenEasyShop(EasyShopType.VIP);
-			EasyShopItem("vip_30").SendMessage("Call");
+			UICamera.Click(EasyShopItem("vip_30").buyButtonCollider.gameObject);
 			Settle();
 			Assert.True(VIPManagerInstance.Instance.IsActive());
 			Assert.InRange(VIPManagerInstance.Instance.TimeRemain(), 30 * 86400 - 60, 30 * 86400);
@@ -226,7 +233,7 @@ namespace Game.Tests
 			Assert.Equal(new[] { true, false, false, false, false }, shown(neon));
 			Assert.Equal(new[] { false, true, false, false, false }, shown(row("S0001"))); // free, in use
 			Assert.Equal(new[] { false, false, true, false, true }, shown(row("S0004"))); // free for VIP
-			neon.Call();
+			neon.buyButtonSprite.onClick.Invoke(); // the row's buy button
 			ThemeInfoDialogNewUI info = UnityEngine.Object.FindObjectOfType<ThemeInfoDialogNewUI>();
 			Assert.Equal("300", info.priceWidget.valueLabel.text.Trim());
 
@@ -246,9 +253,13 @@ namespace Game.Tests
 			Assert.Equal("1/5", ShopDialogNewUI.Instance.themeFavouritedAmount.text);
 			info.AnimateClose();
 			Assert.True(Player.RunUntil(() => info == null, 120));
+			neon.themeSetButton.GetComponent<UnityEngine.UI.Button>().onClick.Invoke(); // the row's own Set and Used
+			Assert.Equal("2/5", ShopDialogNewUI.Instance.themeFavouritedAmount.text);
+			neon.themeUsedButton.GetComponent<UnityEngine.UI.Button>().onClick.Invoke();
+			Assert.Equal("1/5", ShopDialogNewUI.Instance.themeFavouritedAmount.text);
 
 			// Ocean's 50 gems are more than the account has: the box's shop button opens the gem shop in place of the info
-			ShopDialogNewUI.Instance.itemRoot.GetComponentsInChildren<ShopItemNewUI>(true).Single(i => i.name == "S0003").Call();
+			ShopDialogNewUI.Instance.itemRoot.GetComponentsInChildren<ShopItemNewUI>(true).Single(i => i.name == "S0003").buyButtonSprite.onClick.Invoke();
 			info = UnityEngine.Object.FindObjectOfType<ThemeInfoDialogNewUI>();
 			info.buyButton.onClick.Invoke();
 			Press(0);
@@ -369,7 +380,7 @@ namespace Game.Tests
 		{
 			Grant("ThapPoint", 100);
 			OpenEasyShop(EasyShopType.Upgrades);
-			EasyShopItem("14").SendMessage("Call");
+			UICamera.Click(EasyShopItem("14").buyButtonCollider.gameObject);
 			Press(0);
 			Settle();
 			Press(0);
