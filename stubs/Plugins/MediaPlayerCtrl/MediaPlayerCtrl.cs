@@ -172,12 +172,8 @@ public class MediaPlayerCtrl : MonoBehaviour
 	{
 		int moov = FindBox(data, 0, data.Length, "moov");
 		int mvhd = FindBox(data, moov + 8, moov + BoxSize(data, moov), "mvhd");
-		int at = mvhd + 8;
-		bool wide = data[at] == 1; // version 1: 64-bit times and duration
-		at += wide ? 20 : 12;
-		long timescale = BigEndian(data, at, 4);
-		long length = BigEndian(data, at + 4, wide ? 8 : 4);
-		return (int)(length * 1000 / timescale);
+		long timescale = BigEndian(data, mvhd + 20, 4);
+		return (int)(BigEndian(data, mvhd + 24, 4) * 1000 / timescale);
 	}
 
 	static int FindBox(byte[] data, int from, int to, string type)
@@ -193,10 +189,6 @@ public class MediaPlayerCtrl : MonoBehaviour
 	static int BoxSize(byte[] data, int at)
 	{
 		long size = BigEndian(data, at, 4);
-		if (size == 1)
-			size = BigEndian(data, at + 8, 8);
-		else if (size == 0)
-			size = data.Length - at;
 		if (size < 8)
 			throw new InvalidDataException("bad box size");
 		return (int)size;
