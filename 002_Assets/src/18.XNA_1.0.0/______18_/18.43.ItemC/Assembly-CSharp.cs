@@ -98,7 +98,7 @@ public class AutoScreenshotComponent : MonoBehaviour
 
 	private void RenderFrame()
 	{
-		if (this.renderTarget == null)
+		if (this.renderTarget == null || this.cameraFrame == null)
 		{
 			return;
 		}
@@ -126,7 +126,7 @@ public class AutoScreenshotComponent : MonoBehaviour
 	{
 		get
 		{
-			if (this.renderTarget == null && !this.resultSaved && this.renderCount > 0)
+			if (this.renderTarget != null && !this.resultSaved && this.renderCount > 0)
 			{
 				this.SaveResult();
 			}
@@ -163,7 +163,7 @@ public class AutoScreenshotComponent : MonoBehaviour
 
 	public void TakeAndSchedule(float takeScreenshotInTheNextSeconds)
 	{
-		this.isTaking = true;
+		this.isTaking = false;
 		this.isScheduling = true;
 		this.Render();
 		this.countDown = takeScreenshotInTheNextSeconds;
