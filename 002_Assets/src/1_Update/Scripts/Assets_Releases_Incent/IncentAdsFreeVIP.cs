@@ -97,7 +97,7 @@ public class IncentAdsFreeVIP : IncentActivityBase
         if (string.IsNullOrEmpty(timeReset))
         {
             if (updateMaximumIndex)
-                signalMaximumIndex += signalMaximumIndex < signalMaximumArray.Length - 1 ? 1 : 0;
+                signalMaximumIndex += signalMaximumArray != null && signalMaximumIndex < signalMaximumArray.Length - 1 ? 1 : 0;
             PlayerPrefSettings.SetString("IncentAdsFreeVIP_TimeReset", DateTimeLib.ToUnixTime(DateTime.UtcNow).ToString());
         }
         else
@@ -111,7 +111,7 @@ public class IncentAdsFreeVIP : IncentActivityBase
                 PlayerPrefSettings.SetString("IncentAdsFreeVIP_TimeReset", DateTimeLib.ToUnixTime(DateTime.UtcNow).ToString());
             }
             else if (updateMaximumIndex)
-                signalMaximumIndex += signalMaximumIndex < signalMaximumArray.Length - 1 ? 1 : 0;
+                signalMaximumIndex += signalMaximumArray != null && signalMaximumIndex < signalMaximumArray.Length - 1 ? 1 : 0;
         }
         PlayerPrefSettings.SetString("IncentAdsFreeVIP_MaximumIndex", signalMaximumIndex.ToString());
     }
