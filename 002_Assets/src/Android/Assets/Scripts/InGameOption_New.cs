@@ -129,7 +129,7 @@ public class InGameOption_New : MonoBehaviour
 
 	int SpeedSliderStep(float speed)
 	{
-		string s = speed.ToString ("0.0");
+		string s = speed.ToString ("0.0", System.Globalization.CultureInfo.InvariantCulture);
 
 		switch (s) {
 		case "0.5":
