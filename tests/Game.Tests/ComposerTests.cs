@@ -273,5 +273,21 @@ namespace Game.Tests
 			Assert.Equal(Enumerable.Range(0, 10).Select(i => (i % 4, (float)i, i + 0.5f)), roots.Select(n => (n.lane, n.beat, n.end.Value.beat)));
 			Assert.Equal(20, Active.Length);
 		}
+
+		// The eighth chain on the top lanes still fits MIDI's note range, so the export goes through.
+		[Fact]
+		public void ExportsAnEighthChainOnTheTopLanes()
+		{
+			Open();
+			for (int i = 0; i < 9; ++i)
+				LevelNotesComposerComponent.instance.AddNote(6 - i % 2, i, 0.5f);
+			string folder = Path.Combine(Application.persistentDataPath, "top");
+			MidiExporter.ExportNow(folder);
+			LevelNotesComposerComponent.instance.CurrentState.notes = new LevelNotesCollection();
+			MidiImporter.ImportNow(Directory.GetFiles(Path.Combine(folder, "export")).Single());
+
+			var roots = Active.Where(n => n.isChainRoot).ToArray();
+			Assert.Equal(Enumerable.Range(0, 9).Select(i => (6 - i % 2, (float)i)), roots.Select(n => (n.lane, n.beat)));
+		}
 	}
 }

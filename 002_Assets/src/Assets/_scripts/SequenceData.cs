@@ -71,13 +71,13 @@ public static class SequenceData
 				keys[i].value2 = Mathf.Clamp(Mathf.RoundToInt((110 - note.Velocity) / 20f), 0, 5);
 				continue;
 			}
-			// Chains are numbered 1 to 8 in turn: the expected number starts a new chain, another continues its own.
+			// Chains are numbered 1 to 7 in turn: the expected number starts a new chain, another continues its own.
 			int parent = openChains[octave];
 			keys[i].isChained = true;
 			if (parent == -1 || octave == nextChain)
 			{
 				keys[i].rootId = i;
-				nextChain = octave % 8 + 1;
+				nextChain = octave % 7 + 1;
 			}
 			else
 			{

@@ -88,7 +88,7 @@ public class MidiExporter
             {
                 var noteId = sortedNotes[i].id;
                 chainValue = chainValue + 1;
-                if (chainValue == 9)
+                if (chainValue == 8)
                     chainValue = 1;
                 LevelNoteData? chainHead = notes[noteId];
                 do

@@ -20,7 +20,7 @@ public class MidiImporter
     }
 
     // Replaces the notes being edited with the file's, read as MidiExporter writes them: a tap at note 24 + lane key
-    // (its velocity the flick), chain segments an octave higher per chain (1 to 8 in turn); the tempo gives the bpm.
+    // (its velocity the flick), chain segments an octave higher per chain (1 to 7 in turn); the tempo gives the bpm.
     public static void ImportNow(string filePath)
     {
         MidiFile midiFile;
@@ -63,7 +63,7 @@ public class MidiImporter
             if (chainValue == nextChainValue || !chainEnds.ContainsKey(chainValue))
             {
                 notes.rawData[id].rootChainNoteId = id;
-                nextChainValue = chainValue % 8 + 1;
+                nextChainValue = chainValue % 7 + 1;
             }
             else
             {
