@@ -26,6 +26,8 @@ public class ThapsterPatchManager : MonoBehaviour {
                         // Remove the object
                         Destroy (itemSets[i].relateObject);
                         Instantiate (bundle.LoadAsset (relatedObject));
+                    } else {
+                        itemSets[i].relateObject.SetActive (true);
                     }
                 } else {
                     itemSets[i].relateObject.SetActive (true);
