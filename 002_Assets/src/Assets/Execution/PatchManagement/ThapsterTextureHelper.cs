@@ -51,8 +51,9 @@ public class ThapsterTextureHelper {
             }
 
             //Reset region size
-            float xOrigin = texture.transform.localScale.x;
-            float yOrigin = texture.transform.localScale.y;
+            RectTransform rectTransform = texture.GetComponent<RectTransform>();
+            float xOrigin = rectTransform.sizeDelta.x;
+            float yOrigin = rectTransform.sizeDelta.y;
             //Reset the region size for matching the x and y value
             if (yOrigin / xOrigin * expectedX < expectedY)
             {
@@ -63,7 +64,7 @@ public class ThapsterTextureHelper {
                 expectedX = xOrigin / yOrigin * expectedY;
             }
             //Set the area of the texture region
-            texture.transform.localScale = new Vector3(expectedX, expectedY, texture.transform.localScale.z);
+            rectTransform.sizeDelta = new Vector2(expectedX, expectedY);
         }
     }
 }
