@@ -291,7 +291,7 @@ namespace GameServerStandIn
 			Form = Parse(Body, true);
 		}
 
-		// The client joins query values raw (no per-value escaping), then escapes the whole URL.
+		// The client escapes the characters a URL cannot hold raw; some values it escapes itself (AccountSync).
 		static Dictionary<string, string> Parse(string text, bool plusIsSpace)
 		{
 			Dictionary<string, string> fields = new Dictionary<string, string>();

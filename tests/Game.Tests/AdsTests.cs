@@ -145,6 +145,19 @@ namespace Game.Tests
 			Assert.StartsWith("Guest", ClientSettings.GetCurrentAccountDisplayName(true));
 		}
 
+		// A name with the characters a query is split on reaches the server whole.
+		[Fact]
+		public void AFacebookNameWithAnAmpersandReachesTheServerWhole()
+		{
+			string settings = Path.Combine(Application.persistentDataPath, "plugins.json");
+			File.WriteAllText(settings, "{ \"facebook\": { \"name\": \"Tom & Jerry+1\" } }");
+			Environment.SetEnvironmentVariable("PLUGINS_SETTINGS", settings);
+			StartToHome();
+			FacebookSignIn button = SignIn();
+			Assert.Equal("Tom & Jerry+1", Row("Accounts", AccountPortal.CurrentAccountID).S("DisplayName"));
+			Assert.EndsWith("Tom & Jerry+1", button.displayName.playerName.text);
+		}
+
 		[Fact]
 		public void ThePreGameLeaderboardShowsTheFriendsBestScoresThenTheGlobalRanking()
 		{

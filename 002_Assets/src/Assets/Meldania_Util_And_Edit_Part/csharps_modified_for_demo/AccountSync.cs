@@ -65,23 +65,28 @@ public static class AccountSync
 	public static DatabaseHubTransaction FacebookLogin(string facebookId, FacebookConnectResult fb, System.Action<AccountSyncResponse> callback)
 	{
 		if (!string.IsNullOrEmpty(fb.email))
-			fb.email = fb.email.Replace("@", "%40");
+			fb.email = Uri.EscapeDataString(fb.email);
 
 		return Call(
 			null,
 			ServerScripts.Core_FacebookLogin,
 			 "&fid=" + facebookId +
 			 "&fe=" + fb.email +
-			 "&fn=" + fb.name +
-			 "&fbd=" + fb.birthday +
-			 "&fgd=" + fb.gender +
-			 "&flc=" + fb.locale +
-			 "&ftz=" + fb.timezone +
+			 "&fn=" + EscapeParam(fb.name) +
+			 "&fbd=" + EscapeParam(fb.birthday) +
+			 "&fgd=" + EscapeParam(fb.gender) +
+			 "&flc=" + EscapeParam(fb.locale) +
+			 "&ftz=" + EscapeParam(fb.timezone) +
 			 "&fan=" + fb.agerange_min +
 			 "&fax=" + fb.agerange_max,
 			 true,
 			 HandleFacebookLoginResult,
 			 callback);
+	}
+	
+	static string EscapeParam(object value)
+	{
+		return value == null ? "" : Uri.EscapeDataString(value.ToString());
 	}
 	
 	public static void Logout(System.Action<AccountSyncResponse> callback)

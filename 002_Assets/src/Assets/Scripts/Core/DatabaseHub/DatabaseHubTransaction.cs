@@ -58,7 +58,7 @@ public class DatabaseHubTransaction
 				form.AddField(field.Key, field.Value);
 		}
 		EncodeHelper.Setup(form, requestUrl);
-		www = new WWW(Uri.EscapeUriString(requestUrl), form);
+		www = new WWW(new Uri(requestUrl).AbsoluteUri, form);
 	}
 
 	internal void Update()
