@@ -89,10 +89,10 @@ public class ZendaToTargeting
 		if (Gender != ZendaToGender.Unknown && serverTargeting.Gender != ZendaToGender.Unknown && Gender != serverTargeting.Gender)
 			return false;
 		// Min Age
-		if (MinAge != 0 && MinAge <= serverTargeting.MinAge)
+		if (MinAge != 0 && MinAge < serverTargeting.MinAge)
 			return false;
 		// Max Age
-		if (MaxAge != 0 && MaxAge >= serverTargeting.MaxAge)
+		if (MaxAge != 0 && MaxAge > serverTargeting.MaxAge)
 			return false;
 		// Creative format
 		if (CreativeFormat != ZendaToCreativeFormat.NotSpecified)
