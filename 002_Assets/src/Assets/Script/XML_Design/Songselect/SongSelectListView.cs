@@ -47,7 +47,7 @@ public class SongSelectListView : MonoBehaviour
 
         allProductId.Clear();
 
-        isInit = true;
+        isInit = false;
 
         currentPage = s_currentPage;
 
