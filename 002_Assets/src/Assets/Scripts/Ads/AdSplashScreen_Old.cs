@@ -16,6 +16,7 @@ public class AdSplashScreen_Old : MonoBehaviour {
 	private bool IsZendaToEventLoad;
 
 	bool skipping;
+	bool leaving;
 
 	void Start() {
 		IsZendaToEventLoad = false;
@@ -70,7 +71,8 @@ public class AdSplashScreen_Old : MonoBehaviour {
 			skipping = true;		
 		
 		length -= Time.deltaTime;
-		if (length < 0f || (skipping && Time.timeSinceLevelLoad > 1f)) {
+		if (!leaving && (length < 0f || (skipping && Time.timeSinceLevelLoad > 1f))) {
+			leaving = true;
 			ScreenFader.FadeIn(3f, delegate {
 				SceneManager.LoadScene(typeof(HomeScreen).Name);
 			});
