@@ -96,6 +96,17 @@ namespace Game.Tests
 			Assert.DoesNotContain(log, l => l.StartsWith("Exception: "));
 			if (played)
 				Assert.Equal(account, AccountPortal.CurrentAccountID);
+			else
+			{
+				// a region with no entry of its own: Options' Back to song select, then its Escape to the home menu
+				UnityEngine.Object.FindObjectOfType<OptionsScreen>().OnClickBack();
+				Assert.True(Player.RunUntil(() => scenes.Contains("SongSelectScreen"), 600));
+				Player.Run(60);
+				InputFeed.Press(KeyCode.Escape);
+				Assert.True(Player.RunUntil(() => scenes.Contains("HomeScreen"), 600));
+				Player.Run(60);
+				Assert.DoesNotContain(log, l => l.StartsWith("Exception: "));
+			}
 		}
 
 		[Fact]

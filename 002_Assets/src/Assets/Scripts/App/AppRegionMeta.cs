@@ -121,31 +121,31 @@ public class AppRegionMeta
     public string GetAdApplicationId(AdNetworkType network)
     {
         string propertyName = network + "_" + PlatformString + "_ApplicationId";
-        return ddbItem.GetAttribute(propertyName);
+        return ddbItem == null ? null : ddbItem.GetAttribute(propertyName);
     }
 
     public string GetAdSecurityKey(AdNetworkType network)
     {
         string propertyName = network + "_" + PlatformString + "_SecurityKey";
-        return ddbItem.GetAttribute(propertyName);
+        return ddbItem == null ? null : ddbItem.GetAttribute(propertyName);
     }
 
     public string GetAdId(AdNetworkType network, AdLocation location)
     {
         string propertyName = network + "_" + PlatformString + "_" + location + "_Id";
-        return ddbItem.GetAttribute(propertyName);
+        return ddbItem == null ? null : ddbItem.GetAttribute(propertyName);
     }
 
     public string GetZendaToSplashPlacementId()
     {
         string propertyName = AdNetworkType.ZendaTo + "_" + PlatformString + "_Splash_Id";
-        return ddbItem.GetAttribute(propertyName);
+        return ddbItem == null ? null : ddbItem.GetAttribute(propertyName);
     }
 
     public int GetAdWeight(AdNetworkType network, AdLocation location)
     {
         string propertyName = network + "_" + PlatformString + "_" + location + "_Weight";
-        string weight = ddbItem.GetAttribute(propertyName);
+        string weight = ddbItem == null ? null : ddbItem.GetAttribute(propertyName);
         int output;
         int.TryParse(weight, out output);
         return output;
@@ -154,30 +154,30 @@ public class AppRegionMeta
     public bool GetAdIgnoreLevel(AdNetworkType network, AdLocation location)
     {
         string propertyName = network + "_" + PlatformString + "_" + location + "_IgnoreLevel";
-        return ddbItem.GetAttribute(propertyName) == "Yes";
+        return ddbItem != null && ddbItem.GetAttribute(propertyName) == "Yes";
     }
 
     public bool GetAdIgnoreVIP(AdNetworkType network, AdLocation location)
     {
         string propertyName = network + "_" + PlatformString + "_" + location + "_IgnoreVIP";
-        return ddbItem.GetAttribute(propertyName) == "Yes";
+        return ddbItem != null && ddbItem.GetAttribute(propertyName) == "Yes";
     }
 
     public bool IsAdAllowMultiple(AdNetworkType network)
     {
-        return ddbItem.GetAttribute(network + "_AllowMultipleAds") == "Yes";
+        return ddbItem != null && ddbItem.GetAttribute(network + "_AllowMultipleAds") == "Yes";
     }
 
     public string GetZendaToPreTileInPlacementId()
     {
         string propertyName = AdNetworkType.ZendaTo + "_" + PlatformString + "_TileIn_Id";
-        return ddbItem.GetAttribute(propertyName);
+        return ddbItem == null ? null : ddbItem.GetAttribute(propertyName);
     }
 
     public string GetZendaToPostTileInPlacementId()
     {
         string propertyName = AdNetworkType.ZendaTo + "_" + PlatformString + "_TileInAfter_Id";
-        return ddbItem.GetAttribute(propertyName);
+        return ddbItem == null ? null : ddbItem.GetAttribute(propertyName);
     }
 
     #endregion
@@ -195,6 +195,7 @@ public class AppRegionMeta
     public List<Sponsor> GetSponsorsList()
     {
         List<Sponsor> result = new List<Sponsor>();
+        if (ddbItem == null) return result;
         string[] sponsorNames = ddbItem.GetAttributes("Sponsors");
         foreach (string sponsorName in sponsorNames)
         {
@@ -253,6 +254,7 @@ public class AppRegionMeta
     public List<AdNetworkTable.AdWeight> GetAdCandidates(AdLocation location)
     {
         List<AdNetworkTable.AdWeight> candidates = new List<AdNetworkTable.AdWeight>();
+        if (ddbItem == null) return candidates;
         string[] adNetworkNames = ddbItem.GetAttributes("AdNetworks");
         foreach (string adNetworkName in adNetworkNames)
         {
@@ -304,6 +306,7 @@ public class AppRegionMeta
     public List<SongFilterTabMeta> GetSongFilterTabs()
     {
         List<SongFilterTabMeta> filterTabs = new List<SongFilterTabMeta>();
+        if (ddbItem == null) return filterTabs;
 
         string[] filterNames = ddbItem.GetAttributes("SongFilters");
         foreach (string filterName in filterNames)
