@@ -233,7 +233,7 @@ public static class CurrencyHelper
         if(components.Length == 2)
         {
             float b;
-            if (!float.TryParse("0." + components[1], out b))
+            if (!float.TryParse("0." + components[1], System.Globalization.NumberStyles.Float, System.Globalization.CultureInfo.InvariantCulture, out b))
             {
                 speed = 1;
                 return false;
