@@ -236,7 +236,7 @@ public class Download
         bool exists = false;
         {
             //local path
-            cachePath = Path.Combine(cacheLocation, fileName);
+            cachePath = Path.Combine(cacheLocation, GetCacheFileName(fileName, fileVersion));
 
             //test if exists
             exists = FileIOHelper.FileExists(cachePath);
