@@ -268,6 +268,22 @@ namespace Game.Tests
 			Assert.True(Player.RunUntil(() => info == null, 120));
 		}
 
+		// Sorting the themes opens the shop anew in place: its caller hears of the close once, when it closes.
+		[Fact]
+		public void SortingTheThemesLeavesTheShopOpenForItsCaller()
+		{
+			int closed = 0;
+			ShopDialogNewUI.Show(EasyShopType.Skins, () => closed++);
+			Player.Run(2);
+			Settle();
+			ShopDialogNewUI.Instance.themeSortingDropdown.value = 1;
+			Player.Run(2);
+			Settle();
+			Assert.Equal(0, closed);
+			ShopDialogNewUI.Instance.SendMessage("CloseCall");
+			Assert.Equal(1, closed);
+		}
+
 		[Fact]
 		public void SongBoughtWithGemsLockedByLevelUnlessVipAndFreeOfTheDay()
 		{

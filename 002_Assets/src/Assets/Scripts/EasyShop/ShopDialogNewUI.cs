@@ -1427,6 +1427,10 @@ redeemErrorCount = 0;
     {
         if (_instance != null)
         {
+            if (_instance.onClosed == onClosed)
+            {
+                _instance.onClosed = null;
+            }
             _instance.Close();
             _instance = null;
         }
