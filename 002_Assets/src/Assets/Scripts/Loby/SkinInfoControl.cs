@@ -84,10 +84,21 @@ public class SkinInfoControl : MonoBehaviour
             skinIcon.enabled = false;
             lodingIcon.SetActive(true);
         }
+        if (retryDownload && !downloading)
+        {
+            retryDelay -= Time.deltaTime;
+            if (retryDelay <= 0f)
+            {
+                int errorCount = downloadErrorCount;
+                DownLoadScreenShot();
+                downloadErrorCount = errorCount;
+            }
+        }
     }
 
     private void ClearUI()
     {
+        productIcon = null;
         screenShot.mainTexture = defaultScreenShot;
         currentSkinId = null;
         skinName.text = string.Empty;
