@@ -37,6 +37,7 @@ namespace Meldania.Ad.IO {
         }
 
         void Decompress() {
+            try {
             Thread.Sleep(100);
 
             var destinationPath = admeta.ExtractFolder;
@@ -52,6 +53,10 @@ namespace Meldania.Ad.IO {
             ZendaToHelper.Save(SuccessFileMarkPath, new byte[] { });
 
             Thread.Sleep(100);
+            } catch (Exception e) {
+                Debug.LogException(e);
+                loadExtractedFilesAfterUnzip = false;
+            }
 
             decompressDone = true;
         }
