@@ -64,6 +64,7 @@ public class ItemPurchaseDialogNewUI : InfoDialogNewUI
         notEnoughDescription.text = description;
 
         goShopCallback = confirmCallback;
+        this.cancelCallback = cancelCallback;
 
         isReady = true;
     }
