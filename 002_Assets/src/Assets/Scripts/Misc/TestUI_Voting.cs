@@ -17,6 +17,14 @@ public class TestUI_Voting : MonoBehaviour {
 
     void CallBack(SongVotingSearchResult data)
     {
+        foreach (Transform child in content)
+        {
+            if (child != this.item.transform)
+            {
+                Destroy(child.gameObject);
+            }
+        }
+
         if (data.items == null)
         {
             return;
