@@ -119,7 +119,7 @@ public class AccountScoresTable : TableBase
 		if (!string.IsNullOrEmpty(val))
 		{
 			float value;
-			if (float.TryParse(val, out value))
+			if (float.TryParse(val, System.Globalization.NumberStyles.Float, System.Globalization.CultureInfo.InvariantCulture, out value))
 			{
 				return value;
 			}
