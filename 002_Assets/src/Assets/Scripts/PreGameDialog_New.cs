@@ -673,6 +673,7 @@ public class PreGameDialog_New : MonoBehaviour {
 				MsgBox.TwoOptions(Locale.Strings.warning, Locale.Strings.warning_streamingVideo, Locale.Strings.play, Locale.Strings.cancel, delegate {
 					MeldaniaAnalyticsTagManager.TrackEventMobileDataWarningConfirm();
 
+					TheGame.PlayByWatchAds = true;
 					DoPlayFree();
 				}, delegate {
 					MeldaniaAnalyticsTagManager.TrackEventMobileDataWarningCancel();
