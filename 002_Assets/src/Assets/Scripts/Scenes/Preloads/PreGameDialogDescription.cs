@@ -159,7 +159,7 @@ public class PreGameDialogDescription : MonoBehaviour {
 
     void Update()
     {
-        if (lastSetPreGameItem.IsSkin && skinIcon.enabled && skinIcon.mainTexture == null && lastSetPreGameItem.productIcon.Icon.mainTexture != null)
+        if (lastSetPreGameItem != null && lastSetPreGameItem.IsSkin && skinIcon.enabled && skinIcon.mainTexture == null && lastSetPreGameItem.productIcon.Icon.mainTexture != null)
         {
             skinIcon.mainTexture = lastSetPreGameItem.productIcon.Icon.mainTexture;
         }
