@@ -261,7 +261,7 @@ public class PreGameItem : MonoBehaviour
     {
 		var sponsorThemeId = AppRegionMeta.Active.GetSponsor(TheGame.LevelId).ThemeId;
 
-		if(ToggledOn && !string.IsNullOrEmpty(sponsorThemeId))
+		if(ToggledOn && IsSkin && !string.IsNullOrEmpty(sponsorThemeId) && sponsorThemeId == skin.GetHashKey())
 		{
 			Debug.Log("Cannot unselect sponsor theme.");
 			return;
