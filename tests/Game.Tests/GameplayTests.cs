@@ -1,3 +1,4 @@
+using System.Globalization;
 using System.IO;
 using System.Linq;
 using System.Reflection;
@@ -269,6 +270,30 @@ namespace Game.Tests
 			Assert.True(Reaches("SongInfoScreen"));
 			Player.Run(60);
 			Assert.Equal("1000000", Find<SongInfoControl>().highScore.text);
+		}
+
+		// On a device that writes decimals with a comma, a play's accuracy reaches the server and comes back as it was.
+		[Fact]
+		public void APlaysAccuracyOnACommaDecimalDeviceIsRecordedAsItWas()
+		{
+			CultureInfo culture = CultureInfo.CurrentCulture;
+			CultureInfo.CurrentCulture = new CultureInfo("de-DE");
+			try
+			{
+				PlayFromSongSelect("L9001");
+				for (int lane = 0; lane < 3; lane++)
+				{
+					StepTo(4f + lane);
+					Touch(lane, TouchPhase.Began);
+					Touch(lane, TouchPhase.Ended);
+				}
+				Assert.True(Player.RunUntil(() => Find<PostGameDialog>() != null, 3000));
+				Assert.Equal(3f / 16f, AccountScoresTable.Instance.GetBestAccuracy(false, "L9001", Lane.lane4, Difficulty.easy));
+			}
+			finally
+			{
+				CultureInfo.CurrentCulture = culture;
+			}
 		}
 
 		// Home > Options > Calibrate: taps a tenth of a second after the beat; back through the options and song select

@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 
 public static class ScoreSubmit
 {
@@ -43,7 +44,7 @@ public static class ScoreSubmit
 				"&ss=" + score +
 				"&sc=" + combo +
 				"&sp=" + perfect +
-				"&acy=" + accuracy +
+				"&acy=" + accuracy.ToString (CultureInfo.InvariantCulture) +
 				"&m=" + GameModeKeys.GetModeString (mode) +
 				"&d=" + difficulty;
 		
