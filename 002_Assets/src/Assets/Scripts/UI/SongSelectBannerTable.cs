@@ -41,6 +41,11 @@ public class SongSelectBannerTable : MonoBehaviour
             textureArray[i] = bannerInfo[i].texture;
         }
         bannerTextures = textureArray;
+        if (count > 0)
+        {
+            primary.SetTexture(bannerTextures[currentIndex % count]);
+            secondary.SetTexture(bannerTextures[(currentIndex + 1) % count]);
+        }
         isNeedReposition = true;
     }
 
