@@ -18,7 +18,7 @@ public static class PlayerPrefSettings
 	public static bool IsFloat(string key)
 	{
 		float val = PlayerPrefs.GetFloat(key);
-		return PlayerSettingsTable.Instance.Verify(key, val.ToString());
+		return PlayerSettingsTable.Instance.Verify(key, val.ToString("0.0000"));
 	}
 
 	public static System.Object Get(string key)
