@@ -206,6 +206,7 @@ public class ProductsTable : TableBase
 			{
 				if(!PlayerPrefSettings.WrapGetBool("Skin_LoadDefaultFavorite", false))
 				{
+					loadDefaultFlag = true;
 					if(IsDefaultSkin(item.GetHashKey()))
 					{
 						loadDefaultFlag = true;
