@@ -87,6 +87,7 @@ public class ProfileTrophiesSetTable : MonoBehaviour, IProfileTrophiesSortAndFil
 		}
 		
 		widgets.Clear();
+		if(currentActive != null) currentActive.Clear();
 		table.children.Clear();
 	}
 
