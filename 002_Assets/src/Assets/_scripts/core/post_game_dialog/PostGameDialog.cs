@@ -82,7 +82,9 @@ public class PostGameDialog : MonoBehaviour
 
 	private void OnDestroy()
 	{
-		Instance = null;
+		if (Instance == this) {
+			Instance = null;
+		}
 	}
 
 	private void SetResultMeta(PostGameDialogResultMeta resultMeta)
