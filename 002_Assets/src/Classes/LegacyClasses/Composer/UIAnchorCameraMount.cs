@@ -5,7 +5,7 @@ public class UIAnchorCameraMount : MonoBehaviour {
 
     void Awake () {
         UIAnchor anchor = GetComponent<UIAnchor>();
-        anchor.uiCamera = GameObject.Find("Camera1").GetComponent<Camera>();
+        anchor.uiCamera = GameObject.Find(cameraName).GetComponent<Camera>();
         GameObject.Destroy (this);
     }
 }
