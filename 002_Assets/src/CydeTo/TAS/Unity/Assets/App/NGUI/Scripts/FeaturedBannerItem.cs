@@ -11,7 +11,8 @@ public class FeaturedBannerItem : MonoBehaviour {
 		group.ClearList ();
 		group.SelectItem (null);
 
-		foreach (Transform child in content.gameObject.GetComponent<Transform>()) {
+		for (int c = content.childCount - 1; c >= 0; c--) {
+			Transform child = content.GetChild (c);
 			if(child.gameObject != point_ori)
 			{
 				DestroyImmediate( child.gameObject );
