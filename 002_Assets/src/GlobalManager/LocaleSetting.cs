@@ -162,7 +162,7 @@ public static class LocaleSetting
         }
         else if (!SupportedLanguages.Contains(languageCode) && !SupportedLanguages.Contains(DefaultLanguage))
         {
-            languageCode = ClientLanguage;
+            languageCode = SupportedLanguages.Contains(ClientLanguage) || SupportedLanguages.Count == 0 ? ClientLanguage : SupportedLanguages[0];
         }
 
         ActiveLanguage = languageCode;
