@@ -196,6 +196,7 @@ public class LevelDownloadTransaction : ILevelAssets {
 		foreach (var pair in finishedLevelBundleTransactions)
 		{
 			var ab = pair.Value.www_downloadFile.assetBundle;
+			if (ab == null) { pair.Value.Dispose(); continue; }
             loadedLevelBundleAssets = ab.LoadAllAssets();
 
             downloadedLevelBundle.Add(pair.Key, ab);
@@ -206,6 +207,7 @@ public class LevelDownloadTransaction : ILevelAssets {
         foreach (var pair in finishedSkinBundleTransactions)
         {
             var ab = pair.Value.www_downloadFile.assetBundle;
+            if (ab == null) { pair.Value.Dispose(); continue; }
             loadedSkinBundleAssets = ab.LoadAllAssets();
 
             downloadedSkinBundle.Add(pair.Key, ab);
@@ -948,8 +950,6 @@ public class LevelDownloadTransaction : ILevelAssets {
                 guardianbundleFailCount++;
             }
         });
-
-        HasFileToDownload = false;
     }
 
     public void Dispose ()
