@@ -114,7 +114,7 @@ public static class AccountPortal
 
 			string format = "MM/dd/yyyy";
 			DateTime result;
-			if (DateTime.TryParseExact(data, format, null, System.Globalization.DateTimeStyles.None, out result))
+			if (DateTime.TryParseExact(data, format, System.Globalization.CultureInfo.InvariantCulture, System.Globalization.DateTimeStyles.None, out result))
 				return result;;
 			
 			return null;
