@@ -161,6 +161,8 @@ public class ShopFreeVIPItemNewUI : MonoBehaviour
 				{
 					MsgBox.OK("Error 3535", Locale.Strings.IncentAdReward_notFinish, null, true);
 					ThemeSong.Unmute();
+					showPleaseWaitMsg = true;
+					CacheNextAd();
 					return;
 				}
 
