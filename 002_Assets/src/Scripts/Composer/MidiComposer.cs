@@ -313,6 +313,8 @@ public class MidiComposer : MonoBehaviour
 			{
 				string stateName = binaryReader.ReadString();
 				var stateType = Type.GetType(stateName);
+				if (stateType == null || !stateToComponent.ContainsKey(stateType))
+					break;
 				if (stateType != null)
 				{
 					if (stateToComponent.ContainsKey(stateType))
