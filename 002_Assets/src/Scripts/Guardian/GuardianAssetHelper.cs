@@ -24,7 +24,7 @@ public static class GuardianAssetHelper {
 		waiting[name] = new List<Action<AssetBundle>>() { callback };
 		Download.S3Download_LevelBundle(name + GameModeKeys.PlatformSuffix, name + GameModeKeys.PlatformSuffix, null, ClientSettings.CacheAssetsLocation, null, (t) => {
 			// A bundle without the guardian's model is not the guardian's bundle.
-			bundle = t.HasError || !t.www_downloadFile.assetBundle.Contains(name) ? null : t.www_downloadFile.assetBundle;
+			bundle = t.HasError || t.www_downloadFile.assetBundle == null || !t.www_downloadFile.assetBundle.Contains(name) ? null : t.www_downloadFile.assetBundle;
 			if (bundle != null) {
 				bundles[name] = bundle;
 			}
