@@ -220,14 +220,19 @@ public class DdbTable
     private void PRIVATE_Add(DdbItem item)
     {
         Items.Add(item);
-        string key = item.GetHashKey() + item.GetRangeKey();
+        string key = MakeLookupKey(item.GetHashKey(), item.GetRangeKey());
         lookups.Add(key, item);
     }
     private void PRIVATE_Remove(DdbItem item)
     {
         Items.Remove(item);
-        string key = item.GetHashKey() + item.GetRangeKey();
+        string key = MakeLookupKey(item.GetHashKey(), item.GetRangeKey());
         lookups.Remove(key);
+    }
+    private static string MakeLookupKey(string hashKey, string rangeKey)
+    {
+        string h = hashKey ?? string.Empty;
+        return h.Length + ":" + h + rangeKey;
     }
 
     public void Replace(DdbItem item)
@@ -276,7 +281,7 @@ public class DdbTable
     public DdbItem GetItem(string hashKey, string rangeKey = null)
     {
         DdbItem result;
-        if (lookups.TryGetValue(hashKey + rangeKey, out result))
+        if (lookups.TryGetValue(MakeLookupKey(hashKey, rangeKey), out result))
         {
             return result;
         }
