@@ -35,7 +35,7 @@ public static class FlagManager {
                     ThapsterTextureHelper.MakePixelPerfect(sprite.gameObject, ref w, ref h);
                 }
             }
-            else
+            else if (!job.IsDoneSuccess)
             {
                 if (type == FlagType.Languages)
                 	faliedFlagLanguageList.Add (code);
