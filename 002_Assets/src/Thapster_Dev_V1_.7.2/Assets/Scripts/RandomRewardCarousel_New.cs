@@ -162,7 +162,7 @@ public class RandomRewardCarousel_New : MonoBehaviour
         // The highlight runs over the items, slowing down, and stops on the one received.
         if (items.Count > 0)
         {
-            int stepsLeft = Mathf.CeilToInt(spinLeft * spinLeft * 4f);
+            int stepsLeft = spinLeft > 0 ? Mathf.CeilToInt(spinLeft * spinLeft * 4f) : 0;
             int index = Mathf.Max(0, currentRewardSet.ReceivedItemEntryIndex) - stepsLeft;
             highlight.position = items[(index % items.Count + items.Count) % items.Count].transform.position;
         }
