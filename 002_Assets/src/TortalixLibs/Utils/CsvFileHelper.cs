@@ -35,7 +35,11 @@ namespace ReadWriteCsv
                 if (!firstColumn)
                     builder.Append(',');
                 
-                builder.AppendFormat("{0}", newValue.Replace("\n", "\\n"));
+                string escaped = newValue.Replace("\n", "\\n");
+                if (escaped.IndexOfAny(new char[] { '"', ',' }) != -1)
+                    builder.AppendFormat("\"{0}\"", escaped.Replace("\"", "\"\""));
+                else
+                    builder.AppendFormat("{0}", escaped);
                 firstColumn = false;
             }
 
