@@ -297,7 +297,7 @@ public class FacebookSignIn : MonoBehaviour
 
                     if (callback != null)
                     {
-                        callback(r.success);
+                        callback(r2.ok);
                     }
                 });
             }
