@@ -116,6 +116,8 @@ public class PlayLoadingScreen : MonoBehaviour
 				{
 					return false;
 				}
+				
+				return false;
 			}
 		}
 		
