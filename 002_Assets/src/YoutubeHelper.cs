@@ -89,11 +89,13 @@ namespace Meldania.Extra
                 Youtube.RequestVideo(videoId, preset, out videoInfo);
                 if (videoInfo != null)
                 {
-                    string savePath = Application.temporaryCachePath + "/" + videoId;
+                    string savePath = path;
+                    Directory.CreateDirectory(Path.GetDirectoryName(savePath));
                     var downloader = new YoutubeExtractor.AudioDownloader(videoInfo, savePath, "mp3");
                     downloader.DownloadFinished += (sender, e) => {
-                        if (onJobCreated != null) onJobCreated(null);
-                        callback(null);
+                        var ins = CreateLoadCachedVideoInstruction_Audio(videoId, preset, callback);
+                        var job = UnityIO.Load(ins);
+                        if (onJobCreated != null) onJobCreated(job);
                     };
                     downloader.Execute();
                 }
