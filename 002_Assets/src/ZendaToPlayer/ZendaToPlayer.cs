@@ -171,8 +171,12 @@ public abstract class ZendaToPlayer : MonoBehaviour
     {
         foreach (AudioSource gameSound in tempAudios)
         {
-            gameSound.mute = false;
+            if (gameSound != null)
+            {
+                gameSound.mute = false;
+            }
         }
+        tempAudios.Clear();
     }
 
     private void Update()
