@@ -45,11 +45,11 @@ public class ZendaToImagePlayer : ZendaToPlayer
 
 		// Check whether we have to wait the skip period
 		if(CreativeMeta.ContainsKey("imgskip")) {
-			SkipTimeLeft = float.Parse(CreativeMeta["imgskip"]);
+			SkipTimeLeft = float.Parse(CreativeMeta["imgskip"], System.Globalization.CultureInfo.InvariantCulture);
 		}
 		// Check whether the ad is supposed to be auto-closed
 		if(CreativeMeta.ContainsKey("autoclose")) {
-			CloseTimeLeft = float.Parse(CreativeMeta["autoclose"]);
+			CloseTimeLeft = float.Parse(CreativeMeta["autoclose"], System.Globalization.CultureInfo.InvariantCulture);
 			IsAutoClose = true;
 		}
 
