@@ -138,7 +138,7 @@ public static class ZendaToHelper {
         FileStream fileStream = null;
         bool hasError = false;
         try {
-            fileStream = File.OpenWrite(filePath);
+            fileStream = File.Create(filePath);
             fileStream.Write(data, 0, data.Length);
         } catch {
             hasError = true;
