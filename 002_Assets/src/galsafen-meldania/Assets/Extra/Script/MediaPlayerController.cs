@@ -139,6 +139,7 @@ public class MediaPlayerController : MonoBehaviour {
                 }
 
                 if (string.IsNullOrEmpty(url)) {
+                    requestingUrl = false;
                     StateStreaming = StreamingState.Error;
                     mediaPlayer.UnLoad();
                     return;
@@ -157,6 +158,7 @@ public class MediaPlayerController : MonoBehaviour {
                 }
 
                 if (string.IsNullOrEmpty(cachePath)) {
+                    requestingUrl = false;
                     StateStreaming = StreamingState.Error;
                     mediaPlayer.UnLoad();
                     return;
@@ -215,6 +217,7 @@ public class MediaPlayerController : MonoBehaviour {
         if (StateStreaming == StreamingState.Loading) {
             if (!requestingUrl) {
                 if (MediaPlayerState == MediaPlayerCtrl.MEDIAPLAYER_STATE.READY) {
+                    loadingThreshold = 0;
                     StateStreaming = (tryRecoverSinceHalt > 0 || changingYoutubeQuality) ? StreamingState.ReadyToResume : StreamingState.Streaming;
                     if (changingYoutubeQuality) {
                         mediaPlayer.Play();
