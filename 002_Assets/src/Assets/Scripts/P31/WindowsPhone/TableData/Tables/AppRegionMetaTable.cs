@@ -74,7 +74,7 @@ public class AppRegionMetaTable : TableBase
 	/// </summary>
 	public string GetPublisherId(string appRegionId)
 	{
-		return GetAppRegionMeta(appRegionId).GetAttribute("PublisherId");
+		return GetAttribute(appRegionId, "PublisherId");
 	}
 	
 	/// <summary>
@@ -82,7 +82,7 @@ public class AppRegionMetaTable : TableBase
 	/// </summary>
 	public string GetRegionName(string appRegionId)
 	{
-		return GetAppRegionMeta(appRegionId).GetAttribute("NameText");
+		return GetAttribute(appRegionId, "NameText");
 	}
 	
 	/// <summary>
@@ -98,7 +98,7 @@ public class AppRegionMetaTable : TableBase
 	/// </summary>
 	public bool IsRegionActive(string appRegionId)
 	{
-		return (GetAppRegionMeta(appRegionId).GetAttribute("IsActive") == "Yes");
+		return GetAttributeBool(appRegionId, "IsActive");
 	}
 
 	/// <summary>
