@@ -99,7 +99,7 @@ public class ZendaToVideoPlayer : ZendaToPlayer
 		IsIncent = Session.AdCreative.ServerTargeting.VideoBehaviour == ZendaToVideoBehaviour.NonSkippable;
 
 		if (CreativeMeta.ContainsKey("vidskip")) {
-			VideoSkipTimeLeft = float.Parse(CreativeMeta["vidskip"]);
+			VideoSkipTimeLeft = float.Parse(CreativeMeta["vidskip"], System.Globalization.CultureInfo.InvariantCulture);
 		} 
 		if (CreativeMeta.ContainsKey("seemore_text")) {
 			SeeMoreText = CreativeMeta["seemore_text"];
@@ -119,11 +119,11 @@ public class ZendaToVideoPlayer : ZendaToPlayer
 
 		if (HasBanner) {
 			if (CreativeMeta.ContainsKey("imgskip")) {
-				BannerSkipTimeLeft = float.Parse(CreativeMeta["imgskip"]);
+				BannerSkipTimeLeft = float.Parse(CreativeMeta["imgskip"], System.Globalization.CultureInfo.InvariantCulture);
 			}
 
 			if (CreativeMeta.ContainsKey("autoclose")) {
-				BannerCloseTimeLeft = float.Parse(CreativeMeta["autoclose"]);
+				BannerCloseTimeLeft = float.Parse(CreativeMeta["autoclose"], System.Globalization.CultureInfo.InvariantCulture);
 				IsBannerAutoClose = true;
 			} 
 
