@@ -193,7 +193,7 @@ public class DdbItem
 		var str=GetAttribute(attributeName);
 		if(!string.IsNullOrEmpty(str)){
 			float d=0;
-			if(float.TryParse(str, out d)){
+			if(float.TryParse(str, System.Globalization.NumberStyles.Float, System.Globalization.CultureInfo.InvariantCulture, out d)){
 				return d;
 			}
 		}
