@@ -269,7 +269,7 @@ public class GamePlayScreen : MonoBehaviour
 
         string timingCorrection = ProductsTable.Instance.GetTimingCorrection(TheGame.LevelId, isYoutubeMode);
         float timingCorrectionValue;
-        if (float.TryParse(timingCorrection, out timingCorrectionValue))
+        if (float.TryParse(timingCorrection, System.Globalization.NumberStyles.Float, System.Globalization.CultureInfo.InvariantCulture, out timingCorrectionValue))
         {
             TheGame.TimingCorrection = timingCorrectionValue;
         }
