@@ -170,6 +170,8 @@ public class EasyShopFreeVIPItem : MonoBehaviour
 					}
 					rewardDialog.SetIncentFail("Error 3535");
 					ThemeSong.Unmute();
+					showPleaseWaitMsg = true;
+					CacheNextAd();
 					return;
 				}
 
