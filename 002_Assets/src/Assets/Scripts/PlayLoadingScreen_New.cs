@@ -106,6 +106,7 @@ public class PlayLoadingScreen_New : MonoBehaviour
 				if(seq != null){
 					return false;	
 				}
+				return false;
 			}
 		}
 		
