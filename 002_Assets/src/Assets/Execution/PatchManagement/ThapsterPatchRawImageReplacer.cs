@@ -36,7 +36,7 @@ public class ThapsterPatchRawImageReplacer : MonoBehaviour {
         if (makePixelPerfect) {
             float expectedX = maxWidth;
             float expectedY = maxHeight;
-            float defaultScaleY = currentTexture.transform.localScale.y;
+            float defaultScaleY = currentTexture.GetComponent<RectTransform>().sizeDelta.y;
 
             ThapsterTextureHelper.MakePixelPerfectNewUI(currentTexture.gameObject, ref expectedX, ref expectedY);
             //If texturePoint = Bottom -> Make texture align bottom 
