@@ -220,7 +220,7 @@ public class FacebookSignIn_New : MonoBehaviour
 				RevertCollidersDisablility();
 				LeaderboardControl.PreferredLeaderboard = LeaderboardControl.LeaderboardType.Friends;	// 201808 - 설정을 임시로 코드에서 처리합니다
 				if (callback != null)
-					callback(r.success);
+					callback(r2.ok);
 			});
 			}
 			else
