@@ -89,9 +89,8 @@ namespace Meldania.Extra
                 Youtube.RequestVideo(videoId, preset, out videoInfo);
                 if (videoInfo != null)
                 {
-                    string savePath = path;
-                    Directory.CreateDirectory(Path.GetDirectoryName(savePath));
-                    var downloader = new YoutubeExtractor.AudioDownloader(videoInfo, savePath, "mp3");
+                    Directory.CreateDirectory(Path.GetDirectoryName(path));
+                    var downloader = new YoutubeExtractor.AudioDownloader(videoInfo, path, "mp3");
                     downloader.DownloadFinished += (sender, e) => {
                         var ins = CreateLoadCachedVideoInstruction_Audio(videoId, preset, callback);
                         var job = UnityIO.Load(ins);
