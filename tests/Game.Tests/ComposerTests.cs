@@ -259,7 +259,7 @@ namespace Game.Tests
 		}
 
 		[Fact]
-		public void ImportsMoreChainsThanTheEightOctavesTheExportCycles()
+		public void ImportsMoreChainsThanTheSevenOctavesTheExportCycles()
 		{
 			Open();
 			for (int i = 0; i < 10; ++i)
