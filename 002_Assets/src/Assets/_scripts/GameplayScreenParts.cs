@@ -14,9 +14,9 @@ public static class AutoScreenshot
 			}
 			else
 			{
-				if (MeldaniaCache.Exists("AutoScreenshot/0.jpg"))
+				if (MeldaniaCache.Exists(AutoScreenshotComponent.AUTO_SCREENSHOTS_PATH))
 				{
-					result = "AutoScreenshot/0.jpg";
+					result = AutoScreenshotComponent.AUTO_SCREENSHOTS_PATH;
 				}
 				else
 				{
@@ -59,21 +59,21 @@ public class AutoScreenshotComponent : MonoBehaviour
 
 	private void Start()
 	{
-		MeldaniaCache.Delete("AutoScreenshot/0.jpg");
+		MeldaniaCache.Delete(AUTO_SCREENSHOTS_PATH);
 		this.renderCount = 0;
 		this.renderTarget = new RenderTexture(Screen.width, Screen.height, 0);
-		GameObject[] array = GameObject.FindGameObjectsWithTag("AutoScreenshotCam");
-		this.cameras = new Camera[array.Length];
-		for (int i = 0; i < array.Length; i++)
+		GameObject[] cameraObjects = GameObject.FindGameObjectsWithTag("AutoScreenshotCam");
+		this.cameras = new Camera[cameraObjects.Length];
+		for (int i = 0; i < cameraObjects.Length; i++)
 		{
-			this.cameras[i] = array[i].GetComponent<Camera>();
+			this.cameras[i] = cameraObjects[i].GetComponent<Camera>();
 			this.cameras[i].enabled = false;
 			this.cameras[i].targetTexture = this.renderTarget;
 		}
-		GameObject gameObject = GameObject.FindGameObjectWithTag("AutoScreenshotCamFrame");
-		if (gameObject != null)
+		GameObject frameObject = GameObject.FindGameObjectWithTag("AutoScreenshotCamFrame");
+		if (frameObject != null)
 		{
-			this.cameraFrame = gameObject.GetComponent<Camera>();
+			this.cameraFrame = frameObject.GetComponent<Camera>();
 			this.cameraFrame.enabled = false;
 			this.cameraFrame.targetTexture = this.renderTarget;
 		}
@@ -116,9 +116,9 @@ public class AutoScreenshotComponent : MonoBehaviour
 		Texture2D texture2D = new Texture2D(this.renderTarget.width, this.renderTarget.height, TextureFormat.RGB24, false);
 		texture2D.ReadPixels(new Rect(0f, 0f, (float)this.renderTarget.width, (float)this.renderTarget.height), 0, 0);
 		texture2D.Apply();
-		byte[] data = texture2D.EncodeToJPG(0x5A);
+		byte[] data = texture2D.EncodeToJPG(JPEG_QUALITY);
 		this.resultSaved = true;
-		MeldaniaCache.Cache("AutoScreenshot/0.jpg", data);
+		MeldaniaCache.Cache(AUTO_SCREENSHOTS_PATH, data);
 		RenderTexture.active = null;
 	}
 
@@ -130,7 +130,7 @@ public class AutoScreenshotComponent : MonoBehaviour
 			{
 				this.SaveResult();
 			}
-			return (!this.resultSaved) ? null : "AutoScreenshot/0.jpg";
+			return (!this.resultSaved) ? null : AUTO_SCREENSHOTS_PATH;
 		}
 	}
 
@@ -143,8 +143,8 @@ public class AutoScreenshotComponent : MonoBehaviour
 	public void Schedule(Vector2 takeScreenshotInTheNextSeconds)
 	{
 		System.Random random = new System.Random(DateTimeLib.ServerUnixTime);
-		float takeScreenshotInTheNextSeconds2 = (float)random.Next((int)(takeScreenshotInTheNextSeconds.x * 1000f), (int)(takeScreenshotInTheNextSeconds.y * 1000f)) / 1000f;
-		this.Schedule(takeScreenshotInTheNextSeconds2);
+		float seconds = (float)random.Next((int)(takeScreenshotInTheNextSeconds.x * 1000f), (int)(takeScreenshotInTheNextSeconds.y * 1000f)) / 1000f;
+		this.Schedule(seconds);
 	}
 
 	public void Schedule(float takeScreenshotInTheNextSeconds)
@@ -157,8 +157,8 @@ public class AutoScreenshotComponent : MonoBehaviour
 	public void TakeAndSchedule(Vector2 takeScreenshotInTheNextSeconds)
 	{
 		System.Random random = new System.Random(DateTimeLib.ServerUnixTime);
-		float takeScreenshotInTheNextSeconds2 = (float)random.Next((int)(takeScreenshotInTheNextSeconds.x * 1000f), (int)(takeScreenshotInTheNextSeconds.y * 1000f)) / 1000f;
-		this.TakeAndSchedule(takeScreenshotInTheNextSeconds2);
+		float seconds = (float)random.Next((int)(takeScreenshotInTheNextSeconds.x * 1000f), (int)(takeScreenshotInTheNextSeconds.y * 1000f)) / 1000f;
+		this.TakeAndSchedule(seconds);
 	}
 
 	public void TakeAndSchedule(float takeScreenshotInTheNextSeconds)
@@ -250,15 +250,15 @@ public class ComboDrawerScript : MonoBehaviour
 		{
 			this.comboDrawer.Show();
 		}
-		this.autoHideCount = 0.4f;
-		int num = this.comboDrawer.SetNumber(combo, 1);
-		if ((float)num != this.currentDigits)
+		this.autoHideCount = autoHide;
+		int digits = this.comboDrawer.SetNumber(combo, 1);
+		if (digits != this.currentDigits)
 		{
-			Vector3 localPosition = new Vector3(-((float)num * this.comboDrawer.digitScale.x) * 0.5f, this.comboDrawer.digitScale.y * 0.5f, 0f);
+			Vector3 localPosition = new Vector3(-(digits * this.comboDrawer.digitScale.x) * 0.5f, this.comboDrawer.digitScale.y * 0.5f, 0f);
 			this.comboDrawer.transform.localPosition = localPosition;
-			this.currentDigits = (float)num;
+			this.currentDigits = digits;
 		}
-		this.scaling = 5.5f;
+		this.scaling = scaleUp;
 	}
 
 	private void Update()
@@ -273,12 +273,12 @@ public class ComboDrawerScript : MonoBehaviour
 		}
 		if (this.scaling > 0f)
 		{
-			this.scaling -= Time.deltaTime * 60f;
+			this.scaling -= Time.deltaTime * scaleDownSpeed;
 			if (this.scaling < 0f)
 			{
 				this.scaling = 0f;
 			}
-			base.transform.localScale = new Vector3(5f + this.scaling, 5f + this.scaling, 1f);
+			base.transform.localScale = new Vector3(defaultScale + this.scaling, defaultScale + this.scaling, 1f);
 		}
 	}
 
@@ -342,7 +342,7 @@ public abstract class GameVisBase : MonoBehaviour
 				}
 			}
 		}
-		this.seqManager.Update(this.timer.currentBeat, 40f / (TheGame.Speed_Multiplier * TheGame.Speed_SongSpeed) * (TheGame.Lane_Radius / 200f), 0.35f);
+		this.seqManager.Update(this.timer.currentBeat, 40f / (TheGame.Speed_Multiplier * TheGame.Speed_SongSpeed) * (TheGame.Lane_Radius / 200f), stayDelay);
 		if (!this.timer.isPausing || this.AllowUpdateWhenPaused)
 		{
 			this.OnUpdate();
@@ -373,8 +373,7 @@ public abstract class GameVisBase : MonoBehaviour
 		{
 			return;
 		}
-		bool flag = this.timer.Pause(0f);
-		if (flag)
+		if (this.timer.Pause(0f))
 		{
 			if (alert)
 			{

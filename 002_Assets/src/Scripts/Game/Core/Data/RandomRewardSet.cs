@@ -50,14 +50,8 @@ public class RandomRewardSet
 		RandomRewardEntry[] entries = this.Entries;
 		for (int i = 0; i < entries.Length; i++)
 		{
-			RandomRewardEntry arg = entries[i];
-			string text2 = text;
-			text = string.Concat(new string[]
-			{
-				text2,
-				"\n",
-				arg.ToString()
-			});
+			RandomRewardEntry entry = entries[i];
+			text += "\n" + entry;
 		}
 		return text;
 	}
@@ -67,50 +61,50 @@ public class RandomRewardSet
 		List<RandomRewardEntry> list = new List<RandomRewardEntry>();
 		for (int i = 0; i < randomRewards.Count; i++)
 		{
-			Dictionary<string, object> dictionary = randomRewards[i] as Dictionary<string, object>;
-			string text = null;
-			int num2 = 0;
-			bool flag = false;
-			int? num3 = null;
-			string text2 = null;
-			foreach (string text3 in dictionary.Keys)
+			Dictionary<string, object> reward = randomRewards[i] as Dictionary<string, object>;
+			string typeString = null;
+			int amount = 0;
+			bool received = false;
+			int? balance = null;
+			string themeId = null;
+			foreach (string key in reward.Keys)
 			{
-				if (text3 == "Type")
+				if (key == "Type")
 				{
-					text = dictionary[text3].ToString();
+					typeString = reward[key].ToString();
 				}
-				else if (text3 == "Value")
+				else if (key == "Value")
 				{
-					num2 = (int)((long)dictionary[text3]);
+					amount = (int)((long)reward[key]);
 				}
-				else if (text3 == "Get")
+				else if (key == "Get")
 				{
-					flag = (bool)dictionary[text3];
+					received = (bool)reward[key];
 				}
-				else if (text3 == "balance")
+				else if (key == "balance")
 				{
-					num3 = new int?((int)((long)dictionary[text3]));
+					balance = new int?((int)((long)reward[key]));
 				}
-				else if (text3 == "ConvertFromTheme")
+				else if (key == "ConvertFromTheme")
 				{
-					text2 = (string)dictionary[text3];
+					themeId = (string)reward[key];
 				}
 			}
 			ConversionAttribute conversionAttribute;
-			ConversionAttribute.TryParse(text, out conversionAttribute);
+			ConversionAttribute.TryParse(typeString, out conversionAttribute);
 			RandomRewardEntry item = new RandomRewardEntry
 			{
 				conversionAttribute = conversionAttribute,
-				value = num2,
-				get = flag
+				value = amount,
+				get = received
 			};
-			if (num3 != null)
+			if (balance != null)
 			{
-				item.balance = num3.Value;
+				item.balance = balance.Value;
 			}
-			if (Theme.IsValidTheme(text2))
+			if (Theme.IsValidTheme(themeId))
 			{
-				item.ConvertFromTheme = new Theme?(Theme.Get(text2));
+				item.ConvertFromTheme = new Theme?(Theme.Get(themeId));
 			}
 			list.Add(item);
 		}
@@ -149,26 +143,26 @@ public struct RandomRewardSpinRequestMeta
 		{
 			return default(RandomRewardSpinRequestMeta?);
 		}
-		string text = null;
-		int num = 0;
-		int num2 = 0;
+		string typeString = null;
+		int amount = 0;
+		int index = 0;
 		ConversionKey currency = ConversionKey.None;
-		int? x;
-		x = null;
-		foreach (string text2 in meta.Keys)
+		int? triggerCount;
+		triggerCount = null;
+		foreach (string key in meta.Keys)
 		{
-			if (text2 == "Type")
+			if (key == "Type")
 			{
-				text = meta[text2].ToString();
-				CurrencyHelper.ParseTypeString(text, out currency, out x);
+				typeString = meta[key].ToString();
+				CurrencyHelper.ParseTypeString(typeString, out currency, out triggerCount);
 			}
-			else if (text2 == "Value")
+			else if (key == "Value")
 			{
-				num = (int)((long)meta[text2]);
+				amount = (int)((long)meta[key]);
 			}
-			else if (text2 == "spinIndex")
+			else if (key == "spinIndex")
 			{
-				num2 = (int)((long)meta[text2]);
+				index = (int)((long)meta[key]);
 			}
 		}
 		if (currency == ConversionKey.None)
@@ -178,8 +172,8 @@ public struct RandomRewardSpinRequestMeta
 		return new RandomRewardSpinRequestMeta?(new RandomRewardSpinRequestMeta
 		{
 			currency = currency,
-			value = num,
-			spinIndex = num2
+			value = amount,
+			spinIndex = index
 		});
 	}
 }
@@ -211,26 +205,26 @@ public struct RandomRewardSpinResultMeta
 		{
 			return default(RandomRewardSpinResultMeta?);
 		}
-		string text = null;
-		int num = 0;
-		int num2 = 0;
+		string typeString = null;
+		int amount = 0;
+		int index = 0;
 		ConversionKey balanceType = ConversionKey.None;
-		int? x;
-		x = null;
-		foreach (string text2 in meta.Keys)
+		int? triggerCount;
+		triggerCount = null;
+		foreach (string key in meta.Keys)
 		{
-			if (text2 == "balanceType")
+			if (key == "balanceType")
 			{
-				text = meta[text2].ToString();
-				CurrencyHelper.ParseTypeString(text, out balanceType, out x);
+				typeString = meta[key].ToString();
+				CurrencyHelper.ParseTypeString(typeString, out balanceType, out triggerCount);
 			}
-			else if (text2 == "balanceValue")
+			else if (key == "balanceValue")
 			{
-				num = (int)((long)meta[text2]);
+				amount = (int)((long)meta[key]);
 			}
-			else if (text2 == "spinIndex")
+			else if (key == "spinIndex")
 			{
-				num2 = (int)((long)meta[text2]);
+				index = (int)((long)meta[key]);
 			}
 		}
 		if (balanceType == ConversionKey.None)
@@ -240,8 +234,8 @@ public struct RandomRewardSpinResultMeta
 		return new RandomRewardSpinResultMeta?(new RandomRewardSpinResultMeta
 		{
 			balanceType = balanceType,
-			balanceValue = num,
-			spinIndex = num2
+			balanceValue = amount,
+			spinIndex = index
 		});
 	}
 }
