@@ -18,8 +18,8 @@ namespace GameServerStandIn
 			object v;
 			if (!TryGetValue(attr, out v))
 				return null;
-			if (v is List<string>)
-				return string.Join(",", (List<string>)v);
+			if (v is List<string> list)
+				return string.Join(",", list);
 			return Convert.ToString(v, CultureInfo.InvariantCulture);
 		}
 
@@ -34,7 +34,7 @@ namespace GameServerStandIn
 			object v;
 			if (!TryGetValue(attr, out v))
 				return new List<string>();
-			return v is List<string> ? (List<string>)v : new List<string> { S(attr) };
+			return v as List<string> ?? new List<string> { S(attr) };
 		}
 
 		public bool Yes(string attr)
@@ -64,7 +64,7 @@ namespace GameServerStandIn
 		{
 			Item copy = new Item();
 			foreach (KeyValuePair<string, object> a in this)
-				copy[a.Key] = a.Value is List<string> ? new List<string>((List<string>)a.Value) : a.Value;
+				copy[a.Key] = a.Value is List<string> list ? new List<string>(list) : a.Value;
 			return copy;
 		}
 

@@ -29,8 +29,7 @@ public static class MsgBox {
     }
 
     public static void Show(string title, string message, string[] buttons, Action[] actions, bool hasExitButton = false, string sprite = null, Texture texture = null, TextAlignment alignment = TextAlignment.Left, ThapsterAtlasId atlasId = ThapsterAtlasId.Menu) {
-        UIMsgBox box = GlobalManager.instance.CreateUIMessageBox();
-        box.Set(title, message, buttons, actions, hasExitButton, sprite, texture, alignment, atlasId);
+        GlobalManager.instance.CreateUIMessageBox().Set(title, message, buttons, actions, hasExitButton, sprite, texture, alignment, atlasId);
     }
 
     // Button captions before a locale is loaded (the region choice) are English.

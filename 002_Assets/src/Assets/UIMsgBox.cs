@@ -33,7 +33,7 @@ public class UIMsgBox : MonoBehaviour {
         exitButton.SetActive(hasExitButton);
         this.actions = actions;
         for (int i = 0; i < buttons.Length; i++) {
-            GameObject button = Instantiate(buttonPrefab) as GameObject;
+            GameObject button = Instantiate(buttonPrefab);
             button.transform.SetParent(transform, false);
             button.transform.localPosition = new Vector3((i - (buttons.Length - 1) * 0.5f) * buttonSpacing, buttonRowY, 0f);
             MsgBoxItem item = button.GetComponent<MsgBoxItem>();

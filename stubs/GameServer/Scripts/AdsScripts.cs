@@ -40,10 +40,12 @@ namespace GameServerStandIn
 			return wanted == 0 || wanted == value;
 		}
 
-		// Formats as ZendaToCreativeFormat numbers them: 3 is any interstitial (1 image, 2 video), 6 any native (4, 5).
+		// Formats as ZendaToCreativeFormat numbers them: any interstitial takes an image or a video one, any native likewise.
 		static bool FormatFits(long wanted, long format)
 		{
-			return Fits(wanted, format) || wanted == 3 && (format == 1 || format == 2) || wanted == 6 && (format == 4 || format == 5);
+			return Fits(wanted, format) ||
+				wanted == (long)ZendaToCreativeFormat.InterstitialAny && (format == (long)ZendaToCreativeFormat.InterstitialImage || format == (long)ZendaToCreativeFormat.InterstitialVideo) ||
+				wanted == (long)ZendaToCreativeFormat.NativeAny && (format == (long)ZendaToCreativeFormat.NativeImage || format == (long)ZendaToCreativeFormat.NativeVideo);
 		}
 
 		// {cid, st:{pids,cf,cq,vb}, meta:{..}, con:[{conid, url, size, v, meta}]}; a content's file is one of data/files.

@@ -110,8 +110,7 @@ namespace UnityEngine
 
 		public static T Instantiate<T>(T original, Transform parent, bool worldPositionStays) where T : Object
 		{
-			T copy = (T)Clone(original, parent, worldPositionStays);
-			return copy;
+			return (T)Clone(original, parent, worldPositionStays);
 		}
 
 		public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation) where T : Object

@@ -43,9 +43,9 @@ public static class SequenceData
 				{
 					notes.Add(new KeyValuePair<NoteOnEvent, int>(note, notes.Count));
 				}
-				else if (e is TempoEvent)
+				else if (e is TempoEvent tempo)
 				{
-					period = (float)((TempoEvent)e).MicrosecondsPerQuarterNote / 1000000f;
+					period = tempo.MicrosecondsPerQuarterNote / 1000000f;
 				}
 			}
 		}

@@ -20,7 +20,7 @@ public class LevelNotesComposerComponent : ComposerComponent<LevelNotesComposerS
 	public int AddNote(int lane, float beat, float size = 0, bool noCommit = false, bool isChain = false)
 	{
 		var notes = CurrentState.notes;
-		if (notes.Search(lane, beat, out int existing))
+		if (notes.Search(lane, beat, out _))
 			return -1;
 
 		int id = notes.Alloc();

@@ -9,9 +9,8 @@ public class ExpAndTCGain_New : MonoBehaviour {
 	public Image expBar;
 
 	public void Set(ScoreSubmitResponse response) {
-		int current, next;
 		float progress;
-		ExpCalculator.CurrentLevelExp(AccountPortal.CurrentAccountExp, out current, out next, out progress);
+		ExpCalculator.CurrentLevelExp(AccountPortal.CurrentAccountExp, out _, out _, out progress);
 		level.text = "Lv." + AccountPortal.CurrentAccountLevel;
 		expBar.fillAmount = progress;
 		expGain.text = "+" + response.expGain.GetValueOrDefault();

@@ -8,8 +8,7 @@ public static class UnityIO
     {
         void Update()
         {
-            UnityIOJob[] running = jobs.ToArray();
-            foreach (UnityIOJob job in running)
+            foreach (UnityIOJob job in jobs.ToArray())
             {
                 if (job.Update())
                     jobs.Remove(job);

@@ -51,10 +51,9 @@ public class ThemeInfoDialogNewUI : InfoDialogNewUI
 
 	public void Buy()
 	{
-		int price, errorcode;
-		string errorMessage, currencyParam;
+		int price;
 		bool notEnough;
-		if (!ProductPurchase.ValidateBuyable(skinId, out price, out errorMessage, out errorcode, out notEnough, out currencyParam))
+		if (!ProductPurchase.ValidateBuyable(skinId, out price, out _, out _, out notEnough, out _))
 		{
 			if (notEnough)
 			{

@@ -52,10 +52,10 @@ public static class FacebookConnect2
                         result.locale = Text(profile, "locale");
                         result.timezone = Text(profile, "timezone");
                         object ageRange;
-                        if (profile.TryGetValue("age_range", out ageRange) && ageRange is IDictionary<string, object>)
+                        if (profile.TryGetValue("age_range", out ageRange) && ageRange is IDictionary<string, object> range)
                         {
-                            result.agerange_min = Text((IDictionary<string, object>)ageRange, "min");
-                            result.agerange_max = Text((IDictionary<string, object>)ageRange, "max");
+                            result.agerange_min = Text(range, "min");
+                            result.agerange_max = Text(range, "max");
                         }
                     }
                     callback(result);

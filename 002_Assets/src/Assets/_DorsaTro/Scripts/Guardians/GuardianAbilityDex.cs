@@ -21,8 +21,7 @@ public class GuardianAbilityDex
         var result = new List<GuardianAbilityDexItem>();
         foreach (GuardianAbilityType type in Enum.GetValues(typeof(GuardianAbilityType)))
         {
-            float value = GuardiansTable.Instance.GetGuardianAbilityValue(guardianId, level, type);
-            result.Add(new GuardianAbilityDexItem() { abilityType = type, abilityValue = value });
+            result.Add(new GuardianAbilityDexItem() { abilityType = type, abilityValue = GuardiansTable.Instance.GetGuardianAbilityValue(guardianId, level, type) });
         }
         return result.ToArray();
     }

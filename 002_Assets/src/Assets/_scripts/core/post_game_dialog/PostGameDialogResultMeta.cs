@@ -50,10 +50,10 @@ public class PostGameDialogResultMeta
     static string DdbValue(Dictionary<string, object> item, string attribute)
     {
         object value;
-        if (item == null || !item.TryGetValue(attribute, out value) || !(value is Dictionary<string, object>))
+        if (item == null || !item.TryGetValue(attribute, out value) || !(value is Dictionary<string, object> dictionary))
         {
             return null;
         }
-        return ((Dictionary<string, object>)value).Values.First().ToString();
+        return dictionary.Values.First().ToString();
     }
 }
