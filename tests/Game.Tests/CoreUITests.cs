@@ -149,8 +149,7 @@ namespace Game.Tests
 
 			Shown<OptionsScreen>().OnClickChangeCountry();
 			Player.Run(1);
-			UIMsgBox box = Shown<UIMsgBox>();
-			Click(box, "ใช่");
+			Click(Shown<UIMsgBox>(), "ใช่");
 			Assert.True(Player.RunUntil(() => RegionChoice() != null, 1200));
 			Assert.False(AppRegionMeta.HasSavedSelectedAppRegionId);
 		}

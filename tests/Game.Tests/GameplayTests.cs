@@ -237,7 +237,7 @@ namespace Game.Tests
 		public void EachPlaysSummaryShowsItsAdThoughTheLastDoneWasPressedAsItsAdClosed()
 		{
 			StartToSongSelect();
-			for (int play = 0; play < 2; play++)
+			for (int round = 0; round < 2; round++)
 			{
 				PlayTile("L9001");
 				ToSummary();
@@ -269,7 +269,7 @@ namespace Game.Tests
 			NextPageTile("L9001").InfoCall();
 			Assert.True(Reaches("SongInfoScreen"));
 			Player.Run(60);
-			Assert.Equal("1000000", Find<SongInfoControl>().highScore.text);
+			Assert.Equal(HitEval.MaxBaseScore.ToString(), Find<SongInfoControl>().highScore.text);
 		}
 
 		// On a device that writes decimals with a comma, a play's accuracy reaches the server and comes back as it was.
@@ -513,7 +513,7 @@ namespace Game.Tests
 		// A video the stand-in YouTube does not list, and a song file taken away from the server (404): each loading
 		// offers Retry or Cancel, and Retry once the file is back plays.
 		[Fact]
-		public void AnUnknownVideoAndAMissingSongFileNeverLoadSoTheirLoadingOffersRetryOrCancel()
+		public void AnUnknownVideoAndAMissingSongFileOfferRetryOrCancelAndRetryPlaysOnceTheFileIsBack()
 		{
 			lock (GameServer.Gate)
 				Tables.Get("Products").Get("L9003").Set("BackgroundVideoYoutubeId", "yt-unknown");

@@ -247,10 +247,10 @@ namespace Game.Tests
 			PreGameDialog.Instance.SendMessage("PlayCall_TC"); // the play downloads the band's bundles
 			Assert.True(Reaches("GamePlayScreen"));
 			Player.Run(2);
-			GuardiansGameplayManager play = UnityEngine.Object.FindObjectOfType<GamePlayScreen>().guardiansManager;
-			Assert.Equal("guardian_G04(Clone)", play.GuardianB.GuardianObject.name);
-			Assert.False(play.GuardianC.gameObject.activeSelf); // the band's empty slot
-			Assert.Equal("conversion_Egg-1", play.GuardianEgg.sprite.spriteName);
+			GuardiansGameplayManager guardians = UnityEngine.Object.FindObjectOfType<GamePlayScreen>().guardiansManager;
+			Assert.Equal("guardian_G04(Clone)", guardians.GuardianB.GuardianObject.name);
+			Assert.False(guardians.GuardianC.gameObject.activeSelf); // the band's empty slot
+			Assert.Equal("conversion_Egg-1", guardians.GuardianEgg.sprite.spriteName);
 			Assert.True(Player.RunUntil(() => UnityEngine.Object.FindObjectOfType<PostGameDialog>() != null, 3000));
 			Settle();
 			PostGameDialogResultMetaGuardianInstance[] shown = PostGameDialog.Instance.ResultMeta.guardianInstances;

@@ -89,7 +89,7 @@ namespace Game.Tests
 		}
 
 		[Fact]
-		public void StartDownloadsTheLocalePatchAndGoesHome()
+		public void StartDownloadsTheSkinAndLocalePatchesAndGoesHome()
 		{
 			FirstStart("GLOBAL");
 			Assert.True(Reaches("HomeScreen"));

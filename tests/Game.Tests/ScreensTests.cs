@@ -118,8 +118,7 @@ namespace Game.Tests
 		{
 			PlayerPrefSettings.WrapSetBool("Tutorial_FirstTime", false);
 			StartTo<HomeScreen>().Options();
-			OptionsScreen options = Reach<OptionsScreen>();
-			options.Serial();
+			Reach<OptionsScreen>().Serial();
 			SerialScreen screen = Reach<SerialScreen>();
 			long coins = ServerBalance("ThapCoin");
 

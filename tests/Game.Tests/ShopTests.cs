@@ -5,11 +5,10 @@ using UnityEngine;
 using UnityEngine.Purchasing.StandIn;
 using UnityEngine.StandIn;
 using Xunit;
-using Xunit.Abstractions;
 
 namespace Game.Tests
 {
-	// Shops, currencies, purchases, VIP, daily login and serial codes, from the home screen.
+	// Shops, currencies, purchases, VIP and daily login, from the home screen.
 	public class ShopTests : HomeTest
 	{
 		public ShopTests()

@@ -4,7 +4,7 @@ using Xunit;
 namespace Game.Tests
 {
 	// Chain note ribbons.
-	public class UtilitiesTests : EngineTest
+	public class ChainRibbonTests : EngineTest
 	{
 		[Fact]
 		public void ChainJointsAreSubsampledAlongALaneAndMadeARibbon()

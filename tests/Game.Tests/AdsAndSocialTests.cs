@@ -11,13 +11,13 @@ namespace Game.Tests
 {
 	// Ads (ZendaTo through the ad-network layer), analytics, push, Facebook sign-in, leaderboards, song requests
 	// and ratings, and the song tiles' social gates, against the stand-in server.
-	public class AdsTests : HomeTest
+	public class AdsAndSocialTests : HomeTest
 	{
 		const string LocalFacebookId = "100000000000001";
 
 		readonly List<string> log = new List<string>();
 
-		public AdsTests()
+		public AdsAndSocialTests()
 		{
 			Player.LogWritten += log.Add;
 		}
