@@ -13,7 +13,7 @@ public class MaxScoreInfo
 		this.keys = keys;
 		for (int i = 0; i < keys.Length; i++)
 		{
-			MaxCombo += SequenceData.GetComboUnits(i);
+			MaxCombo += SequenceData.GetComboUnits(keys, i);
 		}
 		TM_MaxCombo = MaxCombo;
 	}

@@ -129,18 +129,18 @@ public static class SequenceData
 	}
 
 	// The combo a key counts: one for a tap or flick, the chain's ticks for a chain's root, none for the rest of a chain.
-	public static int GetComboUnits(int keyId)
+	public static int GetComboUnits(SequenceKeyMeta[] keys, int keyId)
 	{
-		if (!keyMetas[keyId].isChained)
+		if (!keys[keyId].isChained)
 		{
 			return 1;
 		}
-		if (!keyMetas[keyId].IsRoot)
+		if (!keys[keyId].IsRoot)
 		{
 			return 0;
 		}
-		float range = keyMetas[keyMetas[keyId].endId].beat - keyMetas[keyId].beat;
-		return Math.Max(Mathf.CeilToInt(range / LineGameVis.chainComboFrequency) + 1, keyMetas[keyId].chainKeysCount);
+		float range = keys[keys[keyId].endId].beat - keys[keyId].beat;
+		return Math.Max(Mathf.CeilToInt(range / LineGameVis.chainComboFrequency) + 1, keys[keyId].chainKeysCount);
 	}
 
 	public static void ToggleMirror()

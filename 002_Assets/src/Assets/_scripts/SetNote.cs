@@ -84,7 +84,7 @@ public static class SetNote
 			for (int i = Math.Max(setNotes[g * 2 - 2], 0); i <= last; i++)
 			{
 				keys[i].setNoteGroupId = g;
-				groups[g].maxComboCount += SequenceData.GetComboUnits(i);
+				groups[g].maxComboCount += SequenceData.GetComboUnits(keys, i);
 			}
 		}
 		Current = groups;
